@@ -1,0 +1,6 @@
+/// <summary>
+/// No members of its own; behaviour comes entirely from DataValidatorAttribute.
+/// </summary>
+public class ProtoHouseValidator : DataValidatorAttribute
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Declares no members; it differs from DataValidatorAttribute only by type.
+/// </summary>
+public class ProtoItemAmountValidator : DataValidatorAttribute
+{
+}

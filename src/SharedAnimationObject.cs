@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// Tracks one animated object and computes its per-Update change, which the batch then applies to
+/// all of its particles.
+/// </summary>
+public class SharedAnimationObject
+{
+    public GameObject animObject;
+    public Vector3 prevPos;
+    public float prevRotation;
+    public float prevSize;
+    public float startSize;
+    public Vector3 startPos;
+
+    public Vector3 posDelta;
+    public float rotationDelta;
+    public float sizeDelta;
+
+
+    public SharedAnimationObject(GameObject obj)
+    {
+        animObject = obj;
+        prevPos = startPos = animObject.transform.localPosition;
+        prevSize = startSize = animObject.transform.localScale.x;
+        // localRotation.x is the quaternion's x component, not an angle.
+        prevRotation = animObject.transform.localRotation.x;
+    }
+
+    public void Update()
+    {
+        posDelta = animObject.transform.localPosition - prevPos;
+        rotationDelta = animObject.transform.localRotation.x - prevRotation;
+        // sizeDelta is a ratio, not a difference; a zero previous x scale makes it Infinity or
+        // NaN.
+        sizeDelta = animObject.transform.localScale.x / prevSize;
+        prevPos = animObject.transform.localPosition;
+        prevRotation = animObject.transform.localRotation.x;
+        prevSize = animObject.transform.localScale.x;
+    }
+}

@@ -1,0 +1,23 @@
+namespace SimCity
+{
+	/// <summary>
+	/// States a festival moves through; orders use the smaller FestivalOrderState.
+	/// </summary>
+	public enum FestivalState
+	{
+		Ruined,
+		Rebuilding,
+		Waiting,
+		Idle,
+		Active,
+		Complete,
+		Cooldown,
+	}
+
+	public enum FestivalOrderState
+	{
+		Idle,
+		Active,
+		Complete,
+	}
+}

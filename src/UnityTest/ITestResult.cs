@@ -1,0 +1,20 @@
+namespace UnityTest
+{
+	/// <summary>
+	/// Read-only view of one test outcome, covering state, messages, timing and identity.
+	/// </summary>
+	public interface ITestResult
+	{
+		TestResultState ResultState { get; }
+		string Message { get; }
+		string Logs { get; }
+		bool Executed { get; }
+		string Name { get; }
+		string FullName { get; }
+		string Id { get; }
+		bool IsSuccess { get; }
+		double Duration { get; }
+		string StackTrace { get; }
+		bool IsIgnored { get; }
+	}
+}
