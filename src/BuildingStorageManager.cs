@@ -120,7 +120,7 @@ public class BuildingStorageManager : MonoBehaviour
     /// With includeUpgradedBuildings, sums the counts along the level chain until
     /// GetNextLevelProtoID returns null. The chain must end in null or this loop never exits.
     /// </summary>
-    public int GetNumStoredBuildingsById(string id, bool includeUpgradedBuildings)
+    public int GetNumStoredBuildingsById(string id, bool includeUpgradedBuildings = false)
     {
         int storedCount = 0;
         while (id != null)

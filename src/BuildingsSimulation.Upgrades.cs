@@ -599,7 +599,7 @@ public class UpgradeableBuilding : MonoBehaviour, IUserBlobCallbacks2, ISimulati
 		TryOpenDialog(false, null);
 	}
 
-	public void TryOpenDialog(bool blockUpgrade, string blockUpgradeMsg)
+	public void TryOpenDialog(bool blockUpgrade, string blockUpgradeMsg = null)
 	{
 		// Stored for OnCoreDialogOpened, which reads it. It is overwritten on every attempt, even
 		// when the dialog doesn't open.

@@ -107,7 +107,7 @@ public class BusStopDialog : CityUIDialog
 		// Zoom starts before the close, while this component is still alive; the coroutine runs on
 		// the bus stop's controller, not the dialog.
 		ZoomCameraOnComplete ();
-        CloseDialog(animate: false, disableInteractionAfterClose: false);
+        CloseDialog(isCancel: false, immediately: true);
     }
 
     private void OnViewChanged(object sender, EventArgs e)
@@ -132,7 +132,7 @@ public class BusStopDialog : CityUIDialog
         else if (this.Views.CurrentView == (int)BusStopDialogState.SingleDrainerInSlot1)
         {
             // With only one project left, dismissing closes the dialog.
-            _drainerCells[0].Init(projectToDisplay[0], this, () => CloseDialog(animate: false, disableInteractionAfterClose: false) );
+            _drainerCells[0].Init(projectToDisplay[0], this, () => CloseDialog(isCancel: false, immediately: true) );
             RaiseCityProjectDialogOpened(projectToDisplay[0]);
         }
     }

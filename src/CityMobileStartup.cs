@@ -347,6 +347,8 @@ public class CityMobileStartup : MonoBehaviour
         settings.CatalogTimeout = SVZRuntime.GetOrDefault("IAPCatalogTimeout", 10);
 
         InAppPurchaseLocator iapLocator = new InAppPurchaseLocator(Locator<INetLocator>.Instance, Locator<IServicesCommonLocator>.Instance, _trackLoc, Locator<ICoroutinesLocator>.Instance, _servicesSettings, settings);
+        LocatorWriteEnabler.Enabled = true;
         Locator<IInAppPurchaseLocator>.Instance = iapLocator;
+        LocatorWriteEnabler.Enabled = false;
     }
 }

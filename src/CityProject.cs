@@ -21,7 +21,12 @@ public class CityProject
 		InProgress,
 		Complete,
 		Dismissed,
-		CompleteConfirmation
+		CompleteConfirmation,
+		// Names other callers use for a project that has not been started.
+		Available = NotStarted,
+		Initial = NotStarted,
+		Idle = NotStarted,
+		Incomplete = NotStarted
 	}
 	
 	/// <summary>
@@ -970,15 +975,15 @@ public class CityProject
 		}
 		else
 		{
-			InventoryHelper.OutOfResources(costs:Costs.ToArray(), showTimer:true, showBuildingsAndDecos:false, 
-			                               acquireName:"city_project",
-			                               buySuccessCallback:(hcSpent, missingItems) =>
+			InventoryHelper.OutOfResources(requirements:Costs.ToArray(), useDialog:true, needsBuilder:false, 
+			                               reason:"city_project",
+			                               onPurchased:(hcSpent, missingItems) =>
 			{
 				RaiseCityProjectResourcesPurchased(hcSpent, missingItems, this);
 				startCityProject();
 				CloseDialog();
 				
-			}, cancelOORSuccessCallback:() =>
+			}, onReset:() =>
 			{
 				//dialog is destroyed on close.
 				// - here we need to revert it back to a state wher the button is bound to this callback again
@@ -987,7 +992,7 @@ public class CityProject
 				    (_currentlyOpenedDialog as CityProjectDialog).InitiateStart += StartProjectClickHandler;
 				}
 				
-			}, closeCurrencyPanelCancelCallback:() =>
+			}, onCancel:() =>
 			{
 				//dialog is destroyed on close.
 				// - here we need to revert it back to a state wher the button is bound to this callback again
@@ -1002,7 +1007,7 @@ public class CityProject
 					JobBoardDialog.Open();
 				}
 				
-			}, gameAction:"purchase");
+			}, statClass:"purchase");
 		}
 	}
 	

@@ -183,7 +183,7 @@ public class CitySimulationManager : MonoBehaviour
 		
 		if(!Application.isPlaying || IsSimulating)
 		{
-			yield return null;
+			yield break;
 		}
 		
 		StartCoroutine(SimulatorMasterCoroutine());		
@@ -583,7 +583,7 @@ public class CitySimulationManager : MonoBehaviour
 					continue;
 				}
 
-				if(MarketCard.DetermineBuyableType(proto, isHouse, proto.groupName, out buyableType) == MarketCard.BUYABLE_TYPE.CAN_BUY)
+				if(MarketCard.DetermineBuyableType(proto, isHouse, proto.groupName, out buyableType) == MarketInfoBuyableType.Buyable)
 				{
 					_actionFactory.CreateBuildAction(proto);
 				}

@@ -253,9 +253,9 @@ public class FestivalOrder
 
         // A missing "a" loads as -1, i.e. no help slot, matching the save while a request was
         // pending.
-        askIndex = System.Collections.Generic.ZyngaUtil.GetOrDefaultInt32(membersAndValues, "a", -1);
-        helperPlayerId = System.Collections.Generic.ZyngaUtil.GetOrDefaultString(membersAndValues, "h", string.Empty);
-        guildId = System.Collections.Generic.ZyngaUtil.GetOrDefaultString(membersAndValues, "g", string.Empty);
+        askIndex = System.Collections.Generic.WellezoUtil.GetOrDefaultInt32(membersAndValues, "a", -1);
+        helperPlayerId = System.Collections.Generic.WellezoUtil.GetOrDefaultString(membersAndValues, "h", string.Empty);
+        guildId = System.Collections.Generic.WellezoUtil.GetOrDefaultString(membersAndValues, "g", string.Empty);
     }
 
     #endregion

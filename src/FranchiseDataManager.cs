@@ -596,7 +596,7 @@ public class FranchiseDataManager : MonoBehaviour
         return true;
     }
 
-    public void CollectFranchiseMember(string franchiseId, string ownerId, ProtoItemAmount remainingReward)
+    public void CollectFranchiseMember(string franchiseId, string ownerId, ProtoItemAmount remainingReward = null)
     {
         FranchiseDataModel franchise = null;
 

@@ -164,7 +164,7 @@ public class FranchiseDataModel
             {
                 // Each member entry must be a Dictionary<string, object>, otherwise the cast
                 // throws.
-                franchiseData.Members.Add(FranchiseMemberDataModel.FromDictionary((Dictionary<string, object>)membersList[i]));
+                franchiseData.Members.Add(FranchiseMemberDataModel.FromDictionary((Dictionary<string, object>)membersList[i], franchiseData));
             }
         }
 

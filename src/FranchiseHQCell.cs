@@ -264,7 +264,7 @@ public class FranchiseHQCell : MonoBehaviour
 		// height above it.
 		center.y += widget.height;
 		Vector3 upperCenterInWorldSpace = supplyButton.gameObject.transform.TransformPoint(center); 
-		FranchiseHelper.Fund(FranchiseMember.ParentFranchise.Id, FranchiseMember.Owner, onOOROK, onOORCancel, onOORCancel, showFlyToItemMessage: true, altSource: upperCenterInWorldSpace);
+		FranchiseHelper.Fund(FranchiseMember.ParentFranchise.Id, FranchiseMember.Owner, onOOROK, onOORCancel, onOORCancel, textPosition: upperCenterInWorldSpace);
 
 		// Disabled so supplies cannot be sent twice. OnViewChanged turns it back on when the
 		// supply view is shown again.

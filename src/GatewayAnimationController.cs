@@ -175,7 +175,7 @@ public class GatewayAnimationController : MonoBehaviour {
 		if (animData != null) {
 			// A missing data id logs an error and leaves no animation running, because the
 			// previous one was already stopped.
-			_currentAnimation = new SetpieceAnimation(gameObject, _animationNodes.transform, animData, isDefault:false, verbose:true);
+			_currentAnimation = new SetpieceAnimation(gameObject, _animationNodes.transform, animData);
 			_currentAnimation.StartSetpieceAnimation();
 		}
 		else {

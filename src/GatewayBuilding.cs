@@ -1,4 +1,4 @@
-using Json = Wellezo.Json.JsonFx.Json;
+using Json = Wellezo.Core.UnityUtil.Json;
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Dravalin.ZLocalization;

@@ -48,7 +48,7 @@ public class GenericCostDisplay : MonoBehaviour
 	/// <param name="showCostOnly">How much of the cost or how much currency is needed.</param>
 	/// <param name="amountAsMissing">How much of the cost or how much currency you are missing.</param>
 	/// <param name="showNameLabel">If set to <c>true</c> show name label.</param>
-	public void InitWithCost(ProtoItemAmount cost, bool showCostOnly, bool amountAsMissing, bool showNameLabel)
+	public void InitWithCost(ProtoItemAmount cost, bool showCostOnly = true, bool amountAsMissing = false, bool showNameLabel = false)
 	{
 		if (cost == null)
 		{
@@ -56,7 +56,7 @@ public class GenericCostDisplay : MonoBehaviour
 		}
 		else
 		{
-			IInventory inventory = cost.item.GetInventoryForItem();
+			IInventory inventory = InventoryHelper.GetInventoryForItem(cost.item);
 			if (inventory == null)
 			{
 				Debug.LogError("InitWithCost null inventory for " + (cost.item ?? "null"));

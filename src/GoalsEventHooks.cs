@@ -211,7 +211,7 @@ public class GoalsEventHooks : MonoBehaviour
 			}
 			case GoalTaskType.HaveExpansion:
 			{
-				string[] expansions = LandExpansionManager.GetCompletedExpansions();
+				IEnumerable<string> expansions = LandExpansionManager.GetCompletedExpansions();
 				foreach( string expansion in expansions )
 				{
 					// An empty target counts every completed expansion, so with 3 completed,

@@ -757,7 +757,7 @@ public class GoalsManager : MonoBehaviour, IUserBlobCallbacks2
 	/// If one item doesn't fit, the goal stays active and unfinished. A dismissal skips rewards
 	/// entirely.
 	/// </summary>
-	public void CompleteGoal(GoalObject goal, GameObject goalPeep, bool dismissed = false)
+	public void CompleteGoal(GoalObject goal, GameObject goalPeep = null, bool dismissed = false)
 	{
 		if (SVVisitModeManager.VisitMode)
 			return;
@@ -843,7 +843,7 @@ public class GoalsManager : MonoBehaviour, IUserBlobCallbacks2
 		_eventHooks.StartListening();
 	}
 
-	public void DismissGoal(GoalObject goal, GameObject goalPeep)
+	public void DismissGoal(GoalObject goal, GameObject goalPeep = null)
 	{
 		if (!goal.data.isDismissable)
 		{

@@ -507,7 +507,7 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 	}
 
-	public override void SetMessage(GuildChatMessage message, Action<Friend> callback)
+	public override void SetMessage(GuildChatMessage message, Action<Friend> callback = null)
 	{
 		// Must be set before UpdateLabels, because Payload reads the message.
 		_message = message;

@@ -735,7 +735,7 @@ public sealed class GuildRequestsManager : MonoBehaviour
             }));
         }
 
-        public void IssueRush(int seconds, Action<bool> callback)
+        public void IssueRush(int seconds = 0, Action<bool> callback = null)
         {
             if (!this.CanRush())
             {

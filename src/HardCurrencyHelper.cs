@@ -58,7 +58,7 @@ public class HardCurrencyHelper
 		return Mathf.Clamp(total, 0, total);
 	}
 
-	public static int GetHCCostForItemsAndTime(IEnumerable<ProtoItemAmount> items, int timeInSeconds, bool requiresBuilder)
+	public static int GetHCCostForItemsAndTime(IEnumerable<ProtoItemAmount> items, int timeInSeconds, bool requiresBuilder = false)
 	{
 		List<ProtoItemAmount> itemsWithTime = (items != null) ? new List<ProtoItemAmount>(items) : new List<ProtoItemAmount>();
 		// Time is priced as a pseudo-item, so it shares tier pooling with the listed items.
@@ -146,7 +146,7 @@ public class HardCurrencyHelper
 		return result;
 	}
 
-	public static void TryRemoveHC(int toRemove, string reason, HCRemoveSuccessHandler successCallback, HCRemoveCancelHandler resetCallback, HCRemoveCancelHandler cancelCallback = null, HardCurrencyHelper.HCConfirmDialogLocalizer confirmLocalizer = null, bool forceConfirmDialog = false, bool showToastBeforeIAPDialog = false, string statClass = "purchase", string statFamily = null, string statGenus = null)
+	public static void TryRemoveHC(int toRemove, string reason, HCRemoveSuccessHandler successCallback, HCRemoveCancelHandler resetCallback = null, HCRemoveCancelHandler cancelCallback = null, HardCurrencyHelper.HCConfirmDialogLocalizer confirmLocalizer = null, bool forceConfirmDialog = false, bool showToastBeforeIAPDialog = false, string statClass = "purchase", string statFamily = null, string statGenus = null)
 	{
 		// Affordability is checked first, so a short player goes to the toast or store, not the
 		// confirm dialog, unless confirmation is forced.
@@ -239,7 +239,7 @@ public class HardCurrencyHelper
 		return tierCost;
 	}
 
-	public static int GetHCCostForTime(int time, bool requiresBuilder)
+	public static int GetHCCostForTime(int time, bool requiresBuilder = false)
 	{
 		int cost = 0;
 		// Before FTUE is complete, time is free. After it, zero time still costs the minimum.

@@ -104,13 +104,13 @@ public class IEBlobChoiceDialog : MonoBehaviour
 		this.userChoice = CityLoginState.BlobChoice.Local;
 		// The choice is set before closing so that it is in place when the closing handler reports
 		// it.
-		this.dialog.CloseDialog(cancelled: false,playAnim: false);
+		this.dialog.CloseDialog(isCancel: false, immediately: true);
 	}
 	
 	protected virtual void OnRemoteButtonClicked(object sender, EventArgs e)
 	{
 		this.userChoice = CityLoginState.BlobChoice.Remote;
-		this.dialog.CloseDialog(cancelled: false,playAnim: false);
+		this.dialog.CloseDialog(isCancel: false, immediately: true);
 	}
 
 	protected void OnDestroy()

@@ -107,13 +107,13 @@ public class IEBlobDeleteConfirmDialog : MonoBehaviour
 		this.userConfirmed = true;
 		// Both buttons close without the cancelled flag. The outcome comes from userConfirmed and
 		// the typed text.
-		dialog.CloseDialog(cancelled: false,playAnim: false);
+		dialog.CloseDialog(isCancel: false, immediately: true);
 	}
 	
 	protected virtual void OnCancelButtonClicked(object sender, EventArgs e)
 	{
 		this.userConfirmed = false;
-		dialog.CloseDialog(cancelled: false,playAnim: false);
+		dialog.CloseDialog(isCancel: false, immediately: true);
 	}
 
 	protected void OnDestroy()

@@ -96,6 +96,6 @@ public class IEBlobLockedDialog : MonoBehaviour
 	void HandleConfirmButtonClicked(object sender, System.EventArgs e)
 	{
 		// The button only closes the dialog. Confirmed runs from HandleDialogClosing.
-		this.dialog.CloseDialog(cancelled: false,playAnim: false);
+		this.dialog.CloseDialog(isCancel: false, immediately: true);
 	}
 }

@@ -182,7 +182,7 @@ public class InteractionMoveInHouse : Interaction
                 BuildingRotation rotator = BuildingRotation.GetComponentOnGameObjectOrParent(_targetBuilding);
                 if (rotator != null)
                 {
-                    defaultOffset = rotator.TransformPoint(defaultOffset);
+                    defaultOffset = rotator.TransformPoint(defaultOffset, false);
                 }
 
                 spawnPos = _targetBuilding.transform.localPosition + defaultOffset;

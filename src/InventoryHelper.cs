@@ -542,7 +542,7 @@ public class InventoryHelper
 		return returnedAmount;
 	}
 
-	public static List<ProtoItemAmount> PartialAddItems(IEnumerable<ProtoItemAmount> toAdd, ref List<ProtoItemAmount> added, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static List<ProtoItemAmount> PartialAddItems(IEnumerable<ProtoItemAmount> toAdd, ref List<ProtoItemAmount> added, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		List<ProtoItemAmount> remainder = null;
 		// Per-item space is only worked out when the full list would not fit. Otherwise everything
@@ -602,7 +602,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to add items
 	/// </summary>
-	public static bool AddItems(IEnumerable<ProtoItemAmount> toAdd,string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool AddItems(IEnumerable<ProtoItemAmount> toAdd,string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		bool resultSoFar = true;
 		foreach (ProtoItemAmount amount in toAdd)
@@ -615,7 +615,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to add an item
 	/// </summary>
-	public static bool AddItem(string item, int amount, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool AddItem(string item, int amount, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return AddItem(new ProtoItemAmount(item, amount), reason, type, visualOption, source);
 	}
@@ -623,7 +623,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Common handler for increasing an inventory amount. Checks for any caps to increase go under. Optionally shows doobers.
 	/// </summary>
-	public static bool AddItem(ProtoItemAmount toAdd, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool AddItem(ProtoItemAmount toAdd, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return AddItemInternal(toAdd, reason, type, visualOption, source);
 	}
@@ -683,7 +683,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to force add items
 	/// </summary>
-	public static bool ForceAddItems(IEnumerable<ProtoItemAmount> toAdd, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool ForceAddItems(IEnumerable<ProtoItemAmount> toAdd, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		bool resultSoFar = true;
 		foreach (ProtoItemAmount amount in toAdd)
@@ -696,7 +696,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to force add an item
 	/// </summary>
-	public static bool ForceAddItem(string item, int amount, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool ForceAddItem(string item, int amount, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return ForceAddItem(new ProtoItemAmount(item, amount), reason, type, visualOption, source);
 	}
@@ -704,7 +704,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Common handler for forcing an inventory amount to increase without worrying about the cap.
 	/// </summary>
-	public static bool ForceAddItem(ProtoItemAmount toAdd, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool ForceAddItem(ProtoItemAmount toAdd, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return ForceAddItemInternal(toAdd, reason, type, visualOption, source);
 	}
@@ -727,7 +727,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to remove items
 	/// </summary>
-	public static bool RemoveItems(IEnumerable<ProtoItemAmount> toRemove, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool RemoveItems(IEnumerable<ProtoItemAmount> toRemove, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		bool resultSoFar = true;
 		foreach (ProtoItemAmount amount in toRemove)
@@ -740,7 +740,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Helper to remove an item
 	/// </summary>
-	public static bool RemoveItem(string item, int amount, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool RemoveItem(string item, int amount, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return RemoveItem(new ProtoItemAmount(item, amount), reason, type, visualOption, source);
 	}
@@ -748,7 +748,7 @@ public class InventoryHelper
 	/// <summary>
 	/// Common handler for decreasing an inventory amount. Shows doobers if needed.
 	/// </summary>
-	public static bool RemoveItem(ProtoItemAmount toRemove, string reason, HudResourceUpdateActionType type, string visualOption = "", GameObject source = null)
+	public static bool RemoveItem(ProtoItemAmount toRemove, string reason, HudResourceUpdateActionType type = HudResourceUpdateActionType.Instant, string visualOption = "", GameObject source = null)
 	{
 		return RemoveItemInternal(toRemove, reason, type, visualOption, source);
 	}
@@ -966,9 +966,6 @@ public class InventoryHelper
 			Debug.LogError("Told to show fail message when collection should not have failed! Failed item is null or empty.");
 		}
 	}
-
-	public delegate void OORSuccessHandler();
-	public delegate void OORCancelHandler();
 
 	public static void OutOfResources(ProtoItemAmount requirement, bool useDialog, string reason, OORSuccessHandler onItemsPurchased, OORCancelHandler onReset = null, OORCancelHandler onCancel = null)
 	{

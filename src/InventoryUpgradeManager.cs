@@ -208,7 +208,7 @@ public class InventoryUpgradeManager : MonoBehaviour, IUserBlobCallbacksBase, IU
 	/// there is no further upgrade or the costs are other resources. The value is set before any
 	/// confirmation.
 	/// </summary>
-	public int AttemptBuyMoreStorage(string inventoryName, string noUpgradeKey, string dialogKey, string bodyKey, HardCurrencyHelper.HCConfirmDialogLocalizer localizer, OORSuccessHandler successCallback, OORCancelHandler cancelCallback, OORCancelHandler resetCallback, string statPhylum = null)
+	public int AttemptBuyMoreStorage(string inventoryName, string noUpgradeKey, string dialogKey, string bodyKey, HardCurrencyHelper.HCConfirmDialogLocalizer localizer, OORSuccessHandler successCallback, OORCancelHandler cancelCallback, OORCancelHandler resetCallback = null, string statPhylum = null)
 	{
 		//Show the "are you sure you want to buy more" dialog
 		int amountOfHcSpent = 0;
@@ -263,7 +263,7 @@ public class InventoryUpgradeManager : MonoBehaviour, IUserBlobCallbacksBase, IU
 				StatManager.Instance.TrackCount("dialog", "view", statPhylum, amountOfHcSpent);
 			}
 
-			HardCurrencyHelper.TryRemoveHC(amountOfHcSpent, "ExpandStorage", successAction, resetAction, cancelAction, localizer, removeHCFromProtoItemAmountList: true, actuallyRemoveHc: false, cause: "purchase");
+			HardCurrencyHelper.TryRemoveHC(amountOfHcSpent, "ExpandStorage", successAction, resetAction, cancelAction, localizer, statClass: "purchase");
 		}
 		//Otherwise lets show the general object costs dialog for buying more storage
 		else

@@ -780,7 +780,7 @@ public class MarketCard : MonoBehaviour
 			_buildingIconContainer.SetUI3DModelIcon(Info.prefabDisplay);
 			_buildingIconContainer.gameObject.SetActive(true);
 
-			buildingContainerAction = () => MarketBoughtBuildingAnimation.StartIdleAnimation(Info.prefabDisplay, _buildingIconContainer.ui3DModelObject, Info);
+			buildingContainerAction = () => MarketBoughtBuildingAnimation.StartIdleAnimation(Info.prefabDisplay, _buildingIconContainer.ui3DModelObject, Info as ProtoData);
 			buildingContainerActionInit = () => MarketBoughtBuildingAnimation.StartFlagAnimation(Info.prefabDisplay, _buildingIconContainer.ui3DModelObject);
 		}
 	}

@@ -91,7 +91,7 @@ public class MarketCardDragController : MonoBehaviour
         // The scroll view always gets the press, so the tray can scroll even when the card is
         // locked or cannot be bought.
         _horizontalScrollView.Press(isPressed);
-        if(_marketCard != null && !_marketCard.CardLockedByFTUE && _marketCard.Buyability == MarketCard.BuyabilityState.BUYABLE)
+        if(_marketCard != null && !_marketCard.CardLockedByFTUE && _marketCard.Buyability == MarketInfoBuyableType.Buyable)
         {
             if(isPressed)
             {
@@ -146,7 +146,7 @@ public class MarketCardDragController : MonoBehaviour
                 // Only an upward, steep enough drag on a buyable, non-empty card lifts the
                 // building. Any other first delta, including a purely horizontal one where delta.x
                 // is zero, commits the gesture to tray scrolling.
-                if (delta.y > 0 && Mathf.Abs(delta.y / delta.x) > _heightWidthRatio && _allowBuildingDrag && _marketCard.Buyability == MarketCard.BuyabilityState.BUYABLE && !_buildingIconContainer.IsEmpty)
+                if (delta.y > 0 && Mathf.Abs(delta.y / delta.x) > _heightWidthRatio && _allowBuildingDrag && _marketCard.Buyability == MarketInfoBuyableType.Buyable && !_buildingIconContainer.IsEmpty)
                 {
                     StartBuildingDrag();
                 }

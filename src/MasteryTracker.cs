@@ -7,7 +7,6 @@
  *******************************************************/
 
 using System.Collections.Generic;
-using System.ZyngaCore;
 using UnityEngine;
 
 public class MasteryTracker : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobCallbacks2
@@ -113,7 +112,7 @@ public class MasteryTracker : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobCa
 	{
 		
 		// A missing key restores the counter as 0.
-		_counter = System.Collections.Generic.ZyngaUtil.GetOrDefaultInt32(membersAndValues, COUNTER_VALUE_KEY, 0);
+		_counter = System.Collections.Generic.WellezoUtil.GetOrDefaultInt32(membersAndValues, COUNTER_VALUE_KEY, 0);
 	}
 #endregion
 	

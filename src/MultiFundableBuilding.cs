@@ -53,7 +53,7 @@ public class FundableItem
 		
 	public void Deserialize( Dictionary<string, object> source )
 	{
-		_paid = System.Collections.Generic.ZyngaUtil.GetNullableBoolean(source, PAID_KEY).Value;
+		_paid = System.Collections.Generic.WellezoUtil.GetNullableBoolean(source, PAID_KEY).Value;
 		
 		object costsListObj = null;
 	

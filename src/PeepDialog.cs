@@ -179,9 +179,9 @@ public class PeepDialog : CityUIDialog
 			_showGoalOnClick = true;
 			ShowPanel(_narrativePanel);
 			
-			// The arrow stage only moves forward from notStarted, so a stage already in progress
+			// The arrow stage only moves forward from newHUD, so a stage already in progress
 			// is kept.
-			if (goal.currentFTUEArrowStage == GoalObject.FTUEArrowStage.notStarted)
+			if (goal.currentFTUEArrowStage == GoalObject.FTUEArrowStage.newHUD)
 			{
 				goal.currentFTUEArrowStage = GoalObject.FTUEArrowStage.collectHUD;
 			}

@@ -22,7 +22,7 @@ public class ReleasePeepsStage : ConstructionStage
 				// Each peep animates for a random time between _minDuration and _maxDuration, then
 				// walks off through the queued PIWalkTo.
 				pic.RunInteraction(new PIAnimate(_animToPlay, Random.Range(_minDuration, _maxDuration)), null, true);
-				pic.EnqueueInteraction(new PIWalkTo());
+				pic.EnqueueInteraction(new PIWalkTo(null, null));
 			}
 		}
 

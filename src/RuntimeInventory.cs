@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Holds only runtime contents, with no backing data.
 /// </summary>
 public class RuntimeInventory : CappedInventory {
-	public RuntimeInventory():base(null) {}
+	public RuntimeInventory() {}
 
 	/// <summary>
 	/// Left empty so saved data never replaces runtime contents.

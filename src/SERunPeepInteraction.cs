@@ -71,11 +71,11 @@ public class SERunPeepInteraction : SVSequenceEffect
         switch (_peepInteraction)
         {
             case PeepInteractionType.WalkForever:
-                // clearExisting drops any interaction the peep was already running.
-                peepComponent.RunInteraction(new PIWalkForever(), provider: null, clearExisting: true);
+                // RunInteraction stops any interaction the peep was already running.
+                peepComponent.RunInteraction(new PIWalkForever());
                 break;
             case PeepInteractionType.Animate:
-                peepComponent.RunInteraction(new PIAnimate(_animationName, _animationDuration), provider: null, clearExisting: true);
+                peepComponent.RunInteraction(new PIAnimate(_animationName, _animationDuration));
                 break;
             default:
                 Fail("Unknown Peep Interaction selected");

@@ -519,7 +519,7 @@ public class SVSequenceManager : MonoBehaviour , IUserBlobCallbacksBase, IUserBl
     {
         return new[] {
             typeof(SVZRuntime),
-            typeof(SVCloudSyncManagerV3)
+            typeof(SVCloudSyncV3)
         };
     }
 

@@ -162,7 +162,7 @@ public class Scaffolding : MonoBehaviour {
         bool isRotated = _buildingRotation.IsFootprintRotated90Degrees;
 
         if (_scaffoldRotation != null) {
-            _scaffoldRotation.SetState(isRotated ? BuildingRotation.OrientationState.Bottom90 : BuildingRotation.OrientationState.Bottom0);
+            _scaffoldRotation.SetState(isRotated ? BuildingRotation.OrientationState.Clockwise90 : BuildingRotation.OrientationState.Identity);
         }
 
         if (_peepsMarkedToWave && _peeps != null) {

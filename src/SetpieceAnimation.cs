@@ -339,7 +339,7 @@ public class SetpieceAnimation
 				// Explicit cells in VehicleAnimParams win. Otherwise the start cell is searched at
 				// distance 5, the same value as VEHICLE_TRAVEL_DISTANCE.
 				WorldCell worldCell2 = ((VehicleAnimParams != null) ? VehicleAnimParams.startCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value, false, 5);
-				WorldCell worldCell3 = ((VehicleAnimParams != null) ? VehicleAnimParams.endCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value);
+				WorldCell worldCell3 = ((VehicleAnimParams != null) ? VehicleAnimParams.endCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value, true);
 				ProtoVehicle dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoVehicle>(vehicleAnimation.vehicleId);
 				if (dataByTypeAndId == null)
 				{

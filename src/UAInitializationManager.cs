@@ -196,7 +196,7 @@ public class UAInitializationManager : MonoBehaviour {
 	void HandleOnPurchaseCompleted(object sender, TransactionEventArgs e)
 	{
 		string currency = e.Transaction.PurchasableItem.Currency;
-		double amount = e.Transaction.PurchasableItem.PriceAmount;
+		double amount = (double)e.Transaction.PurchasableItem.PriceAmount;
 		
 		// Errors are caught and logged so a tracking failure does not reach the purchase event
 		// caller.

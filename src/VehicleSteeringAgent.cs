@@ -356,7 +356,7 @@ public class VehicleSteeringAgent : SteeringAgent
 	{
 		for (int i = 0; i < _occupiedCells.Count; ++i)
 		{
-			_steeringGrid.SetInCell(_occupiedCells[i], this);
+			_steeringGrid.SetInCell(_occupiedCells[i], this, true);
 		}
 	}
 

@@ -45,7 +45,7 @@ public class VisitTransitionDialog : MonoBehaviour
 
 	public void CloseDialog()
 	{
-		GetComponent<SVDialog>().CloseDialog(boostInvite: false, dialogCompleted: false);
+		GetComponent<SVDialog>().CloseDialog(isCancel: false);
 	}
 
 	public void Setup(Friend friend)

@@ -19,5 +19,7 @@ namespace SimCity
 		Idle,
 		Active,
 		Complete,
+		// An order nobody has been asked to help with yet.
+		Unfulfilled = Idle,
 	}
 }

@@ -351,7 +351,7 @@ namespace Wellezo.Payments.IAP.Impl
 
         public IEnumerator Purchase(PurchaseRequest purchaseRequest)
         {
-            purchaseRequest.StartTime = new DateTime();
+            purchaseRequest.StartTime = DateTime.UtcNow;
             PurchasableItem purchasableItem = purchaseRequest.PurchasableItem;
 
             if (IsInitialized == false)

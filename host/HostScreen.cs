@@ -1,0 +1,92 @@
+// The host's `screen` command: what the screen shows, as text. Open dialogs and the HUD with their labels, sprite
+// names and buttons, then the world objects in view, each with its screen position in pixels.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+public static class HostScreen
+{
+	private static readonly Dictionary<string, Vector2> s_lastPositions = new Dictionary<string, Vector2>();
+
+	public static string Describe()
+	{
+		s_lastPositions.Clear();
+		StringBuilder text = new StringBuilder();
+		Camera uiCamera = UICamera.list.Count > 0 ? UICamera.list[0].cachedCamera : null;
+
+		// UI: every visible widget and button, grouped under the dialog or HUD it belongs to.
+		SortedDictionary<string, List<string>> groups = new SortedDictionary<string, List<string>>();
+		foreach (UIWidget widget in Object.FindObjectsOfType<UIWidget>())
+		{
+			if (!widget.gameObject.activeInHierarchy || !widget.enabled) continue;
+			string line = null;
+			UILabel label = widget as UILabel;
+			UISprite sprite = widget as UISprite;
+			if (label != null && !string.IsNullOrEmpty(label.text)) line = "label " + widget.name + " \"" + label.text.Replace("\n", " ") + "\"";
+			else if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) line = "sprite " + widget.name + " " + sprite.spriteName;
+			if (line != null) Add(groups, Owner(widget.transform), line, widget.name, widget.transform.position, uiCamera);
+		}
+		foreach (UIButton button in Object.FindObjectsOfType<UIButton>())
+		{
+			if (!button.gameObject.activeInHierarchy) continue;
+			Add(groups, Owner(button.transform), "button " + button.name + (button.isEnabled ? "" : " (disabled)"), button.name, button.transform.position, uiCamera);
+		}
+		foreach (KeyValuePair<string, List<string>> group in groups)
+		{
+			text.AppendLine(group.Key);
+			foreach (string line in group.Value) text.AppendLine("  " + line);
+		}
+
+		// World: the entities on the board that the main camera sees.
+		Camera worldCamera = Camera.main;
+		if (worldCamera != null)
+		{
+			foreach (SVDataScript entity in Object.FindObjectsOfType<SVDataScript>())
+			{
+				if (!entity.gameObject.activeInHierarchy) continue;
+				Vector3 p = worldCamera.WorldToScreenPoint(entity.transform.position);
+				if (p.z <= 0f || p.x < 0f || p.y < 0f || p.x > Screen.width || p.y > Screen.height) continue;
+				text.AppendLine("world " + entity.name + " " + entity.ProtoInstanceName + " at " + Position(p));
+				s_lastPositions[entity.name] = new Vector2(p.x, p.y);
+			}
+		}
+		return text.ToString();
+	}
+
+	/// <summary>The screen position of an object that the last `screen` listed by that name.</summary>
+	public static bool TryFind(string name, out Vector2 at)
+	{
+		if (s_lastPositions.Count == 0) Describe();
+		return s_lastPositions.TryGetValue(name, out at);
+	}
+
+	private static void Add(SortedDictionary<string, List<string>> groups, string owner, string line, string name, Vector3 world, Camera camera)
+	{
+		if (camera != null)
+		{
+			Vector3 p = camera.WorldToScreenPoint(world);
+			line += " at " + Position(p);
+			if (!s_lastPositions.ContainsKey(name)) s_lastPositions[name] = new Vector2(p.x, p.y);
+		}
+		List<string> lines;
+		if (!groups.TryGetValue(owner, out lines)) groups[owner] = lines = new List<string>();
+		lines.Add(line);
+	}
+
+	// The dialog or HUD a widget sits in, by its nearest SVDialog or SVHud ancestor.
+	private static string Owner(Transform t)
+	{
+		for (Transform p = t; p != null; p = p.parent)
+		{
+			if (p.GetComponent<SVDialog>() != null) return "dialog " + p.name;
+			if (p.GetComponent<SVHud>() != null) return "hud " + p.name;
+		}
+		return "ui " + t.root.name;
+	}
+
+	private static string Position(Vector3 p)
+	{
+		return "(" + Mathf.RoundToInt(p.x).ToString(CultureInfo.InvariantCulture) + "," + Mathf.RoundToInt(p.y).ToString(CultureInfo.InvariantCulture) + ")";
+	}
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+
+/// <summary>
+/// The prefabs the area-of-effect views instantiate: the range indicator put around a selected
+/// source and the floating bonus label shown when a source gives its bonus. Set on the scene's
+/// assets object; made empty on first use when there is none.
+/// </summary>
+public class AreaOfEffectAssets : MonoBehaviour
+{
+	private static AreaOfEffectAssets _instance;
+
+	[SerializeField]
+	protected AreaOfEffectIndicator _areaOfEffectIndicatorPrefab;
+
+	[SerializeField]
+	protected AreaOfEffectBonusIndicator _areaOfEffectBonusIndicatorPrefab;
+
+	public static AreaOfEffectAssets Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<AreaOfEffectAssets>();
+				if (_instance == null)
+				{
+					GameObject go = new GameObject("AreaOfEffectAssets");
+					DontDestroyOnLoad(go);
+					_instance = go.AddComponent<AreaOfEffectAssets>();
+				}
+			}
+			return _instance;
+		}
+	}
+
+	public AreaOfEffectIndicator AreaOfEffectIndicatorPrefab
+	{
+		get { return _areaOfEffectIndicatorPrefab; }
+	}
+
+	public AreaOfEffectBonusIndicator AreaOfEffectBonusIndicatorPrefab
+	{
+		get { return _areaOfEffectBonusIndicatorPrefab; }
+	}
+
+	void Awake()
+	{
+		if (_instance == null)
+		{
+			_instance = this;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+}

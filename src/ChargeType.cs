@@ -1,0 +1,7 @@
+/// <summary>
+/// What charges a chargeable building.
+/// </summary>
+public enum ChargeType
+{
+	BusinessFund
+}

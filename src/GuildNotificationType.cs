@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of guild notification sent with guild requests.
+/// </summary>
+public enum GuildNotificationType
+{
+	RequestDirty
+}

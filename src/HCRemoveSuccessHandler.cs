@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when hard currency was removed for a purchase.
+/// </summary>
+public delegate void HCRemoveSuccessHandler();

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a game data record.
+/// </summary>
+public interface IProto
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A record whose building affects the cells around it.
+/// </summary>
+public interface IProtoAreaOfEffect : IProtoData
+{
+	ProtoAreaOfEffect areaOfEffect { get; }
+}

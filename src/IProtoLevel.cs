@@ -1,0 +1,6 @@
+/// <summary>
+/// A player level record.
+/// </summary>
+public interface IProtoLevel : IProtoData
+{
+}

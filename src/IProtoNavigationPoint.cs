@@ -1,0 +1,6 @@
+/// <summary>
+/// A record whose building peeps walk to.
+/// </summary>
+public interface IProtoNavigationPoint : IProtoData
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A record whose building spawns peeps.
+/// </summary>
+public interface IProtoPeepSpawner : IProtoData
+{
+}

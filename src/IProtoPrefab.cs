@@ -1,0 +1,7 @@
+/// <summary>
+/// A record shown through a prefab.
+/// </summary>
+public interface IProtoPrefab : IProtoData
+{
+	string prefab { get; }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Gives a time for a sequence effect, rounded to whole seconds or exact.
+/// </summary>
+public interface ITimeFinder
+{
+	int GetTimeSeconds();
+
+	float GetTimePrecise();
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Progress of a production order.
+/// </summary>
+public enum ProductionBuildingOrderState
+{
+	Unordered,
+	NotStarted,
+	Working,
+	Done
+}

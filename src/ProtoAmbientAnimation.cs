@@ -1,0 +1,6 @@
+/// <summary>
+/// An ambient animation a building's state plays, as a particle node's payload.
+/// </summary>
+public class ProtoAmbientAnimation
+{
+}

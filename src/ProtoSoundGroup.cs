@@ -1,0 +1,8 @@
+/// <summary>
+/// The groups sounds are muted by.
+/// </summary>
+public enum ProtoSoundGroup
+{
+	music,
+	fx
+}

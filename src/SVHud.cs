@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// The root component of a HUD prefab; SVUIManager shows one HUD per game state. Finds the
+/// resource displays laid out in it.
+/// </summary>
+public class SVHud : MonoBehaviour
+{
+	/// <summary>
+	/// The display (active or not) under this HUD showing that resource, or null.
+	/// </summary>
+	public SVHudResourceDisplay GetHudDisplayForResourceName(string resourceName)
+	{
+		foreach (SVHudResourceDisplay display in GetComponentsInChildren<SVHudResourceDisplay>(true))
+		{
+			if (display.resourceName == resourceName)
+			{
+				return display;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Same as GetHudDisplayForResourceName.
+	/// </summary>
+	public SVHudResourceDisplay FindDisplayForResource(string resourceName)
+	{
+		return GetHudDisplayForResourceName(resourceName);
+	}
+}

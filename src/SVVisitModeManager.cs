@@ -1,0 +1,158 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Switches the board between the player's own city and a friend's city (visit mode). The state
+/// is static, so any part of the game can ask whether it runs in visit mode; the switch itself
+/// goes through the one instance.
+/// VisitModeChanging is raised while the old city is still on the board, VisitModeChanged once the
+/// new one is in place; both carry the mode being entered. Saving is paused from leaving home
+/// until home is back. The cities are loaded through CityLoader, which the visit flow provides;
+/// without it no friend's city can be shown.
+/// </summary>
+public class SVVisitModeManager : MonoBehaviour
+{
+	public static event Action<bool> VisitModeChanging;
+	public static event Action<bool> VisitModeChanged;
+	/// <summary>
+	/// Raised when the visited friend has no saved city to show; the visit is then abandoned.
+	/// </summary>
+	public static event Action FriendVisitFoundNoBlob;
+
+	public static SVVisitModeManager Instance { get; private set; }
+
+	/// <summary>
+	/// True while the board shows a friend's city.
+	/// </summary>
+	public static bool VisitMode { get; private set; }
+
+	/// <summary>
+	/// True from the start of a switch until the new city is on the board.
+	/// </summary>
+	public static bool VisitModeLoading { get; private set; }
+
+	/// <summary>
+	/// The visited player's id; null at home.
+	/// </summary>
+	public static string VisitModePlayerId { get; private set; }
+
+	/// <summary>
+	/// Whether the visited player is a new neighbor.
+	/// </summary>
+	public static bool VisitModePlayerIsNew { get; private set; }
+
+	/// <summary>
+	/// Loads the saved entities of the given player onto the board and calls back with true, or
+	/// with false when that player has nothing saved. Null means no friend city can be loaded.
+	/// The home city is reloaded through the same path with the local player's id.
+	/// </summary>
+	public static Action<string, Action<bool>> CityLoader;
+
+	// Held from leaving home until home is back on the board: the player's city is not on the
+	// board meanwhile, so nothing may be saved over it.
+	private IDisposable _savePause;
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	/// <summary>
+	/// Visits the given friend's city, or returns home when friend is null. Ignored while a switch
+	/// is under way, or when the request would not change anything.
+	/// </summary>
+	public void ChangeVisitMode(Friend friend)
+	{
+		if (VisitModeLoading)
+		{
+			return;
+		}
+
+		bool toVisit = friend != null;
+		if (!toVisit && !VisitMode)
+		{
+			return;
+		}
+		if (toVisit && VisitMode && friend.PlayerID == VisitModePlayerId)
+		{
+			return;
+		}
+
+		VisitModeLoading = true;
+		string playerId = toVisit ? friend.PlayerID : SVGameManager.PlayerIDString;
+
+		if (toVisit && CityLoader == null)
+		{
+			VisitModeLoading = false;
+			if (FriendVisitFoundNoBlob != null)
+			{
+				FriendVisitFoundNoBlob();
+			}
+			return;
+		}
+
+		if (toVisit && _savePause == null)
+		{
+			_savePause = SVGameManager.GetBlobSavePauseHandle();
+		}
+
+		if (VisitModeChanging != null)
+		{
+			VisitModeChanging(toVisit);
+		}
+
+		VisitMode = toVisit;
+		VisitModePlayerId = toVisit ? friend.PlayerID : null;
+		VisitModePlayerIsNew = toVisit && friend.IsNewPlayer;
+
+		if (SVEntityChunkManager.Instance != null)
+		{
+			SVEntityChunkManager.Instance.UnloadAllEntities();
+		}
+
+		if (CityLoader != null)
+		{
+			CityLoader(playerId, loaded =>
+			{
+				if (!loaded && toVisit)
+				{
+					// Nothing to show: go back home the same way.
+					VisitModeLoading = false;
+					if (FriendVisitFoundNoBlob != null)
+					{
+						FriendVisitFoundNoBlob();
+					}
+					ChangeVisitMode(null);
+					return;
+				}
+				FinishChange(toVisit);
+			});
+		}
+		else
+		{
+			FinishChange(toVisit);
+		}
+	}
+
+	private void FinishChange(bool toVisit)
+	{
+		VisitModeLoading = false;
+		if (!toVisit && _savePause != null)
+		{
+			_savePause.Dispose();
+			_savePause = null;
+		}
+		if (VisitModeChanged != null)
+		{
+			VisitModeChanged(toVisit);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a touch delegate forwards touches for.
+/// </summary>
+public enum TouchDelegateType
+{
+	entity
+}

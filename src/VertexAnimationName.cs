@@ -1,0 +1,10 @@
+/// <summary>
+/// The vertex animations VertexAnimator plays.
+/// </summary>
+public enum VertexAnimationName
+{
+	SQUISH,
+	SKEW,
+	ROTATE,
+	DROP
+}

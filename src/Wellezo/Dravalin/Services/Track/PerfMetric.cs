@@ -1,0 +1,12 @@
+namespace Wellezo.Dravalin.Services.Track
+{
+	/// <summary>
+	/// The performance measure a perf stat records.
+	/// </summary>
+	public enum PerfMetric
+	{
+		LoadTime,
+		FrameRate,
+		Memory
+	}
+}

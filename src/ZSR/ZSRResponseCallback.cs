@@ -1,0 +1,7 @@
+namespace ZSR
+{
+	/// <summary>
+	/// Receives the answer to a REST service call.
+	/// </summary>
+	public delegate void ZSRResponseCallback<T>(T response);
+}

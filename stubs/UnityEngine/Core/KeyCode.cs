@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.KeyCode (engine stand-in): the keys the code reads.
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0,
+		D = 100,
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.YieldInstruction (engine stand-in): the base of the values a coroutine yields to wait.
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.Resolution (engine stand-in): a screen mode.
+namespace UnityEngine
+{
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+
+		public override string ToString()
+		{
+			return width + " x " + height + " @ " + refreshRate + "Hz";
+		}
+	}
+}
