@@ -6,6 +6,7 @@ using UnityEngine;
 /// single name.
 /// </summary>
 [System.Serializable]
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 public abstract class Behavior : MonoBehaviour
 {
     public string Name

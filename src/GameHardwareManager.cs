@@ -7,7 +7,7 @@ using UnityEngine;
 public class GameHardwareManager : MonoBehaviour
 {
 	// KeyCode.Escape, the key Android's back button reports.
-	private const KeyCode kBackButtonKey = (KeyCode)27;
+	private const KeyCode kBackButtonKey = KeyCode.Escape;
 
 	private void Update()
 	{

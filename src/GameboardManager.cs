@@ -161,7 +161,8 @@ public class GameboardManager : MonoBehaviour
 	private static List<SVEntityChunkManager.EntityRecord> GetStartingEntities()
 	{
 		List<SVEntityChunkManager.EntityRecord> records = new List<SVEntityChunkManager.EntityRecord>();
-		ProtoSetting setting = SVProtoDatabase.instance != null ? SVProtoDatabase.GetSetting(kStartingEntitiesSettingPrefix + CurrentGameboardId) : null;
+		// Optional: a board may start empty.
+		ProtoSetting setting = SVProtoDatabase.instance != null ? SVProtoDatabase.GetDataByTypeAndId<ProtoSetting>(kStartingEntitiesSettingPrefix + CurrentGameboardId) : null;
 		if (setting == null || string.IsNullOrEmpty(setting.stringValue))
 		{
 			return records;

@@ -99,7 +99,6 @@ public class MarketDialog : CityUIDialog
 	protected override void DialogStart()
 	{
 		base.DialogStart();
-		MarketState.Instance.targetMarket = this;
 		SVGameStateManager.Instance.PushGameState(MarketState.Instance);
 		MarketState.Instance.targetMarket = this;
 

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// A named blob stored as one file in the data folder (Application.persistentDataPath). A
-/// compressed blob keeps its text gzip-compressed on disk (the same bytes the cloud stores, as
+/// compressed blob keeps its UTF-8 text zlib-compressed (SVZip) on disk (the same bytes the cloud stores, as
 /// base64); an uncompressed one keeps plain UTF-8 text, and then CompressedContents holds those
 /// bytes. Writing stores CompressedContents when set, else the (compressed) Contents. A failed
 /// write is announced through DidBlobWriteIOError.
@@ -154,10 +154,10 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate
 
 	public byte[] Compress(string text)
 	{
-		return Ionic.Zlib.GZipStream.CompressString(text);
+		return SVZip.ConvertBytesZlib(Encoding.UTF8.GetBytes(text), Ionic.Zlib.CompressionMode.Compress);
 	}
 
-	/// <summary>The text of gzip bytes; null when they are not gzip data.</summary>
+	/// <summary>The text of zlib bytes; null when they are not zlib data.</summary>
 	public string Decompress(byte[] compressed)
 	{
 		if (compressed == null)
@@ -166,7 +166,7 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate
 		}
 		try
 		{
-			return Ionic.Zlib.GZipStream.UncompressString(compressed);
+			return Encoding.UTF8.GetString(SVZip.ConvertBytesZlib(compressed, Ionic.Zlib.CompressionMode.Decompress));
 		}
 		catch (Exception)
 		{

@@ -10,11 +10,11 @@ public static class ChatServer
 	private static string _storeFolder;
 
 	/// <summary>
-	/// Folder holding the conversation files; by default "services/chat" in the data folder.
+	/// Folder holding the conversation files; by default "chat" under the service host's StoreRoot.
 	/// </summary>
 	public static string StoreFolder
 	{
-		get { return _storeFolder ?? Path.Combine(UnityEngine.Application.persistentDataPath, "services", "chat"); }
+		get { return _storeFolder ?? Path.Combine(ServiceStandIns.ServiceHost.StoreRoot, "chat"); }
 		set { _storeFolder = value; }
 	}
 

@@ -16,12 +16,12 @@ public static class GuildsServer
 	private static string _storeFolder;
 
 	/// <summary>
-	/// Folder holding the guild files; by default "services/guilds" in the data folder. Tests may point two
+	/// Folder holding the guild files; by default "guilds" under the service host's StoreRoot. Tests may point two
 	/// players' games at one folder.
 	/// </summary>
 	public static string StoreFolder
 	{
-		get { return _storeFolder ?? Path.Combine(UnityEngine.Application.persistentDataPath, "services", "guilds"); }
+		get { return _storeFolder ?? Path.Combine(ServiceStandIns.ServiceHost.StoreRoot, "guilds"); }
 		set { _storeFolder = value; }
 	}
 

@@ -12,11 +12,11 @@ public static class LeaderboardsServer
 	private static string _storeFolder;
 
 	/// <summary>
-	/// Folder holding the boards; by default "services/leaderboards" in the data folder.
+	/// Folder holding the boards; by default "leaderboards" under the service host's StoreRoot.
 	/// </summary>
 	public static string StoreFolder
 	{
-		get { return _storeFolder ?? Path.Combine(UnityEngine.Application.persistentDataPath, "services", "leaderboards"); }
+		get { return _storeFolder ?? Path.Combine(ServiceStandIns.ServiceHost.StoreRoot, "leaderboards"); }
 		set { _storeFolder = value; }
 	}
 

@@ -14,11 +14,11 @@ public static class SocialServer
 	private static string _storeFolder;
 
 	/// <summary>
-	/// Folder holding the records; by default "services/social" in the data folder.
+	/// Folder holding the records; by default "social" under the service host's StoreRoot.
 	/// </summary>
 	public static string StoreFolder
 	{
-		get { return _storeFolder ?? Path.Combine(UnityEngine.Application.persistentDataPath, "services", "social"); }
+		get { return _storeFolder ?? Path.Combine(ServiceStandIns.ServiceHost.StoreRoot, "social"); }
 		set { _storeFolder = value; }
 	}
 

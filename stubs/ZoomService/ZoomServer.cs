@@ -10,11 +10,11 @@ public static class ZoomServer
 	private static string _storeFolder;
 
 	/// <summary>
-	/// Folder holding the records; by default "services/zoom" in the data folder.
+	/// Folder holding the records; by default "zoom" under the service host's StoreRoot.
 	/// </summary>
 	public static string StoreFolder
 	{
-		get { return _storeFolder ?? Path.Combine(UnityEngine.Application.persistentDataPath, "services", "zoom"); }
+		get { return _storeFolder ?? Path.Combine(ServiceStandIns.ServiceHost.StoreRoot, "zoom"); }
 		set { _storeFolder = value; }
 	}
 

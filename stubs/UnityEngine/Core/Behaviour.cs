@@ -2,6 +2,8 @@
 // scripts, enabling on an active object sends OnEnable and disabling sends OnDisable.
 namespace UnityEngine
 {
+	// Sequential layout, so that the game's sequential-layout scripts can derive from it.
+	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public class Behaviour : Component
 	{
 		[SerializeField]

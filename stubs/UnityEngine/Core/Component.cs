@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// Sequential layout, so that the game's sequential-layout scripts can derive from it.
+	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public class Component : Object
 	{
 		internal GameObject m_gameObject;

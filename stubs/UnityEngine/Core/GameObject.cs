@@ -14,6 +14,8 @@ namespace UnityEngine
 		internal readonly List<Component> m_components = new List<Component>();
 		internal Transform m_transform;
 		internal bool m_activeSelf = true;
+		// Part of a prefab asset that Resources loaded: not in the scene, so no script messages reach it.
+		internal bool m_isAsset;
 		private string m_tag = "Untagged";
 
 		public GameObject() : this("New Game Object")
@@ -37,6 +39,13 @@ namespace UnityEngine
 		internal static void ResetStatics()
 		{
 			s_all.Clear();
+		}
+
+		// Takes a new object out of the scene to be part of a prefab asset.
+		internal void MakeAsset()
+		{
+			m_isAsset = true;
+			RemoveReference(s_all, this);
 		}
 
 		public Transform transform
@@ -106,7 +115,7 @@ namespace UnityEngine
 		private static void HierarchyActivationChanged(Transform root, bool nowActive, bool isRoot)
 		{
 			GameObject go = root.m_gameObject;
-			if (!isRoot && !go.m_activeSelf || go.m_destroyed)
+			if (!isRoot && !go.m_activeSelf || go.m_destroyed || go.m_isAsset)
 			{
 				return;
 			}
@@ -159,7 +168,7 @@ namespace UnityEngine
 			AddRequiredComponents(componentType);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			AttachComponent(c);
-			if (activeInHierarchy)
+			if (activeInHierarchy && !m_isAsset)
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb != null)
@@ -198,7 +207,7 @@ namespace UnityEngine
 			c.m_gameObject = this;
 			m_components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
+			if (mb != null && !m_isAsset)
 			{
 				EngineLoop.Register(mb);
 			}

@@ -4,6 +4,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
+		Escape = 27,
 		D = 100,
 	}
 }

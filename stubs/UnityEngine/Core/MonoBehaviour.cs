@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// Sequential layout, so that the game's sequential-layout scripts can derive from it.
+	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_started;

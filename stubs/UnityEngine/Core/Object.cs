@@ -6,6 +6,8 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
+	// Sequential layout, so that the game's sequential-layout scripts can derive from it.
+	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public class Object
 	{
 		private static int s_nextId;

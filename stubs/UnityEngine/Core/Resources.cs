@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Resources (engine stand-in): loads assets shipped under src/Resources (the folder
-// given to EngineLoop.Initialize). Text and binary files load as TextAsset; other kinds (prefabs, art) are not
-// readable yet and load as null.
+// given to EngineLoop.Initialize), each once per path: <path>.prefab as a prefab asset (a GameObject tree that
+// stays out of the scene until Instantiate clones it; asked for a component type, the root's component),
+// <path>.asset as a ScriptableObject, text and binary files as TextAsset (PrefabLoader.cs documents the formats).
+// Art, which is not shipped, loads as a blank placeholder of the kind asked for; anything else missing is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +15,8 @@ namespace UnityEngine
 		private static readonly string[] TextExtensions = { ".txt", ".bytes", ".json", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 
 		internal static string s_folder;
-		private static readonly Dictionary<string, TextAsset> s_loaded = new Dictionary<string, TextAsset>();
+		// Loaded assets by kind and path ("prefab:", "asset:", "text:", or the placeholder's type name).
+		private static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
 		public static Object Load(string path)
 		{
@@ -27,33 +30,124 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if (string.IsNullOrEmpty(s_folder) || string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+			Type type = systemTypeInstance ?? typeof(Object);
+			if (string.IsNullOrEmpty(s_folder) || string.IsNullOrEmpty(path))
 			{
 				return null;
 			}
-			TextAsset asset;
-			if (s_loaded.TryGetValue(path, out asset) && asset)
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject prefab = LoadPrefab(path);
+				return prefab != null ? prefab.GetComponent(type) : null;
+			}
+			Object asset = null;
+			if (type.IsAssignableFrom(typeof(GameObject)))
+			{
+				asset = LoadPrefab(path);
+			}
+			if (asset == null && (typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAssignableFrom(typeof(ScriptableObject))))
+			{
+				asset = LoadScriptableObject(path);
+			}
+			if (asset == null && type.IsAssignableFrom(typeof(TextAsset)))
+			{
+				asset = LoadText(path);
+			}
+			if (asset == null)
+			{
+				asset = Cached(type.FullName + ":" + path, () => PrefabLoader.Placeholder(path, type));
+			}
+			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		private static GameObject LoadPrefab(string path)
+		{
+			string key = "prefab:" + path;
+			return (GameObject)Cached(key, () => Exists(path, ".prefab") ? PrefabLoader.LoadPrefab(path, FilePath(path, ".prefab"), go => s_loaded[key] = go) : null);
+		}
+
+		private static ScriptableObject LoadScriptableObject(string path)
+		{
+			string key = "asset:" + path;
+			return (ScriptableObject)Cached(key, () => Exists(path, ".asset") ? PrefabLoader.LoadScriptableObject(path, FilePath(path, ".asset"), so => s_loaded[key] = so) : null);
+		}
+
+		private static TextAsset LoadText(string path)
+		{
+			return (TextAsset)Cached("text:" + path, () =>
+			{
+				foreach (string ext in TextExtensions)
+				{
+					if (Exists(path, ext))
+					{
+						TextAsset text = new TextAsset(File.ReadAllBytes(FilePath(path, ext)));
+						text.name = Path.GetFileName(path);
+						return text;
+					}
+				}
+				return null;
+			});
+		}
+
+		// The asset under key, loading it when it is not there (or was destroyed).
+		private static Object Cached(string key, Func<Object> load)
+		{
+			Object asset;
+			if (s_loaded.TryGetValue(key, out asset) && asset)
 			{
 				return asset;
 			}
-			foreach (string ext in TextExtensions)
+			asset = load();
+			if (asset != null)
 			{
-				string file = Path.Combine(s_folder, path + ext);
-				if (File.Exists(file))
-				{
-					asset = new TextAsset(File.ReadAllBytes(file));
-					asset.name = Path.GetFileName(path);
-					s_loaded[path] = asset;
-					return asset;
-				}
+				s_loaded[key] = asset;
 			}
-			return null;
+			else
+			{
+				s_loaded.Remove(key);
+			}
+			return asset;
 		}
 
-		// Every live object of the type, including inactive ones and assets.
+		private static string FilePath(string path, string extension)
+		{
+			return Path.Combine(s_folder, path + extension);
+		}
+
+		private static bool Exists(string path, string extension)
+		{
+			return File.Exists(FilePath(path, extension));
+		}
+
+		// Every live object of the type, including inactive ones and assets (the loaded prefabs' objects too).
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
-			return Object.FindObjects(type, true, false);
+			List<Object> found = new List<Object>(Object.FindObjects(type, true, false));
+			foreach (KeyValuePair<string, Object> pair in s_loaded)
+			{
+				GameObject prefab = pair.Value as GameObject;
+				if (prefab == null)
+				{
+					continue;
+				}
+				foreach (Transform t in prefab.GetComponentsInChildren(typeof(Transform), true))
+				{
+					if (type.IsInstanceOfType(t.gameObject))
+					{
+						found.Add(t.gameObject);
+					}
+					foreach (Component c in t.gameObject.m_components)
+					{
+						if (type.IsInstanceOfType(c))
+						{
+							found.Add(c);
+						}
+					}
+				}
+			}
+			Object[] array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
 		}
 
 		public static AsyncOperation UnloadUnusedAssets()
