@@ -74,13 +74,15 @@ public static class HostScreen
 		lines.Add(line);
 	}
 
-	// The dialog or HUD a widget sits in, by its nearest SVDialog or SVHud ancestor.
+	// The dialog, HUD or pick (over its building) a widget sits in, by its nearest such ancestor.
 	private static string Owner(Transform t)
 	{
 		for (Transform p = t; p != null; p = p.parent)
 		{
 			if (p.GetComponent<SVDialog>() != null) return "dialog " + p.name;
 			if (p.GetComponent<SVHud>() != null) return "hud " + p.name;
+			SVUIFollowTarget follow = p.GetComponent<SVUIFollowTarget>();
+			if (p.GetComponent<SVGuitarPick>() != null && follow != null && follow.Target != null) return "pick " + p.name + " over " + follow.Target.name;
 		}
 		return "ui " + t.root.name;
 	}

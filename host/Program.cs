@@ -39,8 +39,12 @@ public static class Program
 	public static void Boot(string dataFolder)
 	{
 		EngineLoop.Initialize(dataFolder, FindResources());
-		GameObject startup = new GameObject("CityMobileStartup");
-		startup.AddComponent<CityMobileStartup>();
+		// The scene's root; made again when the game reloads its scene.
+		UnityEngine.SceneManagement.SceneManager.MainSceneContent = delegate
+		{
+			new GameObject("CityMobileStartup").AddComponent<CityMobileStartup>();
+		};
+		UnityEngine.SceneManagement.SceneManager.MainSceneContent();
 		EngineLoop.RunSeconds(3f);
 	}
 

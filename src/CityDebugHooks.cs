@@ -38,7 +38,7 @@ public class CityDebugHooks : MonoBehaviour
     static CityDebugHooks()
     {}
 
-    private static string filePath;
+    private static string filePath { get { return new SVBlobIO("UserBlob", true).FilePath; } }
     public static bool SaveUserBlob(string fileName)
     {
         string blobFilePath = fileName;
@@ -157,7 +157,7 @@ public class CityDebugHooks : MonoBehaviour
 
         WWWForm form = new WWWForm();
         form.AddBinaryData("fileUpload", blobIO.CompressedContents, blobFileName);
-        WWW www = new WWW("http://203.0.113.30:8080/citymobile/userblob/", form);
+        WWW www = new WWW((string)SVProtoDatabase.GetSetting("QABlobUploadUrl"), form);
 
         // Polls every 0.2 seconds and stops early as soon as an error appears.
         while (!www.isDone &&

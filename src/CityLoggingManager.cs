@@ -136,6 +136,7 @@ public class CityLoggingManager : MonoBehaviour
 	private void OnLogCallback(string logMessage, string stackTrace, LogType type)
 	{
 		DateTime now = SVDateTime.Now;
+		if (_logs.Count > 0 && now <= _logs[_logs.Count - 1].Time) now = _logs[_logs.Count - 1].Time.AddTicks(1);
 		
 		CityLogMessage message = new CityLogMessage(logMessage, type, now, stackTrace);
 		

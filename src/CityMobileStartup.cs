@@ -116,6 +116,9 @@ public class CityMobileStartup : MonoBehaviour
         // Analytics
         this.SafeAddComponent<SVEosManager>();
 
+        // Land expansions wait for the game board's id, so they come before the board
+        this.SafeAddComponent<LandExpansionManager>();
+
         // Game Board Manager
         this.SafeAddComponent<GameboardManager>();
 
@@ -236,6 +239,31 @@ public class CityMobileStartup : MonoBehaviour
 
         // Customer Support module.  Must be added somewhere in the game.
         this.SafeAddComponent<CustomerSupportManager>();
+
+        // Managers the game scene held (those set up in the scene come with their settings)
+        Instantiate(SVAssetManager.Load<GameObject>("Scene/Managers"));
+        this.SafeAddComponent<CityLoggingManager>();
+        this.SafeAddComponent<CityDebugHooks>();
+        this.SafeAddComponent<InAppPurchaseInitializer>();
+        this.SafeAddComponent<IAPTransactionHistory>();
+        this.SafeAddComponent<BuilderManager>();
+        this.SafeAddComponent<BuildingStorageManager>();
+        this.SafeAddComponent<HarvestManager>();
+        this.SafeAddComponent<InventoryUpgradeManager>();
+        this.SafeAddComponent<CityProjectsManager>();
+        this.SafeAddComponent<FranchiseDataManager>();
+        this.SafeAddComponent<FranchiseListingsManager>();
+        this.SafeAddComponent<FranchiseBlobLoadingManager>();
+        this.SafeAddComponent<CitySimulationSessionManager>();
+        this.SafeAddComponent<CitySimulationManager>();
+        this.SafeAddComponent<SocialController>();
+        this.SafeAddComponent<SVTouchManager>();
+        this.SafeAddComponent<SVGuitarPickManager>();
+        this.SafeAddComponent<EntityPlacementController>();
+        this.SafeAddComponent<StampablePlacementController>();
+        this.SafeAddComponent<PlacementModeDelegator>();
+        this.SafeAddComponent<SVUIManager>();
+        this.SafeAddComponent<GeneralGameEventsUIManager>();
 
         // Set the proper hostname/appId/appSecret values for inhouse builds
         WellezoHostnameOverrider.Init();

@@ -6,13 +6,17 @@ using UnityEngine;
 
 /// <summary>
 /// Builds the game board and brings the player's city onto it. Awake makes the board's parts
-/// (obstruction map, ground, entities and their loader, visit mode) and one ExpansionEntity per
-/// plot of land the game data gives the board. Its startup step, once the device is signed in
-/// (SVZDKInitializer), syncs the save with the cloud, then loads the user blob: a returning
-/// player's saved entities come back through SVEntitiesManager's restore; a new player gets the
-/// board's starting entities from the game data (none when it lists none).
-/// GameWillLoad is raised when the load starts, GameDidLoad once the entities are on the board;
-/// the loading screen is up until then.
+/// (obstruction map, ground, entities and their loader, visit mode, the street grid from its
+/// prefab Board/WorldCellManager, peep and vehicle paths, traffic, areas of effect, mesh merging
+/// and particle batching) and one ExpansionEntity per plot of land the game data gives the board.
+/// Start, once the whole start is up, makes the rest of the game scene from its prefabs: the main
+/// camera (Scene/MainCamera) and the game states (Scene/GameStates, whose Warehouse enters play).
+/// Its startup step, once the device is signed in (SVZDKInitializer), syncs the save with the
+/// cloud, then loads the user blob: a returning player's saved entities come back through
+/// SVEntitiesManager's restore; a new player gets the board's starting entities from the game
+/// data (none when it lists none).
+/// GameWillLoad is raised when the load starts, GameDidLoad once the entities are on the board
+/// (the goals then start listening); the loading screen is up until then.
 /// The board is the one whose land expansions the game data holds
 /// (ProtoLandExpansionManagerData "LandExpansionManager_" + id); CurrentGameboardId is set once
 /// it is known.
@@ -45,9 +49,26 @@ public class GameboardManager : MonoBehaviour
 		AddBoardPart<SVEntitiesManager>("Entities");
 		AddBoardPart<SVEntityChunkManager>("EntityChunkManager");
 		AddBoardPart<SVVisitModeManager>("VisitModeManager");
+		AddBoardPrefab("Board/WorldCellManager");
+		AddBoardPart<PeepPathManager>("PeepPathManager");
+		AddBoardPart<VehiclePathManager>("VehiclePathManager");
+		AddBoardPart<TrafficManager>("TrafficManager");
+		AddBoardPart<AreaOfEffectManager>("AreaOfEffectManager").gameObject.AddComponent<AreaOfEffectInitializer>();
+		AddBoardPart<MeshMergeManager>("MeshMergeManager");
+		AddBoardPart<ParticleBatchManager>("ParticleBatchManager");
 		CreateExpansionEntities();
 
 		SVStartupManager.AddInitializer(StartupInitializer, new object[] { typeof(SVZDKInitializer) });
+	}
+
+	/// <summary>
+	/// Once every manager of the start is up: the scene's camera over the board, and the game
+	/// states (whose Warehouse enters play, which shows play's HUD).
+	/// </summary>
+	private void Start()
+	{
+		AddScenePrefab("Scene/MainCamera");
+		AddScenePrefab("Scene/GameStates");
 	}
 
 	private void OnDestroy()
@@ -69,6 +90,30 @@ public class GameboardManager : MonoBehaviour
 		GameObject go = new GameObject(name);
 		go.transform.parent = _board.transform;
 		return go.AddComponent<T>();
+	}
+
+	// A board part that the scene held with its serialized settings, from its prefab.
+	private GameObject AddBoardPrefab(string path)
+	{
+		GameObject go = AddScenePrefab(path);
+		if (go != null)
+		{
+			go.transform.parent = _board.transform;
+		}
+		return go;
+	}
+
+	private static GameObject AddScenePrefab(string path)
+	{
+		GameObject prefab = SVAssetManager.Load<GameObject>(path);
+		if (prefab == null)
+		{
+			Debug.LogError("GameboardManager: no prefab " + path);
+			return null;
+		}
+		GameObject go = (GameObject)Instantiate(prefab);
+		go.name = prefab.name;
+		return go;
 	}
 
 	private static string FindGameboardId()
@@ -115,6 +160,10 @@ public class GameboardManager : MonoBehaviour
 	private IEnumerator StartupInitializer()
 	{
 		SVEngineNotifications.RaiseGameWillLoad();
+		if (SVProtoDatabase.instance != null && SVProtoDatabase.instance.protoDB != null && SVProtoDatabase.instance.protoDB.datas != null)
+		{
+			Debug.Log("GameboardManager: game data loaded, " + SVProtoDatabase.instance.protoDB.datas.Count + " records");
+		}
 		SVEntityChunkManager.LoadAddedEntitiesComplete += OnEntitiesLoaded;
 
 		// The cloud may hold a newer save of this player (another device); the sync puts the
@@ -155,6 +204,11 @@ public class GameboardManager : MonoBehaviour
 			count += entities.Count;
 		});
 		Debug.Log("GameboardManager: board " + CurrentGameboardId + " loaded with " + count + " entities");
+		// The goals' hooks count what is done on the board from now on.
+		if (GoalsManager.Instance != null)
+		{
+			GoalsManager.Instance.StartListening();
+		}
 		SVEngineNotifications.RaiseGameDidLoad();
 	}
 

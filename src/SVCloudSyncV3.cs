@@ -161,7 +161,7 @@ public class SVCloudSyncV3 : MonoBehaviour
     // not the "correct" way to setup for testing but lets see how it goes
     public void Initialize(Func<string> playerIdPredicate, string blobType, ISVLocalBlobStorageImmediate blob, ISVCloudSyncConflictResolver conflictResolver, CreateCloudSyncBlobInfoHandler createCloudSyncFunc, IMobileStorageManager mobileStorageManager)
     {
-        _isEnabled = true;
+        _isEnabled = PlayerPrefs.GetInt("CloudSyncDisabled", 0) == 0;
         _playerIdPredicate = playerIdPredicate;
         _localBlob = blob;
         _blobType = blobType;

@@ -10,7 +10,10 @@ using SimCity;
 /// component read those sets. Destroyed objects drop out of the sets as they are met.
 /// The list of entities on the board (id, proto, position) is saved with the user blob and, on
 /// restore, handed to SVEntityChunkManager to be built again.
+/// The entities' object also carries the EntityTouchController that routes touches to them, as
+/// the scene's Entities object did.
 /// </summary>
+[RequireComponent(typeof(EntityTouchController))]
 public class SVEntitiesManager : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobCallbacks2
 {
 	private const string ENTITIES_KEY = "e";

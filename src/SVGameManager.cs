@@ -31,7 +31,6 @@ public partial class SVGameManager : MonoBehaviour
 	private const string kSavedAtKey = "SavedAt";
 
 	private static SVGameManager _instance;
-	private static string _playerId;
 
 	private readonly List<IUserBlobCallbacks2> _registered = new List<IUserBlobCallbacks2>();
 	private readonly HashSet<IUserBlobCallbacks2> _waitingForRestore = new HashSet<IUserBlobCallbacks2>();
@@ -68,14 +67,7 @@ public partial class SVGameManager : MonoBehaviour
 	/// <summary>The signed-in player's id; "0" while nobody has signed in on this device.</summary>
 	public static string PlayerIDString
 	{
-		get
-		{
-			if (_playerId == null)
-			{
-				_playerId = PlayerPrefs.GetString(kPlayerIdPrefsKey, kNoPlayerId);
-			}
-			return _playerId;
-		}
+		get { return PlayerPrefs.GetString(kPlayerIdPrefsKey, kNoPlayerId); }
 	}
 
 	/// <summary>The player id as a number; 0 when it is not numeric.</summary>
@@ -91,8 +83,7 @@ public partial class SVGameManager : MonoBehaviour
 	/// <summary>Switches to the given player and remembers it for the next start.</summary>
 	public static void SetPlayerId(string playerId)
 	{
-		_playerId = string.IsNullOrEmpty(playerId) ? kNoPlayerId : playerId;
-		PlayerPrefs.SetString(kPlayerIdPrefsKey, _playerId);
+		PlayerPrefs.SetString(kPlayerIdPrefsKey, string.IsNullOrEmpty(playerId) ? kNoPlayerId : playerId);
 		PlayerPrefs.Save();
 	}
 
@@ -133,18 +124,28 @@ public partial class SVGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Forgets the saved city: the stored blob is deleted and nothing is saved until a blob is
-	/// loaded again, so the next load starts a new city.
+	/// Forgets the saved city: the stored blob becomes one with only its metadata (the save history
+	/// carries on, so cloud sync takes it over the city it replaces, and it is uploaded at once), and
+	/// nothing is saved until a blob is loaded again, so the next load starts a new city.
 	/// </summary>
 	public static void ResetUserBlob()
 	{
 		SVGameManager manager = Instance;
-		manager._blobLoaded = false;
 		manager._saveRequested = false;
 		manager._pendingComponentData = null;
-		manager._lastMetaData = null;
 		manager._waitingForRestore.Clear();
-		new SVBlobIO(kUserBlobName, true).Delete();
+
+		Dictionary<string, object> blob = new Dictionary<string, object>();
+		blob[kMetaDataKey] = manager.BuildMetaData(new Dictionary<string, object>());
+		blob[kSavedAtKey] = SVTime.CurrentUnix();
+		SVBlobIO blobIO = new SVBlobIO(kUserBlobName, true);
+		blobIO.Contents = Json.Serialize(blob);
+		blobIO.WriteContentsToLocalStorageImmediate();
+
+		manager._blobLoaded = false;
+		manager._lastMetaData = null;
+		bool started = false;
+		manager.UploadToCloud(null, ref started);
 	}
 
 	/// <summary>Writes the blob now, pauses aside, and hands it to cloud sync.</summary>
@@ -254,7 +255,7 @@ public partial class SVGameManager : MonoBehaviour
 		}
 
 		Dictionary<string, object> blob = new Dictionary<string, object>();
-		blob[kMetaDataKey] = BuildMetaData();
+		blob[kMetaDataKey] = BuildMetaData(_progressCallbacks != null ? _progressCallbacks.GetBlobProgressDetailsToSave() : new Dictionary<string, object>());
 		blob[kProgressKey] = _progressCallbacks != null ? _progressCallbacks.GetBlobProgressToSave() : 0;
 		blob[kSubProgressKey] = _progressCallbacks != null ? _progressCallbacks.GetBlobSubProgressToSave() : 0;
 		blob[kSavedAtKey] = SVTime.CurrentUnix();
@@ -266,7 +267,7 @@ public partial class SVGameManager : MonoBehaviour
 		return true;
 	}
 
-	private Dictionary<string, object> BuildMetaData()
+	private Dictionary<string, object> BuildMetaData(Dictionary<string, object> details)
 	{
 		Dictionary<string, object> metaData = new Dictionary<string, object>();
 		SVCloudSyncV3BlobInfo info = null;
@@ -280,7 +281,7 @@ public partial class SVGameManager : MonoBehaviour
 			info.LoadFromBlobMetadata(_lastMetaData);
 		}
 		info.OnSavingBlob();
-		info.Details = _progressCallbacks != null ? _progressCallbacks.GetBlobProgressDetailsToSave() : new Dictionary<string, object>();
+		info.Details = details;
 		info.SaveToBlobMetadata(metaData);
 
 		// The save collections become plain dictionaries and lists, as the next load reads them.
@@ -301,7 +302,8 @@ public partial class SVGameManager : MonoBehaviour
 	/// <summary>
 	/// Reads the stored user blob and gives the registered components their data; components
 	/// that register later get theirs at the end of their first frame. False when there is no
-	/// saved city (a new player), after which saving starts from the city the game builds.
+	/// saved city (a new player, or a reset one), after which saving starts from the city the game
+	/// builds.
 	/// </summary>
 	public bool LoadUserBlob()
 	{
@@ -327,7 +329,12 @@ public partial class SVGameManager : MonoBehaviour
 		}
 
 		_lastMetaData = WellezoUtil.GetDictionary(blob, kMetaDataKey);
-		_pendingComponentData = WellezoUtil.GetDictionary(blob, kComponentsKey) ?? new Dictionary<string, object>();
+		_pendingComponentData = WellezoUtil.GetDictionary(blob, kComponentsKey);
+		if (_pendingComponentData == null)
+		{
+			// A reset city: only its metadata.
+			return false;
+		}
 		foreach (IUserBlobCallbacks2 component in _registered)
 		{
 			_waitingForRestore.Add(component);

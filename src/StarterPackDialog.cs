@@ -28,6 +28,9 @@ public class StarterPackDialog : CityUIDialog
             card.transform.localPosition = Vector3.zero;
             
             _iapCards[idx] = card.GetComponent<IAPCard>();
+            ProtoInAppPurchase iap = SVProtoDatabase.GetDataByTypeAndId<ProtoInAppPurchase>(anchor.name);   // each anchor is named after the pack it shows
+            Wellezo.Payments.IAP.PurchasableItem item = Locator<Wellezo.Payments.IAP.IInAppPurchaseLocator>.Instance.InAppPurchase.PurchasableItemsById[iap.itemCode];
+            _iapCards[idx].Initialize(iap, item, item);
             _iapCards[idx].Clicked += this.OnCardClicked;
         }
     }

@@ -2,7 +2,9 @@
 // through Android's Java bridge, device stand-in). It answers the way the plugin does, by UnitySendMessage to the
 // callback object named when it was made, and keeps its state in the data folder (Application.persistentDataPath):
 //   google-play/products.json   the store listing it serves: a JSON array of products, each with productId, title,
-//                               description, price, price_currency_code and price_amount_micros (read, never written)
+//                               description, price, price_currency_code and price_amount_micros (read, never written);
+//                               a data folder without one starts with the listing shipped beside this file
+//                               (stubs/Android/google-play-products.json, the products set up for the game's catalogue)
 //   google-play/purchases.json  purchases paid and not yet consumed
 // Nobody pays: a purchase is answered as failed and unpaid, unless a test has called PayNextPurchase first.
 using System;
@@ -43,11 +45,30 @@ public static class GooglePlayBillingStandIn
 	private static JsonArray ReadArray(string fileName)
 	{
 		string path = Path.Combine(Folder, fileName);
+		if (fileName == "products.json" && !File.Exists(path))
+		{
+			SeedListing(path);
+		}
 		if (!File.Exists(path))
 		{
 			return new JsonArray();
 		}
 		return JsonNode.Parse(File.ReadAllText(path)) as JsonArray ?? new JsonArray();
+	}
+
+	// Copies the shipped listing (found upwards from the program's folder, in the checkout) into the data folder.
+	private static void SeedListing(string path)
+	{
+		for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+		{
+			string shipped = Path.Combine(dir.FullName, "stubs", "Android", "google-play-products.json");
+			if (File.Exists(shipped))
+			{
+				Directory.CreateDirectory(Folder);
+				File.Copy(shipped, path);
+				return;
+			}
+		}
 	}
 
 	private static void WriteArray(string fileName, JsonArray array)

@@ -1,9 +1,13 @@
 // Stand-in for NGUI's UIButton (NGUI UI library stand-in): a button colour that can be switched off. A disabled
-// button's collider is off, so touches pass it by and it gets no clicks, and it shows the disabled colour.
+// button's collider is off, so touches pass it by and it gets no clicks, and it shows the disabled colour. A click
+// calls the methods that its prefab lists in onClick.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : UIButtonColor
 {
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
 	public override bool isEnabled
 	{
 		get
@@ -30,6 +34,14 @@ public class UIButton : UIButtonColor
 					enabled = value;
 				}
 			}
+		}
+	}
+
+	private void OnClick()
+	{
+		if (isEnabled)
+		{
+			EventDelegate.Execute(onClick);
 		}
 	}
 }

@@ -71,8 +71,27 @@ namespace ServiceStandIns
 		private static List<object> Catalog()
 		{
 			string file = Path.Combine(Folder, "catalog.json");
+			if (!File.Exists(file))
+			{
+				SeedCatalog(file);
+			}
 			List<object> catalog = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as List<object> : null;
 			return catalog ?? new List<object>();
+		}
+
+		// Copies the shipped catalogue (found upwards from the program's folder, in the checkout) into the store.
+		private static void SeedCatalog(string file)
+		{
+			for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string shipped = Path.Combine(dir.FullName, "stubs", "Payments", "catalog.json");
+				if (File.Exists(shipped))
+				{
+					Directory.CreateDirectory(Folder);
+					File.Copy(shipped, file);
+					return;
+				}
+			}
 		}
 
 		private static Dictionary<string, object> CatalogEntry(string productId)

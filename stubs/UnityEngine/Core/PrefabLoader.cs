@@ -34,6 +34,8 @@
 //                                   {"asset": "UIPrefabs/X"} another Resources asset, loaded as the field's type
 //                                   (a prefab's GameObject or root component, a TextAsset, a placeholder for art);
 //     null                          null (or the default value).
+//   A mistake (an unknown class or field, a value of the wrong kind, a ref that finds nothing) is logged as an
+//   error naming the file, and that field keeps its default.
 //   A loaded prefab is an asset: its objects are not in the scene (FindObjectsOfType, GameObject.Find, cameras
 //   and physics do not see them) and its scripts get no Awake/OnEnable/Start. Object.Instantiate clones it into
 //   the scene, where the clone's references to the prefab's own objects point at the clone's objects.
@@ -41,7 +43,7 @@
 // <path>.asset - one ScriptableObject: { "type": "ColorTintPaletteLibrary", "fields": { ...as above... } }
 //
 // Art that is not shipped (textures, materials, meshes, sounds, animation clips) loads as a blank placeholder of
-// the kind asked for, named after the file.
+// the kind asked for, named after the file (a texture is 1x1 and clear). A missing prefab loads as null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,7 +84,16 @@ namespace UnityEngine
 				return null;
 			}
 			Build build = new Build { path = path };
-			build.root = CreateObject(data, null, Path.GetFileName(path), build);
+			try
+			{
+				build.root = CreateObject(data, null, Path.GetFileName(path), build);
+			}
+			catch (Exception e) when (e is InvalidCastException || e is InvalidOperationException)
+			{
+				// A value of the wrong JSON kind ("layer": "UI", a child that is not an object...).
+				Debug.LogError("Prefab " + path + " cannot be read: " + e.Message);
+				return null;
+			}
 			store(build.root);
 			foreach (KeyValuePair<object, JsonData> item in build.pending)
 			{
@@ -169,18 +180,24 @@ namespace UnityEngine
 				go.tag = Text(node["tag"]);
 			}
 			Transform t = go.transform;
-			string where = "object " + go.name;
-			if (node.ContainsKey("position"))
+			try
 			{
-				t.m_localPosition = (Vector3)FromNumbers(node["position"], typeof(Vector3), build, where);
+				if (node.ContainsKey("position"))
+				{
+					t.m_localPosition = (Vector3)FromNumbers(node["position"], typeof(Vector3), go.name + ".position");
+				}
+				if (node.ContainsKey("rotation"))
+				{
+					t.m_localRotation = Quaternion.Euler((Vector3)FromNumbers(node["rotation"], typeof(Vector3), go.name + ".rotation"));
+				}
+				if (node.ContainsKey("scale"))
+				{
+					t.m_localScale = (Vector3)FromNumbers(node["scale"], typeof(Vector3), go.name + ".scale");
+				}
 			}
-			if (node.ContainsKey("rotation"))
+			catch (FormatException e)
 			{
-				t.m_localRotation = Quaternion.Euler((Vector3)FromNumbers(node["rotation"], typeof(Vector3), build, where));
-			}
-			if (node.ContainsKey("scale"))
-			{
-				t.m_localScale = (Vector3)FromNumbers(node["scale"], typeof(Vector3), build, where);
+				Debug.LogError("Prefab " + build.path + ", " + e.Message);
 			}
 			if (parent != null)
 			{
@@ -259,7 +276,15 @@ namespace UnityEngine
 					Debug.LogError("Asset " + build.path + ": " + where + " has no serialized field " + key + ".");
 					continue;
 				}
-				f.SetValue(target, Read(fields[key], f.FieldType, build, where + "." + key));
+				try
+				{
+					f.SetValue(target, Read(fields[key], f.FieldType, build, where + "." + key));
+				}
+				catch (FormatException e)
+				{
+					// The field keeps its default.
+					Debug.LogError("Asset " + build.path + ", " + e.Message);
+				}
 			}
 		}
 
@@ -290,79 +315,92 @@ namespace UnityEngine
 			{
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			}
-			try
+			if (typeof(Object).IsAssignableFrom(type))
 			{
-				if (typeof(Object).IsAssignableFrom(type))
-				{
-					return Reference(value, type, build, where);
-				}
-				if (type == typeof(string))
-				{
-					return value.IsString ? (string)value : value.ToString();
-				}
-				if (type == typeof(bool))
-				{
-					return (bool)value;
-				}
-				if (type.IsEnum)
-				{
-					return value.IsString ? Enum.Parse(type, (string)value) : Enum.ToObject(type, (long)Number(value));
-				}
-				if (type.IsPrimitive)
-				{
-					return Convert.ChangeType(Number(value), type, CultureInfo.InvariantCulture);
-				}
-				if (type.IsArray)
-				{
-					Type element = type.GetElementType();
-					List<JsonData> items = Items(value);
-					Array array = Array.CreateInstance(element, items.Count);
-					for (int i = 0; i < items.Count; i++)
-					{
-						array.SetValue(Read(items[i], element, build, where + "[" + i + "]"), i);
-					}
-					return array;
-				}
-				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					Type element = type.GetGenericArguments()[0];
-					IList list = (IList)Activator.CreateInstance(type);
-					List<JsonData> items = Items(value);
-					for (int i = 0; i < items.Count; i++)
-					{
-						list.Add(Read(items[i], element, build, where + "[" + i + "]"));
-					}
-					return list;
-				}
-				if (value.IsArray && type.IsValueType)
-				{
-					return FromNumbers(value, type, build, where);
-				}
-				if (value.IsObject && !type.IsAbstract && !type.IsInterface)
-				{
-					object instance = type.IsValueType || type.GetConstructor(Fields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) == null
-						? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type)
-						: Activator.CreateInstance(type, true);
-					SetFields(instance, type, value, build, where);
-					return instance;
-				}
+				return Reference(value, type, build, where);
 			}
-			catch (Exception e)
+			if (type == typeof(string))
 			{
-				Debug.LogError("Asset " + build.path + ", " + where + ": " + value.ToJson() + " is not a " + type.Name + " (" + e.Message + ")");
-				return type.IsValueType ? Activator.CreateInstance(type) : null;
+				return value.IsString ? (string)value : value.ToString();
 			}
-			Debug.LogError("Asset " + build.path + ", " + where + ": " + value.ToJson() + " is not a " + type.Name + ".");
-			return type.IsValueType ? Activator.CreateInstance(type) : null;
+			if (type == typeof(bool))
+			{
+				if (!value.IsBoolean)
+				{
+					throw Mismatch(value, type, where, null);
+				}
+				return (bool)value;
+			}
+			if (type.IsEnum)
+			{
+				object parsed;
+				if (!value.IsString)
+				{
+					return Enum.ToObject(type, (long)Number(value, type, where));
+				}
+				if (!Enum.TryParse(type, (string)value, out parsed))
+				{
+					throw Mismatch(value, type, where, "no such name");
+				}
+				return parsed;
+			}
+			if (type.IsPrimitive)
+			{
+				return Primitive(value, type, where);
+			}
+			if ((type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && !value.IsArray)
+			{
+				throw Mismatch(value, type, where, "a JSON array is needed");
+			}
+			if (type.IsArray)
+			{
+				Type element = type.GetElementType();
+				List<JsonData> items = Items(value);
+				Array array = Array.CreateInstance(element, items.Count);
+				for (int i = 0; i < items.Count; i++)
+				{
+					array.SetValue(Read(items[i], element, build, where + "[" + i + "]"), i);
+				}
+				return array;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				Type element = type.GetGenericArguments()[0];
+				IList list = (IList)Activator.CreateInstance(type);
+				List<JsonData> items = Items(value);
+				for (int i = 0; i < items.Count; i++)
+				{
+					list.Add(Read(items[i], element, build, where + "[" + i + "]"));
+				}
+				return list;
+			}
+			if (value.IsArray && type.IsValueType)
+			{
+				return FromNumbers(value, type, where);
+			}
+			if (value.IsObject && !type.IsAbstract && !type.IsInterface)
+			{
+				object instance = type.IsValueType || type.GetConstructor(Fields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) == null
+					? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type)
+					: Activator.CreateInstance(type, true);
+				SetFields(instance, type, value, build, where);
+				return instance;
+			}
+			throw Mismatch(value, type, where, null);
+		}
+
+		private static FormatException Mismatch(JsonData value, Type type, string where, string why)
+		{
+			return new FormatException(where + ": " + value.ToJson() + " is not a " + type.Name + (why != null ? " (" + why + ")" : "") + ".");
 		}
 
 		// A vector, color, rect...: the numbers handed to the type's constructor that takes that many.
-		private static object FromNumbers(JsonData value, Type type, Build build, string where)
+		private static object FromNumbers(JsonData value, Type type, string where)
 		{
 			List<JsonData> items = Items(value);
 			if (type == typeof(Quaternion) && items.Count == 3)
 			{
-				return Quaternion.Euler((float)Number(items[0]), (float)Number(items[1]), (float)Number(items[2]));
+				return Quaternion.Euler((Vector3)FromNumbers(value, typeof(Vector3), where));
 			}
 			foreach (ConstructorInfo ctor in type.GetConstructors())
 			{
@@ -374,12 +412,11 @@ namespace UnityEngine
 				object[] args = new object[items.Count];
 				for (int i = 0; i < args.Length; i++)
 				{
-					args[i] = Convert.ChangeType(Number(items[i]), parameters[i].ParameterType, CultureInfo.InvariantCulture);
+					args[i] = Primitive(items[i], parameters[i].ParameterType, where + "[" + i + "]");
 				}
 				return ctor.Invoke(args);
 			}
-			Debug.LogError("Asset " + build.path + ", " + where + ": " + type.Name + " cannot be made from " + items.Count + " numbers.");
-			return Activator.CreateInstance(type);
+			throw Mismatch(value, type, where, "no constructor takes " + items.Count + " numbers");
 		}
 
 		// {"ref": path, "component": type} inside the prefab, or {"asset": path} in Resources.
@@ -406,8 +443,7 @@ namespace UnityEngine
 			}
 			if (found == null || !type.IsInstanceOfType(found))
 			{
-				Debug.LogError("Asset " + build.path + ", " + where + ": " + value.ToJson() + " finds no " + type.Name + ".");
-				return null;
+				throw Mismatch(value, type, where, "nothing found");
 			}
 			return found;
 		}
@@ -432,7 +468,7 @@ namespace UnityEngine
 			return value == null ? "" : value.IsString ? (string)value : value.ToString();
 		}
 
-		private static double Number(JsonData value)
+		private static double Number(JsonData value, Type type, string where)
 		{
 			if (value.IsInt)
 			{
@@ -446,7 +482,19 @@ namespace UnityEngine
 			{
 				return (double)value;
 			}
-			throw new FormatException("not a number");
+			throw Mismatch(value, type, where, null);
+		}
+
+		private static object Primitive(JsonData value, Type type, string where)
+		{
+			try
+			{
+				return Convert.ChangeType(Number(value, type, where), type, CultureInfo.InvariantCulture);
+			}
+			catch (OverflowException)
+			{
+				throw Mismatch(value, type, where, "out of range");
+			}
 		}
 
 		private static Type FindType(string name, string path)

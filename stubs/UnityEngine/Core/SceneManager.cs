@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager (engine stand-in). The game's scenes are not shipped
-// (the host builds the startup object itself), so there is one scene, "Main", at build index 0. Loading a scene
-// replaces it at the end of the frame: every object not kept by DontDestroyOnLoad is destroyed and the level
-// clock restarts; an additive load adds nothing.
+// (the host builds the startup object itself), so there is one scene, "Main", at build index 0, whose objects
+// MainSceneContent (set by the host) makes. Loading a scene replaces it at the end of the frame: every object not
+// kept by DontDestroyOnLoad is destroyed, the level clock restarts and MainSceneContent makes the scene's objects
+// anew; an additive load adds nothing.
 using UnityEngine;
 
 namespace UnityEngine.SceneManagement
@@ -11,6 +12,9 @@ namespace UnityEngine.SceneManagement
 		private const string MainScene = "Main";
 		private static bool s_loadPending;
 		private static AsyncOperation s_pendingOperation;
+
+		// The engine stand-in's own API: makes the root objects of the "Main" scene when it is loaded.
+		public static System.Action MainSceneContent;
 
 		public static int sceneCountInBuildSettings
 		{
@@ -75,6 +79,10 @@ namespace UnityEngine.SceneManagement
 				}
 			}
 			Time.s_levelLoadTime = Time.s_time;
+			if (MainSceneContent != null)
+			{
+				MainSceneContent();
+			}
 			s_pendingOperation.m_done = true;
 			s_pendingOperation = null;
 		}
@@ -83,6 +91,7 @@ namespace UnityEngine.SceneManagement
 		{
 			s_loadPending = false;
 			s_pendingOperation = null;
+			MainSceneContent = null;
 		}
 	}
 }

@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Xunit;
+
+public class DebugHooksTests
+{
+	[Fact]
+	public void QaUploadsTheBlobToALocalReceiverTurnsCloudSyncOffAndLoadsATestBlob()
+	{
+		string data = HostRun.NewDataFolder();
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string url = "http://127.0.0.1:" + port + "/citymobile/userblob/";
+
+		using (HttpListener receiver = new HttpListener())
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			receiver.Prefixes.Add(url);
+			receiver.Start();
+			Task<string> received = receiver.GetContextAsync().ContinueWith(t =>
+			{
+				HttpListenerContext context = t.Result;
+				string body = new StreamReader(context.Request.InputStream, Encoding.Latin1).ReadToEnd();
+				context.Response.StatusCode = 200;
+				context.Response.Close();
+				return body;
+			});
+
+			// The shipped setting names a local port; the test points it at its own receiver.
+			Assert.StartsWith("http://127.0.0.1:", (string)SVProtoDatabase.GetSetting("QABlobUploadUrl"));
+			SVProtoDatabase.GetSetting("QABlobUploadUrl").stringValue = url;
+			byte[] blob = File.ReadAllBytes(Path.Combine(data, "UserBlob"));
+			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.UploadBlob("qa-city.txt", true));
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!received.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(20))
+			{
+				game.Run("wait 0.2");
+			}
+			Assert.True(received.IsCompleted, "the upload did not reach the receiver");
+			Assert.Contains("name=fileUpload; filename=qa-city.txt", received.Result);
+			Assert.Contains(Encoding.Latin1.GetString(blob), received.Result);
+
+			Assert.True(CityDebugHooks.SaveUserBlob("qa-city-copy"));
+			Assert.Equal(File.ReadAllBytes(Path.Combine(data, "UserBlob")), File.ReadAllBytes(Path.Combine(data, "qa-city-copy")));
+
+			CityDebugHooks.SetCloudSyncEnabled(false);
+			Assert.False(CityDebugHooks.IsCloudSyncEnabled());
+		}
+
+		// Next start: cloud sync stays off; a test blob replaces the save, and the game is killed (no save on quit).
+		Program.Boot(data);
+		try
+		{
+			Assert.False(CityDebugHooks.IsCloudSyncEnabled());
+			string output = null;
+			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob("QACity.txt", s => output = s));
+			Assert.Equal("true\n", output);
+		}
+		finally
+		{
+			UnityEngine.EngineLoop.Reset();
+		}
+
+		HostRun run = HostRun.Start(data, "screen", "quit");
+		Assert.Contains("loading the saved city", run.Log);
+		Assert.DoesNotContain("cloud sync", run.Log);
+		Assert.Matches(@"label CoinsAmount ""4321""", run.Output);
+		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(run.Output, "world House_L1 House_L1 at").Count);
+	}
+}

@@ -1,0 +1,21 @@
+using Xunit;
+
+public class SaveTests
+{
+	[Fact]
+	public void CoinsEarnedInOneRunAreThereAfterQuitAndRestart()
+	{
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			Assert.Equal(500, InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME));
+			InventoryHelper.AddItem(InventoryHelper.COINS_ITEM_NAME, 250, "test");
+			game.Run("wait 1");
+		}
+
+		HostRun second = HostRun.Start(data, "wait 1", "quit");
+		Assert.Contains("loading the saved city", second.Log);
+		// Written at the second quit from the restored inventory.
+		Assert.Equal(750, SavedCity.Detail(data, "Coins"));
+	}
+}

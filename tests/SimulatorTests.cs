@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class SimulatorTests
+{
+	[Fact]
+	public void TheAutomatorPlaysADayOfTheCityAndItsStatsShowTheActionsItTook()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			CitySimulationManager simulator = CitySimulationManager.Instance;
+			simulator.upgradeBuildings = false;
+			simulator.testAutomator.RunTest("QA_OneDay");
+			for (int i = 0; i < 30 && (simulator.IsSimulating || i == 0); i++)
+			{
+				game.Run("wait 10");
+			}
+
+			Assert.False(simulator.IsSimulating);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(CitySimulationSessionManager.Instance.CurrentSimulationTimeSpan.Days >= 1);
+			Assert.True(CitySimulationStats.Instance.GetActionCount(ActionType.CraftSpecialists) > 0);
+			Assert.True(CitySimulationStats.Instance.GetActionCount(ActionType.HarvestSpecialists) > 0);
+			List<CityLogMessage> sessions = CityLoggingManager.Instance.GetLogs(100, new List<LogType> { LogType.Log }, "CitySimulation session");
+			Assert.True(sessions.Count >= 3);
+			Assert.Matches(@"CitySimulation session 1: .*CraftSpecialists=\d+", sessions[0].Message);
+		}
+	}
+}
