@@ -1,5 +1,6 @@
 // The host's `screen` command: what the screen shows, as text. Open dialogs and the HUD with their labels, sprite
-// names and buttons, then the world objects in view, each with its screen position in pixels.
+// names, text fields and buttons, then the world objects in view (entities, then pedestrians and vehicles), each with its screen
+// position in pixels.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -32,6 +33,11 @@ public static class HostScreen
 			if (!button.gameObject.activeInHierarchy) continue;
 			Add(groups, Owner(button.transform), "button " + button.name + (button.isEnabled ? "" : " (disabled)"), button.name, button.transform.position, uiCamera);
 		}
+		foreach (UIInput input in Object.FindObjectsOfType<UIInput>())
+		{
+			if (!input.gameObject.activeInHierarchy) continue;
+			Add(groups, Owner(input.transform), "input " + input.name + " \"" + input.value + "\"", input.name, input.transform.position, uiCamera);
+		}
 		foreach (KeyValuePair<string, List<string>> group in groups)
 		{
 			text.AppendLine(group.Key);
@@ -50,6 +56,9 @@ public static class HostScreen
 				text.AppendLine("world " + entity.name + " " + entity.ProtoInstanceName + " at " + Position(p));
 				s_lastPositions[entity.name] = new Vector2(p.x, p.y);
 			}
+			// The city's life: pedestrians and vehicles out on the board.
+			foreach (Peep peep in Object.FindObjectsOfType<Peep>()) AddActor(text, worldCamera, "peep", peep.gameObject);
+			foreach (Vehicle vehicle in Object.FindObjectsOfType<Vehicle>()) AddActor(text, worldCamera, "vehicle", vehicle.gameObject);
 		}
 		return text.ToString();
 	}
@@ -59,6 +68,29 @@ public static class HostScreen
 	{
 		if (s_lastPositions.Count == 0) Describe();
 		return s_lastPositions.TryGetValue(name, out at);
+	}
+
+	private static void AddActor(StringBuilder text, Camera camera, string kind, GameObject actor)
+	{
+		if (!actor.activeInHierarchy) return;
+		Vector3 p = camera.WorldToScreenPoint(actor.transform.position);
+		if (p.z <= 0f || p.x < 0f || p.y < 0f || p.x > Screen.width || p.y > Screen.height) return;
+		text.AppendLine("world " + actor.name + " " + kind + " at " + Position(p));
+		s_lastPositions[actor.name] = new Vector2(p.x, p.y);
+	}
+
+	/// <summary>Types text into the visible text field NAME, as the keyboard would.</summary>
+	public static bool Type(string name, string text)
+	{
+		foreach (UIInput input in Object.FindObjectsOfType<UIInput>())
+		{
+			if (input.gameObject.activeInHierarchy && input.name == name)
+			{
+				input.value = text;
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private static void Add(SortedDictionary<string, List<string>> groups, string owner, string line, string name, Vector3 world, Camera camera)

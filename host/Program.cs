@@ -1,5 +1,5 @@
 // The host: plays the Unity player's part and no more. It creates the startup object carrying CityMobileStartup
-// (the scene's root), runs frames, and reads one command a line (tap, drag, wait, screen, quit).
+// (the scene's root), runs frames, and reads one command a line (tap, drag, type, wait, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,7 +18,8 @@ public static class Program
 		{
 			if (args[i] == "--data" && i + 1 < args.Length) dataFolder = args[++i];
 			else if (args[i] == "--commands" && i + 1 < args.Length) commandFile = args[++i];
-			else { Console.Error.WriteLine("usage: CityHost [--data FOLDER] [--commands FILE]"); return 2; }
+			else if (args[i] == "--store" && i + 1 < args.Length) ServiceStandIns.ServiceHost.StoreRoot = args[++i];
+			else { Console.Error.WriteLine("usage: CityHost [--data FOLDER] [--commands FILE] [--store FOLDER]"); return 2; }
 		}
 
 		Boot(dataFolder);
@@ -66,6 +67,10 @@ public static class Program
 				break;
 			case "drag":
 				Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), 10);
+				break;
+			case "type":
+				if (!HostScreen.Type(words[1], string.Join(" ", words, 2, words.Length - 2))) Console.WriteLine("no such text field on screen");
+				EngineLoop.RunFrames(FramesPerStep);
 				break;
 			case "wait":
 				EngineLoop.RunSeconds(Number(words[1]));

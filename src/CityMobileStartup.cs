@@ -259,9 +259,6 @@ public class CityMobileStartup : MonoBehaviour
         this.SafeAddComponent<SocialController>();
         this.SafeAddComponent<SVTouchManager>();
         this.SafeAddComponent<SVGuitarPickManager>();
-        this.SafeAddComponent<EntityPlacementController>();
-        this.SafeAddComponent<StampablePlacementController>();
-        this.SafeAddComponent<PlacementModeDelegator>();
         this.SafeAddComponent<SVUIManager>();
         this.SafeAddComponent<GeneralGameEventsUIManager>();
 

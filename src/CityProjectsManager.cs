@@ -1052,7 +1052,8 @@ public class CityProjectsManager : MonoBehaviour, IUserBlobCallbacksBase, IUserB
 	/// </summary>
 	private IEnumerator SpawnEventsCoroutine()
 	{
-		_nextDrainerSpawnTime = SVTime.CurrentTime;
+		if (_nextDrainerSpawnTime == 0)
+			_nextDrainerSpawnTime = SVTime.CurrentTime;
 
 		// 0 means no timed event was ever scheduled, so a fresh save becomes due at once.
 		if (_nextTimedEvent == 0)

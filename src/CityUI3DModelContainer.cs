@@ -33,7 +33,11 @@ public class CityUI3DModelContainer : UIWidget
 			return;
 		}
 		ui3DModelObject = UI3DModel.GenerateModelForPrefabWithParent(prefabName, gameObject, useClipFadeMaterial);
-		Update();
+		// Fitted now when shown; a hidden container (a card the market hides) fits once it shows.
+		if (gameObject.activeInHierarchy)
+		{
+			Update();
+		}
 	}
 
 	/// <summary>

@@ -42,7 +42,7 @@ public class ColorLibrary : MonoBehaviour {
 			Debug.LogError("Cannot return color for drop rate, colors array is null or empty.");
 			return GetSafeTextColor();
 		}
-		for(int i = 1; i < Instance._dropRateColors.Length; i++){
+		for(int i = 0; i < Instance._dropRateColors.Length; i++){
 			if(Instance._dropRateColors[i].dropRateRange.Contains(dropRate)){
 				return Instance._dropRateColors[i].color;
 			}

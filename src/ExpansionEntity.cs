@@ -38,6 +38,8 @@ public class ExpansionEntity : MonoBehaviour
 	private bool _adjacentToPlayable;
 	private ProtoInvestment _paidInvestment;
 	private GameObject _sign;
+	// The work on a bought plot (the expansion's dynamic prefab), tapped to finish it when ready.
+	private GameObject _workSite;
 	private bool _signCanAfford;
 
 	/// <summary>
@@ -262,6 +264,17 @@ public class ExpansionEntity : MonoBehaviour
 		_sign = null;
 	}
 
+	private void ShowWorkSite()
+	{
+		string prefabName = LandExpansionManager.ExpansionAnimationDynamicPrefabName;
+		GameObject prefab = string.IsNullOrEmpty(prefabName) ? null : SVAssetManager.Load<GameObject>(prefabName);
+		if (prefab != null && _workSite == null)
+		{
+			_workSite = Instantiate(prefab, transform.position, Quaternion.identity) as GameObject;
+			_workSite.transform.parent = transform;
+		}
+	}
+
 	/// <summary>
 	/// Gives the sign a short hop, to show that the tap was on this plot.
 	/// </summary>
@@ -437,6 +450,7 @@ public class ExpansionEntity : MonoBehaviour
 		_finishTime = finishTime;
 		_adjacentToPlayable = false;
 		HideSign();
+		ShowWorkSite();
 		if (ExpansionStarted != null)
 		{
 			ExpansionStarted(this);
@@ -463,6 +477,11 @@ public class ExpansionEntity : MonoBehaviour
 		_working = false;
 		_adjacentToPlayable = false;
 		HideSign();
+		if (_workSite != null)
+		{
+			Destroy(_workSite);
+			_workSite = null;
+		}
 
 		if (playAnimation && LandExpansionManager.ExpansionFireworksPrefab != null)
 		{

@@ -288,6 +288,7 @@ public class FundableBuilding : MonoBehaviour, IComponentInterface, IStateAnimat
     }
 
     public bool IsFundingSequenceInProgress { get; private set; }
+    private Coroutine _fallbackForFundingSequence;
 
     /// <summary>
     /// Subscribing before raising the start event means a completion raised by a start handler
@@ -302,7 +303,7 @@ public class FundableBuilding : MonoBehaviour, IComponentInterface, IStateAnimat
         SVSoundManager.Instance.PlaySoundEvent("sndFundBusiness", gameObject, 0);
         SVSoundManager.Instance.PlaySoundEvent("sndPeep_Coffe_WallaLP", gameObject, 5f);
         // Ends the sequence if no completion event arrives in time.
-        this.StartCoroutine(FallbackForFundingSequence());
+        _fallbackForFundingSequence = this.StartCoroutine(FallbackForFundingSequence());
         _lastFundTime = Time.time;
         DoFund();
     }
@@ -333,7 +334,7 @@ public class FundableBuilding : MonoBehaviour, IComponentInterface, IStateAnimat
         if (fundableBuilding == this)
         {
             OnCompleteFundingSequence -= OnCompleteFundingSequenceCallback;
-            this.StopCoroutine(FallbackForFundingSequence());
+            this.StopCoroutine(_fallbackForFundingSequence);
             IsFundingSequenceInProgress = false;
             _actionBarController.RefreshActionBar();
         }

@@ -62,13 +62,14 @@ public class GameboardManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Once every manager of the start is up: the scene's camera over the board, and the game
-	/// states (whose Warehouse enters play, which shows play's HUD).
+	/// Once every manager of the start is up: the scene's camera over the board, the game
+	/// states (whose Warehouse enters play, which shows play's HUD) and the placement controllers.
 	/// </summary>
 	private void Start()
 	{
 		AddScenePrefab("Scene/MainCamera");
 		AddScenePrefab("Scene/GameStates");
+		AddScenePrefab("Scene/PlacementControllers");
 	}
 
 	private void OnDestroy()

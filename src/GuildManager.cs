@@ -8,7 +8,8 @@ using Wellezo.Dravalin.GuildsV2;
 /// Keeps the local player's guild (CurrentGuild) in step with the guilds service: asks again every
 /// "GuildRefreshSeconds" (runtime setting, 30 by default) and on Refresh, and tells listeners when the guild
 /// changes, a join request was accepted, the player was made leader or was removed. It also picks up the
-/// player's guild notifications and hands the guild's campaign record to GuildEventManager.
+/// player's guild notifications, hands the guild's campaign record to GuildEventManager, and names the members as
+/// the players whose requests GuildRequestsManager follows.
 /// </summary>
 public class GuildManager : MonoBehaviour
 {
@@ -68,10 +69,31 @@ public class GuildManager : MonoBehaviour
 		EventMessenger.TakeMessages(OnMessages);
 	}
 
+	private void Awake()
+	{
+		GuildRequestsManager.GetInterestingPlayers += OnGetInterestingPlayers;
+	}
+
 	private void OnDestroy()
 	{
+		GuildRequestsManager.GetInterestingPlayers -= OnGetInterestingPlayers;
 		_currentGuild = null;
 		RequestedGuildIds.Clear();
+	}
+
+	/// <summary>
+	/// The guild's members' requests are followed.
+	/// </summary>
+	private static void OnGetInterestingPlayers(Action<string> callback)
+	{
+		if (_currentGuild == null || _currentGuild.Members == null)
+		{
+			return;
+		}
+		foreach (GuildMemberInfo member in _currentGuild.Members)
+		{
+			callback(member.Id);
+		}
 	}
 
 	private static void OnMessages(List<Dictionary<string, object>> messages)

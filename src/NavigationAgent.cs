@@ -11,7 +11,8 @@ using SimpleAI.Navigation;
 /// Init sets the speed (0 keeps the steering's own) and who steps the steering: a vehicle's agent
 /// steps it itself every frame; a pedestrian's interactions step it through MovementUpdate while
 /// they walk (manualUpdate). A pedestrian's path gets pathNoise: the corners in between move by up
-/// to that much, so pedestrians on the same street do not walk one line.
+/// to that much (at most a quarter of a path cell), so pedestrians on the same street do not walk
+/// one line.
 /// </summary>
 public class NavigationAgent : MonoBehaviour
 {
@@ -21,7 +22,8 @@ public class NavigationAgent : MonoBehaviour
 	public SteeringAgent _steeringAgent;
 
 	/// <summary>
-	/// How far the corners of a planned path are moved, at most, on each axis.
+	/// How far the corners of a planned path are moved, at most, on each axis (never more than a
+	/// quarter of a path cell).
 	/// </summary>
 	public float pathNoise;
 
@@ -266,15 +268,18 @@ public class NavigationAgent : MonoBehaviour
 	private Vector3[] ApplyNoise(Vector3[] path)
 	{
 		Vector3[] result = (Vector3[])path.Clone();
-		if (pathNoise <= 0f)
+		// A corner stays within a quarter of its path cell, so the walk keeps to the cells planned.
+		SimpleAI.Grid grid = PathTerrain as SimpleAI.Grid;
+		float noise = grid != null ? Mathf.Min(pathNoise, grid.CellSize * 0.25f) : pathNoise;
+		if (noise <= 0f)
 		{
 			return result;
 		}
 		// The ends stay where they were asked for.
 		for (int i = 1; i < result.Length - 1; i++)
 		{
-			result[i].x += UnityEngine.Random.Range(-pathNoise, pathNoise);
-			result[i].z += UnityEngine.Random.Range(-pathNoise, pathNoise);
+			result[i].x += UnityEngine.Random.Range(-noise, noise);
+			result[i].z += UnityEngine.Random.Range(-noise, noise);
 		}
 		return result;
 	}

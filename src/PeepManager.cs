@@ -239,6 +239,7 @@ public class PeepManager : MonoBehaviour {
 
         if ( _inactivePeeps.Contains( navObject ) == false ) {
             _inactivePeeps.Add( navObject );
+            StartCoroutine( CheckDestroyPeep( navObject ) );
         }
     }
 

@@ -54,9 +54,19 @@ public class PickDisplay : MonoBehaviour
 		PickDisplayManager.Unregister(this);
 	}
 
+	/// <summary>
+	/// The picks float in the UI, not under this object, so they go with it.
+	/// </summary>
 	private void OnDestroy()
 	{
 		PickDisplayManager.Unregister(this);
+		foreach (PickData data in _pickDatas)
+		{
+			if (data.pick != null)
+			{
+				Destroy(data.pick.gameObject);
+			}
+		}
 	}
 
 	private void Update()

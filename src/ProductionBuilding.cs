@@ -506,9 +506,9 @@ public class ProductionBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUser
                 order.Rush();
                 foreach (ProductionBuildingOrder unorderedOrder in _inProgressOrders)
                 {
-                    // Orders in the Unordered state wait behind the rushed one, so they are pulled
+                    // Queued (NotStarted) orders wait behind the rushed one, so they are pulled
                     // forward by the time that was skipped.
-                    if (unorderedOrder.State == ProductionBuildingOrderState.Unordered)
+                    if (unorderedOrder.State == ProductionBuildingOrderState.NotStarted)
                     {
                         unorderedOrder.Rush(timeRemaining);
                     }

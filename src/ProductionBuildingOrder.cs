@@ -134,7 +134,7 @@ public class ProductionBuildingOrder
 
 	public void Rush(long seconds)
 	{
-		if (State != ProductionBuildingOrderState.Working)
+		if (State == ProductionBuildingOrderState.Done)
 		{
 			//do nothing
 			return;

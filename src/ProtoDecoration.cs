@@ -3,10 +3,11 @@ using UnityEngine;
 
 /// <summary>
 /// A decoration: grants resources, may affect the cells around it and plays ambient animations.
+/// Roads are decorations tagged "road"; they are laid repeatedly in one go (stampable).
 /// </summary>
 [ProtoDerivedFromData(110, typeof(ProtoBuilding))]
 [ProtoContract]
-public class ProtoDecoration : ProtoBuilding, IProtoAreaOfEffect, IProtoResourceGranter, IProtoAmbientAnimations
+public class ProtoDecoration : ProtoBuilding, IProtoAreaOfEffect, IProtoResourceGranter, IProtoAmbientAnimations, IProtoStampable
 {
 	[ProtoMember(21, IsRequired = false)]
 	public override bool usesBuilder { get; set; }
@@ -60,6 +61,14 @@ public class ProtoDecoration : ProtoBuilding, IProtoAreaOfEffect, IProtoResource
 	{
 		get { return "decoration"; }
 		set { Debug.LogError("' Set ' operation not support for ProtoDecoration.groupName on " + this.id); }
+	}
+
+	/// <summary>
+	/// Roads (tag "road") are laid by stamping.
+	/// </summary>
+	public bool IsStampable
+	{
+		get { return HasTags(new string[] { "road" }); }
 	}
 
 	/// <summary>

@@ -8,7 +8,8 @@ using UnityEngine;
 /// proto is gone, or refunded as obsolete, are skipped.
 /// AllEntitiesLoaded is false from the start of a load until it is done;
 /// LoadAddedEntitiesComplete is raised then, one frame after the entities were built, so that
-/// their scripts have run Start (where many subscribe to it) first.
+/// their scripts have run Start (where many subscribe to it) first. Each entity built is announced
+/// with EntityDidLoadWithPin (its id as the pin).
 /// </summary>
 public class SVEntityChunkManager : MonoBehaviour
 {
@@ -92,6 +93,7 @@ public class SVEntityChunkManager : MonoBehaviour
 			if (entity != null)
 			{
 				SVEntitiesManager.Instance.MoveEntity(entity.GameObject);
+				SVEngineNotifications.RaiseEntityDidLoadWithPin(entity.GameObject, record.Id);
 			}
 		}
 

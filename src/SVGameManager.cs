@@ -227,7 +227,8 @@ public partial class SVGameManager : MonoBehaviour
 	private bool WriteUserBlob()
 	{
 		_saveRequested = false;
-		if (!_blobLoaded)
+		// While visiting, the components hold the visited city.
+		if (!_blobLoaded || SVVisitModeManager.VisitMode)
 		{
 			return false;
 		}

@@ -22,6 +22,14 @@ public class SVHud : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The HUD's market button: opens the market.
+	/// </summary>
+	public void OnMarketClicked()
+	{
+		MarketDialog.OpenMarketDialog(null);
+	}
+
+	/// <summary>
 	/// Same as GetHudDisplayForResourceName.
 	/// </summary>
 	public SVHudResourceDisplay FindDisplayForResource(string resourceName)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,8 +8,9 @@ using UnityEngine;
 /// goes through the one instance.
 /// VisitModeChanging is raised while the old city is still on the board, VisitModeChanged once the
 /// new one is in place; both carry the mode being entered. Saving is paused from leaving home
-/// until home is back. The cities are loaded through CityLoader, which the visit flow provides;
-/// without it no friend's city can be shown.
+/// until home is back. The cities are loaded through CityLoader: by default a friend's city is the
+/// user blob that friend's cloud sync stored, given to the game's components as their own; home is
+/// the local user blob, saved on leaving. Queued "i*" transactions replay the visit at home.
 /// </summary>
 public class SVVisitModeManager : MonoBehaviour
 {
@@ -42,11 +44,13 @@ public class SVVisitModeManager : MonoBehaviour
 	public static bool VisitModePlayerIsNew { get; private set; }
 
 	/// <summary>
-	/// Loads the saved entities of the given player onto the board and calls back with true, or
+	/// Loads the saved city of the given player onto the board and calls back with true, or
 	/// with false when that player has nothing saved. Null means no friend city can be loaded.
 	/// The home city is reloaded through the same path with the local player's id.
 	/// </summary>
-	public static Action<string, Action<bool>> CityLoader;
+	public static Action<string, Action<bool>> CityLoader = LoadSavedCity;
+
+	private const string kCityBlobType = "v3";
 
 	// Held from leaving home until home is back on the board: the player's city is not on the
 	// board meanwhile, so nothing may be saved over it.
@@ -55,6 +59,11 @@ public class SVVisitModeManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+		// A board starts at home.
+		VisitMode = false;
+		VisitModeLoading = false;
+		VisitModePlayerId = null;
+		VisitModePlayerIsNew = false;
 	}
 
 	void OnDestroy()
@@ -62,6 +71,11 @@ public class SVVisitModeManager : MonoBehaviour
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+		if (_savePause != null)
+		{
+			_savePause.Dispose();
+			_savePause = null;
 		}
 	}
 
@@ -101,6 +115,8 @@ public class SVVisitModeManager : MonoBehaviour
 
 		if (toVisit && _savePause == null)
 		{
+			// Home as it is now is what comes back after the visit.
+			SVGameManager.Instance.SaveImmediate();
 			_savePause = SVGameManager.GetBlobSavePauseHandle();
 		}
 
@@ -142,6 +158,59 @@ public class SVVisitModeManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The default CityLoader: the local player's stored blob, or the blob another player's cloud
+	/// sync stored with the storage service; done is called once its entities are on the board.
+	/// </summary>
+	private static void LoadSavedCity(string playerId, Action<bool> done)
+	{
+		if (playerId == SVGameManager.PlayerIDString)
+		{
+			// Saved on leaving home, so there is one unless saving never started.
+			WhenLoaded(done);
+			if (!SVGameManager.Instance.LoadUserBlob())
+			{
+				SVEntityChunkManager.LoadAddedEntitiesComplete -= s_whenLoaded;
+				Debug.LogError("SVVisitModeManager: no saved home city to return to");
+				done(false);
+			}
+			return;
+		}
+		MobileStorageManager.Instance.GetBlob(kCityBlobType, playerId, delegate(List<string> playerIds, Dictionary<string, object> response)
+		{
+			string statusCode;
+			string compressed = SVCloudSyncV3Utils.DecodeGetBlobResponse(response, kCityBlobType, playerId, out statusCode);
+			SVBlobIO blob = new SVBlobIO(SVGameManager.kUserBlobName, true);
+			if (compressed == null || statusCode == WellezoConstants.StorageStatusCodeFailure)
+			{
+				done(false);
+				return;
+			}
+			WhenLoaded(done);
+			if (!SVGameManager.Instance.LoadVisitedUserBlob(blob.Decompress(Convert.FromBase64String(compressed))))
+			{
+				SVEntityChunkManager.LoadAddedEntitiesComplete -= s_whenLoaded;
+				done(false);
+			}
+		}, delegate(string error, string description)
+		{
+			Debug.LogError("SVVisitModeManager: the city of " + playerId + " cannot be read: " + error + " " + description);
+			done(false);
+		});
+	}
+
+	private static Action s_whenLoaded;
+
+	private static void WhenLoaded(Action<bool> done)
+	{
+		s_whenLoaded = delegate
+		{
+			SVEntityChunkManager.LoadAddedEntitiesComplete -= s_whenLoaded;
+			done(true);
+		};
+		SVEntityChunkManager.LoadAddedEntitiesComplete += s_whenLoaded;
+	}
+
 	private void FinishChange(bool toVisit)
 	{
 		VisitModeLoading = false;
@@ -149,6 +218,11 @@ public class SVVisitModeManager : MonoBehaviour
 		{
 			_savePause.Dispose();
 			_savePause = null;
+		}
+		if (!toVisit && VisitState.Instance != null)
+		{
+			// Home is played again.
+			SVGameStateManager.Instance.PopGameState(VisitState.Instance);
 		}
 		if (VisitModeChanged != null)
 		{

@@ -8,14 +8,17 @@ public class ResetProgressTests
 	public void TypingTheResetWordStartsANewCityAndAWrongWordDoesNot()
 	{
 		string data = HostRun.NewDataFolder();
+		int newCity;
 		using (InProcessGame game = new InProcessGame(data))
 		{
+			newCity = InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME);
+			string earned = "label CoinsAmount \"" + (newCity + 250) + "\"";
 			InventoryHelper.AddItem(InventoryHelper.COINS_ITEM_NAME, 250, "test");
 			// The player leaves the app for a moment: the city is saved and uploaded.
 			EngineLoop.SendApplicationPause(true);
 			EngineLoop.SendApplicationPause(false);
 			game.Run("wait 1");
-			Assert.Contains("label CoinsAmount \"750\"", game.Screen());
+			Assert.Contains(earned, game.Screen());
 
 			SVUIManager.Instance.OpenDialogByProtoId("ResetProgressDialog");
 			game.Run("wait 1");
@@ -25,15 +28,15 @@ public class ResetProgressTests
 			game.Run("wait 1");
 			Assert.Contains("button OkButton (disabled)", game.Screen());
 			game.Run("tap OkButton", "wait 2");
-			Assert.Contains("label CoinsAmount \"750\"", game.Screen());
+			Assert.Contains(earned, game.Screen());
 
 			// The word the dialog asks for, in the player's language.
 			Object.FindObjectOfType<ResetProgressDialog>().Input.value = ZLoc.T2("Dialogs", "ResetProgress_Reset");
 			game.Run("wait 1", "tap OkButton", "wait 3");
 			string screen = game.Screen();
 			Assert.DoesNotContain("dialog ResetProgressDialog", screen);
-			Assert.Contains("label CoinsAmount \"500\"", screen);
+			Assert.Contains("label CoinsAmount \"" + newCity + "\"", screen);
 		}
-		Assert.Equal(500, SavedCity.Detail(data, "Coins"));
+		Assert.Equal(newCity, SavedCity.Detail(data, "Coins"));
 	}
 }

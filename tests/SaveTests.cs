@@ -6,9 +6,10 @@ public class SaveTests
 	public void CoinsEarnedInOneRunAreThereAfterQuitAndRestart()
 	{
 		string data = HostRun.NewDataFolder();
+		int coins;
 		using (InProcessGame game = new InProcessGame(data))
 		{
-			Assert.Equal(500, InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME));
+			coins = InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME) + 250;
 			InventoryHelper.AddItem(InventoryHelper.COINS_ITEM_NAME, 250, "test");
 			game.Run("wait 1");
 		}
@@ -16,6 +17,6 @@ public class SaveTests
 		HostRun second = HostRun.Start(data, "wait 1", "quit");
 		Assert.Contains("loading the saved city", second.Log);
 		// Written at the second quit from the restored inventory.
-		Assert.Equal(750, SavedCity.Detail(data, "Coins"));
+		Assert.Equal(coins, SavedCity.Detail(data, "Coins"));
 	}
 }

@@ -6,10 +6,12 @@ public class SignInTests
 	[Fact]
 	public void SigningInAsAnotherPlayerAsksWhichCityToKeepAndKeepingThisOneTakesTypingDelete()
 	{
-		// This device plays player A with 750 coins.
+		// This device plays player A, who has earned 250 coins.
 		string device = HostRun.NewDataFolder();
+		int coins;
 		using (InProcessGame game = new InProcessGame(device))
 		{
+			coins = InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME) + 250;
 			InventoryHelper.AddItem(InventoryHelper.COINS_ITEM_NAME, 250, "test");
 			game.Run("wait 1");
 		}
@@ -40,13 +42,13 @@ public class SignInTests
 
 			string screen = game.Screen();
 			Assert.DoesNotContain("dialog AuthBlob", screen);
-			Assert.Contains("label CoinsAmount \"750\"", screen);
+			Assert.Contains("label CoinsAmount \"" + coins + "\"", screen);
 			Assert.Equal(playerA, SVGameManager.PlayerIDString);
 		}
 
 		// B's key now signs this device in as A, without asking.
 		HostRun next = HostRun.Start(device, "quit");
 		Assert.Contains("signed in as player " + playerA, next.Log);
-		Assert.Equal(750, SavedCity.Detail(device, "Coins"));
+		Assert.Equal(coins, SavedCity.Detail(device, "Coins"));
 	}
 }

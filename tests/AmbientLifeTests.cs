@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class AmbientLifeTests
+{
+	// The starting road runs across the screen at y 352, from the house (x 544) to the factory (x 736).
+	private static bool OnRoad(int x, int y)
+	{
+		return y >= 335 && y <= 365 && x >= 500 && x <= 780;
+	}
+
+	[Fact]
+	public void PeepsWalkAndCarsDriveAlongTheRoadAndAnAmbientActorGivesItsXpOncePerItsLimit()
+	{
+		List<string> commands = new List<string> { "wait 29" };
+		for (int i = 0; i < 16; i++)
+		{
+			commands.Add("wait 0.25");
+			commands.Add("screen");
+		}
+		// The scene's ambient actor stands beside the road; a tap gives its XP.
+		commands.AddRange(new[] { "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen" });
+		// It comes back within the XP limit (one per five minutes): a tap now gives nothing.
+		commands.AddRange(new[] { "wait 60", "screen", "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen", "quit" });
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(), commands.ToArray());
+		Assert.DoesNotContain("[Exception]", run.Log);
+		Assert.DoesNotContain("no such object", run.Output);
+
+		// Walkers (numbered clones of the peep prefabs) and cars: each seen at several places, all on the road.
+		Dictionary<string, List<(int x, int y)>> seen = new Dictionary<string, List<(int, int)>>();
+		foreach (Match m in Regex.Matches(run.Output, @"^world (\S+) (peep|vehicle) at \((\d+),(\d+)\)", RegexOptions.Multiline))
+		{
+			string name = m.Groups[2].Value + " " + m.Groups[1].Value;
+			if (name == "peep peep_adultMaleGeneric(Clone)") continue;	// the standing actor
+			if (!seen.ContainsKey(name)) seen[name] = new List<(int, int)>();
+			seen[name].Add((int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value)));
+		}
+		Assert.Contains(seen, s => s.Key.StartsWith("peep ") && s.Value.Distinct().Count() >= 2);
+		Assert.Contains(seen, s => s.Key.StartsWith("vehicle ") && s.Value.Distinct().Count() >= 3);
+		foreach (KeyValuePair<string, List<(int x, int y)>> actor in seen)
+		{
+			Assert.All(actor.Value, p => Assert.True(OnRoad(p.x, p.y), actor.Key + " off the road at " + p));
+		}
+
+		List<string> xp = Regex.Matches(run.Output, @"label XpAmount ""(\d+)""").Select(m => m.Groups[1].Value).ToList();
+		string[] screens = run.Output.Split("hud HUD_Play");
+		Assert.Equal("0", xp[15]);
+		Assert.Equal("1", xp[16]);
+		Assert.Contains("world peep_adultMaleGeneric(Clone) peep at", screens[screens.Length - 2]);
+		Assert.Equal("1", xp[18]);
+	}
+}

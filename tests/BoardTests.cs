@@ -1,0 +1,226 @@
+// The city board: buying from the market and placing (from the host), then moving, rotating and storing (a held
+// finger, which the host lacks), roads and land (taps on world points), in the test process.
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class BoardTests
+{
+	// Opens the market on its decoration tab and drags the park's card up onto the board.
+	private static readonly string[] BuyPark =
+	{
+		"wait 1", "screen", "tap MarketButton", "wait 1", "tap 830 290", "wait 1", "screen",
+		"drag 640 140 640 420", "wait 1", "screen"
+	};
+
+	[Fact]
+	public void ABuildingDraggedFromTheMarketIsPlacedPaidForAndKeptButNotOnABlockedSpot()
+	{
+		string data = HostRun.NewDataFolder();
+		List<string> commands = new List<string>(BuyPark);
+		commands.AddRange(new[]
+		{
+			// Onto the starting house: refused; cancel takes the bought one away unpaid.
+			"drag 629 409 543 329", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
+			// Again, left where it lands (free ground), and confirmed.
+			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
+			"quit"
+		});
+		HostRun run = HostRun.Start(data, commands.ToArray());
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = Screens(run.Output);
+		Assert.Equal(7, screens.Count);
+
+		Assert.Contains(@"label CoinsAmount ""500""", screens[0]);
+		// The market's decoration tab: the park, at its price.
+		Assert.Contains("dialog MarketDialog", screens[1]);
+		Assert.Contains(@"label Title ""Category_Name_decoration_short""", screens[1]);
+		Assert.Contains("sprite Card_Deco_Park ", screens[1]);
+		Assert.Contains(@"label Amount ""30""", screens[1]);
+
+		// Placing: the market is gone, the park stands on free ground and can be confirmed; on the house it cannot.
+		Assert.DoesNotContain("dialog MarketDialog", screens[2]);
+		Assert.Contains("world Deco_Park ", screens[2]);
+		Assert.Contains("button ConfirmButton at", screens[2]);
+		Assert.Contains("button ConfirmButton (disabled)", screens[3]);
+		Assert.DoesNotContain("world Deco_Park ", screens[4]);
+		Assert.Contains(@"label CoinsAmount ""500""", screens[4]);
+
+		Assert.Contains("button ConfirmButton at", screens[5]);
+		Assert.DoesNotContain("button ConfirmButton", screens[6]);
+		Assert.Contains("world Deco_Park ", screens[6]);
+		Assert.Contains(@"label CoinsAmount ""470""", screens[6]);
+
+		HostRun again = HostRun.Start(data, "wait 1", "screen", "quit");
+		Assert.Contains("world Deco_Park ", again.Output);
+		Assert.Contains(@"label CoinsAmount ""470""", again.Output);
+	}
+
+	// A finger held still for a second and a third on what the last `screen` listed (the host has taps and drags only).
+	private static void Hold(string name)
+	{
+		Vector2 at;
+		Assert.True(HostScreen.TryFind(name, out at), name);
+		Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Began, tapCount = 1 });
+		EngineLoop.Frame();
+		for (int i = 0; i < 40; i++)
+		{
+			Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Stationary, tapCount = 1 });
+			EngineLoop.Frame();
+		}
+		Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Ended, tapCount = 1 });
+		EngineLoop.Frame();
+		EngineLoop.RunFrames(5);
+	}
+
+	[Fact]
+	public void AHeldHouseIsRotatedMovedAndStoredAndStaysInStorage()
+	{
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1", "screen");
+			Hold("House_L1");
+			string edit = game.Screen();
+			Assert.Contains("button RotateButton at", edit);
+			Assert.Contains("button StorageButton at", edit);
+			GameObject house = GameObject.Find("House_L1");
+			game.Run("tap RotateButton", "wait 1", "drag 543 329 560 400", "wait 1", "screen", "tap ConfirmButton", "wait 1");
+			Assert.Equal(new Vector3(42, 0, 46), house.transform.position);
+			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
+			// Off the road now.
+			Assert.Contains("pick Pick_RoadNeeded over House_L1", game.Screen());
+
+			// Held again and stored: off the board, its pick with it, into building storage.
+			Hold("House_L1");
+			game.Run("screen", "tap StorageButton", "wait 1");
+			string stored = game.Screen();
+			Assert.DoesNotContain("House_L1", stored);
+			Assert.Contains(@"label StoredAmount ""1""", stored);
+		}
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1", "tap MarketButton", "wait 1", "tap 1112 290", "wait 1");
+			string market = game.Screen();
+			Assert.DoesNotContain("world House_L1 ", market);
+			Assert.Contains(@"label Title ""Category_Name_BuildingStorage_short""", market);
+			Assert.Contains("sprite Card_House_L1 ", market);
+		}
+	}
+
+	// Opens the market (on its last tab) and shows the tab whose name label says that category.
+	private static void OpenMarketTab(InProcessGame game, string categoryId)
+	{
+		game.Run("tap MarketButton", "wait 1");
+		Match tab = Regex.Match(game.Screen(), @"label Name ""Category_Name_" + categoryId + @"_short"" at \((\d+),(\d+)\)");
+		Assert.True(tab.Success, categoryId);
+		game.Run("tap " + tab.Groups[1].Value + " " + tab.Groups[2].Value, "wait 1");
+	}
+
+	[Fact]
+	public void ARoadFromTheMarketLaidNextToACafeConnectsIt()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			game.Run("wait 1");
+			OpenMarketTab(game, "business");
+			game.Run("drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1");
+			Assert.Equal(new Vector3(45, 0, 46), GameObject.Find("Cafe_L1").transform.position);
+			string cafe = game.Screen();
+			Assert.Contains("pick Pick_RoadNeeded over Cafe_L1", cafe);
+			Assert.Contains(@"label CoinsAmount ""350""", cafe);
+
+			// A road card starts stamping with the new road; a tap on the ground between the cafe and the street
+			// puts it there, and confirm lays it.
+			OpenMarketTab(game, "roads");
+			Assert.Contains(@"label Name ""Road_Street_name""", game.Screen());
+			game.Run("drag 640 140 640 420", "wait 1");
+			Assert.IsType<StampablePlacementState>(SVGameStateManager.Instance.CurrentState());
+			Vector3 between = Camera.main.WorldToScreenPoint(new Vector3(44.5f, 0, 44.5f));
+			game.Run(string.Format("tap {0:0} {1:0}", between.x, between.y), "wait 1", "screen", "tap ConfirmButton", "wait 1");
+			string laid = game.Screen();
+			Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", laid);
+			Assert.Contains(@"label CoinsAmount ""345""", laid);
+			Assert.Equal(12, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
+		}
+	}
+
+	private static ExpansionEntity Plot(string key)
+	{
+		foreach (ExpansionEntity plot in Object.FindObjectsOfType<ExpansionEntity>())
+		{
+			if (plot.Key == key)
+			{
+				return plot;
+			}
+		}
+		return null;
+	}
+
+	private static string ScreenPosition(string key)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(Plot(key).transform.position);
+		return string.Format("{0:0} {1:0}", at.x, at.y + 2);
+	}
+
+	[Fact]
+	public void ALandPlotIsBoughtOnlyWhenItsRequirementsAreMetAndStaysOpen()
+	{
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1");
+			// Level 2 is asked for the far plot: its dialog names it, and buying does nothing.
+			game.Run("tap " + ScreenPosition("6,6"), "wait 1");
+			string refused = game.Screen();
+			Assert.Contains("dialog ExpansionDialog", refused);
+			Assert.Contains(@"label PreReqLabel ""CostPreReq_LevelReq""", refused);
+			game.Run("tap PurchaseButton", "wait 1", "screen", "tap CloseButton", "wait 1");
+			Assert.Contains(@"label CoinsAmount ""500""", game.Screen());
+			Assert.False(Plot("6,6").Complete);
+
+			// The plot next to the city: bought for its 200 coins, then the finished work is tapped.
+			game.Run("tap " + ScreenPosition("5,6"), "wait 1");
+			Assert.Contains(@"label CostLabel ""200 ", game.Screen());
+			game.Run("tap PurchaseButton", "wait 1");
+			Assert.Contains(@"label CoinsAmount ""300""", game.Screen());
+			Assert.True(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50)));
+			game.Run("tap " + ScreenPosition("5,6"), "wait 1");
+			Assert.True(Plot("5,6").Complete);
+			Assert.False(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50)));
+		}
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1");
+			Assert.True(Plot("5,6").Complete);
+			Assert.False(Plot("6,6").Complete);
+		}
+	}
+
+	// Splits the output of several `screen` commands: each lists UI groups, then world lines.
+	private static List<string> Screens(string output)
+	{
+		List<string> screens = new List<string>();
+		StringBuilder current = null;
+		bool inWorld = false;
+		foreach (string line in output.Replace("\r", "").Split('\n'))
+		{
+			if (line.Length == 0)
+			{
+				continue;
+			}
+			bool world = line.StartsWith("world ") || line.StartsWith("peep ") || line.StartsWith("vehicle ");
+			if (current == null || (inWorld && !world))
+			{
+				current = new StringBuilder();
+				screens.Add(null);
+			}
+			current.Append(line).Append('\n');
+			screens[screens.Count - 1] = current.ToString();
+			inWorld = world;
+		}
+		return screens;
+	}
+}

@@ -1,0 +1,135 @@
+// Construction and upgrades in a saved level-2 city past the tutorial (src/Resources/TestBlobs/UpgradeCity.txt): the
+// house upgraded through its core dialog is rebuilt as its next level by a builder, and rushes are paid in premium
+// currency.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class ConstructionTests
+{
+	[Fact]
+	public void AnUpgradeTakesItsCostAndTheNextLevelStandsInItsPlaceAndARushSpendsPremiumCurrency()
+	{
+		HostRun run = HostRun.Start(CityFromTestBlob("UpgradeCity.txt"),
+			"tap House_L1", "wait 1", "screen",
+			"tap UpgradeButton", "wait 1", "screen",
+			"tap PurchaseButton", "wait 1", "screen",
+			"tap Pick_RushableProgress", "wait 1", "screen",
+			"tap RushButton", "wait 1", "screen",
+			"quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = Screens(run.Output);
+		Assert.Equal(5, screens.Count);
+
+		Assert.Contains("dialog CoreDialog", screens[1]);
+		Assert.Contains(@"label CostLabel ""150 Coins_name""", screens[1]);
+		Assert.Contains("world House_L1 House_L1 at (640,360)", screens[1]);
+
+		// The coins are taken and the next level stands where the house stood, under construction.
+		Assert.Equal(Hud(screens[1], "Coins") - 150, Hud(screens[2], "Coins"));
+		Assert.DoesNotContain("world House_L1", screens[2]);
+		Assert.Contains("world House_L2 House_L2 at (640,360)", screens[2]);
+		Assert.Contains("pick Pick_RushableProgress over CivicSequence", screens[2]);
+
+		// Its progress pick opens the bar with the rush and its price; the rush spends it and ends the work.
+		Assert.Contains("button RushButton", screens[3]);
+		Match price = Regex.Match(screens[3], @"label RushAmount ""(\d+)""");
+		Assert.True(price.Success, screens[3]);
+		Assert.Equal(Hud(screens[3], "HC") - int.Parse(price.Groups[1].Value), Hud(screens[4], "HC"));
+		Assert.DoesNotContain("Pick_RushableProgress", screens[4]);
+		Assert.Contains("world House_L2 House_L2 at (640,360)", screens[4]);
+		// The upgrade's reward: 10 XP.
+		Assert.Equal(Hud(screens[1], "Xp") + 10, Hud(screens[4], "Xp"));
+	}
+
+	[Fact]
+	public void ABuilderWorksThroughTheStagesAndReturnsWhileARushWithoutPremiumCurrencyIsRefused()
+	{
+		using (InProcessGame game = new InProcessGame(CityFromTestBlob("UpgradeCity.txt")))
+		{
+			game.Run("wait 1");
+			Assert.Equal(2, BuilderManager.Instance.BuildersAvailable);
+			game.Screen();
+			game.Run("tap House_L1", "wait 1");
+			game.Screen();
+			game.Run("tap UpgradeButton", "wait 1");
+			game.Screen();
+			game.Run("tap PurchaseButton", "wait 1");
+
+			// The builder took the job and the build stage runs.
+			ConstructableBuilding house = GameObject.Find("House_L2").GetComponent<ConstructableBuilding>();
+			Transform stages = house.ConstructionSequenceInstance.transform;
+			Assert.Equal(1, BuilderManager.Instance.BuildersAvailable);
+			Assert.True(house.Active);
+			Assert.True(stages.Find("Build").GetComponent<BuildConstructionStage>().Active);
+
+			// Without premium currency the rush is refused: the out-of-resources toast names the price.
+			HardCurrencyHelper.RemoveHC(HardCurrencyHelper.GetHCCount(), "test");
+			game.Screen();
+			game.Run("tap Pick_RushableProgress", "wait 1");
+			game.Screen();
+			game.Run("tap RushButton", "wait 1");
+			string refused = game.Screen();
+			Match price = Regex.Match(refused, @"label RushAmount ""(\d+)""");
+			Assert.True(price.Success, refused);
+			Assert.Contains(@"label ToastDescription """ + price.Groups[1].Value + @" HC_name""", refused);
+			Assert.Equal(0, HardCurrencyHelper.GetHCCount());
+			Assert.True(stages.Find("Build").GetComponent<BuildConstructionStage>().Active);
+			Assert.Equal(1, BuilderManager.Instance.BuildersAvailable);
+
+			// The build ends after its 30 seconds, the builder is back and the building stands finished.
+			game.Run("wait 31");
+			Assert.False(house.Active);
+			Assert.Equal(2, BuilderManager.Instance.BuildersAvailable);
+			Assert.DoesNotContain("Pick_RushableProgress", game.Screen());
+		}
+	}
+
+	private static int Hud(string screen, string currency)
+	{
+		Match match = Regex.Match(screen, "label " + currency + @"Amount ""(\d+)""");
+		Assert.True(match.Success, screen);
+		return int.Parse(match.Groups[1].Value);
+	}
+
+	// A new data folder whose saved city is the test blob, loaded by the game's own hook.
+	private static string CityFromTestBlob(string blob)
+	{
+		string data = HostRun.NewDataFolder();
+		Program.Boot(data);
+		try
+		{
+			string output = null;
+			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
+			Assert.Equal("true\n", output);
+		}
+		finally
+		{
+			EngineLoop.Reset();
+		}
+		return data;
+	}
+
+	// One entry per `screen`: the UI groups, then the world's objects.
+	private static List<string> Screens(string output)
+	{
+		List<string> screens = new List<string>();
+		bool inWorld = true;
+		foreach (string line in output.Replace("\r", "").Split('\n'))
+		{
+			if (line.Length == 0)
+			{
+				continue;
+			}
+			bool world = !Regex.IsMatch(line, "^(  |dialog |hud |ui |pick )");
+			if (!world && inWorld)
+			{
+				screens.Add("");
+			}
+			screens[screens.Count - 1] += line + "\n";
+			inWorld = world;
+		}
+		return screens;
+	}
+}

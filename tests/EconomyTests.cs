@@ -1,0 +1,208 @@
+// The business economy from the host on a started city (a saved test city with a cafe beside the road): a
+// harvest pays coins, a supplied business pays out after its timer, XP past a level's requirement levels up.
+// The inventory dialog and the caps in the test process.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class EconomyTests
+{
+	[Fact]
+	public void TappingABusinessWhoseTimerHasRunOutCollectsItsCoins()
+	{
+		string data = CityFromTestBlob("EconomyCity.txt");
+		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		string[] screens = Screens(run.Output);
+
+		Assert.Contains("pick Pick_CollectCoins over Cafe_L1", screens[0]);
+		Assert.Contains(@"label CoinsAmount ""500""", screens[0]);
+		// The cafe's loot: 40 coins and 2 XP; it then waits to be supplied again.
+		Assert.Contains(@"label CoinsAmount ""540""", screens[1]);
+		Assert.Contains(@"label XpAmount ""2""", screens[1]);
+		Assert.DoesNotContain("Pick_CollectCoins", screens[1]);
+		Assert.Contains("pick Pick_FundWithGoods over Cafe_L1", screens[1]);
+		Assert.Equal(540, SavedCity.Detail(data, "Coins"));
+	}
+
+	[Fact]
+	public void ABusinessSuppliedWithGoodsPaysOutWhenItsTimerHasRunAndOneWithoutThemIsRefused()
+	{
+		// 8 goods: enough for one supply of the cafe (5), not for two.
+		string data = CityFromTestBlob("EconomyCity.txt");
+		HostRun run = HostRun.Start(data,
+			"screen", "tap Cafe_L1", "wait 1",
+			"screen", "tap Pick_FundWithGoods", "wait 1",
+			"screen", "tap GoodsSupplyButton", "wait 1",
+			"screen", "wait 100", "screen", "wait 21",
+			"screen", "tap HarvestButton", "wait 1",
+			"screen", "tap GoodsSupplyButton", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		string[] screens = Screens(run.Output);
+
+		// The supply pick opens the bar with the cafe's price (5 goods) and time (2 minutes).
+		Assert.Contains("button GoodsSupplyButton", screens[2]);
+		Assert.Contains(@"label SupplyAmount ""5""", screens[2]);
+		Assert.Contains(@"label SupplyTime ""2m""", screens[2]);
+		// Supplied: the goods are spent and the cafe works; nothing to collect before its 120 s.
+		Assert.Contains(@"label GoodsAmount ""3""", screens[3]);
+		Assert.Contains(@"label Status ""ActionBar_Working""", screens[3]);
+		Assert.DoesNotContain("HarvestButton", screens[4]);
+		Assert.Contains(@"label CoinsAmount ""540""", screens[4]);
+		// Done: the bar offers the harvest, which pays the 40 coins.
+		Assert.Contains("button HarvestButton", screens[5]);
+		Assert.Contains(@"label CoinsAmount ""580""", screens[6]);
+		Assert.Contains(@"label XpAmount ""4""", screens[6]);
+		// 3 goods do not pay for another supply: nothing is spent and the out-of-resources toast names the price.
+		Assert.Contains("button GoodsSupplyButton", screens[6]);
+		Assert.Contains(@"label GoodsAmount ""3""", screens[7]);
+		Assert.Contains(@"label ToastDescription ""5 Goods_name""", screens[7]);
+		Assert.DoesNotContain("ActionBar_Working", screens[7]);
+	}
+
+	[Fact]
+	public void ASupplyRunEndedByItsTruckDoesNotCutTheNextOneShort()
+	{
+		using (InProcessGame game = new InProcessGame(CityFromTestBlob("EconomyCity.txt")))
+		{
+			FundableBuilding cafe = Object.FindObjectOfType<FundableBuilding>();
+			HarvestableBuilding harvest = cafe.GetComponent<HarvestableBuilding>();
+			game.Screen();
+			game.Run("tap Cafe_L1", "wait 0.5");
+			cafe.TryFund();
+			Assert.True(cafe.IsFundingSequenceInProgress);
+			// The supply truck delivers (InteractionSupplyBusiness) before the run's 6 s fallback.
+			game.Run("wait 1");
+			FundableBuilding.RaiseOnCompleteFundingSequence(cafe);
+			Assert.False(cafe.IsFundingSequenceInProgress);
+
+			// Rushed, collected and supplied again: this run lasts its own 6 s, not what was left of the first.
+			SVInventoryManager.Instance.GetInventory("Currency").Add("Goods", 5);
+			game.Run("wait 2");
+			harvest.Rush();
+			Assert.True(harvest.TryHarvest(false));
+			cafe.TryFund();
+			Assert.True(cafe.IsFundingSequenceInProgress);
+			game.Run("wait 5");
+			Assert.True(cafe.IsFundingSequenceInProgress);
+			game.Run("wait 3");
+			Assert.False(cafe.IsFundingSequenceInProgress);
+		}
+	}
+
+	[Fact]
+	public void XpPastTheNextLevelsRequirementLevelsUpAndTheDialogGrantsItsRewards()
+	{
+		// 8 XP; the cafe's harvest gives 2, and level 2 needs 10.
+		string data = CityFromTestBlob("LevelUpCity.txt");
+		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "tap CollectButton", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		string[] screens = Screens(run.Output);
+
+		Assert.Contains(@"label LevelAmount ""1""", screens[0]);
+		Assert.Contains(@"label LevelAmount ""2""", screens[1]);
+		Assert.Matches(@"dialog LevelUpDialog\n(  .*\n)*  label LevelLabel ""2""", screens[1]);
+		// Level 2's rewards (100 coins, 1 cash) and what it unlocks: the house's next level, the large order.
+		Assert.Contains(@"label RewardAmount ""100""", screens[1]);
+		Assert.Contains(@"label NameLabel ""Order_Goods_Large""", screens[1]);
+		Assert.Contains(@"label CoinsAmount ""540""", screens[1]);
+		Assert.DoesNotContain("dialog LevelUpDialog", screens[2]);
+		Assert.Contains(@"label CoinsAmount ""640""", screens[2]);
+		Assert.Contains(@"label HCAmount ""26""", screens[2]);
+		Assert.Equal(2, SavedCity.Detail(data, "Level"));
+	}
+
+	[Fact]
+	public void TheInventoryDialogListsTheSpecialistsAndAFullInventoryTakesNoMore()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			CappedInventory specialists = InventoryHelper.SpecialistInventory;
+			int cap = specialists.GetTotalCap();
+			List<string> full = new List<string>();
+			SVGameNotifications.InventoryFullHandler onFull = (inventory, item) => full.Add(inventory + " " + item);
+			SVGameNotifications.InventoryFull += onFull;
+
+			specialists.Add("Pro_Chef", 3);
+			Assert.Equal(cap - 3, specialists.CanAdd("Pro_Mechanic", cap));
+			specialists.Add("Pro_Mechanic", cap);
+			Assert.Equal(cap - 3, specialists.GetCount("Pro_Mechanic"));
+			Assert.Equal(new[] { "Specialists Pro_Mechanic" }, full);
+			Assert.Equal(0, specialists.CanAdd("Pro_Chef", 1));
+			SVGameNotifications.InventoryFull -= onFull;
+
+			SVUIManager.Instance.OpenDialogByProtoId("CityInventoryDialog");
+			game.Run("wait 1");
+			string screen = game.Screen();
+			Assert.Contains("dialog CityInventoryDialog", screen);
+			// A card per specialist item of the data (labels show their localization keys).
+			Assert.Contains(@"label TitleLabel ""Specialists_name""", screen);
+			Assert.Contains(@"label NameLabel ""Pro_Chef_name""", screen);
+			Assert.Contains(@"label NameLabel ""Pro_Mechanic_name""", screen);
+			Assert.Contains("button UpgradeButton", screen);
+
+			// The storage upgrade: level 2 of the specialists' storage, for its three costs, raises the cap by 10.
+			IInventory currency = SVInventoryManager.Instance.GetInventory("Currency");
+			currency.Add("Permits", 2);
+			int coins = currency.GetCount("Coins");
+			game.Run("tap UpgradeButton", "wait 1");
+			screen = game.Screen();
+			Assert.Matches(@"dialog CityInventoryUpgradeDialog\n(  .*\n)*  label FromAmountLabel """ + cap + @"""", screen);
+			Assert.Contains(@"label ToAmountLabel """ + (cap + 10) + @"""", screen);
+			game.Run("tap PurchaseButton", "wait 1");
+			Assert.Equal(cap + 10, specialists.GetTotalCap());
+			Assert.Equal(coins - 100, currency.GetCount("Coins"));
+			Assert.Equal(0, currency.GetCount("Permits"));
+			Assert.Equal(10, specialists.CanAdd("Pro_Chef", 100));
+			Assert.DoesNotContain("dialog City", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void EachDropRateGetsTheColourOfItsRangeTheFirstIncluded()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			// Scene/Managers: 0-10 red, 10-20 orange, 20-100 green.
+			Assert.Equal(new Color(0.85f, 0.2f, 0.2f, 1f), ColorLibrary.GetColorByDropRate(5f));
+			Assert.Equal(new Color(0.95f, 0.6f, 0.1f, 1f), ColorLibrary.GetColorByDropRate(15f));
+			Assert.Equal(new Color(0.2f, 0.7f, 0.2f, 1f), ColorLibrary.GetColorByDropRate(50f));
+		}
+	}
+
+	// A new data folder whose saved city is the test blob (src/Resources/TestBlobs), loaded by the game's own hook.
+	private static string CityFromTestBlob(string blob)
+	{
+		string data = HostRun.NewDataFolder();
+		Program.Boot(data);
+		try
+		{
+			string output = null;
+			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
+			Assert.Equal("true\n", output);
+		}
+		finally
+		{
+			EngineLoop.Reset();
+		}
+		return data;
+	}
+
+	// One entry per `screen`: the UI groups, then the world (entities, peeps, vehicles); a UI line after world
+	// lines starts the next one.
+	private static string[] Screens(string output)
+	{
+		List<string> screens = new List<string>();
+		bool inWorld = true;
+		foreach (string line in output.Replace("\r", "").Split('\n'))
+		{
+			if (line.Length == 0 || line == "no such object on screen") continue;
+			bool world = Regex.IsMatch(line, "^(world|peep|vehicle) ");
+			if (inWorld && !world) screens.Add("");
+			screens[screens.Count - 1] += line + "\n";
+			inWorld = world;
+		}
+		return screens.ToArray();
+	}
+}

@@ -1,0 +1,31 @@
+// The message of the day: the live service's autopop list names the card; once the first-time tutorial is done
+// (its flag), the card opens after the city loads, once.
+using System.IO;
+using Xunit;
+
+public class MotdTests
+{
+	[Fact]
+	public void TheListedCardOpensAfterLoadOnceTheTutorialIsDone()
+	{
+		string data = HostRun.NewDataFolder();
+		Directory.CreateDirectory(Path.Combine(data, "Services", "ClientProperty"));
+		File.WriteAllText(Path.Combine(data, "Services", "ClientProperty", "values.json"), "{\"MotdAutopopList\": \"Motd_Welcome\"}");
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 2");
+			// Not before the tutorial is done.
+			Assert.DoesNotContain("dialog MotdDialog", game.Screen());
+			FlagsHelper.SetFlag(GoalsManager.FTUE_COMPLETE_FLAG, 1);
+		}
+
+		HostRun run = HostRun.Start(data, "wait 2", "screen", "tap CloseButton", "wait 1", "screen", "quit");
+		HostRun next = HostRun.Start(data, "wait 2", "screen", "quit");
+		Assert.Contains("dialog MotdDialog", run.Output);
+		Assert.Contains(@"label TitleLabel ""Motd_Welcome_Title""", run.Output);
+		Assert.Contains(@"label BodyLabel ""Motd_Welcome_Body""", run.Output);
+		// Shown once: closed, and not again on the next load.
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Output, "dialog MotdDialog"));
+		Assert.DoesNotContain("dialog MotdDialog", next.Output);
+	}
+}

@@ -1,0 +1,102 @@
+// Production orders at the starting city's factory, from the host: its dialog, an order that finishes after its time
+// and is collected, one the player cannot pay for, and a rush that lets the next queued order start.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class ProductionTests
+{
+	[Fact]
+	public void AnOrderFinishesAfterItsTimeAndItsGoodsLandInInventoryWhileOneWithoutTheCoinsIsRefused()
+	{
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(),
+			"tap Factory_L1", "wait 1", "screen",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1", "screen",
+			"wait 31", "screen",
+			"tap ProductionSlot_Slot_1", "wait 2", "screen",
+			"tap ProductionOrderOption_Order_Goods_Crate", "wait 1", "screen",
+			"tap OORToast", "wait 1", "screen",
+			"quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = Screens(run.Output);
+		Assert.Equal(6, screens.Count);
+
+		// The factory's dialog lists its orders with their costs and times, and its two empty slots.
+		Assert.Contains("dialog ProductionBuildingDialog", screens[0]);
+		Assert.Contains("button ProductionOrderOption_Order_Goods_Small", screens[0]);
+		Assert.Contains(@"label TimeLabel ""30s""", screens[0]);
+		Assert.Contains("button ProductionSlot_Slot_1", screens[0]);
+
+		// The order takes its 5 coins and works in the first slot.
+		Assert.Equal(Hud(screens[0], "Coins") - 5, Hud(screens[1], "Coins"));
+		Assert.Matches(@"label TimeLabel ""2\ds"" at \(340,", screens[1]);
+
+		// After its time it is done and moves behind the free slot; a tap on it collects 3 goods into the inventory.
+		Assert.Contains("sprite Collect production_slot_collect at (490,", screens[2]);
+		Assert.Equal(Hud(screens[0], "Goods"), Hud(screens[2], "Goods"));
+		Assert.Equal(Hud(screens[0], "Goods") + 3, Hud(screens[3], "Goods"));
+		Assert.DoesNotContain("sprite Collect ", screens[3]);
+
+		// 2000 coins are more than the player has: no order starts, the out-of-resources toast names the cost,
+		// and a tap on it opens the dialog that offers the missing coins for premium currency.
+		Assert.Equal(Hud(screens[3], "Coins"), Hud(screens[4], "Coins"));
+		Assert.DoesNotContain("ProductionSlotRush_Slot_", screens[4]);
+		Assert.Contains(@"label ToastDescription ""2000 Coins_name""", screens[4]);
+		Assert.Contains("dialog OutOfResourcesDialog", screens[5]);
+		Assert.Contains(@"label MissingItemsLabel """ + (2000 - Hud(screens[4], "Coins")) + " Coins_name", screens[5]);
+		Assert.Contains("button BuyButton", screens[5]);
+	}
+
+	[Fact]
+	public void RushingTheWorkingOrderStartsTheQueuedOneAtOnce()
+	{
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(),
+			"tap Factory_L1", "wait 1", "screen",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1", "screen",
+			"tap ProductionSlotRush_Slot_0", "wait 1", "screen",
+			"tap ProductionSlot_Slot_1", "wait 2", "screen",
+			"quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = Screens(run.Output);
+		Assert.Equal(4, screens.Count);
+
+		// The second order waits behind the first.
+		Assert.Contains("sprite Queued production_slot_queued", screens[1]);
+		// The rush (free while the tutorial runs) finishes the first and the second starts its full time at once.
+		Assert.DoesNotContain("sprite Queued ", screens[2]);
+		Assert.Matches(@"label TimeLabel ""2[89]s"" at \(340,", screens[2]);
+		Assert.Contains("sprite Collect production_slot_collect at (490,", screens[2]);
+		Assert.Equal(Hud(screens[0], "HC"), Hud(screens[2], "HC"));
+		Assert.Equal(Hud(screens[0], "Goods") + 3, Hud(screens[3], "Goods"));
+	}
+
+	private static int Hud(string screen, string currency)
+	{
+		Match match = Regex.Match(screen, "label " + currency + @"Amount ""(\d+)""");
+		Assert.True(match.Success, screen);
+		return int.Parse(match.Groups[1].Value);
+	}
+
+	// Splits the output of several `screen` commands: each lists UI groups, then the world's objects.
+	private static List<string> Screens(string output)
+	{
+		List<string> screens = new List<string>();
+		bool inWorld = true;
+		foreach (string line in output.Replace("\r", "").Split('\n'))
+		{
+			if (line.Length == 0)
+			{
+				continue;
+			}
+			bool world = !Regex.IsMatch(line, "^(  |dialog |hud |ui |pick )");
+			if (!world && inWorld)
+			{
+				screens.Add("");
+			}
+			screens[screens.Count - 1] += line + "\n";
+			inWorld = world;
+		}
+		return screens;
+	}
+}
