@@ -92,6 +92,14 @@ public class BoardTests
 			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
 			// Off the road now.
 			Assert.Contains("pick Pick_RoadNeeded over House_L1", game.Screen());
+		}
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			// The next session restores where it stands and how it is turned.
+			game.Run("wait 1", "screen");
+			GameObject house = GameObject.Find("House_L1");
+			Assert.Equal(new Vector3(42, 0, 46), house.transform.position);
+			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
 
 			// Held again and stored: off the board, its pick with it, into building storage.
 			Hold("House_L1");

@@ -33,9 +33,6 @@ public class VisitTests
 			using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
 			{
 				game.Run("wait 1");
-				// The HUD button (asked of HUD_Play's owner) is put on the HUD here.
-				NGUITools.AddChild(SVUIManager.Instance.CurrentHud.gameObject, SVAssetManager.Load<GameObject>("UI/NeighborBar"));
-				game.Run("wait 0.5");
 				game.Screen();
 				game.Run("tap NeighborBarButton", "wait 1");
 				game.Screen();

@@ -107,9 +107,11 @@ namespace UnityEngine
 		// (FrameStep, Time, Input, Screen, PlayerPrefs in memory, the data and Resources folders...).
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.AllLive())
+			// Until none is left: what OnDestroy makes meanwhile (a singleton asked for again) must not outlive the reset.
+			List<GameObject> roots;
+			while ((roots = GameObject.AllLive().FindAll(go => !go.m_destroyed && go.transform.parent == null)).Count > 0)
 			{
-				if (!go.m_destroyed && go.transform.parent == null)
+				foreach (GameObject go in roots)
 				{
 					Object.DestroyNow(go);
 				}

@@ -241,6 +241,9 @@ namespace UnityEngine
 				// OnDisable for the whole subtree first, as on deactivation.
 				HierarchyActivationChanged(m_transform, false);
 			}
+			// As in Unity, every OnDestroy of the tree runs before any of its objects counts as destroyed,
+			// so a parent's OnDestroy still finds its children's components.
+			CallOnDestroySubtree();
 			DestroySubtree();
 			if (m_transform.m_parent != null)
 			{
@@ -249,11 +252,11 @@ namespace UnityEngine
 			}
 		}
 
-		private void DestroySubtree()
+		private void CallOnDestroySubtree()
 		{
 			foreach (Transform child in m_transform.m_children.ToArray())
 			{
-				child.m_gameObject.DestroySubtree();
+				child.m_gameObject.CallOnDestroySubtree();
 			}
 			foreach (Component c in m_components.ToArray())
 			{
@@ -267,6 +270,14 @@ namespace UnityEngine
 						MagicMethods.Call(mb, "OnDestroy");
 					}
 				}
+			}
+		}
+
+		private void DestroySubtree()
+		{
+			foreach (Transform child in m_transform.m_children.ToArray())
+			{
+				child.m_gameObject.DestroySubtree();
 			}
 			foreach (Component c in m_components)
 			{
