@@ -250,7 +250,6 @@ public class CityMobileStartup : MonoBehaviour
         this.SafeAddComponent<BuildingStorageManager>();
         this.SafeAddComponent<HarvestManager>();
         this.SafeAddComponent<InventoryUpgradeManager>();
-        this.SafeAddComponent<CityProjectsManager>();
         this.SafeAddComponent<FranchiseDataManager>();
         this.SafeAddComponent<FranchiseListingsManager>();
         this.SafeAddComponent<FranchiseBlobLoadingManager>();

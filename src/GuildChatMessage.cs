@@ -9,7 +9,7 @@ using System.Collections.Generic;
 public class GuildChatMessage
 {
 	private const string TypeKey = "type";
-	private const string ToKey = "to";
+	private const string ToKey = "toId";
 	private const string PayloadKey = "payload";
 
 	/// <summary>

@@ -1,6 +1,7 @@
 // Guilds between two players' games meeting one store of the stand-in servers: one creates a guild in the guild
 // manager, the other finds it in the browse list, joins it, writes in the guild's chat and asks the guild for goods;
-// the first reads the line and finds the request in their next session.
+// the first reads the line and finds the request in their next session, and donates goods from its tile in the chat,
+// which the second collects from the same tile in their next session.
 using ServiceStandIns;
 using UnityEngine;
 using Xunit;
@@ -34,7 +35,8 @@ public class GuildTests
 			}
 
 			string memberId;
-			using (InProcessGame member = new InProcessGame(HostRun.NewDataFolder()))
+			string memberData = HostRun.NewDataFolder();
+			using (InProcessGame member = new InProcessGame(memberData))
 			{
 				memberId = SVGameManager.PlayerIDString;
 				OpenGuildManager(member);
@@ -77,6 +79,25 @@ public class GuildTests
 				Assert.NotNull(request);
 				Assert.Equal("Goods", request.Payload.ResourceId);
 				Assert.Equal(5, request.Payload.Amount);
+
+				// The leader donates from the request's tile in the chat (one Goods a tap: donationPoints 1).
+				leader.Screen();
+				int goods = InventoryHelper.GetItemCount("Goods");
+				leader.Run("tap DonateButton", "wait 1");
+				Assert.Equal(goods - 1, InventoryHelper.GetItemCount("Goods"));
+				Assert.Equal(1, request.Payload.Filled);
+			}
+
+			// The member's next session collects the donation from their request's tile.
+			using (InProcessGame member = new InProcessGame(memberData))
+			{
+				member.Run("wait 2");
+				TabbedConversationCell.ShowGuildChat(SVUIManager.Instance.CurrentHud.transform);
+				member.Run("wait 4");
+				member.Screen();
+				int goods = InventoryHelper.GetItemCount("Goods");
+				member.Run("tap CollectButton", "wait 2");
+				Assert.Equal(goods + 1, InventoryHelper.GetItemCount("Goods"));
 			}
 		}
 		finally

@@ -1,6 +1,6 @@
 // Stand-in for NGUI's EventDelegate (NGUI UI library stand-in): a method of a script picked in the editor, kept in a
-// prefab as the script (mTarget) and the method's name (mMethodName), and called without arguments when the event
-// it is listed under fires (UIButton.onClick).
+// prefab as the script (mTarget), the method's name (mMethodName) and the objects bound to its parameters
+// (mParameters), and called with them when the event it is listed under fires (UIButton.onClick).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -11,6 +11,16 @@ public class EventDelegate
 {
 	[SerializeField] private MonoBehaviour mTarget;
 	[SerializeField] private string mMethodName;
+	[SerializeField] private Parameter[] mParameters;
+
+	/// <summary>
+	/// One argument of the method, an object picked in the prefab.
+	/// </summary>
+	[Serializable]
+	public class Parameter
+	{
+		public UnityEngine.Object obj;
+	}
 
 	/// <summary>
 	/// Calls each delegate of the list in order.
@@ -31,7 +41,7 @@ public class EventDelegate
 	}
 
 	/// <summary>
-	/// Calls the method on its script; false when the script is gone or has no such method.
+	/// Calls the method on its script with the bound arguments; false when the script is gone or has no such method.
 	/// </summary>
 	public bool Execute()
 	{
@@ -39,13 +49,14 @@ public class EventDelegate
 		{
 			return false;
 		}
-		MethodInfo method = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+		object[] args = Array.ConvertAll(mParameters ?? new Parameter[0], p => (object)(p == null || p.obj == null ? null : p.obj));
+		MethodInfo method = Array.Find(mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.Name == mMethodName && m.GetParameters().Length == args.Length);
 		if (method == null)
 		{
-			Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
+			Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + " of " + args.Length + " parameters");
 			return false;
 		}
-		method.Invoke(mTarget, null);
+		method.Invoke(mTarget, args);
 		return true;
 	}
 }
