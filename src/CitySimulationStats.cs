@@ -12,7 +12,6 @@ public class CitySimulationStats
 {
 	private static CitySimulationStats _instance;
 
-	private readonly Dictionary<ActionType, int> _performed = new Dictionary<ActionType, int>();
 	private readonly Dictionary<ActionType, int> _failed = new Dictionary<ActionType, int>();
 	private readonly Dictionary<ActionType, int> _sessionPerformed = new Dictionary<ActionType, int>();
 	private bool _inSession;
@@ -34,15 +33,6 @@ public class CitySimulationStats
 	{
 		CitySimulationManager.OnSimulationActionPerformed += HandleActionPerformed;
 		CitySimulationManager.OnSimulationActionFailed += HandleActionFailed;
-	}
-
-	/// <summary>
-	/// How many actions of the type the simulator has performed in all its sessions.
-	/// </summary>
-	public int GetActionCount(ActionType type)
-	{
-		int count;
-		return _performed.TryGetValue(type, out count) ? count : 0;
 	}
 
 	public void OnSessionStart()
@@ -97,7 +87,6 @@ public class CitySimulationStats
 
 	private void HandleActionPerformed(CitySimulationAction action)
 	{
-		Count(_performed, action.actionType);
 		Count(_sessionPerformed, action.actionType);
 	}
 

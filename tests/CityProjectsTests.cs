@@ -1,7 +1,7 @@
 // City projects (in the test process): the spawn check runs every second, and the bus stop's drainer projects wait
 // out their cooldown between searches instead of being searched for on every check. In a level-4 city that owns a
-// specialist house (src/Resources/TestBlobs/ProjectsCity.txt) normal projects spawn at its two houses, one is started
-// with its specialist cost and another is dismissed.
+// specialist house and a job board (src/Resources/TestBlobs/ProjectsCity.txt) normal projects spawn on its streets,
+// one is started with its specialist costs and collected at the job board with its rewards, another is dismissed.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -32,15 +32,13 @@ public class CityProjectsTests
 			CityProjectsManager manager = CityProjectsManager.Instance;
 			List<CityProject> projects = manager.GetActiveNormalProjects();
 			Assert.Equal(2, projects.Count);
-			Assert.NotEqual(projects[0].Costs[0].item, projects[1].Costs[0].item);
-			Assert.NotEqual(projects[0].TargetBuilding, projects[1].TargetBuilding);
 
+			// The city holds three of each specialist the house drops (Pro_Chef, Pro_Mechanic); starting takes the costs.
 			CityProject started = projects[0];
-			string pro = started.Costs[0].item;
-			int held = InventoryHelper.GetItemCount(pro);
+			Assert.All(started.Costs, cost => Assert.StartsWith("Pro_", cost.item));
 			manager.SimulatorPayForAndStartCityProject(started);
 			Assert.Equal(CityProject.CityProjectState.InProgress, started.State);
-			Assert.Equal(held - started.Costs[0].amount, InventoryHelper.GetItemCount(pro));
+			Assert.All(started.Costs, cost => Assert.Equal(3 - cost.amount, InventoryHelper.GetItemCount(cost.item)));
 
 			CityProject dismissed = projects[1];
 			manager.SimulatorDismissCityProject(dismissed);

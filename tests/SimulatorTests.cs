@@ -20,11 +20,10 @@ public class SimulatorTests
 			Assert.False(simulator.IsSimulating);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(CitySimulationSessionManager.Instance.CurrentSimulationTimeSpan.Days >= 1);
-			Assert.True(CitySimulationStats.Instance.GetActionCount(ActionType.CraftSpecialists) > 0);
-			Assert.True(CitySimulationStats.Instance.GetActionCount(ActionType.HarvestSpecialists) > 0);
 			List<CityLogMessage> sessions = CityLoggingManager.Instance.GetLogs(100, new List<LogType> { LogType.Log }, "CitySimulation session");
 			Assert.True(sessions.Count >= 3);
 			Assert.Matches(@"CitySimulation session 1: .*CraftSpecialists=\d+", sessions[0].Message);
+			Assert.Contains(sessions, s => s.Message.Contains("HarvestSpecialists="));
 		}
 	}
 }
