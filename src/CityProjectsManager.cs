@@ -3834,7 +3834,7 @@ public class CityProjectsManager : MonoBehaviour, IUserBlobCallbacksBase, IUserB
 
 	public void SimulatorCreateJobBoardActions(CitySimulationActionFactory actionFactory)
 	{
-		if (JobBoardController.Instance != null && JobBoardController.Instance.NumCompletedProjects > 0)
+		if (JobBoardController.Instance.NumCompletedProjects > 0)
 		{
 			actionFactory.CreateCollectJobBoardAction();
 		}

@@ -25,7 +25,7 @@ public class CityProjectsTests
 	[Fact]
 	public void ProjectsSpawnForTheCitysSpecialistsOneStartsWithItsCostAndOneIsDismissed()
 	{
-		string data = CityFromTestBlob("ProjectsCity.txt");
+		string data = SavedCity.FromTestBlob("ProjectsCity.txt");
 		using (InProcessGame game = new InProcessGame(data))
 		{
 			game.Run("wait 15");
@@ -67,21 +67,4 @@ public class CityProjectsTests
 		}
 	}
 
-	// A new data folder whose saved city is the test blob (src/Resources/TestBlobs), loaded by the game's own hook.
-	private static string CityFromTestBlob(string blob)
-	{
-		string data = HostRun.NewDataFolder();
-		Program.Boot(data);
-		try
-		{
-			string output = null;
-			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
-			Assert.Equal("true\n", output);
-		}
-		finally
-		{
-			EngineLoop.Reset();
-		}
-		return data;
-	}
 }

@@ -11,7 +11,7 @@ public class ConstructionTests
 	[Fact]
 	public void AnUpgradeTakesItsCostAndTheNextLevelStandsInItsPlaceAndARushSpendsPremiumCurrency()
 	{
-		HostRun run = HostRun.Start(CityFromTestBlob("UpgradeCity.txt"),
+		HostRun run = HostRun.Start(SavedCity.FromTestBlob("UpgradeCity.txt"),
 			"tap House_L1", "wait 1", "screen",
 			"tap UpgradeButton", "wait 1", "screen",
 			"tap PurchaseButton", "wait 1", "screen",
@@ -46,7 +46,7 @@ public class ConstructionTests
 	[Fact]
 	public void ABuilderWorksThroughTheStagesAndReturnsWhileARushWithoutPremiumCurrencyIsRefused()
 	{
-		using (InProcessGame game = new InProcessGame(CityFromTestBlob("UpgradeCity.txt")))
+		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("UpgradeCity.txt")))
 		{
 			game.Run("wait 1");
 			Assert.Equal(2, BuilderManager.Instance.BuildersAvailable);
@@ -93,23 +93,6 @@ public class ConstructionTests
 		return int.Parse(match.Groups[1].Value);
 	}
 
-	// A new data folder whose saved city is the test blob, loaded by the game's own hook.
-	private static string CityFromTestBlob(string blob)
-	{
-		string data = HostRun.NewDataFolder();
-		Program.Boot(data);
-		try
-		{
-			string output = null;
-			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
-			Assert.Equal("true\n", output);
-		}
-		finally
-		{
-			EngineLoop.Reset();
-		}
-		return data;
-	}
 
 	// One entry per `screen`: the UI groups, then the world's objects.
 	private static List<string> Screens(string output)

@@ -11,7 +11,7 @@ public class EconomyTests
 	[Fact]
 	public void TappingABusinessWhoseTimerHasRunOutCollectsItsCoins()
 	{
-		string data = CityFromTestBlob("EconomyCity.txt");
+		string data = SavedCity.FromTestBlob("EconomyCity.txt");
 		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		string[] screens = Screens(run.Output);
@@ -30,7 +30,7 @@ public class EconomyTests
 	public void ABusinessSuppliedWithGoodsPaysOutWhenItsTimerHasRunAndOneWithoutThemIsRefused()
 	{
 		// 8 goods: enough for one supply of the cafe (5), not for two.
-		string data = CityFromTestBlob("EconomyCity.txt");
+		string data = SavedCity.FromTestBlob("EconomyCity.txt");
 		HostRun run = HostRun.Start(data,
 			"screen", "tap Cafe_L1", "wait 1",
 			"screen", "tap Pick_FundWithGoods", "wait 1",
@@ -64,7 +64,7 @@ public class EconomyTests
 	[Fact]
 	public void ASupplyRunEndedByItsTruckDoesNotCutTheNextOneShort()
 	{
-		using (InProcessGame game = new InProcessGame(CityFromTestBlob("EconomyCity.txt")))
+		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("EconomyCity.txt")))
 		{
 			FundableBuilding cafe = Object.FindObjectOfType<FundableBuilding>();
 			HarvestableBuilding harvest = cafe.GetComponent<HarvestableBuilding>();
@@ -95,7 +95,7 @@ public class EconomyTests
 	public void XpPastTheNextLevelsRequirementLevelsUpAndTheDialogGrantsItsRewards()
 	{
 		// 8 XP; the cafe's harvest gives 2, and level 2 needs 10.
-		string data = CityFromTestBlob("LevelUpCity.txt");
+		string data = SavedCity.FromTestBlob("LevelUpCity.txt");
 		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "tap CollectButton", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		string[] screens = Screens(run.Output);
@@ -171,23 +171,6 @@ public class EconomyTests
 		}
 	}
 
-	// A new data folder whose saved city is the test blob (src/Resources/TestBlobs), loaded by the game's own hook.
-	private static string CityFromTestBlob(string blob)
-	{
-		string data = HostRun.NewDataFolder();
-		Program.Boot(data);
-		try
-		{
-			string output = null;
-			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
-			Assert.Equal("true\n", output);
-		}
-		finally
-		{
-			EngineLoop.Reset();
-		}
-		return data;
-	}
 
 	// One entry per `screen`: the UI groups, then the world (entities, peeps, vehicles); a UI line after world
 	// lines starts the next one.

@@ -1,8 +1,11 @@
-// Reads the player's save as the game left it in a data folder: the user blob (zlib-compressed JSON).
+// The player's save in a data folder: read as the game left it (the user blob, zlib-compressed JSON), or made
+// from a test city through the game's own QA hook.
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text.Json;
+using UnityEngine;
+using Xunit;
 
 public static class SavedCity
 {
@@ -20,5 +23,25 @@ public static class SavedCity
 	public static int Detail(string dataFolder, string name)
 	{
 		return Read(dataFolder).GetProperty("MetaData").GetProperty("Details").GetProperty(name).GetInt32();
+	}
+
+	/// <summary>
+	/// A new data folder whose saved city is the test blob (src/Resources/TestBlobs), loaded by the game's own QA hook.
+	/// </summary>
+	public static string FromTestBlob(string blob)
+	{
+		string data = HostRun.NewDataFolder();
+		Program.Boot(data);
+		try
+		{
+			string output = null;
+			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.LoadTestBlob(blob, s => output = s));
+			Assert.Equal("true\n", output);
+		}
+		finally
+		{
+			EngineLoop.Reset();
+		}
+		return data;
 	}
 }

@@ -7,7 +7,7 @@ public class SimulatorTests
 	[Fact]
 	public void TheAutomatorPlaysADayOfTheCityAndItsStatsShowTheActionsItTook()
 	{
-		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("ProjectsCity.txt")))
 		{
 			CitySimulationManager simulator = CitySimulationManager.Instance;
 			simulator.upgradeBuildings = false;
