@@ -77,6 +77,7 @@ public static class Program
 				break;
 			case "screen":
 				Console.Write(HostScreen.Describe());
+				Console.WriteLine();
 				break;
 			case "quit":
 				Quit();

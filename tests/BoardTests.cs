@@ -30,7 +30,7 @@ public class BoardTests
 		});
 		HostRun run = HostRun.Start(data, commands.ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 		Assert.Equal(7, screens.Count);
 
 		Assert.Contains(@"label CoinsAmount ""500""", screens[0]);
@@ -207,28 +207,4 @@ public class BoardTests
 		}
 	}
 
-	// Splits the output of several `screen` commands: each lists UI groups, then world lines.
-	private static List<string> Screens(string output)
-	{
-		List<string> screens = new List<string>();
-		StringBuilder current = null;
-		bool inWorld = false;
-		foreach (string line in output.Replace("\r", "").Split('\n'))
-		{
-			if (line.Length == 0)
-			{
-				continue;
-			}
-			bool world = line.StartsWith("world ") || line.StartsWith("peep ") || line.StartsWith("vehicle ");
-			if (current == null || (inWorld && !world))
-			{
-				current = new StringBuilder();
-				screens.Add(null);
-			}
-			current.Append(line).Append('\n');
-			screens[screens.Count - 1] = current.ToString();
-			inWorld = world;
-		}
-		return screens;
-	}
 }

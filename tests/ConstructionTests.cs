@@ -19,7 +19,7 @@ public class ConstructionTests
 			"tap RushButton", "wait 1", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 		Assert.Equal(5, screens.Count);
 
 		Assert.Contains("dialog CoreDialog", screens[1]);
@@ -27,7 +27,7 @@ public class ConstructionTests
 		Assert.Contains("world House_L1 House_L1 at (640,360)", screens[1]);
 
 		// The coins are taken and the next level stands where the house stood, under construction.
-		Assert.Equal(Hud(screens[1], "Coins") - 150, Hud(screens[2], "Coins"));
+		Assert.Equal(HostRun.Hud(screens[1], "Coins") - 150, HostRun.Hud(screens[2], "Coins"));
 		Assert.DoesNotContain("world House_L1", screens[2]);
 		Assert.Contains("world House_L2 House_L2 at (640,360)", screens[2]);
 		Assert.Contains("pick Pick_RushableProgress over CivicSequence", screens[2]);
@@ -36,11 +36,11 @@ public class ConstructionTests
 		Assert.Contains("button RushButton", screens[3]);
 		Match price = Regex.Match(screens[3], @"label RushAmount ""(\d+)""");
 		Assert.True(price.Success, screens[3]);
-		Assert.Equal(Hud(screens[3], "HC") - int.Parse(price.Groups[1].Value), Hud(screens[4], "HC"));
+		Assert.Equal(HostRun.Hud(screens[3], "HC") - int.Parse(price.Groups[1].Value), HostRun.Hud(screens[4], "HC"));
 		Assert.DoesNotContain("Pick_RushableProgress", screens[4]);
 		Assert.Contains("world House_L2 House_L2 at (640,360)", screens[4]);
 		// The upgrade's reward: 10 XP.
-		Assert.Equal(Hud(screens[1], "Xp") + 10, Hud(screens[4], "Xp"));
+		Assert.Equal(HostRun.Hud(screens[1], "Xp") + 10, HostRun.Hud(screens[4], "Xp"));
 	}
 
 	[Fact]
@@ -86,33 +86,6 @@ public class ConstructionTests
 		}
 	}
 
-	private static int Hud(string screen, string currency)
-	{
-		Match match = Regex.Match(screen, "label " + currency + @"Amount ""(\d+)""");
-		Assert.True(match.Success, screen);
-		return int.Parse(match.Groups[1].Value);
-	}
 
 
-	// One entry per `screen`: the UI groups, then the world's objects.
-	private static List<string> Screens(string output)
-	{
-		List<string> screens = new List<string>();
-		bool inWorld = true;
-		foreach (string line in output.Replace("\r", "").Split('\n'))
-		{
-			if (line.Length == 0)
-			{
-				continue;
-			}
-			bool world = !Regex.IsMatch(line, "^(  |dialog |hud |ui |pick )");
-			if (!world && inWorld)
-			{
-				screens.Add("");
-			}
-			screens[screens.Count - 1] += line + "\n";
-			inWorld = world;
-		}
-		return screens;
-	}
 }

@@ -14,7 +14,7 @@ public class EconomyTests
 		string data = SavedCity.FromTestBlob("EconomyCity.txt");
 		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		string[] screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 
 		Assert.Contains("pick Pick_CollectCoins over Cafe_L1", screens[0]);
 		Assert.Contains(@"label CoinsAmount ""500""", screens[0]);
@@ -39,7 +39,7 @@ public class EconomyTests
 			"screen", "tap HarvestButton", "wait 1",
 			"screen", "tap GoodsSupplyButton", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		string[] screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 
 		// The supply pick opens the bar with the cafe's price (5 goods) and time (2 minutes).
 		Assert.Contains("button GoodsSupplyButton", screens[2]);
@@ -98,7 +98,7 @@ public class EconomyTests
 		string data = SavedCity.FromTestBlob("LevelUpCity.txt");
 		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "tap CollectButton", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		string[] screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 
 		Assert.Contains(@"label LevelAmount ""1""", screens[0]);
 		Assert.Contains(@"label LevelAmount ""2""", screens[1]);
@@ -172,20 +172,4 @@ public class EconomyTests
 	}
 
 
-	// One entry per `screen`: the UI groups, then the world (entities, peeps, vehicles); a UI line after world
-	// lines starts the next one.
-	private static string[] Screens(string output)
-	{
-		List<string> screens = new List<string>();
-		bool inWorld = true;
-		foreach (string line in output.Replace("\r", "").Split('\n'))
-		{
-			if (line.Length == 0 || line == "no such object on screen") continue;
-			bool world = Regex.IsMatch(line, "^(world|peep|vehicle) ");
-			if (inWorld && !world) screens.Add("");
-			screens[screens.Count - 1] += line + "\n";
-			inWorld = world;
-		}
-		return screens.ToArray();
-	}
 }

@@ -1,7 +1,10 @@
 // Runs the game as its user does: the host program with a data folder and a file of commands.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
 
 public sealed class HostRun
 {
@@ -41,5 +44,34 @@ public sealed class HostRun
 			}
 			return new HostRun { Output = output, Log = log.Result };
 		}
+	}
+
+	/// <summary>What each `screen` command printed, in order (the host ends each with an empty line).</summary>
+	public List<string> Screens()
+	{
+		List<string> screens = new List<string>();
+		string current = "";
+		foreach (string line in Output.Replace("\r", "").Split('\n'))
+		{
+			if (line.Length == 0)
+			{
+				screens.Add(current);
+				current = "";
+			}
+			else if (!line.StartsWith("no such ") && !line.StartsWith("unknown command"))
+			{
+				current += line + "\n";
+			}
+		}
+		screens.RemoveAt(screens.Count - 1);
+		return screens;
+	}
+
+	/// <summary>The amount a HUD currency label shows on one screen.</summary>
+	public static int Hud(string screen, string currency)
+	{
+		Match match = Regex.Match(screen, "label " + currency + @"Amount ""(\d+)""");
+		Assert.True(match.Success, screen);
+		return int.Parse(match.Groups[1].Value);
 	}
 }

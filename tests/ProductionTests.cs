@@ -18,7 +18,7 @@ public class ProductionTests
 			"tap OORToast", "wait 1", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 		Assert.Equal(6, screens.Count);
 
 		// The factory's dialog lists its orders with their costs and times, and its two empty slots.
@@ -28,22 +28,22 @@ public class ProductionTests
 		Assert.Contains("button ProductionSlot_Slot_1", screens[0]);
 
 		// The order takes its 5 coins and works in the first slot.
-		Assert.Equal(Hud(screens[0], "Coins") - 5, Hud(screens[1], "Coins"));
+		Assert.Equal(HostRun.Hud(screens[0], "Coins") - 5, HostRun.Hud(screens[1], "Coins"));
 		Assert.Matches(@"label TimeLabel ""2\ds"" at \(340,", screens[1]);
 
 		// After its time it is done and moves behind the free slot; a tap on it collects 3 goods into the inventory.
 		Assert.Contains("sprite Collect production_slot_collect at (490,", screens[2]);
-		Assert.Equal(Hud(screens[0], "Goods"), Hud(screens[2], "Goods"));
-		Assert.Equal(Hud(screens[0], "Goods") + 3, Hud(screens[3], "Goods"));
+		Assert.Equal(HostRun.Hud(screens[0], "Goods"), HostRun.Hud(screens[2], "Goods"));
+		Assert.Equal(HostRun.Hud(screens[0], "Goods") + 3, HostRun.Hud(screens[3], "Goods"));
 		Assert.DoesNotContain("sprite Collect ", screens[3]);
 
 		// 2000 coins are more than the player has: no order starts, the out-of-resources toast names the cost,
 		// and a tap on it opens the dialog that offers the missing coins for premium currency.
-		Assert.Equal(Hud(screens[3], "Coins"), Hud(screens[4], "Coins"));
+		Assert.Equal(HostRun.Hud(screens[3], "Coins"), HostRun.Hud(screens[4], "Coins"));
 		Assert.DoesNotContain("ProductionSlotRush_Slot_", screens[4]);
 		Assert.Contains(@"label ToastDescription ""2000 Coins_name""", screens[4]);
 		Assert.Contains("dialog OutOfResourcesDialog", screens[5]);
-		Assert.Contains(@"label MissingItemsLabel """ + (2000 - Hud(screens[4], "Coins")) + " Coins_name", screens[5]);
+		Assert.Contains(@"label MissingItemsLabel """ + (2000 - HostRun.Hud(screens[4], "Coins")) + " Coins_name", screens[5]);
 		Assert.Contains("button BuyButton", screens[5]);
 	}
 
@@ -58,7 +58,7 @@ public class ProductionTests
 			"tap ProductionSlot_Slot_1", "wait 2", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 		Assert.Equal(4, screens.Count);
 
 		// The second order waits behind the first.
@@ -67,36 +67,9 @@ public class ProductionTests
 		Assert.DoesNotContain("sprite Queued ", screens[2]);
 		Assert.Matches(@"label TimeLabel ""2[89]s"" at \(340,", screens[2]);
 		Assert.Contains("sprite Collect production_slot_collect at (490,", screens[2]);
-		Assert.Equal(Hud(screens[0], "HC"), Hud(screens[2], "HC"));
-		Assert.Equal(Hud(screens[0], "Goods") + 3, Hud(screens[3], "Goods"));
+		Assert.Equal(HostRun.Hud(screens[0], "HC"), HostRun.Hud(screens[2], "HC"));
+		Assert.Equal(HostRun.Hud(screens[0], "Goods") + 3, HostRun.Hud(screens[3], "Goods"));
 	}
 
-	private static int Hud(string screen, string currency)
-	{
-		Match match = Regex.Match(screen, "label " + currency + @"Amount ""(\d+)""");
-		Assert.True(match.Success, screen);
-		return int.Parse(match.Groups[1].Value);
-	}
 
-	// Splits the output of several `screen` commands: each lists UI groups, then the world's objects.
-	private static List<string> Screens(string output)
-	{
-		List<string> screens = new List<string>();
-		bool inWorld = true;
-		foreach (string line in output.Replace("\r", "").Split('\n'))
-		{
-			if (line.Length == 0)
-			{
-				continue;
-			}
-			bool world = !Regex.IsMatch(line, "^(  |dialog |hud |ui |pick )");
-			if (!world && inWorld)
-			{
-				screens.Add("");
-			}
-			screens[screens.Count - 1] += line + "\n";
-			inWorld = world;
-		}
-		return screens;
-	}
 }

@@ -16,7 +16,7 @@ public class TouchTests
 			"tap 60 360", "wait 1", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = Screens(run.Output);
+		List<string> screens = run.Screens();
 		Assert.Equal(5, screens.Count);
 
 		// The bar shows the house's name and level, and the upgrade button its components added.
@@ -40,28 +40,4 @@ public class TouchTests
 		Assert.DoesNotContain("dialog ", screens[4]);
 	}
 
-	// Splits the output of several `screen` commands: each lists UI groups, then world lines.
-	private static List<string> Screens(string output)
-	{
-		List<string> screens = new List<string>();
-		StringBuilder current = null;
-		bool inWorld = false;
-		foreach (string line in output.Replace("\r", "").Split('\n'))
-		{
-			if (line.Length == 0)
-			{
-				continue;
-			}
-			bool world = line.StartsWith("world ");
-			if (current == null || (inWorld && !world))
-			{
-				current = new StringBuilder();
-				screens.Add(null);
-			}
-			current.Append(line).Append('\n');
-			screens[screens.Count - 1] = current.ToString();
-			inWorld = world;
-		}
-		return screens;
-	}
 }
