@@ -63,10 +63,10 @@ public static class HostScreen
 		return text.ToString();
 	}
 
-	/// <summary>The screen position of an object that the last `screen` listed by that name.</summary>
+	/// <summary>The screen position of an object that `screen` would list now by that name.</summary>
 	public static bool TryFind(string name, out Vector2 at)
 	{
-		if (s_lastPositions.Count == 0) Describe();
+		Describe();
 		return s_lastPositions.TryGetValue(name, out at);
 	}
 

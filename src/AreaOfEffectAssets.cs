@@ -9,11 +9,13 @@ public class AreaOfEffectAssets : MonoBehaviour
 {
 	private static AreaOfEffectAssets _instance;
 
+	// The range indicator sits on a child of its prefab (a recycled indicator's parent is the instance's root), so the
+	// prefabs are held as their root objects; callers take their gameObject.
 	[SerializeField]
-	protected AreaOfEffectIndicator _areaOfEffectIndicatorPrefab;
+	protected GameObject _areaOfEffectIndicatorPrefab;
 
 	[SerializeField]
-	protected AreaOfEffectBonusIndicator _areaOfEffectBonusIndicatorPrefab;
+	protected GameObject _areaOfEffectBonusIndicatorPrefab;
 
 	public static AreaOfEffectAssets Instance
 	{
@@ -33,12 +35,12 @@ public class AreaOfEffectAssets : MonoBehaviour
 		}
 	}
 
-	public AreaOfEffectIndicator AreaOfEffectIndicatorPrefab
+	public GameObject AreaOfEffectIndicatorPrefab
 	{
 		get { return _areaOfEffectIndicatorPrefab; }
 	}
 
-	public AreaOfEffectBonusIndicator AreaOfEffectBonusIndicatorPrefab
+	public GameObject AreaOfEffectBonusIndicatorPrefab
 	{
 		get { return _areaOfEffectBonusIndicatorPrefab; }
 	}

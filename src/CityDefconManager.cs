@@ -12,14 +12,12 @@ using UnityEngine;
 /// without an entry shows everything. Listeners registered with RegisterDefconChangedHandler hear
 /// each change of level.
 /// </summary>
-public class CityDefconManager : MonoBehaviour
+public class CityDefconManager : MonoBehaviourSingleton<CityDefconManager>
 {
 	public const int MIN_DEFCON = 1;
 	public const int DEFAULT_DEFCON = 3;
 	public const string DEFCON_VALUES_PREFIX = "defcon";
 	private const string BATTERY_SAVER_PREF = "BatterySaverMode";
-
-	private static CityDefconManager _instance;
 
 	private int _defcon = -1;
 	private ProtoDefconValues _values;
@@ -27,36 +25,7 @@ public class CityDefconManager : MonoBehaviour
 
 	public static CityDefconManager Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<CityDefconManager>();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("CityDefconManager");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<CityDefconManager>();
-				}
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		get { return Singleton; }
 	}
 
 	public static bool GetBatterySaverMode()

@@ -550,6 +550,10 @@ public class CitySimulationManager : MonoBehaviour
 		int curr = InventoryHelper.GetItemCount("Population");
 		
 		int buyableType = 0;
+		// The categories and their controllers are made when the market opens, so it is opened
+		// for the pass and closed after it.
+		GameObject market = SVUIManager.Instance.OpenDialogByProtoId(MarketDialog.DIALOG_PROTO_ID);
+		_marketCategories = market.GetComponentsInChildren<MarketCategory>(true);
 		foreach(MarketCategory mCat in this._marketCategories)
 		{
 			var protoBuildables = mCat.marketControllerForCategory.GetMarketInfosForCategory(mCat);
@@ -589,6 +593,7 @@ public class CitySimulationManager : MonoBehaviour
 				}
 			}
 		}
+		market.GetComponent<SVDialog>().CloseDialog(true, true);
 	}
 	
 	private void FetchActionsExpand()

@@ -72,10 +72,8 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 			_upgradeableBuilding.UpgradedSingleBuildingEvent -= OnBuildingUpgraded;
 		}
 
-		if (FranchiseDataManager.Instance != null)
-		{
-			FranchiseDataManager.PlayerFranchisesUpdated -= OnPlayerFranchisesUpdated;
-		}
+		// The event is static: the handler is removed even when the manager is already gone.
+		FranchiseDataManager.PlayerFranchisesUpdated -= OnPlayerFranchisesUpdated;
 
 		FranchiseBlobLoadingManager.BlobLoaded -= OnBlobLoaded;
 
@@ -196,7 +194,7 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 		if (FranchiseDataManager.Instance.RemindFranchiseMember(FranchiseId, SVGameManager.PlayerIDString, SVTime.CurrentTime, true))
 		{
 			long lastUpdate = MemberData.LastUpdateTime;
-			long reminderDelay = (long)SVProtoDatabase.GetSetting("Franchises_RemoveDelay");
+			long reminderDelay = (long)SVProtoDatabase.GetSetting("Franchises_RemindDelay");
 			long cooldown = lastUpdate + reminderDelay;
 			_remindButton.ShowCooldown(cooldown, FranchiseOwnerPid, false);
 

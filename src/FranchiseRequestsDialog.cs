@@ -62,6 +62,9 @@ public class FranchiseRequestsDialog : CityUIDialog
 		{
 			if (row != null)
 			{
+				// Out of the grid at once: Destroy waits for the end of the frame, and the grid is laid
+				// out again below.
+				row.transform.parent = null;
 				Destroy(row);
 			}
 		}

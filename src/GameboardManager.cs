@@ -27,7 +27,7 @@ public class GameboardManager : MonoBehaviour
 	private const string kDefaultGameboardId = "Default";
 	/// <summary>
 	/// The setting (followed by the board id) listing a new city's entities as
-	/// "protoId x z" entries separated by ';' (positions in world units).
+	/// "protoId x z" entries separated by ';' (positions in tiles, times tileSize in the world).
 	/// </summary>
 	private const string kStartingEntitiesSettingPrefix = "StartingEntities_";
 
@@ -239,7 +239,7 @@ public class GameboardManager : MonoBehaviour
 			}
 			SVEntityChunkManager.EntityRecord record = new SVEntityChunkManager.EntityRecord();
 			record.ProtoId = parts[0];
-			record.Position = new Vector3(x, 0f, z);
+			record.Position = new Vector3(x, 0f, z) * SVObstructionManager.tileSize;
 			records.Add(record);
 		}
 		return records;

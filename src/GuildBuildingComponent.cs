@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -22,15 +21,9 @@ public class GuildBuildingComponent : MonoBehaviour
 	public static int GetGoodsRequestLimit()
 	{
 		int limit = 0;
-		HashSet<GameObject> buildings = SVEntitiesManager.GetWorldEntitiesByGroupName(ProtoGuildBuilding.GROUP_NAME);
-		if (buildings == null)
+		foreach (string protoId in SVEntitiesManager.GetUniqueWorldEntitiesByGroupName(ProtoGuildBuilding.GROUP_NAME))
 		{
-			return limit;
-		}
-		foreach (GameObject building in buildings)
-		{
-			SVEntity entity = building != null ? building.GetComponent<SVEntity>() : null;
-			ProtoGuildBuilding proto = entity != null ? SVProtoDatabase.GetDataByTypeAndId<ProtoGuildBuilding>(entity.ProtoId) : null;
+			ProtoGuildBuilding proto = SVProtoDatabase.GetDataByTypeAndId<ProtoGuildBuilding>(protoId);
 			if (proto != null && proto.goodsRequestLimit > limit)
 			{
 				limit = proto.goodsRequestLimit;

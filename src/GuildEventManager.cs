@@ -579,6 +579,7 @@ public class GuildEventManager : MonoBehaviour, IUserBlobCallbacksBase, IUserBlo
 		{
 			dict.Add("tid", protoTask.id);
 			dict.Add("prg", goalsTask.Progress);
+			dict.Add("cnt", goalsTask.Count);
 			dict.Add("tas", taskId);
 		}
 		return dict;

@@ -286,7 +286,9 @@ public class GuildInfo
 		{
 			if (result.Result == Result.Success)
 			{
-				RefreshMembers();
+				// The caller hears back once the members are read again, so it finds the new roles.
+				RefreshMembers(refreshed => Finish(callback, result));
+				return;
 			}
 			Finish(callback, result);
 		});

@@ -281,6 +281,7 @@ public class RebuildableBuilding : MonoBehaviour, IComponentInterface, IBuilderC
 				SpawnFlyoffText();
 
 				rebuildableBuilding.Rebuild();
+				RaiseRebuilt(costs, rebuildableBuilding.RebuildTime);
 
 				if (_actionBarController != null)
 				{

@@ -22,7 +22,7 @@ public class SEOpenFestivalDialog : SVSequenceEffect {
 	
 	private void DialogOpened(string dialogId) {
 		// Other dialogs are ignored; this effect stays running until the festival dialog opens.
-		if(dialogId == "FestivalsDialog") {
+		if(dialogId == "FestivalDialog") {
 			SVEngineNotifications.UIOpenDialog -= DialogOpened;
 			Finish();
 		}

@@ -8,9 +8,9 @@ using UnityEngine;
 public class SVGuitarPickManager : MonoBehaviour
 {
 	/// <summary>
-	/// How high over a target without a box collider a pick floats.
+	/// How high over a target without a box collider a pick floats: ten tiles (of 20 units).
 	/// </summary>
-	public const float STANDARD_PICK_HEIGHT = 10f;
+	public const float STANDARD_PICK_HEIGHT = 200f;
 
 	public delegate void PickAddedHandler(SVGuitarPick pick, GameObject target);
 

@@ -30,6 +30,22 @@ public class SVHud : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The HUD's premium-currency button: opens the store.
+	/// </summary>
+	public void OnStoreClicked()
+	{
+		IAPDialog.TryOpenIAPDialog(IAPDialog.ViewReason.HUD);
+	}
+
+	/// <summary>
+	/// The HUD's settings button (TopLeft/Settings/SettingsButton, which the forced flows look up): opens the settings.
+	/// </summary>
+	public void OnSettingsClicked()
+	{
+		SVUIManager.Instance.OpenDialogByProtoId("SettingsDialog");
+	}
+
+	/// <summary>
 	/// Same as GetHudDisplayForResourceName.
 	/// </summary>
 	public SVHudResourceDisplay FindDisplayForResource(string resourceName)

@@ -32,12 +32,13 @@ public class SVObstructionManager : MonoBehaviour
 		{
 			if (_tileSize <= 0f)
 			{
+				// Kept once the game data has it; asked again until then.
 				ProtoSetting setting = SVProtoDatabase.instance != null ? SVProtoDatabase.GetSetting("tileSize") : null;
-				_tileSize = setting != null ? (float)setting : 1f;
-				if (_tileSize <= 0f)
+				if (setting == null || (float)setting <= 0f)
 				{
-					_tileSize = 1f;
+					return 1f;
 				}
+				_tileSize = (float)setting;
 			}
 			return _tileSize;
 		}

@@ -7,44 +7,13 @@ using UnityEngine;
 /// once its particle systems have finished, plus a delay. Made on first use when the scene has
 /// none.
 /// </summary>
-public class SVParticleEffectManager : MonoBehaviour
+public class SVParticleEffectManager : MonoBehaviourSingleton<SVParticleEffectManager>
 {
 	public const string EFFECTS_PATH = "Prefabs/FX/";
 
-	private static SVParticleEffectManager _instance;
-
 	public static SVParticleEffectManager Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<SVParticleEffectManager>();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("SVParticleEffectManager");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<SVParticleEffectManager>();
-				}
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		get { return Singleton; }
 	}
 
 	/// <summary>

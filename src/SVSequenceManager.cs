@@ -519,7 +519,9 @@ public class SVSequenceManager : MonoBehaviour , IUserBlobCallbacksBase, IUserBl
     {
         return new[] {
             typeof(SVZRuntime),
-            typeof(SVCloudSyncV3)
+            typeof(SVCloudSyncV3),
+            // The gameboard's step loads the user blob, which restores the saved sequences and flags.
+            typeof(GameboardManager)
         };
     }
 

@@ -10,7 +10,7 @@ using UnityEngine;
 /// setting (PlayerPrefs "mutesfx", "mutemusic" for music); a muted sound is not started.
 /// Finished sounds are cleared away each frame.
 /// </summary>
-public class SVSoundManager : MonoBehaviour
+public class SVSoundManager : MonoBehaviourSingleton<SVSoundManager>
 {
 	private const string kMuteMusicPref = "mutemusic";
 	private const string kMuteFxPref = "mutesfx";
@@ -23,36 +23,17 @@ public class SVSoundManager : MonoBehaviour
 		public Coroutine Loop;
 	}
 
-	private static SVSoundManager _instance;
-
 	private readonly List<PlayingSound> _playing = new List<PlayingSound>();
 	private bool _musicMuted;
 	private bool _fxMuted;
 
 	public static SVSoundManager Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = SVSingleton<SVSoundManager>.Get();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("SVSoundManager");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<SVSoundManager>();
-				}
-			}
-			return _instance;
-		}
+		get { return Singleton; }
 	}
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
 		ReadMuteSettings();
 		SVEngineNotifications.Sound += OnSound;
 		SVEngineNotifications.Sound3D += OnSound3D;
@@ -62,10 +43,6 @@ public class SVSoundManager : MonoBehaviour
 	{
 		SVEngineNotifications.Sound -= OnSound;
 		SVEngineNotifications.Sound3D -= OnSound3D;
-		if (_instance == this)
-		{
-			_instance = null;
-		}
 	}
 
 	private void Update()

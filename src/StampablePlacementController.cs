@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Lays roads and other stampable entities. Entered without an entity, each tap on free ground
-/// stamps the default road there (paying its market cost) and each tap on a stamped road of this
-/// session takes it up again (refunding it); confirm keeps what was laid, cancel takes it all up
-/// and refunds it. Entered with an entity, that entity is moved and put down as in entity
-/// placement. A forced position (guided placement) restricts stamping to that one cell.
+/// Lays roads and other stampable entities. Entered without an entity, or with a new one bought
+/// from the market (which stays where it is dragged and is paid for on confirm), each tap on free
+/// ground stamps the default road there (paying its market cost) and each tap on a stamped road of
+/// this session takes it up again (refunding it); confirm keeps what was laid, cancel takes it all
+/// up and refunds it. Entered with an entity already on the board, that entity is moved and put
+/// down as in entity placement. A forced position (guided placement) restricts stamping to that
+/// one cell.
 /// </summary>
 public class StampablePlacementController : PlacementControllerBase
 {
@@ -24,12 +26,14 @@ public class StampablePlacementController : PlacementControllerBase
 	/// <summary>Roads stamped since placement started, with what was paid for each.</summary>
 	private readonly List<KeyValuePair<GameObject, ProtoItemAmount[]>> _stampedThisSession = new List<KeyValuePair<GameObject, ProtoItemAmount[]>>();
 	private Vector3? _forcedStampPosition;
+	private bool _stampBesideSelection;
 	private bool _cancelEnabled = true;
 
 	public override GameObject EnterPlacementMode(GameObject newSelectedEntity, GameObject placementHud, bool isNew, PlacementMode currentPlacementMode, bool enterEditModeFromGameboard)
 	{
 		_stampedThisSession.Clear();
 		_forcedStampPosition = null;
+		_stampBesideSelection = isNew && newSelectedEntity != null;
 		return base.EnterPlacementMode(newSelectedEntity, placementHud, isNew, currentPlacementMode, enterEditModeFromGameboard);
 	}
 
@@ -54,8 +58,8 @@ public class StampablePlacementController : PlacementControllerBase
 	}
 
 	/// <summary>
-	/// Without a selection a tap on ground stamps a road, or takes up one stamped this session;
-	/// with a selection the entity moves to the tapped cell.
+	/// A tap on ground stamps a road, or takes up one stamped this session; with a selection that
+	/// was already on the board the entity moves to the tapped cell instead.
 	/// </summary>
 	protected override bool HandleTapOnGameBoard(Vector3 gesturePosition)
 	{
@@ -64,7 +68,7 @@ public class StampablePlacementController : PlacementControllerBase
 			return false;
 		}
 		Vector3 ground = SVTouchManager.GroundPositionFromScreenAndColliders(gesturePosition, Heightmap.Current.GroundColliders);
-		if (_selectedEntity != null)
+		if (_selectedEntity != null && !_stampBesideSelection)
 		{
 			MoveToNewPosition(ground);
 			UpdateUI();
@@ -81,13 +85,13 @@ public class StampablePlacementController : PlacementControllerBase
 
 	protected override bool HandleTapOnEntity(GameObject entity, Vector3 gesturePosition)
 	{
-		if (_selectedEntity != null)
+		if (_selectedEntity != null && entity == _selectedEntity)
 		{
-			if (entity == _selectedEntity && _selectedEntityVertAnimator != null)
+			if (_selectedEntityVertAnimator != null)
 			{
 				_selectedEntityVertAnimator.PlayAnimation(VertexAnimationConstants.Instance.SquishAnimationData, true);
 			}
-			return entity == _selectedEntity;
+			return true;
 		}
 		foreach (KeyValuePair<GameObject, ProtoItemAmount[]> entry in _stampedThisSession)
 		{
@@ -227,7 +231,7 @@ public class StampablePlacementController : PlacementControllerBase
 		{
 			return;
 		}
-		if (!confirm && _selectedEntity == null)
+		if (!confirm)
 		{
 			List<GameObject> roads = new List<GameObject>();
 			foreach (KeyValuePair<GameObject, ProtoItemAmount[]> entry in _stampedThisSession)

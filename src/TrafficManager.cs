@@ -15,7 +15,7 @@ using UnityEngine;
 /// Vehicles spawned for others (the job board van, a setpiece's vehicle) are taken back when the
 /// interactions they were given are over.
 /// </summary>
-public class TrafficManager : MonoBehaviour
+public class TrafficManager : MonoBehaviourSingleton<TrafficManager>
 {
 	public const float SPAWN_INTERVAL = 2f;
 	public const int MIN_TRIP_TILES = 6;
@@ -41,17 +41,7 @@ public class TrafficManager : MonoBehaviour
 
 	public static TrafficManager Instance
 	{
-		get
-		{
-			TrafficManager instance = SVSingleton<TrafficManager>.Get();
-			if (instance == null)
-			{
-				GameObject go = new GameObject("TrafficManager");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<TrafficManager>();
-			}
-			return instance;
-		}
+		get { return Singleton; }
 	}
 
 	/// <summary>

@@ -72,8 +72,6 @@ public class VehicleSteeringAgent : SteeringAgent
 		path.CopyTo(adjustedPath, 0);
 
 		DIRECTIONS prevDirection = DIRECTIONS.INVALID;
-		// The lane is a quarter tile off the street's middle (5 on the 20-unit tiles the numbers were made for).
-		float laneOffset = 0.25f * SVObstructionManager.tileSize;
 		// One direction per segment, indexed by the segment number that GetDirection gets back. A
 		// path with no points makes this length -1 and throws.
 		_pathDirections = new DIRECTIONS[path.Length - 1];
@@ -94,9 +92,9 @@ public class VehicleSteeringAgent : SteeringAgent
 						// segment when the direction is unchanged. Shifting it again would double
 						// the offset. At a turn the corner point takes both offsets: south then
 						// east moves it by x-5 and z-5.
-						adjustedPath[i].x -= laneOffset;
+						adjustedPath[i].x -= 5;
 					}
-					adjustedPath[i + 1].x -= laneOffset;
+					adjustedPath[i + 1].x -= 5;
 					prevDirection = DIRECTIONS.SOUTH;
 				}
 				else
@@ -104,9 +102,9 @@ public class VehicleSteeringAgent : SteeringAgent
 					// Increase Z
 					if (prevDirection != DIRECTIONS.NORTH)
 					{
-						adjustedPath[i].x += laneOffset;
+						adjustedPath[i].x += 5;
 					}
-					adjustedPath[i + 1].x += laneOffset;
+					adjustedPath[i + 1].x += 5;
 					prevDirection = DIRECTIONS.NORTH;
 				}
 			}
@@ -117,9 +115,9 @@ public class VehicleSteeringAgent : SteeringAgent
 					// Decrease X
 					if (prevDirection != DIRECTIONS.WEST)
 					{
-						adjustedPath[i].z += laneOffset;
+						adjustedPath[i].z += 5;
 					}
-					adjustedPath[i + 1].z += laneOffset;
+					adjustedPath[i + 1].z += 5;
 					prevDirection = DIRECTIONS.WEST;
 				}
 				else
@@ -127,9 +125,9 @@ public class VehicleSteeringAgent : SteeringAgent
 					// Increase X
 					if (prevDirection != DIRECTIONS.EAST)
 					{
-						adjustedPath[i].z -= laneOffset;
+						adjustedPath[i].z -= 5;
 					}
-					adjustedPath[i + 1].z -= laneOffset;
+					adjustedPath[i + 1].z -= 5;
 					prevDirection = DIRECTIONS.EAST;
 				}
 			}

@@ -9,13 +9,11 @@ using UnityEngine;
 /// following the other way; "_OffsetY" lifts the building by a share of its height; "_Skew" leans
 /// it sideways (mirrored for an inverted rotation).
 /// </summary>
-public class VertexAnimationConstants : MonoBehaviour
+public class VertexAnimationConstants : MonoBehaviourSingleton<VertexAnimationConstants>
 {
 	private const string SQUISH = "_SquishY";
 	private const string OFFSET = "_OffsetY";
 	private const string SKEW = "_Skew";
-
-	private static VertexAnimationConstants _instance;
 
 	[SerializeField] protected float _pulsePeriodSeconds = 1.2f;
 	[SerializeField] protected float _pulseStrength = 0.45f;
@@ -40,20 +38,7 @@ public class VertexAnimationConstants : MonoBehaviour
 
 	public static VertexAnimationConstants Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<VertexAnimationConstants>();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("VertexAnimationConstants");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<VertexAnimationConstants>();
-				}
-			}
-			return _instance;
-		}
+		get { return Singleton; }
 	}
 
 	public float PulseStrength
@@ -84,19 +69,7 @@ public class VertexAnimationConstants : MonoBehaviour
 
 	void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
 		BuildAnimations();
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
 	}
 
 	private static AnimationCurve Curve(params float[] timeValuePairs)

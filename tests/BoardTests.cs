@@ -1,5 +1,6 @@
 // The city board: buying from the market and placing (from the host), then moving, rotating and storing (a held
-// finger, which the host lacks), roads and land (taps on world points), in the test process.
+// finger, which the host lacks, in the test process) and unstoring from the market (from the host), roads and land
+// (taps on world points), in the test process.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -23,7 +24,7 @@ public class BoardTests
 		commands.AddRange(new[]
 		{
 			// Onto the starting house: refused; cancel takes the bought one away unpaid.
-			"drag 629 409 543 329", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
+			"drag 651 432 549 380", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
 			// Again, left where it lands (free ground), and confirmed.
 			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
 			"quit"
@@ -76,7 +77,7 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void AHeldHouseIsRotatedMovedAndStoredAndStaysInStorage()
+	public void AHeldHouseIsRotatedMovedAndStoredAndItsStorageCardPutsItBack()
 	{
 		string data = HostRun.NewDataFolder();
 		using (InProcessGame game = new InProcessGame(data))
@@ -88,7 +89,7 @@ public class BoardTests
 			Assert.Contains("button StorageButton at", edit);
 			GameObject house = GameObject.Find("House_L1");
 			game.Run("tap RotateButton", "wait 1", "drag 543 329 560 400", "wait 1", "screen", "tap ConfirmButton", "wait 1");
-			Assert.Equal(new Vector3(42, 0, 46), house.transform.position);
+			Assert.Equal(new Vector3(42, 0, 46) * SVObstructionManager.tileSize, house.transform.position);
 			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
 			// Off the road now.
 			Assert.Contains("pick Pick_RoadNeeded over House_L1", game.Screen());
@@ -98,7 +99,7 @@ public class BoardTests
 			// The next session restores where it stands and how it is turned.
 			game.Run("wait 1", "screen");
 			GameObject house = GameObject.Find("House_L1");
-			Assert.Equal(new Vector3(42, 0, 46), house.transform.position);
+			Assert.Equal(new Vector3(42, 0, 46) * SVObstructionManager.tileSize, house.transform.position);
 			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
 
 			// Held again and stored: off the board, its pick with it, into building storage.
@@ -108,14 +109,22 @@ public class BoardTests
 			Assert.DoesNotContain("House_L1", stored);
 			Assert.Contains(@"label StoredAmount ""1""", stored);
 		}
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1", "tap MarketButton", "wait 1", "tap 1112 290", "wait 1");
-			string market = game.Screen();
-			Assert.DoesNotContain("world House_L1 ", market);
-			Assert.Contains(@"label Title ""Category_Name_BuildingStorage_short""", market);
-			Assert.Contains("sprite Card_House_L1 ", market);
-		}
+		// From the host: the market's storage tab holds its card; dragged onto the board and confirmed, the house stands
+		// again, free, and stays after a restart.
+		HostRun run = HostRun.Start(data, "wait 1", "screen", "tap MarketButton", "wait 1", "tap 1112 290", "wait 1", "screen",
+			"drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		Assert.Equal(3, screens.Count);
+		Assert.DoesNotContain("world House_L1 ", screens[1]);
+		Assert.Contains(@"label Title ""Category_Name_BuildingStorage_short""", screens[1]);
+		Assert.Contains("sprite Card_House_L1 market_card_bg at (640,140)", screens[1]);
+		Assert.Contains("world House_L1 ", screens[2]);
+		Assert.Contains("button ConfirmButton at", screens[2]);
+		HostRun again = HostRun.Start(data, "wait 1", "screen", "quit");
+		Assert.Contains("world House_L1 ", again.Output);
+		Assert.Contains(@"label StoredAmount ""0""", again.Output);
+		Assert.Equal(HostRun.Hud(screens[0], "Coins"), HostRun.Hud(again.Output, "Coins"));
 	}
 
 	// Opens the market (on its last tab) and shows the tab whose name label says that category.
@@ -128,31 +137,46 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void ARoadFromTheMarketLaidNextToACafeConnectsIt()
+	public void RoadsStampedInOneGoNextToACafeConnectIt()
 	{
-		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
 		{
 			game.Run("wait 1");
 			OpenMarketTab(game, "business");
 			game.Run("drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1");
-			Assert.Equal(new Vector3(45, 0, 46), GameObject.Find("Cafe_L1").transform.position);
+			Assert.Equal(new Vector3(45, 0, 46) * SVObstructionManager.tileSize, GameObject.Find("Cafe_L1").transform.position);
 			string cafe = game.Screen();
 			Assert.Contains("pick Pick_RoadNeeded over Cafe_L1", cafe);
 			Assert.Contains(@"label CoinsAmount ""350""", cafe);
 
-			// A road card starts stamping with the new road; a tap on the ground between the cafe and the street
-			// puts it there, and confirm lays it.
+			// A road card starts stamping with the new road where it is dragged; each tap on free ground stamps one
+			// more (between the cafe and the street, and two beside it), a tap on a stamped one takes it up again, and
+			// confirm lays them all, each at its price; they stay after a restart.
 			OpenMarketTab(game, "roads");
 			Assert.Contains(@"label Name ""Road_Street_name""", game.Screen());
 			game.Run("drag 640 140 640 420", "wait 1");
 			Assert.IsType<StampablePlacementState>(SVGameStateManager.Instance.CurrentState());
-			Vector3 between = Camera.main.WorldToScreenPoint(new Vector3(44.5f, 0, 44.5f));
-			game.Run(string.Format("tap {0:0} {1:0}", between.x, between.y), "wait 1", "screen", "tap ConfirmButton", "wait 1");
+			string[] stamps = { Tap(44.5f, 44.5f), Tap(43.5f, 44.5f), Tap(43.5f, 45.5f) };
+			game.Run(stamps[0], "wait 1", stamps[1], "wait 1", stamps[2], "wait 1", stamps[2], "wait 1", "screen", "tap ConfirmButton", "wait 1");
 			string laid = game.Screen();
 			Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", laid);
-			Assert.Contains(@"label CoinsAmount ""345""", laid);
-			Assert.Equal(12, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
+			Assert.Contains(@"label CoinsAmount ""335""", laid);
+			Assert.Equal(14, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
 		}
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1");
+			Assert.Equal(14, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
+			Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", game.Screen());
+		}
+	}
+
+	// A tap on the ground at tile x, z.
+	private static string Tap(float x, float z)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z) * SVObstructionManager.tileSize);
+		return string.Format("tap {0:0} {1:0}", at.x, at.y);
 	}
 
 	private static ExpansionEntity Plot(string key)
@@ -194,10 +218,10 @@ public class BoardTests
 			Assert.Contains(@"label CostLabel ""200 ", game.Screen());
 			game.Run("tap PurchaseButton", "wait 1");
 			Assert.Contains(@"label CoinsAmount ""300""", game.Screen());
-			Assert.True(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50)));
+			Assert.True(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50) * SVObstructionManager.tileSize));
 			game.Run("tap " + ScreenPosition("5,6"), "wait 1");
 			Assert.True(Plot("5,6").Complete);
-			Assert.False(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50)));
+			Assert.False(SVObstructionManager.Instance.IsObstructed(new Vector3(44, 0, 50) * SVObstructionManager.tileSize));
 		}
 		using (InProcessGame game = new InProcessGame(data))
 		{

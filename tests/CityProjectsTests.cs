@@ -1,10 +1,15 @@
-// City projects (in the test process): the spawn check runs every second, and the bus stop's drainer projects wait
-// out their cooldown between searches instead of being searched for on every check. In a level-4 city that owns a
-// specialist house and a job board (src/Resources/TestBlobs/ProjectsCity.txt) normal projects spawn on its streets,
-// one is started with its specialist costs and collected at the job board with its rewards, another is dismissed.
+// City projects. In the test process: the spawn check runs every second, and the bus stop's drainer projects wait
+// out their cooldown between searches instead of being searched for on every check. From the host, in a level-4 city
+// that owns a specialist house and a job board (src/Resources/TestBlobs/ProjectsCity.txt): normal projects spawn on
+// its streets and show as cards of the job board dialog; one is started there with its specialist cost and, after
+// the board's cooldown, collected at the board with its rewards; another is dismissed (confirmed in a message
+// dialog) and its dismissal rushed, which frees its card for a new project. In a level-5 city with a cafe on the
+// street (TimedProjectCity.txt) a timed project's peep waits by the cafe; its pick opens the city project dialog,
+// where it is started with its costs; when done its collect pick grants the rewards.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
-using UnityEngine;
 using Xunit;
 
 public class CityProjectsTests
@@ -23,48 +28,76 @@ public class CityProjectsTests
 	}
 
 	[Fact]
-	public void ProjectsSpawnForTheCitysSpecialistsOneStartsWithItsCostAndOneIsDismissed()
+	public void AProjectIsStartedFromTheJobBoardAndCollectedThereAnotherIsDismissedAndTheDismissalRushed()
 	{
 		string data = SavedCity.FromTestBlob("ProjectsCity.txt");
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 15");
-			CityProjectsManager manager = CityProjectsManager.Instance;
-			List<CityProject> projects = manager.GetActiveNormalProjects();
-			Assert.Equal(2, projects.Count);
+		HostRun run = HostRun.Start(data,
+			"wait 15", "screen", "tap JobBoard", "wait 1", "screen",
+			"tap StartButton", "wait 1", "screen",
+			"tap JobBoard", "wait 1", "screen", "tap OrderBoardCard1", "wait 1", "screen",
+			"tap DismissButton", "wait 1", "screen", "tap OkButton", "wait 1", "screen",
+			"tap RushButton", "wait 1", "screen", "tap CloseButton", "wait 1",
+			"wait 65", "screen", "tap JobBoard", "wait 2", "screen", "quit");
+		List<string> screens = run.Screens();
 
-			// The city holds three of each specialist the house drops (Pro_Chef, Pro_Mechanic); starting takes the costs.
-			CityProject started = projects[0];
-			Assert.All(started.Costs, cost => Assert.StartsWith("Pro_", cost.item));
-			manager.SimulatorPayForAndStartCityProject(started);
-			Assert.Equal(CityProject.CityProjectState.InProgress, started.State);
-			Assert.All(started.Costs, cost => Assert.Equal(3 - cost.amount, InventoryHelper.GetItemCount(cost.item)));
+		// The board lists the spawned projects; the first card is selected, with its cost and rewards.
+		string board = screens[1];
+		Assert.Contains("dialog OrderBoardDialog", board);
+		Assert.Contains("button OrderBoardCard1", board);
+		Assert.Matches(@"label JobTitle ""Project_\w+_name""", board);
+		int rewardSum = Regex.Matches(board, @"label RewardAmount ""(\d+)""").Sum(m => int.Parse(m.Groups[1].Value));
+		Assert.Contains("button StartButton", board);
+		Assert.DoesNotContain("dialog OrderBoardDialog", screens[2]);
 
-			CityProject dismissed = projects[1];
-			manager.SimulatorDismissCityProject(dismissed);
-			Assert.Equal(CityProject.CityProjectState.Dismissed, dismissed.State);
-			Assert.True(dismissed.SecondsTilDismissed() > 0);
+		// The second card: the board's cooldown after a start holds it back; it is dismissed after the confirmation,
+		// its countdown shown, then rushed away.
+		Assert.Contains("button StartDisabledButton", screens[4]);
+		Assert.Contains("button DismissButton", screens[4]);
+		Assert.Contains(@"label Title ""Orderboard_Dismiss_Title""", screens[5]);
+		Assert.Contains("label DismissTimer", screens[6]);
+		Assert.Contains("button RushButton", screens[6]);
+		Assert.DoesNotContain("label DismissTimer", screens[7]);
+		Assert.Contains("button DismissButton", screens[7]);
 
-			// After the job board's cooldown the started project waits at the board; collecting it there grants its
-			// rewards.
-			game.Run("wait 65");
-			Assert.Equal(CityProject.CityProjectState.CompleteConfirmation, started.State);
-			Assert.Equal(1, JobBoardController.Instance.NumCompletedProjects);
-			Dictionary<string, int> before = new Dictionary<string, int>();
-			foreach (ProtoItemAmount reward in started.Rewards)
-			{
-				before[reward.item] = InventoryHelper.GetItemCount(reward.item);
-			}
-			Match pick = Regex.Match(game.Screen(), @"pick Pick_CityProjectCollect over JobBoard\n  sprite Background pick_bg at \((\d+),(\d+)\)");
-			Assert.True(pick.Success, "no collect pick over the job board");
-			game.Run("tap " + pick.Groups[1].Value + " " + pick.Groups[2].Value, "wait 1");
-			Assert.Equal(CityProject.CityProjectState.Complete, started.State);
-			Assert.NotEmpty(started.Rewards);
-			foreach (ProtoItemAmount reward in started.Rewards)
-			{
-				Assert.Equal(before[reward.item] + reward.amount, InventoryHelper.GetItemCount(reward.item));
-			}
-		}
+		// The started project waits at the board after its cooldown; a tap there collects it.
+		Assert.Contains("pick Pick_CityProjectCollect over JobBoard", screens[8]);
+		Assert.DoesNotContain("pick Pick_CityProjectCollect", screens[9]);
+		JsonElement components = SavedCity.Read(data).GetProperty("Components");
+		JsonElement currency = components.GetProperty("Inventory_Currency").GetProperty("items");
+		int hearts = currency.TryGetProperty("Hearts", out JsonElement h) ? h.GetInt32() : 0;
+		Assert.True(rewardSum > 0);
+		Assert.Equal(100 + rewardSum, currency.GetProperty("Xp").GetInt32() + hearts);
+		// Its cost: one of the specialists the city held three of.
+		JsonElement specialists = components.GetProperty("Inventory_Specialists").GetProperty("items");
+		Assert.Equal(5, specialists.GetProperty("Pro_Chef").GetInt32() + specialists.GetProperty("Pro_Mechanic").GetInt32());
 	}
 
+	[Fact]
+	public void ATimedProjectIsStartedFromItsDialogAndCollectedAtItsPeep()
+	{
+		string data = SavedCity.FromTestBlob("TimedProjectCity.txt");
+		HostRun run = HostRun.Start(data, "wait 8", "screen", "tap TimedIcon", "wait 1", "screen", "tap StartButton", "wait 1", "screen",
+			"wait 125", "screen", "tap CollectIcon", "wait 2", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("pick Pick_CityProjectTimed over peep", screens[0]);
+
+		string dialog = screens[1];
+		Assert.Contains("dialog CityProjectDialog", dialog);
+		Assert.Contains(@"label Title ""BlockParty01_name""", dialog);
+		Assert.Contains(@"label DescriptionLabel ""TimedCityProject_description""", dialog);
+		Assert.Matches(@"label TimedLabel ""\d+m \d+s""", dialog);
+		Assert.DoesNotContain("button DismissButton", dialog);
+
+		// Started: the dialog closes and its peep works; when done it waits with the collect pick, which grants the
+		// rewards.
+		Assert.DoesNotContain("dialog CityProjectDialog", screens[2]);
+		Assert.Contains("pick Pick_CityProjectWorking over peep", screens[2]);
+		Assert.Contains("pick Pick_CityProjectCollect over peep", screens[3]);
+		Assert.DoesNotContain("Pick_CityProjectCollect", screens[4]);
+		Assert.True(HostRun.Hud(screens[4], "Xp") > HostRun.Hud(screens[3], "Xp"));
+
+		// Its specialist costs were taken.
+		JsonElement specialists = SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Specialists").GetProperty("items");
+		Assert.True(specialists.GetProperty("Pro_Chef").GetInt32() + specialists.GetProperty("Pro_Mechanic").GetInt32() < 6);
+	}
 }

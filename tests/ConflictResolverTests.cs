@@ -1,5 +1,7 @@
-// The cloud-sync conflict rules (SVCloudSyncV3DefaultConflictResolver) as the booted game runs them: the
-// resolver the startup created, given this device's save and a cloud save of the same player.
+// The cloud-sync conflict rules (SVCloudSyncV3DefaultConflictResolver) a host run cannot bring about (saves changed
+// by an administrator or needing a newer app, a lost upload reply), as the booted game runs them: the resolver the
+// startup created, given this device's save and a cloud save of the same player. CloudSyncTests runs the rest from
+// the host.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,9 +20,8 @@ public sealed class BootedGame : IDisposable
 
 public class ConflictResolverTests : IClassFixture<BootedGame>
 {
-	// This device is the booted game's (its id is read when a save is made); the other is any other one.
+	// This device is the booted game's (its id is read when a save is made).
 	private const string kThisDevice = "this-device";
-	private const string kOtherDevice = "another-device";
 
 	private readonly BootedGame _booted;
 
@@ -73,8 +74,6 @@ public class ConflictResolverTests : IClassFixture<BootedGame>
 		// A cloud save changed by an administrator wins; one older than this device's admin change loses.
 		yield return Case(() => Save(100), () => Save(200, adminCounter: 1), true, Code.CSAdminModifiedOrCheater);
 		yield return Case(() => Save(100, adminCounter: 1), () => Save(200), false, Code.DeveloperModified);
-		// No save on this device: the cloud save is taken.
-		yield return Case(() => null, () => Save(200, history: (kThisDevice, "a", 1)), true, Code.FailedLocalBlobLoad);
 		// The same history on both sides: keep this device's save.
 		yield return Case(() => Save(100, history: (kThisDevice, "a", 2)), () => Save(200, history: (kThisDevice, "a", 2)), false, Code.AutoResolve_Local_SameHistory);
 		// The cloud holds this device's earlier upload, and only this device saved since: keep its save.
@@ -110,24 +109,5 @@ public class ConflictResolverTests : IClassFixture<BootedGame>
 		Assert.NotNull(results);
 		Assert.False(results.TakeRemoteBlob);
 		Assert.Equal(Code.RequiredAppUpdate, results.DebugResultCode);
-	}
-
-	[Fact]
-	public void WhenBothSavesChangedThePlayerChoosesInTheDialog()
-	{
-		byte[] local = Save(100, history: (kThisDevice, "b", 3));
-		byte[] remote = Save(200, 0, 0, (kThisDevice, "a", 2), (kOtherDevice, "x", 1));
-		SVCloudSyncV3ConflictResolutionResults results = null;
-		UnityEngine.Object.FindObjectOfType<SVCloudSyncV3DefaultConflictResolver>().ResolveConflict(local, remote, () => new CityCloudSyncBlobInfo(), r => results = r);
-		_booted.Game.Run("wait 1");
-		Assert.Null(results);
-
-		Assert.Contains("dialog CloudSyncDialog", _booted.Game.Screen());
-		_booted.Game.Run("tap RemoteButton", "wait 1");
-		Assert.NotNull(results);
-		Assert.True(results.ConflictResolved);
-		Assert.True(results.TakeRemoteBlob);
-		Assert.Equal(Code.ManualResolve, results.DebugResultCode);
-		Assert.DoesNotContain("dialog CloudSyncDialog", _booted.Game.Screen());
 	}
 }

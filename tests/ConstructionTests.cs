@@ -1,6 +1,6 @@
 // Construction and upgrades in a saved level-2 city past the tutorial (src/Resources/TestBlobs/UpgradeCity.txt): the
 // house upgraded through its core dialog is rebuilt as its next level by a builder, and rushes are paid in premium
-// currency.
+// currency. Ruined festival grounds are rebuilt for their cost.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -86,6 +86,39 @@ public class ConstructionTests
 		}
 	}
 
+	[Fact]
+	public void RuinedFestivalGroundsAreRebuiltForTheirCostByABuilderAndTheRebuildIsAnnounced()
+	{
+		// A saved city whose festival grounds were never rebuilt (FestivalCity with the rebuild moment cleared).
+		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("RuinedFestivalCity.txt")))
+		{
+			List<string> rebuilt = new List<string>();
+			RebuildableBuilding.BuildingRebuiltHandler onRebuilt = (building, costs, time) =>
+				rebuilt.Add(building.name + " " + costs[0].amount + " " + costs[0].item + " " + time);
+			RebuildableBuilding.BuildingRebuilt += onRebuilt;
+			try
+			{
+				game.Run("wait 3");
+				int builders = BuilderManager.Instance.BuildersAvailable;
+				game.Screen();
+				game.Run("tap Festival_Fair", "wait 1");
+				string offer = game.Screen();
+				Assert.Matches(@"dialog CityUnlockPreReqDialog\n(  .*\n)*  label TimerLabel ""1h""", offer);
+				Assert.Contains(@"label CostAmount ""500""", offer);
+				game.Run("tap PurchaseButton", "wait 1");
 
-
+				// The 500 coins are taken, a builder works on the grounds for their hour, and listeners hear of it.
+				string rebuilding = game.Screen();
+				Assert.Equal(HostRun.Hud(offer, "Coins") - 500, HostRun.Hud(rebuilding, "Coins"));
+				Assert.Contains("pick Pick_RushableProgress over Festival_Fair", rebuilding);
+				Assert.Equal(builders - 1, BuilderManager.Instance.BuildersAvailable);
+				Assert.Equal(new[] { "Festival_Fair 500 Coins 3600" }, rebuilt);
+				Assert.Equal(SimCity.FestivalState.Rebuilding, Object.FindObjectOfType<FestivalBuilding>().festival.State);
+			}
+			finally
+			{
+				RebuildableBuilding.BuildingRebuilt -= onRebuilt;
+			}
+		}
+	}
 }

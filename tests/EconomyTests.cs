@@ -1,7 +1,10 @@
 // The business economy from the host on a started city (a saved test city with a cafe beside the road): a
-// harvest pays coins, a supplied business pays out after its timer, XP past a level's requirement levels up.
-// The inventory dialog and the caps in the test process.
+// harvest pays coins, a supplied business pays out after its timer and charges the specialist house beside it, whose
+// collected drop pays coins and specialists; decorations raise harvests and population in their range; goods missing
+// for a supply are bought with premium currency; XP past a level's requirement levels up. The inventory dialog, the
+// caps, the key drop rates and the premium-currency confirmation in the test process.
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -59,6 +62,111 @@ public class EconomyTests
 		Assert.Contains(@"label GoodsAmount ""3""", screens[7]);
 		Assert.Contains(@"label ToastDescription ""5 Goods_name""", screens[7]);
 		Assert.DoesNotContain("ActionBar_Working", screens[7]);
+	}
+
+	[Fact]
+	public void ASupplyChargesTheHouseBesideTheBusinessAndATapOnTheChargedHouseCollectsItsSpecialistsAndCoins()
+	{
+		// A saved city with a specialist house (charge capacity 1) in the cafe's area; the cafe's supply charges it by 1.
+		string data = SavedCity.FromTestBlob("HouseCity.txt");
+		HostRun run = HostRun.Start(data,
+			"tap Cafe_L1", "wait 1", "screen", "tap Pick_FundWithGoods", "wait 1", "screen",
+			"tap GoodsSupplyButton", "wait 10",
+			// Two taps on open ground close the bar (the supply button's forced UI swallow may take the first).
+			"tap 1100 300", "wait 1", "tap 1100 300", "wait 1", "screen",
+			"tap House_Pro", "wait 3", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+
+		// Full: the house rolled its drop table and shows its collect pick.
+		Assert.DoesNotContain("pick Pick_CollectSpecialist", screens[1]);
+		Assert.Contains("pick Pick_CollectSpecialist over House_Pro", screens[2]);
+		// The tap collects the drop: 20 coins and both specialists of Drops_HousePro.
+		Assert.Equal(HostRun.Hud(screens[2], "Coins") + 20, HostRun.Hud(screens[3], "Coins"));
+		Assert.DoesNotContain("Pick_CollectSpecialist", screens[3]);
+		JsonElement specialists = SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Specialists").GetProperty("items");
+		Assert.Equal(1, specialists.GetProperty("Pro_Chef").GetInt32());
+		Assert.Equal(1, specialists.GetProperty("Pro_Mechanic").GetInt32());
+	}
+
+	[Fact]
+	public void GoodsMissingForASupplyAreBoughtWithPremiumCurrencyAndTheSupplyGoesAhead()
+	{
+		// 3 goods; the cafe's supply takes 5.
+		HostRun run = HostRun.Start(SavedCity.FromTestBlob("ShortOfGoodsCity.txt"),
+			"tap Cafe_L1", "wait 1", "screen", "tap Pick_FundWithGoods", "wait 1", "screen",
+			"tap GoodsSupplyButton", "wait 1", "screen", "tap OORToast", "wait 1", "screen",
+			"tap BuyButton", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+
+		// The out-of-resources dialog offers the 2 missing goods for 2 premium currency (ConversionData_Goods).
+		Assert.Matches(@"dialog OutOfResourcesDialog\n(  .*\n)*  label MissingItemsLabel ""2 Goods_name""(.*\n)*  label CostLabel ""2""", screens[3]);
+		// Bought: the supply runs with all 5 goods.
+		Assert.Equal(HostRun.Hud(screens[3], "HC") - 2, HostRun.Hud(screens[4], "HC"));
+		Assert.Equal(0, HostRun.Hud(screens[4], "Goods"));
+		Assert.Contains(@"label Status ""ActionBar_Working""", screens[4]);
+		Assert.DoesNotContain("dialog OutOfResourcesDialog", screens[4]);
+	}
+
+	[Fact]
+	public void ASpendOfFiftyOrMorePremiumCurrencyWaitsForTheConfirmDialog()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			HardCurrencyHelper.AddHC(100, "test");
+			int hc = HardCurrencyHelper.GetHCCount();
+			int spent = 0;
+			HardCurrencyHelper.TryRemoveHC(49, "test", () => spent++);
+			Assert.Equal(hc - 49, HardCurrencyHelper.GetHCCount());
+			HardCurrencyHelper.TryRemoveHC(50, "test", () => spent++);
+			game.Run("wait 1");
+			string screen = game.Screen();
+			Assert.Matches(@"dialog HCConfirmDialog\n(  .*\n)*  label AmountLabel ""50""", screen);
+			Assert.Equal(1, spent);
+			Assert.Equal(hc - 49, HardCurrencyHelper.GetHCCount());
+			game.Run("tap ConfirmButton", "wait 1");
+			Assert.Equal(2, spent);
+			Assert.Equal(hc - 99, HardCurrencyHelper.GetHCCount());
+			Assert.DoesNotContain("dialog HCConfirmDialog", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void DecorationsRaiseTheCafesHarvestAndTheHousesPopulationInTheirRange()
+	{
+		// A park (+10% business coins) beside the cafe and a fountain (+20% population) beside the 5-population house.
+		string data = SavedCity.FromTestBlob("ParkCity.txt");
+		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "tap Deco_Park", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+
+		// 40 coins and the park's 4.
+		Assert.Equal(HostRun.Hud(screens[0], "Coins") + 44, HostRun.Hud(screens[1], "Coins"));
+		// The park's range shows around it when it is selected.
+		Assert.Contains(@"label Name ""Deco_Park_name""", screens[2]);
+		Assert.DoesNotContain("aoe indicator", run.Log);
+		JsonElement currency = SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Currency").GetProperty("items");
+		Assert.Equal(6, currency.GetProperty("Population").GetInt32());
+	}
+
+	[Fact]
+	public void AKeyDropsLessOftenTheMoreOfTheNextStorageUpgradesKeysThePlayerHolds()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			// The specialists' next storage upgrade takes 4 Key_01; the key's drop rate runs from 25% (none held) down.
+			IInventory items = SVInventoryManager.Instance.GetInventory("Items");
+			Assert.Equal(0.25f, SpecialistSpawnerBuilding.GetDropRateForKey("Key_01"), 4);
+			items.Add("Key_01", 2);
+			Assert.Equal(0.1875f, SpecialistSpawnerBuilding.GetDropRateForKey("Key_01"), 4);
+			items.Add("Key_01", 1);
+			Assert.Equal(0.125f, SpecialistSpawnerBuilding.GetDropRateForKey("Key_01"), 4);
+			items.Add("Key_01", 1);
+			Assert.Equal(0f, SpecialistSpawnerBuilding.GetDropRateForKey("Key_01"));
+			// A key the upgrade does not take never drops.
+			Assert.Equal(0f, SpecialistSpawnerBuilding.GetDropRateForKey("Key_02"));
+		}
 	}
 
 	[Fact]
@@ -142,9 +250,11 @@ public class EconomyTests
 			Assert.Contains(@"label NameLabel ""Pro_Mechanic_name""", screen);
 			Assert.Contains("button UpgradeButton", screen);
 
-			// The storage upgrade: level 2 of the specialists' storage, for its three costs, raises the cap by 10.
+			// The storage upgrade: level 2 of the specialists' storage, for its four costs, raises the cap by 10.
 			IInventory currency = SVInventoryManager.Instance.GetInventory("Currency");
 			currency.Add("Permits", 2);
+			IInventory items = SVInventoryManager.Instance.GetInventory("Items");
+			items.Add("Key_01", 4);
 			int coins = currency.GetCount("Coins");
 			game.Run("tap UpgradeButton", "wait 1");
 			screen = game.Screen();
@@ -154,6 +264,7 @@ public class EconomyTests
 			Assert.Equal(cap + 10, specialists.GetTotalCap());
 			Assert.Equal(coins - 100, currency.GetCount("Coins"));
 			Assert.Equal(0, currency.GetCount("Permits"));
+			Assert.Equal(0, items.GetCount("Key_01"));
 			Assert.Equal(10, specialists.CanAdd("Pro_Chef", 100));
 			Assert.DoesNotContain("dialog City", game.Screen());
 		}

@@ -20,7 +20,7 @@ public class GameDataTests
 	{
 		SVProtoDatabase.instance = SVProtoDatabase.LoadFromBytes(File.ReadAllBytes(Path.Combine(ResourcesFolder(), "ProtoDatabase.bytes")));
 
-		Assert.Equal(1, (int)SVProtoDatabase.GetSetting("tileSize"));
+		Assert.Equal(20, (int)SVProtoDatabase.GetSetting("tileSize"));
 		Assert.Equal("Coins", (string)SVProtoDatabase.GetSetting("softCostCurrencyName"));
 		ProtoCraft factory = SVProtoDatabase.GetDataByTypeAndId<ProtoCraft>("Factory_L1");
 		Assert.NotNull(factory);

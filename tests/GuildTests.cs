@@ -1,19 +1,38 @@
-// Guilds between two players' games meeting one store of the stand-in servers: one creates a guild in the guild
-// manager, the other finds it in the browse list, joins it, writes in the guild's chat and asks the guild for goods;
-// the first reads the line and finds the request in their next session, and donates goods from its tile in the chat,
-// which the second collects from the same tile in their next session.
+// Guilds between two players' games meeting one store of the stand-in servers: each buys a guild hall, whose tap
+// opens the guild manager; one creates a guild there, the other finds it in the browse list, joins it, writes in the
+// guild's chat and asks the guild for the hall's amount of goods with the chat's request button; the first reads the
+// line and finds the request in their next session, and donates goods from its tile in the chat, which the second
+// collects from the same tile in their next session. The guild's weekly event: a task one member starts and finishes
+// over two sessions scores its points, which the guild's entry on the event board and another member's game show.
+// The guild manager's other actions: search, join, leave; the leader promotes, demotes and removes a member from the
+// member's profile, and edits the guild.
+using DateTimeOffset = System.DateTimeOffset;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using ServiceStandIns;
 using UnityEngine;
+using Wellezo.Core.UnityUtil;
+using Wellezo.Dravalin.GuildsV2;
 using Xunit;
+using GuildEventTask = GuildEventManager.GuildEventTask;
 
 public class GuildTests
 {
+	// Buys the guild hall on the market's industry tab, places it where the card is dragged, and taps it: the guild
+	// building opens the guild manager.
 	private static void OpenGuildManager(InProcessGame game)
 	{
-		// The guild building's tap (GuildManager.OpenManagerOrLockedDialog) opens this dialog.
-		SVUIManager.Instance.OpenDialogByProtoIdAndGetComponent<GuildManagerDialog>("GuildManagerDialog");
-		game.Run("wait 1");
+		game.Run("wait 1", "tap MarketButton", "wait 1");
+		Match tab = Regex.Match(game.Screen(), @"label Name ""Category_Name_industry_short"" at \((\d+),(\d+)\)");
+		game.Run("tap " + tab.Groups[1].Value + " " + tab.Groups[2].Value, "wait 1");
+		Match card = Regex.Match(game.Screen(), @"sprite Card_GuildHall_L1 \S+ at \((\d+),(\d+)\)");
+		Assert.True(card.Success, "no guild hall on the market");
+		game.Run("drag " + card.Groups[1].Value + " 140 760 480", "wait 1", "screen", "tap ConfirmButton", "wait 1");
 		game.Screen();
+		game.Run("tap GuildHall_L1", "wait 1");
+		Assert.Contains("dialog GuildManagerDialog", game.Screen());
 	}
 
 	[Fact]
@@ -56,11 +75,9 @@ public class GuildTests
 				member.Run("tap SendButton", "wait 1");
 				Assert.Contains(@"label ChatText ""Hello builders""", member.Screen());
 
-				// What the chat's request button asks (ButtonGuildRequest).
-				bool sent = false;
-				GuildRequestsManager.GetRequest(GuildRequestsManager.RequestCategory.Basic).IssueRequest("Goods", 5, ok => sent = ok);
-				member.Run("wait 1");
-				Assert.True(sent);
+				// The chat's request button asks for the guild hall's goodsRequestLimit of goods.
+				member.Run("tap RequestButton", "wait 1");
+				Assert.Equal(5, GuildRequestsManager.GetRequest(GuildRequestsManager.RequestCategory.Basic).Payload.Amount);
 			}
 
 			// The leader's next session reads the line in the guild's chat.
@@ -73,8 +90,10 @@ public class GuildTests
 				string chat = leader.Screen();
 				Assert.Contains(@"label ChatText ""Hello builders""", chat);
 
-				// The guild's members' requests are followed.
-				leader.Run("wait 4");
+				// The guild's members' requests are followed. A tile shows once the request's time has come: each
+				// session's clock starts at the wall clock and runs with game time, so the leader waits out the
+				// member's session.
+				leader.Run("wait 12");
 				GuildRequestsManager.Request request = GuildRequestsManager.Instance.GetAllRequests().Find(r => r.playerId == memberId);
 				Assert.NotNull(request);
 				Assert.Equal("Goods", request.Payload.ResourceId);
@@ -104,5 +123,205 @@ public class GuildTests
 		{
 			ServiceHost.StoreRoot = null;
 		}
+	}
+
+	// One goods order at the starting city's factory: a step of the weekly guild task GuildTask_OrderGoods.
+	private static void OrderGoods(InProcessGame game)
+	{
+		game.Screen();
+		game.Run("tap Factory_L1", "wait 1");
+		game.Screen();
+		game.Run("tap ProductionOrderOption_Order_Goods_Small", "wait 1", "tap CloseButton", "wait 1");
+	}
+
+	// The guild's members joined a week ago, as the store keeps it: a member plays the weeks that start after joining.
+	private static void JoinedLastWeek(string guildId)
+	{
+		string path = Path.Combine(GuildsServer.StoreFolder, "guild_" + guildId + ".json");
+		Dictionary<string, object> guild = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
+		foreach (object member in ((Dictionary<string, object>)guild["members"]).Values)
+		{
+			((Dictionary<string, object>)member)["joined"] = DateTimeOffset.UtcNow.AddDays(-8).ToUnixTimeMilliseconds();
+		}
+		File.WriteAllText(path, Json.Serialize(guild));
+	}
+
+	[Fact]
+	public void AWeeklyGuildTaskAMemberStartsScoresItsPointsForTheGuildOnceItsGoalIsDoneAcrossSessions()
+	{
+		ServiceHost.StoreRoot = HostRun.NewDataFolder();
+		try
+		{
+			string leaderData = HostRun.NewDataFolder();
+			string guildId = null;
+			string leaderId;
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				leader.Run("wait 1");
+				leaderId = SVGameManager.PlayerIDString;
+				Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+				leader.Run("wait 1");
+			}
+			JoinedLastWeek(guildId);
+
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				// The guild's refresh lays out the week's tasks, one of each kind (GuildEventTaskCount 3), open to start.
+				leader.Run("wait 2");
+				List<GuildEventTask> tasks = GuildEventManager.Instance.GetTasks().ToList();
+				Assert.Equal(new[] { "GuildTask_Harvest", "GuildTask_OrderGoods", "GuildTask_VisitFriend" }, tasks.Select(t => t.data.protoData.id).OrderBy(id => id));
+				Assert.All(tasks, t => Assert.Equal(GuildEventTask.State.Idle, t.state));
+
+				bool started = false;
+				GuildEventManager.Instance.StartTask(tasks.Find(t => t.data.protoData.id == "GuildTask_OrderGoods"), ok => started = ok);
+				leader.Run("wait 1");
+				Assert.True(started);
+				GuildManager.Refresh();
+				leader.Run("wait 1");
+				// The task's goal takes its count from the count table: two orders.
+				Assert.Equal(2, GuildEventManager.Instance.TaskTotal);
+				OrderGoods(leader);
+				Assert.Equal(1, GuildEventManager.Instance.TaskProgress);
+			}
+
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				// The next session goes on from one order of two.
+				leader.Run("wait 2");
+				Assert.Equal(1, GuildEventManager.Instance.TaskProgress);
+				Assert.Equal(2, GuildEventManager.Instance.TaskTotal);
+				Assert.Equal(0, GuildEventManager.Instance.GetScore());
+				OrderGoods(leader);
+
+				// Done: the task completes itself, and the guild's next refresh scores its 10 points for the leader,
+				// which the guild's entry on the event board takes.
+				leader.Run("wait 1");
+				GuildManager.Refresh();
+				leader.Run("wait 2");
+				Assert.Equal(10, GuildEventManager.Instance.GetScore());
+				Assert.Equal(10, GuildManager.CurrentGuild.LocalPlayer.Trophies);
+				Assert.Equal(10, GuildEventManager.Instance.Scores[guildId]);
+			}
+
+			// Another member's game replays the same week from the guild's record.
+			using (InProcessGame member = new InProcessGame(HostRun.NewDataFolder()))
+			{
+				member.Run("wait 1");
+				Pending.PostRequestOrInvite(guildId, null, null);
+				member.Run("wait 1");
+				GuildManager.Refresh();
+				member.Run("wait 2");
+				GuildEventTask done = GuildEventManager.Instance.GetTasks().First(t => t.owner == leaderId);
+				Assert.Equal("GuildTask_OrderGoods", done.data.protoData.id);
+				Assert.Equal(GuildEventTask.State.Complete, done.state);
+				Assert.Equal(3, GuildEventManager.Instance.GetTasks().Count(t => t.owner == string.Empty));
+				Assert.Equal(10, GuildManager.CurrentGuild.GetMember(leaderId).Trophies);
+				Assert.Equal(10, GuildEventManager.Instance.Scores[guildId]);
+			}
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+	}
+
+	// The guild manager as the guild hall's tap opens it (the first test taps the hall itself).
+	private static string OpenGuildManagerDialog(InProcessGame game)
+	{
+		SVUIManager.Instance.OpenDialogByProtoIdAndGetComponent<GuildManagerDialog>("GuildManagerDialog");
+		game.Run("wait 1");
+		return game.Screen();
+	}
+
+	[Fact]
+	public void AGuildFoundBySearchIsJoinedAndLeftAndItsLeaderPromotesDemotesAndRemovesAMemberAndEditsIt()
+	{
+		ServiceHost.StoreRoot = HostRun.NewDataFolder();
+		try
+		{
+			string guildId = null;
+			string leaderData = HostRun.NewDataFolder();
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				leader.Run("wait 1");
+				Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+				leader.Run("wait 1");
+			}
+
+			string memberId;
+			using (InProcessGame member = new InProcessGame(HostRun.NewDataFolder()))
+			{
+				member.Run("wait 1");
+				memberId = SVGameManager.PlayerIDString;
+				OpenGuildManagerDialog(member);
+				member.Run("tap TabSearch", "wait 1");
+				member.Screen();
+				member.Run("type SearchInput uild", "tap SearchButton", "wait 1");
+				Assert.Contains(@"label Name ""Builders""", member.Screen());
+				member.Run("tap MoreInfoButton", "wait 1");
+				member.Screen();
+				member.Run("tap JoinButton", "wait 2");
+				Assert.Equal(2, GuildManager.CurrentGuild.Members.Count);
+
+				// Leaving, and joining again from the list.
+				member.Screen();
+				member.Run("tap LeaveButton", "wait 2");
+				Assert.Null(GuildManager.CurrentGuild);
+				Assert.Single((List<object>)GuildsServer.GetGuild(guildId)["members"]);
+				member.Screen();
+				member.Run("tap MoreInfoButton", "wait 1");
+				member.Screen();
+				member.Run("tap JoinButton", "wait 2");
+				Assert.Equal(2, GuildManager.CurrentGuild.Members.Count);
+			}
+
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				leader.Run("wait 2");
+				// The member's card in the leader's guild page opens the member's profile, with the leader's buttons.
+				MatchCollection cards = Regex.Matches(OpenGuildManagerDialog(leader), @"sprite MiniProfile \S+ at \((\d+),(\d+)\)");
+				Assert.Equal(2, cards.Count);
+				leader.Run("tap " + cards[1].Groups[1].Value + " " + cards[1].Groups[2].Value, "wait 1");
+				Assert.Contains(@"label PromoteLabel ""Profile_Promote""", leader.Screen());
+				leader.Run("tap PromoteButton", "wait 1");
+				leader.Screen();
+				leader.Run("tap Button0", "wait 1");
+				Assert.Equal("leader", Role(guildId, memberId));
+				Assert.Contains(@"label PromoteLabel ""Profile_Demote""", leader.Screen());
+				leader.Run("tap PromoteButton", "wait 1");
+				Assert.Contains(@"label Body ""GuildDemoteMemberConfirmation_Body""", leader.Screen());
+				leader.Run("tap Button0", "wait 1");
+				Assert.Equal("member", Role(guildId, memberId));
+				leader.Screen();
+				leader.Run("tap EjectButton", "wait 1");
+				leader.Screen();
+				leader.Run("tap Button0", "wait 1");
+				Assert.Null(Role(guildId, memberId));
+
+				// The guild's description, edited on the leader's guild page.
+				OpenGuildManagerDialog(leader);
+				leader.Run("tap EditButton", "wait 1");
+				leader.Screen();
+				leader.Run("type DescriptionInput We build", "tap SaveButton", "wait 2");
+				Assert.Equal("We build", ((Dictionary<string, object>)GuildsServer.GetGuild(guildId)["guild"])["desc"]);
+			}
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+	}
+
+	// The member's role in the guild as the service keeps it; null when not a member.
+	private static string Role(string guildId, string playerId)
+	{
+		foreach (Dictionary<string, object> member in ((List<object>)GuildsServer.GetGuild(guildId)["members"]).Cast<Dictionary<string, object>>())
+		{
+			if ((string)member["playerId"] == playerId)
+			{
+				return (string)member["role"];
+			}
+		}
+		return null;
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,12 +12,34 @@ public sealed class HostRun
 	public string Output;
 	public string Log;
 
+	/// <summary>
+	/// A new player's data folder holding a city past its first tutorial: the save that the host left
+	/// after playing that tutorial once in this test run (the device and server state stay new).
+	/// </summary>
 	public static string NewDataFolder()
+	{
+		string folder = NewPlayerFolder();
+		File.WriteAllBytes(Path.Combine(folder, "UserBlob"), PastTutorial.Value);
+		return folder;
+	}
+
+	/// <summary>An empty data folder: a player who has never started the game.</summary>
+	public static string NewPlayerFolder()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "citytest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		return folder;
 	}
+
+	// The new city once the host has tapped through its first tutorial (TutorialTests follows the same steps).
+	private static readonly Lazy<byte[]> PastTutorial = new Lazy<byte[]>(() =>
+	{
+		string folder = NewPlayerFolder();
+		HostRun run = Start(folder, "wait 3", "tap CloseButton", "wait 1", "quit");
+		JsonElement flags = SavedCity.Read(folder).GetProperty("Components").GetProperty("Inventory_Flags").GetProperty("items");
+		Assert.True(flags.TryGetProperty("FTUEComplete", out _), "the tutorial did not complete:\n" + run.Output + run.Log);
+		return File.ReadAllBytes(Path.Combine(folder, "UserBlob"));
+	});
 
 	public static HostRun Start(string dataFolder, params string[] commands)
 	{

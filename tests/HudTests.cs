@@ -12,10 +12,6 @@ public class HudTests
 		string data = HostRun.NewDataFolder();
 		Directory.CreateDirectory(Path.Combine(data, "Services", "ClientProperty"));
 		File.WriteAllText(Path.Combine(data, "Services", "ClientProperty", "values.json"), "{\"MotdAutopopList\": \"Motd_Welcome\"}");
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			FlagsHelper.SetFlag(GoalsManager.FTUE_COMPLETE_FLAG, 1);
-		}
 
 		HostRun run = HostRun.Start(data,
 			"wait 2", "screen", "tap CloseButton", "wait 2", "screen",

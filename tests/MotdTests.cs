@@ -8,16 +8,12 @@ public class MotdTests
 	[Fact]
 	public void TheListedCardOpensAfterLoadOnceTheTutorialIsDone()
 	{
-		string data = HostRun.NewDataFolder();
+		string data = HostRun.NewPlayerFolder();
 		Directory.CreateDirectory(Path.Combine(data, "Services", "ClientProperty"));
 		File.WriteAllText(Path.Combine(data, "Services", "ClientProperty", "values.json"), "{\"MotdAutopopList\": \"Motd_Welcome\"}");
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 2");
-			// Not before the tutorial is done.
-			Assert.DoesNotContain("dialog MotdDialog", game.Screen());
-			FlagsHelper.SetFlag(GoalsManager.FTUE_COMPLETE_FLAG, 1);
-		}
+		// Not before the tutorial is done (the new city's first sequence, tapped through).
+		HostRun first = HostRun.Start(data, "wait 3", "screen", "tap CloseButton", "wait 1", "quit");
+		Assert.DoesNotContain("dialog MotdDialog", first.Output);
 
 		HostRun run = HostRun.Start(data, "wait 2", "screen", "tap CloseButton", "wait 1", "screen", "quit");
 		HostRun next = HostRun.Start(data, "wait 2", "screen", "quit");

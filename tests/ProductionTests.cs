@@ -1,5 +1,6 @@
 // Production orders at the starting city's factory, from the host: its dialog, an order that finishes after its time
-// and is collected, one the player cannot pay for, and a rush that lets the next queued order start.
+// and is collected, one the player cannot pay for, a rush that lets the next queued order start, and an extra slot
+// bought with premium currency.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -71,5 +72,28 @@ public class ProductionTests
 		Assert.Equal(HostRun.Hud(screens[0], "Goods") + 3, HostRun.Hud(screens[3], "Goods"));
 	}
 
+	[Fact]
+	public void AnExtraSlotBoughtWithPremiumCurrencyHoldsAThirdOrderAndTheNextCostsMore()
+	{
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data,
+			"tap Factory_L1", "wait 1", "screen",
+			"tap ProductionSlot_Slot_2", "wait 1", "screen",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 1",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1", "screen",
+			"quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
 
+		// Factory_L1 has two slots and two to buy; the first extra slot costs the factor (10) in premium currency.
+		Assert.Matches(@"sprite ProductionSlot_Slot_2 production_slot_bg at \(640,230\)\n  label CostLabel ""10""", screens[0]);
+		Assert.Equal(HostRun.Hud(screens[0], "HC") - 10, HostRun.Hud(screens[1], "HC"));
+		Assert.Matches(@"sprite ProductionSlot_Slot_2 production_slot_bg at \(640,230\)\n  sprite Empty", screens[1]);
+		Assert.Matches(@"sprite ProductionSlot_Slot_3 production_slot_bg at \(790,230\)\n  label CostLabel ""20""", screens[1]);
+		// The factory queues its orders: the first works, the second and third wait, the third in the bought slot.
+		Assert.Matches(@"sprite ProductionSlot_Slot_0 production_slot_bg at \(340,230\)\n  label Name ""Order_Goods_Small""[^\n]*\n  label TimeLabel", screens[2]);
+		Assert.Matches(@"sprite ProductionSlot_Slot_2 production_slot_bg at \(640,230\)\n  label Name ""Order_Goods_Small""[^\n]*\n  sprite Queued", screens[2]);
+		Assert.Equal(HostRun.Hud(screens[1], "Coins") - 15, HostRun.Hud(screens[2], "Coins"));
+		Assert.Equal(1, SavedCity.Read(data).GetProperty("Components").GetProperty("ProductionBuildingManager").GetProperty("es").GetProperty("Factory_L1").GetInt32());
+	}
 }

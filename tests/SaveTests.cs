@@ -1,22 +1,25 @@
+using System.Collections.Generic;
 using Xunit;
 
 public class SaveTests
 {
 	[Fact]
-	public void CoinsEarnedInOneRunAreThereAfterQuitAndRestart()
+	public void AnOrderStartedInOneRunIsThereAfterQuitAndRestart()
 	{
 		string data = HostRun.NewDataFolder();
-		int coins;
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			coins = InventoryHelper.Currency.GetCount(InventoryHelper.COINS_ITEM_NAME) + 250;
-			InventoryHelper.AddItem(InventoryHelper.COINS_ITEM_NAME, 250, "test");
-			game.Run("wait 1");
-		}
+		HostRun first = HostRun.Start(data,
+			"tap Factory_L1", "wait 1", "screen",
+			"tap ProductionOrderOption_Order_Goods_Small", "wait 1", "screen",
+			"quit");
+		string ordered = first.Screens()[1];
+		Assert.Contains("button ProductionSlotRush_Slot_0", ordered);
 
-		HostRun second = HostRun.Start(data, "wait 1", "quit");
+		HostRun second = HostRun.Start(data, "screen", "tap Factory_L1", "wait 1", "screen", "quit");
 		Assert.Contains("loading the saved city", second.Log);
-		// Written at the second quit from the restored inventory.
-		Assert.Equal(coins, SavedCity.Detail(data, "Coins"));
+		List<string> screens = second.Screens();
+		// The coins the order took and the order still working in the factory's first slot.
+		Assert.Equal(HostRun.Hud(ordered, "Coins"), HostRun.Hud(screens[0], "Coins"));
+		Assert.Contains("button ProductionSlotRush_Slot_0", screens[1]);
+		Assert.Equal(HostRun.Hud(ordered, "Coins"), SavedCity.Detail(data, "Coins"));
 	}
 }

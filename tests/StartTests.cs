@@ -17,7 +17,7 @@ public class StartTests
 	[Fact]
 	public void NewCityComesUpWithHudAndBuildingsAndTheNextStartRestoresIt()
 	{
-		string data = HostRun.NewDataFolder();
+		string data = HostRun.NewPlayerFolder();
 		HostRun first = HostRun.Start(data, "screen", "quit");
 		Assert.DoesNotContain("[Exception]", first.Log);
 		Assert.Matches(@"game data loaded, \d+ records", first.Log);
@@ -43,6 +43,7 @@ public class StartTests
 	// The world lines of a `screen`, in order.
 	private static string World(string output)
 	{
-		return string.Join("\n", Regex.Matches(output, @"^world .*$", RegexOptions.Multiline).Select(m => m.Value));
+		// The board's entities; walking peeps and driving cars come and go.
+		return string.Join("\n", Regex.Matches(output, @"^world (?!.* (peep|vehicle) at ).*$", RegexOptions.Multiline).Select(m => m.Value));
 	}
 }

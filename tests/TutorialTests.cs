@@ -1,45 +1,45 @@
-// The first tutorial sequence of a new city (in the test process: the game data ships it switched off, setting
-// FTUESequenceEnabled, so that the other tests' new cities start without it; and the city's name is typed).
-using UnityEngine;
+// The first tutorial sequence of a new player's city, played from the host: a forced flow (only the tutorial's own
+// dialogs take taps), the welcome card with the arrow over the house, then the card that names the city.
+using System.Collections.Generic;
+using System.Text.Json;
 using Xunit;
 
 public class TutorialTests
 {
 	[Fact]
-	public void TheFirstSequenceRunsThroughItsDialogsToItsCompletionFlagWhichIsSaved()
+	public void ANewCityRunsItsFirstSequenceToItsCompletionFlagWhichIsSaved()
 	{
-		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			SVProtoDatabase.GetSetting("FTUESequenceEnabled").stringValue = "1";
-			game.Run("wait 2");
-			// The welcome card, and the arrow over the house with its text.
-			string screen = game.Screen();
-			Assert.Contains(@"label TitleLabel ""FTUE_Welcome_Title""", screen);
-			Assert.Contains(@"label TextLabel ""FTUE_TapHouse""", screen);
-			Assert.False(FlagsHelper.IsFlagSet("FTUEComplete"));
+		string data = HostRun.NewPlayerFolder();
+		List<string> left = HostRun.Start(data, "wait 3", "screen", "tap MarketButton", "wait 1", "screen", "quit").Screens();
+		// The welcome card, and the arrow over the house with its text; the HUD takes no taps meanwhile.
+		Assert.Contains(@"label TitleLabel ""FTUE_Welcome_Title""", left[0]);
+		Assert.Contains("sprite Arrow tutorial_arrow", left[0]);
+		Assert.Contains(@"label TextLabel ""FTUE_TapHouse""", left[0]);
+		Assert.Contains("button MarketButton (disabled)", left[0]);
+		Assert.DoesNotContain("dialog MarketDialog", left[1]);
 
-			// The next card waits for the player's tap on the first: it asks for the city's name, and the
-			// sequence is done.
-			game.Run("wait 2");
-			Assert.Contains(@"label TitleLabel ""FTUE_Welcome_Title""", game.Screen());
-			game.Run("tap CloseButton", "wait 1");
-			Assert.Contains("button NameOkButton", game.Screen());
-			Assert.True(FlagsHelper.IsFlagSet("FTUEComplete"));
-			Object.FindObjectOfType<UIInput>().value = "Springfield";
-			game.Run("tap NameOkButton", "wait 1");
-			Assert.Equal("Springfield", PlayerManager.Instance.CityName);
-			Assert.DoesNotContain("dialog PeepDialog", game.Screen());
-		}
+		// Left halfway, the tutorial starts over; the tap on the card brings the next one, which asks for the
+		// city's name, and the HUD is back. Naming the city closes it.
+		HostRun run = HostRun.Start(data,
+			"wait 3", "screen",
+			"tap CloseButton", "wait 1", "screen",
+			"type Input Springfield", "tap NameOkButton", "wait 1", "screen",
+			"quit");
+		List<string> screens = run.Screens();
+		Assert.Contains(@"label TitleLabel ""FTUE_Welcome_Title""", screens[0]);
+		Assert.Contains("button NameOkButton", screens[1]);
+		Assert.Contains("button MarketButton at", screens[1]);
+		Assert.DoesNotContain("dialog PeepDialog", screens[2]);
 
-		Assert.Equal(1, SavedCity.Read(data).GetProperty("Components").GetProperty("SVSequenceManager").GetProperty("c").GetProperty("FTUE_Intro").GetInt32());
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			SVProtoDatabase.GetSetting("FTUESequenceEnabled").stringValue = "1";
-			game.Run("wait 2");
-			Assert.True(FlagsHelper.IsFlagSet("FTUEComplete"));
-			Assert.Equal("Springfield", PlayerManager.Instance.CityName);
-			Assert.DoesNotContain("dialog PeepDialog", game.Screen());
-		}
+		JsonElement components = SavedCity.Read(data).GetProperty("Components");
+		Assert.Equal(1, components.GetProperty("Inventory_Flags").GetProperty("items").GetProperty("FTUEComplete").GetInt32());
+		Assert.Equal(1, components.GetProperty("SVSequenceManager").GetProperty("c").GetProperty("FTUE_Intro").GetInt32());
+		Assert.Equal("Springfield", components.GetProperty("PlayerManager").GetProperty("cityName").GetString());
+
+		// The next start loads the city past its tutorial: no card, and the HUD takes taps.
+		List<string> next = HostRun.Start(data, "wait 3", "screen", "tap MarketButton", "wait 1", "screen", "quit").Screens();
+		Assert.DoesNotContain("dialog PeepDialog", next[0]);
+		Assert.DoesNotContain("tutorial_arrow", next[0]);
+		Assert.Contains("dialog MarketDialog", next[1]);
 	}
 }

@@ -20,7 +20,7 @@ public class VisitTests
 			using (InProcessGame neighbour = new InProcessGame(HostRun.NewDataFolder()))
 			{
 				neighbourId = SVGameManager.PlayerIDString;
-				SVEntity house = SVEntitiesManager.CreateEntity(SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>("House_L1"), new Vector3(42f, 0f, 50f));
+				SVEntity house = SVEntitiesManager.CreateEntity(SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>("House_L1"), new Vector3(42f, 0f, 50f) * SVObstructionManager.tileSize);
 				SVEntitiesManager.Instance.MoveEntity(house.GameObject);
 				neighbour.Run("wait 1");
 			}

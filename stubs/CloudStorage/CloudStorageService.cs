@@ -2,7 +2,8 @@
 // blobs per player and blob type, each with a CAS token that changes on every write, kept as files under
 // RootFolder, so that what one call stores the next call reads back. A caller proves who it is with its session
 // token (checked with the sign-in stand-in). Anyone may read a blob or add to an append blob; only the owner may
-// write, create or clear one, and a write must carry the blob's current CAS token.
+// write, create or clear one, and a write must carry the blob's current CAS token. A saved "guildEvent" blob is also
+// handed to the leaderboards service, which keeps the guild's event score from it.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -154,6 +155,10 @@ namespace ServiceStandIns
 			}
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path + kHeadersExt, Wellezo.Core.UnityUtil.Json.Serialize(record));
+			if (blobType == LeaderboardsServer.GuildEventBlobType)
+			{
+				LeaderboardsServer.TakeGuildEventScore(blob);
+			}
 			return Stored(reply, playerId, path, blob ?? string.Empty);
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for the maker's leaderboards service, the far side of Wellezo.Dravalin.LeaderboardsV2: an in-process
 // server keeping each board as one JSON file (board_<name>.json) under StoreFolder, with one score table per
-// week (periods counted in weeks of unix time), so that a score one player adds every player reads ranked.
+// week (periods counted in weeks of unix time), so that a score one player adds every player reads ranked. A guild's
+// weekly event score reaches its board through the cloud storage's "guildEvent" blob, which the service takes up.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +69,39 @@ public static class LeaderboardsServer
 		Dictionary<string, object> result = new Dictionary<string, object>(entry);
 		result["playerId"] = playerId;
 		return result;
+	}
+
+	/// <summary>
+	/// The blob type whose saves carry a guild's event score.
+	/// </summary>
+	public const string GuildEventBlobType = "guildEvent";
+
+	/// <summary>
+	/// The board guild event scores go to, each entry keyed by the guild id.
+	/// </summary>
+	public const string GuildEventBoard = "guildTest";
+
+	/// <summary>
+	/// Takes up a saved guild event blob { "guildId", "timestamp", "score", "tier" }: the guild's entry of this week on
+	/// the guild event board gets that score and tier. A blob that is not such a JSON object is left alone.
+	/// </summary>
+	public static void TakeGuildEventScore(string blob)
+	{
+		Dictionary<string, object> json = blob == null ? null : Json.Deserialize(blob) as Dictionary<string, object>;
+		string guildId = json == null ? null : WellezoUtil.GetOrDefaultString(json, "guildId", null);
+		if (string.IsNullOrEmpty(guildId))
+		{
+			return;
+		}
+		Dictionary<string, object> record = Load(GuildEventBoard);
+		Dictionary<string, object> table = Period(record, CurrentPeriod());
+		Dictionary<string, object> entry = WellezoUtil.GetDictionary(table, guildId) ?? new Dictionary<string, object>();
+		entry["score"] = WellezoUtil.GetOrDefaultInt64(json, "score", 0L);
+		entry["tier"] = WellezoUtil.GetOrDefaultString(json, "tier", string.Empty);
+		entry["ts"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		table[guildId] = entry;
+		Directory.CreateDirectory(StoreFolder);
+		File.WriteAllText(PathOf(GuildEventBoard), Json.Serialize(record));
 	}
 
 	/// <summary>

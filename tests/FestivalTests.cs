@@ -1,0 +1,123 @@
+// Festivals, from the host. A level-5 city (src/Resources/TestBlobs/FestivalCity.txt) owns rebuilt festival grounds
+// whose last round ended long ago, and a specialist house of its own; on load the festival begins a new round with
+// orders for the city's specialists. Tapping the grounds opens the festival dialog; each order is selected and
+// supplied from the inventory with its reward; once all are done the festival is completed for its bonus rewards,
+// and the grounds then show the cooldown dialog. The first round of newly rebuilt grounds starts the festival tutorial.
+// Help can be asked for orders, up to a quota for everyone; past it the festival offers to join a guild. A round
+// nobody has touched can be dismissed, and the cooldown that follows rushed.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class FestivalTests
+{
+	[Fact]
+	public void TheFestivalsOrdersAreSuppliedAndTheFestivalCompletesIntoItsCooldown()
+	{
+		string data = SavedCity.FromTestBlob("FestivalCity.txt");
+		HostRun first = HostRun.Start(data, "wait 5", "screen", "tap Festival_Fair", "wait 1", "screen", "quit");
+		string dialog = first.Screens()[1];
+		Assert.Contains("dialog FestivalDialog", dialog);
+		Assert.Contains(@"label NoOrder ""Festival_SelectOrder""", dialog);
+		Assert.Contains("button CompleteButton (disabled)", dialog);
+		List<string> cells = Regex.Matches(dialog, @"button FestivalOrderCell at \((\d+),(\d+)\)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToList();
+		Assert.NotEmpty(cells);
+
+		// The round's orders were saved; the next start shows the same ones. Each is selected and supplied.
+		List<string> commands = new List<string> { "wait 2", "screen", "tap Festival_Fair", "wait 1" };
+		foreach (string cell in cells)
+		{
+			commands.AddRange(new[] { "tap " + cell, "wait 1", "screen", "tap SupplyButton", "wait 1" });
+		}
+		commands.AddRange(new[] { "screen", "tap CompleteButton", "wait 2", "screen", "tap Festival_Fair", "wait 1", "screen", "quit" });
+		HostRun run = HostRun.Start(data, commands.ToArray());
+		List<string> screens = run.Screens();
+		int xp = HostRun.Hud(screens[0], "Xp");
+
+		// A selected order shows what it takes (held/needed) and can be supplied.
+		string selected = screens[1];
+		Assert.Matches(@"label CostAmount ""\d+/\d+""", selected);
+		Assert.Contains("button SupplyButton", selected);
+
+		// All supplied: every cell is stamped done, the orders' rewards are in, and the festival can be completed.
+		string done = screens[cells.Count + 1];
+		Assert.Equal(cells.Count, Regex.Matches(done, "sprite DoneStamp").Count);
+		Assert.Contains(@"label AllDone ""Festival_AllOrdersDone""", done);
+		Assert.Contains("button CompleteButton at", done);
+		int afterOrders = HostRun.Hud(done, "Xp");
+		Assert.True(afterOrders > xp);
+
+		// Completing grants the bonus rewards and closes the dialog; the grounds now show the cooldown.
+		string completed = screens[cells.Count + 2];
+		Assert.DoesNotContain("dialog FestivalDialog", completed);
+		Assert.True(HostRun.Hud(completed, "Xp") > afterOrders);
+		Assert.Contains("dialog FestivalCooldown", screens[cells.Count + 3]);
+
+		JsonElement components = SavedCity.Read(data).GetProperty("Components");
+		Assert.Equal(3, components.GetProperty("Inventory_Currency").GetProperty("items").GetProperty("Permits").GetInt32());
+		Assert.Equal(1, components.GetProperty("FestivalManager").GetProperty("Festival_Fair").GetProperty("k").GetInt32());
+	}
+
+	[Fact]
+	public void TheFirstRoundBeginsWhenTheRebuiltGroundsAreFinishedAndItsTutorialOpensTheFestival()
+	{
+		// The grounds' rebuild time is over (FestivalWaitingCity.txt); its construction pick finishes the rebuild, which
+		// begins the first round and the festival tutorial, whose step opens the festival dialog and completes.
+		string data = SavedCity.FromTestBlob("FestivalWaitingCity.txt");
+		HostRun run = HostRun.Start(data, "wait 3", "screen", "tap Pick_ConstructionTap", "wait 2", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("pick Pick_ConstructionTap over Festival_Fair", screens[0]);
+		Assert.Contains("dialog FestivalDialog", screens[1]);
+		Assert.Contains("button FestivalOrderCell", screens[1]);
+
+		JsonElement components = SavedCity.Read(data).GetProperty("Components");
+		Assert.Equal(1, components.GetProperty("SVSequenceManager").GetProperty("c").GetProperty("FTUE_L16_1").GetInt32());
+		Assert.Equal(1, components.GetProperty("Inventory_Flags").GetProperty("items").GetProperty("FestivalTutorialComplete").GetInt32());
+	}
+
+	[Fact]
+	public void HelpIsAskedForOrdersUntilTheOpenQuotaIsUsedThenTheFestivalOffersAGuild()
+	{
+		string data = SavedCity.FromTestBlob("FestivalCity.txt");
+		HostRun first = HostRun.Start(data, "wait 5", "tap Festival_Fair", "wait 1", "screen", "quit");
+		List<string> cells = Regex.Matches(first.Screens()[0], @"button FestivalOrderCell at \((\d+),(\d+)\)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToList();
+
+		// Three asks go to everyone (Festival_RequestLimit_Anyone); with no guild the fourth offers to join one.
+		List<string> commands = new List<string> { "wait 2", "tap Festival_Fair", "wait 1" };
+		for (int i = 0; i < 4; i++)
+		{
+			commands.AddRange(new[] { "tap " + cells[i], "wait 1", "screen", "tap AskButton", "wait 2" });
+		}
+		commands.AddRange(new[] { "screen", "tap JoinButton", "wait 1", "screen", "quit" });
+		List<string> screens = HostRun.Start(data, commands.ToArray()).Screens();
+		Assert.Contains(@"label AskAllLabel ""Festival_AskAll""", screens[0]);
+		Assert.Equal(3, Regex.Matches(screens[3], "sprite AskedIcon").Count);
+		Assert.Contains(@"label AskNoGuildLabel ""Festival_AskNoGuild""", screens[3]);
+		// Asked orders keep the round from being dismissed.
+		Assert.Contains("button DismissButton (disabled)", screens[3]);
+		Assert.Contains("dialog FestivalJoinGuildDialog", screens[4]);
+		// Without a guild building the market opens on it.
+		Assert.DoesNotContain("dialog Festival", screens[5]);
+		Assert.Contains("dialog MarketDialog", screens[5]);
+	}
+
+	[Fact]
+	public void AnUntouchedRoundIsDismissedIntoItsCooldownWhichIsRushedIntoTheNextRound()
+	{
+		string data = SavedCity.FromTestBlob("FestivalCity.txt");
+		List<string> screens = HostRun.Start(data, "wait 5", "tap Festival_Fair", "wait 1", "screen", "tap DismissButton", "wait 1", "screen",
+			"tap AcceptButton", "wait 1", "screen", "tap Festival_Fair", "wait 1", "screen", "tap RushButton", "wait 1", "screen",
+			"tap Festival_Fair", "wait 1", "screen", "quit").Screens();
+		Assert.Contains("button DismissButton at", screens[0]);
+		Assert.Contains("dialog FestivalDismiss", screens[1]);
+		Assert.Contains(@"label TimeLabel ""Festival_Dismiss_Body""", screens[1]);
+		Assert.DoesNotContain("dialog Festival", screens[2]);
+		Assert.Contains("dialog FestivalCooldown", screens[3]);
+		Assert.Contains("button RushButton", screens[3]);
+		Assert.DoesNotContain("dialog Festival", screens[4]);
+		Assert.Contains("dialog FestivalDialog", screens[5]);
+		Assert.Contains("button FestivalOrderCell", screens[5]);
+	}
+}
