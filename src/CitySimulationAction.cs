@@ -31,6 +31,19 @@ public abstract class CitySimulationAction : IComparable<CitySimulationAction>
 
 	public abstract bool Execute();
 
+	/// <summary>
+	/// Carries out the target's own simulation step; false when there is no target.
+	/// </summary>
+	protected bool ExecuteTargetStep()
+	{
+		if (targetObject == null)
+		{
+			return false;
+		}
+		targetObject.SimulationExecuteAction();
+		return true;
+	}
+
 	public int CompareTo(CitySimulationAction other)
 	{
 		if (other == null)

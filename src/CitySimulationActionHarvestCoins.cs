@@ -12,11 +12,6 @@ public class CitySimulationActionHarvestCoins : CitySimulationAction
 
 	public override bool Execute()
 	{
-		if (targetObject == null)
-		{
-			return false;
-		}
-		targetObject.SimulationExecuteAction();
-		return true;
+		return ExecuteTargetStep();
 	}
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 /// one back and takes a bought one away. A moved building can be rotated, stored (building
 /// storage) or sold from the placement HUD.
 /// </summary>
-public class EntityPlacementController : PlacementControllerBase
+public class EntityPlacementController : BoardPlacementController
 {
 	public delegate void PlacementStorageHandler(GameObject storedEntity);
 
@@ -22,22 +22,12 @@ public class EntityPlacementController : PlacementControllerBase
 
 	#region Gestures
 
-	protected override bool ShouldRecieveGestures()
-	{
-		return _selectedEntity != null || _entityHUD != null;
-	}
-
 	protected override void HandleDragIntoNewCell(Vector3 oldPosition)
 	{
 		if (_selectedEntityOwner != null)
 		{
 			SVEngineNotifications.RaiseEntityMoveIntoNewCell(_selectedEntityOwner, oldPosition);
 		}
-	}
-
-	protected override void HandleDragEnd()
-	{
-		UpdateUI();
 	}
 
 	/// <summary>
@@ -73,10 +63,7 @@ public class EntityPlacementController : PlacementControllerBase
 		}
 		if (entity == _selectedEntity || entity == _selectedEntityOwner)
 		{
-			if (_selectedEntityVertAnimator != null)
-			{
-				_selectedEntityVertAnimator.PlayAnimation(VertexAnimationConstants.Instance.SquishAnimationData, true);
-			}
+			SquishSelectedEntity();
 			return true;
 		}
 		if (!_selectOtherEntityEnabled || _currentPlacementMode != PlacementMode.EDIT)
@@ -90,16 +77,6 @@ public class EntityPlacementController : PlacementControllerBase
 		// SelectEntity puts a blocked entity back where it was before taking the new one.
 		SelectEntity(entity, false);
 		return true;
-	}
-
-	protected override bool HandleTapOnDifferentKindEntity(GameObject entity, SVDataScript dataScript, Vector3 gesturePosition)
-	{
-		return false;
-	}
-
-	protected override bool HandleHoldOnGameBoard(Vector3 gesturePosition)
-	{
-		return false;
 	}
 
 	#endregion
@@ -202,22 +179,7 @@ public class EntityPlacementController : PlacementControllerBase
 	/// </summary>
 	private void RemoveSelectedEntityAndExit(System.Action<GameObject> remover)
 	{
-		GameObject owner = _selectedEntityOwner != null ? _selectedEntityOwner : _selectedEntity;
-		if (_selectedEntityVertAnimator != null)
-		{
-			_selectedEntityVertAnimator.EndPulsing();
-		}
-		if (_selectedEntity != null)
-		{
-			_selectedEntity.transform.parent = transform.parent;
-		}
-		_selectedEntity = null;
-		_selectedEntityOwner = null;
-		_selectedEntityDataScript = null;
-		_selectedEntityObstruction = null;
-		_selectedEntityRotationScript = null;
-		_selectedEntityVertAnimator = null;
-		_collidersOnSelectedEntity = null;
+		GameObject owner = ReleaseSelection();
 		if (_footprintObject != null)
 		{
 			_footprintObject.forcedPlacementPosition = null;

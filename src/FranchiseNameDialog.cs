@@ -35,14 +35,7 @@ public class FranchiseNameDialog : CityUIDialog
 	protected override void DialogAwake()
 	{
 		base.DialogAwake();
-		if (_confirmButton != null)
-		{
-			_confirmButton.Clicked += OnConfirmClicked;
-		}
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked += OnCloseClicked;
-		}
+		HookButtons(true);
 		if (_nameInput != null && _maxNameLength > 0)
 		{
 			_nameInput.characterLimit = _maxNameLength;
@@ -52,14 +45,13 @@ public class FranchiseNameDialog : CityUIDialog
 	protected override void DialogDestroyed()
 	{
 		base.DialogDestroyed();
-		if (_confirmButton != null)
-		{
-			_confirmButton.Clicked -= OnConfirmClicked;
-		}
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked -= OnCloseClicked;
-		}
+		HookButtons(false);
+	}
+
+	private void HookButtons(bool hook)
+	{
+		SVButtonCallDelegate.Hook(_confirmButton, OnConfirmClicked, hook);
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, hook);
 	}
 
 	private void Render()

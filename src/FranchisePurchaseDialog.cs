@@ -33,19 +33,13 @@ public class FranchisePurchaseDialog : CityUIDialog
 	protected override void DialogAwake()
 	{
 		base.DialogAwake();
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked += OnCloseClicked;
-		}
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, true);
 	}
 
 	protected override void DialogDestroyed()
 	{
 		base.DialogDestroyed();
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked -= OnCloseClicked;
-		}
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, false);
 	}
 
 	private void OnCloseClicked(object sender, EventArgs e)
@@ -96,9 +90,9 @@ public class FranchisePurchaseDialog : CityUIDialog
 	private void FillRow(GameObject row, string entityId, string protoId)
 	{
 		ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(protoId);
-		SetLabel(row, "Name", business != null ? business.GetItemName() : protoId);
+		UIHelper.SetChildLabel(row, "Name", business != null ? business.GetItemName() : protoId);
 		ProtoItemAmount[] costs = FranchiseHelper.GetPurchaseCostForFranchise(protoId);
-		SetLabel(row, "Cost", costs != null && costs.Length > 0 && costs[0] != null ? costs[0].amount.ToString() : string.Empty);
+		UIHelper.SetChildLabel(row, "Cost", costs != null && costs.Length > 0 && costs[0] != null ? costs[0].amount.ToString() : string.Empty);
 
 		bool franchised = FranchiseDataManager.Instance.GetPlayerFranchiseByEntityId(entityId) != null;
 		GameObject franchisedMark = UIHelper.FindInChildren(row, "Franchised");
@@ -106,8 +100,7 @@ public class FranchisePurchaseDialog : CityUIDialog
 		{
 			franchisedMark.SetActive(franchised);
 		}
-		GameObject selectObject = UIHelper.FindInChildren(row, "SelectButton");
-		SVButtonCallDelegate select = selectObject != null ? selectObject.GetComponent<SVButtonCallDelegate>() : null;
+		SVButtonCallDelegate select = UIHelper.FindInChildren<SVButtonCallDelegate>(row, "SelectButton");
 		if (select != null)
 		{
 			select.gameObject.SetActive(!franchised);
@@ -118,16 +111,6 @@ public class FranchisePurchaseDialog : CityUIDialog
 					CloseDialog(false, false);
 				}
 			};
-		}
-	}
-
-	private static void SetLabel(GameObject row, string name, string text)
-	{
-		GameObject child = UIHelper.FindInChildren(row, name);
-		UILabel label = child != null ? child.GetComponent<UILabel>() : null;
-		if (label != null)
-		{
-			label.text = text ?? string.Empty;
 		}
 	}
 }

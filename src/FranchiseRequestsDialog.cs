@@ -36,19 +36,13 @@ public class FranchiseRequestsDialog : CityUIDialog
 	protected override void DialogAwake()
 	{
 		base.DialogAwake();
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked += OnCloseClicked;
-		}
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, true);
 	}
 
 	protected override void DialogDestroyed()
 	{
 		base.DialogDestroyed();
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked -= OnCloseClicked;
-		}
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, false);
 	}
 
 	private void OnCloseClicked(object sender, EventArgs e)
@@ -101,17 +95,17 @@ public class FranchiseRequestsDialog : CityUIDialog
 
 	private void FillRow(GameObject row, FranchiseDataModel franchise)
 	{
-		SetLabel(row, "Name", franchise.Name);
+		UIHelper.SetChildLabel(row, "Name", franchise.Name);
 		ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
-		SetLabel(row, "Business", business != null ? business.GetItemName() : franchise.ProtoId);
+		UIHelper.SetChildLabel(row, "Business", business != null ? business.GetItemName() : franchise.ProtoId);
 		Friend owner = SocialManager.Instance != null ? SocialManager.Instance.GetFriendByPID(franchise.PlayerId) : null;
-		SetLabel(row, "Owner", owner != null ? owner.Name : string.Empty);
-		SVButtonCallDelegate accept = FindChild<SVButtonCallDelegate>(row, "AcceptButton");
+		UIHelper.SetChildLabel(row, "Owner", owner != null ? owner.Name : string.Empty);
+		SVButtonCallDelegate accept = UIHelper.FindInChildren<SVButtonCallDelegate>(row, "AcceptButton");
 		if (accept != null)
 		{
 			accept.Clicked += delegate(object sender, EventArgs e) { Accept(franchise); };
 		}
-		SVButtonCallDelegate decline = FindChild<SVButtonCallDelegate>(row, "DeclineButton");
+		SVButtonCallDelegate decline = UIHelper.FindInChildren<SVButtonCallDelegate>(row, "DeclineButton");
 		if (decline != null)
 		{
 			decline.Clicked += delegate(object sender, EventArgs e) { Decline(franchise); };
@@ -148,20 +142,5 @@ public class FranchiseRequestsDialog : CityUIDialog
 		{
 			ListingEvent(this, new FranchiseRequestEventArgs(franchise, false));
 		}
-	}
-
-	private static void SetLabel(GameObject row, string name, string text)
-	{
-		UILabel label = FindChild<UILabel>(row, name);
-		if (label != null)
-		{
-			label.text = text ?? string.Empty;
-		}
-	}
-
-	private static T FindChild<T>(GameObject root, string name) where T : Component
-	{
-		GameObject child = UIHelper.FindInChildren(root, name);
-		return child != null ? child.GetComponent<T>() : null;
 	}
 }

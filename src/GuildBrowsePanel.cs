@@ -110,22 +110,22 @@ public class GuildBrowsePanel : GuildBasePanel
 
 	private void FillRow(GameObject row, GuildInfo guild)
 	{
-		UILabel nameLabel = FindChild<UILabel>(row, "Name");
+		UILabel nameLabel = UIHelper.FindInChildren<UILabel>(row, "Name");
 		if (nameLabel != null)
 		{
 			nameLabel.text = guild.Name;
 		}
-		UILabel membersLabel = FindChild<UILabel>(row, "Members");
+		UILabel membersLabel = UIHelper.FindInChildren<UILabel>(row, "Members");
 		if (membersLabel != null)
 		{
 			membersLabel.text = (guild.Members != null ? guild.Members.Count : 0).ToString();
 		}
-		UISprite banner = FindChild<UISprite>(row, "Banner");
+		UISprite banner = UIHelper.FindInChildren<UISprite>(row, "Banner");
 		if (banner != null && !string.IsNullOrEmpty(guild.BannerIcon))
 		{
 			UIHelper.SetIcon(banner, guild.BannerIcon);
 		}
-		SVButtonCallDelegate moreInfo = FindChild<SVButtonCallDelegate>(row, "MoreInfoButton");
+		SVButtonCallDelegate moreInfo = UIHelper.FindInChildren<SVButtonCallDelegate>(row, "MoreInfoButton");
 		if (moreInfo != null)
 		{
 			moreInfo.Clicked += delegate(object sender, EventArgs e)
@@ -136,11 +136,5 @@ public class GuildBrowsePanel : GuildBasePanel
 				}
 			};
 		}
-	}
-
-	private static T FindChild<T>(GameObject root, string name) where T : Component
-	{
-		GameObject child = UIHelper.FindInChildren(root, name);
-		return child != null ? child.GetComponent<T>() : null;
 	}
 }

@@ -28,34 +28,19 @@ public class GuildCreatePanel : GuildBasePanel
 
 	private void Awake()
 	{
-		if (_bannerButton != null)
-		{
-			_bannerButton.Clicked += OnBannerClicked;
-		}
-		if (_openToggleButton != null)
-		{
-			_openToggleButton.Clicked += OnOpenToggleClicked;
-		}
-		if (_createButton != null)
-		{
-			_createButton.Clicked += OnCreateClicked;
-		}
+		HookButtons(true);
 	}
 
 	private void OnDestroy()
 	{
-		if (_bannerButton != null)
-		{
-			_bannerButton.Clicked -= OnBannerClicked;
-		}
-		if (_openToggleButton != null)
-		{
-			_openToggleButton.Clicked -= OnOpenToggleClicked;
-		}
-		if (_createButton != null)
-		{
-			_createButton.Clicked -= OnCreateClicked;
-		}
+		HookButtons(false);
+	}
+
+	private void HookButtons(bool hook)
+	{
+		SVButtonCallDelegate.Hook(_bannerButton, OnBannerClicked, hook);
+		SVButtonCallDelegate.Hook(_openToggleButton, OnOpenToggleClicked, hook);
+		SVButtonCallDelegate.Hook(_createButton, OnCreateClicked, hook);
 	}
 
 	public override void Refresh()

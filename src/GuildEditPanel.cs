@@ -30,42 +30,20 @@ public class GuildEditPanel : GuildBasePanel
 
 	private void Awake()
 	{
-		if (_bannerButton != null)
-		{
-			_bannerButton.Clicked += OnBannerClicked;
-		}
-		if (_openToggleButton != null)
-		{
-			_openToggleButton.Clicked += OnOpenToggleClicked;
-		}
-		if (_saveButton != null)
-		{
-			_saveButton.Clicked += OnSaveClicked;
-		}
-		if (_backButton != null)
-		{
-			_backButton.Clicked += OnBackClicked;
-		}
+		HookButtons(true);
 	}
 
 	private void OnDestroy()
 	{
-		if (_bannerButton != null)
-		{
-			_bannerButton.Clicked -= OnBannerClicked;
-		}
-		if (_openToggleButton != null)
-		{
-			_openToggleButton.Clicked -= OnOpenToggleClicked;
-		}
-		if (_saveButton != null)
-		{
-			_saveButton.Clicked -= OnSaveClicked;
-		}
-		if (_backButton != null)
-		{
-			_backButton.Clicked -= OnBackClicked;
-		}
+		HookButtons(false);
+	}
+
+	private void HookButtons(bool hook)
+	{
+		SVButtonCallDelegate.Hook(_bannerButton, OnBannerClicked, hook);
+		SVButtonCallDelegate.Hook(_openToggleButton, OnOpenToggleClicked, hook);
+		SVButtonCallDelegate.Hook(_saveButton, OnSaveClicked, hook);
+		SVButtonCallDelegate.Hook(_backButton, OnBackClicked, hook);
 	}
 
 	private GuildInfo Guild

@@ -88,8 +88,7 @@ public class GuildLanguageButton : MonoBehaviour
 		{
 			grid.Reposition();
 		}
-		GameObject closeObject = UIHelper.FindInChildren(_menu, "CloseButton");
-		SVButtonCallDelegate close = closeObject != null ? closeObject.GetComponent<SVButtonCallDelegate>() : null;
+		SVButtonCallDelegate close = UIHelper.FindInChildren<SVButtonCallDelegate>(_menu, "CloseButton");
 		if (close != null)
 		{
 			close.Clicked += delegate(object s, EventArgs a)

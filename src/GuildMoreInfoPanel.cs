@@ -39,42 +39,20 @@ public class GuildMoreInfoPanel : GuildBasePanel
 
 	private void Awake()
 	{
-		if (_backButton != null)
-		{
-			_backButton.Clicked += OnBackClicked;
-		}
-		if (_joinButton != null)
-		{
-			_joinButton.Clicked += OnJoinClicked;
-		}
-		if (_editButton != null)
-		{
-			_editButton.Clicked += OnEditClicked;
-		}
-		if (_leaveButton != null)
-		{
-			_leaveButton.Clicked += OnLeaveClicked;
-		}
+		HookButtons(true);
 	}
 
 	private void OnDestroy()
 	{
-		if (_backButton != null)
-		{
-			_backButton.Clicked -= OnBackClicked;
-		}
-		if (_joinButton != null)
-		{
-			_joinButton.Clicked -= OnJoinClicked;
-		}
-		if (_editButton != null)
-		{
-			_editButton.Clicked -= OnEditClicked;
-		}
-		if (_leaveButton != null)
-		{
-			_leaveButton.Clicked -= OnLeaveClicked;
-		}
+		HookButtons(false);
+	}
+
+	private void HookButtons(bool hook)
+	{
+		SVButtonCallDelegate.Hook(_backButton, OnBackClicked, hook);
+		SVButtonCallDelegate.Hook(_joinButton, OnJoinClicked, hook);
+		SVButtonCallDelegate.Hook(_editButton, OnEditClicked, hook);
+		SVButtonCallDelegate.Hook(_leaveButton, OnLeaveClicked, hook);
 	}
 
 	public void Populate(GuildInfo guildInfo)

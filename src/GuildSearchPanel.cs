@@ -13,18 +13,12 @@ public class GuildSearchPanel : GuildBasePanel
 
 	private void Awake()
 	{
-		if (_searchButton != null)
-		{
-			_searchButton.Clicked += OnSearchClicked;
-		}
+		SVButtonCallDelegate.Hook(_searchButton, OnSearchClicked, true);
 	}
 
 	private void OnDestroy()
 	{
-		if (_searchButton != null)
-		{
-			_searchButton.Clicked -= OnSearchClicked;
-		}
+		SVButtonCallDelegate.Hook(_searchButton, OnSearchClicked, false);
 	}
 
 	public override void Refresh()

@@ -52,27 +52,19 @@ public class HCConfirmDialog : CityUIDialog
 	protected override void DialogAwake()
 	{
 		base.DialogAwake();
-		if (_confirmButton != null)
-		{
-			_confirmButton.Clicked += OnConfirmClicked;
-		}
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked += OnCloseClicked;
-		}
+		HookButtons(true);
 	}
 
 	protected override void DialogDestroyed()
 	{
 		base.DialogDestroyed();
-		if (_confirmButton != null)
-		{
-			_confirmButton.Clicked -= OnConfirmClicked;
-		}
-		if (_closeButton != null)
-		{
-			_closeButton.Clicked -= OnCloseClicked;
-		}
+		HookButtons(false);
+	}
+
+	private void HookButtons(bool hook)
+	{
+		SVButtonCallDelegate.Hook(_confirmButton, OnConfirmClicked, hook);
+		SVButtonCallDelegate.Hook(_closeButton, OnCloseClicked, hook);
 	}
 
 	private void OnConfirmClicked(object sender, EventArgs e)

@@ -35,13 +35,21 @@ public class InfoDisplayBuilding : MonoBehaviour
 
 	private void OnActionBarSpawned(ActionBarController source, ActionBar actionBar)
 	{
-		// The bar already shows the object's own data; only a stand-in shows another's.
-		if (dataScript == null || dataScript.Data == null || dataScript.gameObject == gameObject)
+		ShowInActionBar(gameObject, dataScript, actionBar);
+	}
+
+	/// <summary>
+	/// The bar opened on self shows the building of target (also SpecialistInfoBuilding's). The
+	/// bar already shows the object's own data; only a stand-in shows another's.
+	/// </summary>
+	internal static void ShowInActionBar(GameObject self, SVDataScript target, ActionBar actionBar)
+	{
+		if (target == null || target.Data == null || target.gameObject == self)
 		{
 			return;
 		}
 		UpgradeableBuilding upgradeableBuilding = null;
-		SVDataScript shownData = dataScript;
-		ActionBarController.InitActionBarForTarget(dataScript.gameObject, actionBar, ref upgradeableBuilding, ref shownData);
+		SVDataScript shownData = target;
+		ActionBarController.InitActionBarForTarget(target.gameObject, actionBar, ref upgradeableBuilding, ref shownData);
 	}
 }

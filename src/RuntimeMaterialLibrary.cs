@@ -140,21 +140,39 @@ public class RuntimeMaterialLibrary : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The key of the variant of the material for the effect and shader. False when no variant is
+	/// wanted, original then being the answer: null for no material, the original for NONE without
+	/// a shader.
+	/// </summary>
+	private static bool TryGetVariantKey(Material material, MaterialEffect effect, Shader shader, out Material original, out VariantKey key)
+	{
+		key = default(VariantKey);
+		if (material == null)
+		{
+			original = null;
+			return false;
+		}
+		original = GetOriginal(material);
+		if (effect == MaterialEffect.NONE && shader == null)
+		{
+			return false;
+		}
+		key = new VariantKey { original = original, effect = effect, shader = shader };
+		return true;
+	}
+
+	/// <summary>
 	/// The shared variant of the material for the effect (the original for NONE). A shader given
 	/// replaces the effect's own.
 	/// </summary>
 	public static Material GetEffectMaterial(Material material, MaterialEffect effect, Shader shader = null)
 	{
-		if (material == null)
-		{
-			return null;
-		}
-		Material original = GetOriginal(material);
-		if (effect == MaterialEffect.NONE && shader == null)
+		Material original;
+		VariantKey key;
+		if (!TryGetVariantKey(material, effect, shader, out original, out key))
 		{
 			return original;
 		}
-		VariantKey key = new VariantKey { original = original, effect = effect, shader = shader };
 		Material variant;
 		if (!_shared.TryGetValue(key, out variant) || variant == null)
 		{
@@ -170,16 +188,12 @@ public class RuntimeMaterialLibrary : MonoBehaviour
 	/// </summary>
 	public static Material GetEffectMaterialFromPool(Material material, MaterialEffect effect, Shader shader = null)
 	{
-		if (material == null)
-		{
-			return null;
-		}
-		Material original = GetOriginal(material);
-		if (effect == MaterialEffect.NONE && shader == null)
+		Material original;
+		VariantKey key;
+		if (!TryGetVariantKey(material, effect, shader, out original, out key))
 		{
 			return original;
 		}
-		VariantKey key = new VariantKey { original = original, effect = effect, shader = shader };
 		Stack<Material> free;
 		if (_free.TryGetValue(key, out free))
 		{

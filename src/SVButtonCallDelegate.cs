@@ -25,6 +25,26 @@ public class SVButtonCallDelegate : MonoBehaviour
 		get { return GetComponent<Collider>(); }
 	}
 
+	/// <summary>
+	/// Adds the handler to the button's Clicked (or, with hook false, removes it); a button the
+	/// prefab does not have (null) is passed over.
+	/// </summary>
+	public static void Hook(SVButtonCallDelegate button, EventHandler handler, bool hook)
+	{
+		if (button == null)
+		{
+			return;
+		}
+		if (hook)
+		{
+			button.Clicked += handler;
+		}
+		else
+		{
+			button.Clicked -= handler;
+		}
+	}
+
 	private void OnClick()
 	{
 		UIButton button = Button;

@@ -50,13 +50,7 @@ public partial class SVGameManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = SVSingleton<SVGameManager>.Get();
-				if (_instance == null)
-				{
-					// A scene object: a reload of the game starts it afresh, with no blob loaded.
-					GameObject go = new GameObject("SVGameManager");
-					_instance = go.AddComponent<SVGameManager>();
-				}
+				_instance = SceneSingleton.FindOrCreate<SVGameManager>("SVGameManager");
 			}
 			return _instance;
 		}
@@ -453,18 +447,12 @@ public partial class SVGameManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
+		SceneSingleton.Claim(ref _instance, this);
 	}
 
 	private void OnDestroy()
 	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		SceneSingleton.Release(ref _instance, this);
 	}
 
 	private void LateUpdate()

@@ -26,13 +26,7 @@ public class SVGameStateManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = SVSingleton<SVGameStateManager>.Get();
-				if (_instance == null)
-				{
-					// A scene object: a reload of the game makes it again, fresh.
-					GameObject go = new GameObject("GameStates");
-					_instance = go.AddComponent<SVGameStateManager>();
-				}
+				_instance = SceneSingleton.FindOrCreate<SVGameStateManager>("GameStates");
 			}
 			return _instance;
 		}
@@ -40,10 +34,7 @@ public class SVGameStateManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
+		SceneSingleton.Claim(ref _instance, this);
 		foreach (string stateName in kSceneStates)
 		{
 			AddState(stateName);
@@ -52,10 +43,7 @@ public class SVGameStateManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		SceneSingleton.Release(ref _instance, this);
 	}
 
 	/// <summary>

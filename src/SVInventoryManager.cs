@@ -30,13 +30,7 @@ public class SVInventoryManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = SVSingleton<SVInventoryManager>.Get();
-				if (_instance == null)
-				{
-					// A scene object: a reload of the game makes it again, fresh.
-					GameObject go = new GameObject("Inventories");
-					_instance = go.AddComponent<SVInventoryManager>();
-				}
+				_instance = SceneSingleton.FindOrCreate<SVInventoryManager>("Inventories");
 			}
 			_instance.EnsureInventories();
 			return _instance;
@@ -131,18 +125,12 @@ public class SVInventoryManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
+		SceneSingleton.Claim(ref _instance, this);
 	}
 
 	private void OnDestroy()
 	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		SceneSingleton.Release(ref _instance, this);
 	}
 
 	/// <summary>

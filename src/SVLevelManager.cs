@@ -24,13 +24,7 @@ public class SVLevelManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = SVSingleton<SVLevelManager>.Get();
-				if (_instance == null)
-				{
-					// A scene object: a reload of the game makes it again, fresh.
-					GameObject go = new GameObject("SVLevelManager");
-					_instance = go.AddComponent<SVLevelManager>();
-				}
+				_instance = SceneSingleton.FindOrCreate<SVLevelManager>("SVLevelManager");
 			}
 			return _instance;
 		}
@@ -58,20 +52,14 @@ public class SVLevelManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
+		SceneSingleton.Claim(ref _instance, this);
 		SVEngineNotifications.ResourceChanged += OnResourceChanged;
 	}
 
 	private void OnDestroy()
 	{
 		SVEngineNotifications.ResourceChanged -= OnResourceChanged;
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		SceneSingleton.Release(ref _instance, this);
 	}
 
 	private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, string reason)

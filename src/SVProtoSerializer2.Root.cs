@@ -102,12 +102,8 @@ public partial class SVProtoSerializer2
 					key = reader.ReadString();
 					break;
 				case 2:
-				{
-					SubItemToken valueToken = ProtoReader.StartSubItem(reader);
-					value = ReadProtoData(reader);
-					ProtoReader.EndSubItem(valueToken, reader);
+					value = ReadSubItem(reader, ReadProtoData);
 					break;
-				}
 				default:
 					reader.SkipField();
 					break;
@@ -140,9 +136,7 @@ public partial class SVProtoSerializer2
 			}
 			else if (subtypes.TryGetValue(num, out subtype))
 			{
-				SubItemToken token = ProtoReader.StartSubItem(reader);
-				result = (ProtoData)ReadObject(subtype, reader);
-				ProtoReader.EndSubItem(token, reader);
+				result = (ProtoData)ReadSubItem(reader, r => ReadObject(subtype, r));
 			}
 			else
 			{
@@ -277,48 +271,12 @@ public partial class SVProtoSerializer2
 	/// </summary>
 	private static KeyValuePair<int, int> ReadKeyValuePair_Int32_Int32_(ProtoReader reader)
 	{
-		int key = 0;
-		int value = 0;
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
-		{
-			switch (num)
-			{
-			case 1:
-				key = reader.ReadInt32();
-				break;
-			case 2:
-				value = reader.ReadInt32();
-				break;
-			default:
-				reader.SkipField();
-				break;
-			}
-		}
-		return new KeyValuePair<int, int>(key, value);
+		return ReadPairFields(reader, r => r.ReadInt32(), r => r.ReadInt32());
 	}
 
 	private static KeyValuePair<float, float> ReadKeyValuePair_Single_Single_(ProtoReader reader)
 	{
-		float key = 0f;
-		float value = 0f;
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
-		{
-			switch (num)
-			{
-			case 1:
-				key = ReadFloat(reader);
-				break;
-			case 2:
-				value = ReadFloat(reader);
-				break;
-			default:
-				reader.SkipField();
-				break;
-			}
-		}
-		return new KeyValuePair<float, float>(key, value);
+		return ReadPairFields(reader, ReadFloat, ReadFloat);
 	}
 
 	/// <summary>
@@ -328,32 +286,10 @@ public partial class SVProtoSerializer2
 	private static Dictionary<ProtoItemTier, float> ReadDictionary_ProtoItemTier_Single_(ProtoReader reader)
 	{
 		Dictionary<ProtoItemTier, float> result = new Dictionary<ProtoItemTier, float>();
-		int fieldNumber = reader.FieldNumber;
-		do
+		foreach (KeyValuePair<ProtoItemTier, float> entry in ReadRepeated(reader, r => ReadPairFields(r, e => (ProtoItemTier)e.ReadInt32(), ReadFloat)))
 		{
-			SubItemToken token = ProtoReader.StartSubItem(reader);
-			ProtoItemTier key = default(ProtoItemTier);
-			float value = 0f;
-			int num;
-			while ((num = reader.ReadFieldHeader()) > 0)
-			{
-				switch (num)
-				{
-				case 1:
-					key = (ProtoItemTier)reader.ReadInt32();
-					break;
-				case 2:
-					value = ReadFloat(reader);
-					break;
-				default:
-					reader.SkipField();
-					break;
-				}
-			}
-			ProtoReader.EndSubItem(token, reader);
-			result[key] = value;
+			result[entry.Key] = entry.Value;
 		}
-		while (reader.TryReadFieldHeader(fieldNumber));
 		return result;
 	}
 
@@ -397,18 +333,62 @@ public partial class SVProtoSerializer2
 		return result;
 	}
 
-	private static ProtoItemAmount[] ReadRepeatedProtoItemAmount(ProtoReader reader)
+	/// <summary>
+	/// Called inside the pair's sub-item: key = 1, value = 2.
+	/// </summary>
+	private static KeyValuePair<TKey, TValue> ReadPairFields<TKey, TValue>(ProtoReader reader, Func<ProtoReader, TKey> readKey, Func<ProtoReader, TValue> readValue)
 	{
-		List<ProtoItemAmount> list = new List<ProtoItemAmount>();
+		TKey key = default(TKey);
+		TValue value = default(TValue);
+		int num;
+		while ((num = reader.ReadFieldHeader()) > 0)
+		{
+			switch (num)
+			{
+			case 1:
+				key = readKey(reader);
+				break;
+			case 2:
+				value = readValue(reader);
+				break;
+			default:
+				reader.SkipField();
+				break;
+			}
+		}
+		return new KeyValuePair<TKey, TValue>(key, value);
+	}
+
+	/// <summary>
+	/// One message field: opens its sub-item, reads it and closes it.
+	/// </summary>
+	private static T ReadSubItem<T>(ProtoReader reader, Func<ProtoReader, T> read)
+	{
+		SubItemToken token = ProtoReader.StartSubItem(reader);
+		T result = read(reader);
+		ProtoReader.EndSubItem(token, reader);
+		return result;
+	}
+
+	/// <summary>
+	/// Called with the first element's header consumed: reads that message and every following
+	/// element of the same field.
+	/// </summary>
+	private static T[] ReadRepeated<T>(ProtoReader reader, Func<ProtoReader, T> read)
+	{
+		List<T> list = new List<T>();
 		int fieldNumber = reader.FieldNumber;
 		do
 		{
-			SubItemToken token = ProtoReader.StartSubItem(reader);
-			list.Add(ReadProtoItemAmount(reader));
-			ProtoReader.EndSubItem(token, reader);
+			list.Add(ReadSubItem(reader, read));
 		}
 		while (reader.TryReadFieldHeader(fieldNumber));
 		return list.ToArray();
+	}
+
+	private static ProtoItemAmount[] ReadRepeatedProtoItemAmount(ProtoReader reader)
+	{
+		return ReadRepeated(reader, ReadProtoItemAmount);
 	}
 
 	private static ProtoInvestment ReadProtoInvestment(ProtoReader reader)
@@ -429,12 +409,8 @@ public partial class SVProtoSerializer2
 				result.timeInSeconds = reader.ReadInt32();
 				break;
 			case 4:
-			{
-				SubItemToken token = ProtoReader.StartSubItem(reader);
-				result.unlockPreReq = ReadProtoMultiPreReqInfo(reader);
-				ProtoReader.EndSubItem(token, reader);
+				result.unlockPreReq = ReadSubItem(reader, ReadProtoMultiPreReqInfo);
 				break;
-			}
 			default:
 				reader.SkipField();
 				break;
@@ -479,16 +455,7 @@ public partial class SVProtoSerializer2
 				reader.SkipField();
 				continue;
 			}
-			List<ProtoPreReqInfo> list = new List<ProtoPreReqInfo>();
-			int fieldNumber = reader.FieldNumber;
-			do
-			{
-				SubItemToken token = ProtoReader.StartSubItem(reader);
-				list.Add(ReadProtoPreReqInfo(reader));
-				ProtoReader.EndSubItem(token, reader);
-			}
-			while (reader.TryReadFieldHeader(fieldNumber));
-			result.infos = list.ToArray();
+			result.infos = ReadRepeated(reader, ReadProtoPreReqInfo);
 		}
 		return result;
 	}
@@ -505,12 +472,8 @@ public partial class SVProtoSerializer2
 				result.plusCapAmount = reader.ReadInt32();
 				break;
 			case 2:
-			{
-				SubItemToken token = ProtoReader.StartSubItem(reader);
-				result.plusCapPreReq = ReadProtoPreReqInfo(reader);
-				ProtoReader.EndSubItem(token, reader);
+				result.plusCapPreReq = ReadSubItem(reader, ReadProtoPreReqInfo);
 				break;
-			}
 			default:
 				reader.SkipField();
 				break;
@@ -732,9 +695,7 @@ public partial class SVProtoSerializer2
 			ContractMember member;
 			if (subtypes.TryGetValue(num, out subtype))
 			{
-				SubItemToken token = ProtoReader.StartSubItem(reader);
-				result = ReadObject(subtype, reader);
-				ProtoReader.EndSubItem(token, reader);
+				result = ReadSubItem(reader, r => ReadObject(subtype, r));
 			}
 			else if (members.TryGetValue(num, out member))
 			{
@@ -917,10 +878,7 @@ public partial class SVProtoSerializer2
 			ReadPair(arguments[0], arguments[1], reader, out key, out value);
 			return Activator.CreateInstance(type, key, value);
 		}
-		SubItemToken token = ProtoReader.StartSubItem(reader);
-		object result = type == typeof(ProtoData) ? ReadProtoData(reader) : ReadObject(type, reader);
-		ProtoReader.EndSubItem(token, reader);
-		return result;
+		return type == typeof(ProtoData) ? ReadSubItem(reader, ReadProtoData) : ReadSubItem(reader, r => ReadObject(type, r));
 	}
 
 	/// <summary>

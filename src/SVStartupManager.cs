@@ -67,18 +67,12 @@ public class SVStartupManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
+		SceneSingleton.Claim(ref _instance, this);
 	}
 
 	private void OnDestroy()
 	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
+		SceneSingleton.Release(ref _instance, this);
 	}
 
 	private void Update()

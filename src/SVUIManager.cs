@@ -15,9 +15,10 @@ using UnityEngine;
 public class SVUIManager : MonoBehaviour
 {
 	/// <summary>
-	/// Layer of the UI objects, which the HUD camera alone draws and hits.
+	/// Layer of the UI objects, which the HUD camera alone draws and hits: the one the code names "2D_UI"
+	/// (BouncyArrow and SEArrowDragEffect tell UI targets by it, UI3DModel puts its models on it).
 	/// </summary>
-	public const int UI_LAYER = 5;
+	public static readonly int UI_LAYER = LayerMask.NameToLayer("2D_UI");
 
 	private const float UI_ROOT_HEIGHT = 10000f;
 

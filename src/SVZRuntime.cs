@@ -53,43 +53,29 @@ public class SVZRuntime : MonoBehaviour
 			int number;
 			return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number != 0 : defaultValue;
 		}
-		try
-		{
-			return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
-		}
-		catch (Exception)
-		{
-			return defaultValue;
-		}
+		return ConvertOrDefault(value, defaultValue, Convert.ToBoolean);
 	}
 
 	public static int GetOrDefault(string key, int defaultValue)
 	{
 		object value;
-		if (!TryGet(key, out value))
-		{
-			return defaultValue;
-		}
-		try
-		{
-			return Convert.ToInt32(value, CultureInfo.InvariantCulture);
-		}
-		catch (Exception)
-		{
-			return defaultValue;
-		}
+		return TryGet(key, out value) ? ConvertOrDefault(value, defaultValue, Convert.ToInt32) : defaultValue;
 	}
 
 	public static float GetOrDefault(string key, float defaultValue)
 	{
 		object value;
-		if (!TryGet(key, out value))
-		{
-			return defaultValue;
-		}
+		return TryGet(key, out value) ? ConvertOrDefault(value, defaultValue, Convert.ToSingle) : defaultValue;
+	}
+
+	/// <summary>
+	/// The value converted (invariant culture), or defaultValue when it does not convert.
+	/// </summary>
+	private static T ConvertOrDefault<T>(object value, T defaultValue, Func<object, IFormatProvider, T> convert)
+	{
 		try
 		{
-			return Convert.ToSingle(value, CultureInfo.InvariantCulture);
+			return convert(value, CultureInfo.InvariantCulture);
 		}
 		catch (Exception)
 		{

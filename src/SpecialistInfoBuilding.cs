@@ -40,12 +40,7 @@ public class SpecialistInfoBuilding : MonoBehaviour
 
 	private void OnActionBarSpawned(ActionBarController source, ActionBar actionBar)
 	{
-		if (_targetObject == null || _targetObject == gameObject || _dataScript == null || _dataScript.Data == null)
-		{
-			return;
-		}
-		UpgradeableBuilding upgradeableBuilding = null;
-		SVDataScript shownData = _dataScript;
-		ActionBarController.InitActionBarForTarget(_targetObject, actionBar, ref upgradeableBuilding, ref shownData);
+		// _dataScript is the target object's own.
+		InfoDisplayBuilding.ShowInActionBar(gameObject, _dataScript, actionBar);
 	}
 }

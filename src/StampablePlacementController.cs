@@ -10,7 +10,7 @@ using UnityEngine;
 /// down as in entity placement. A forced position (guided placement) restricts stamping to that
 /// one cell.
 /// </summary>
-public class StampablePlacementController : PlacementControllerBase
+public class StampablePlacementController : BoardPlacementController
 {
 	public delegate void NewRoadPlacedHandler();
 
@@ -39,22 +39,12 @@ public class StampablePlacementController : PlacementControllerBase
 
 	#region Gestures
 
-	protected override bool ShouldRecieveGestures()
-	{
-		return _entityHUD != null || _selectedEntity != null;
-	}
-
 	protected override void HandleDragIntoNewCell(Vector3 oldPosition)
 	{
 		if (_selectedEntity != null)
 		{
 			SVEngineNotifications.RaiseEntityMoveIntoNewCell(_selectedEntityOwner, oldPosition);
 		}
-	}
-
-	protected override void HandleDragEnd()
-	{
-		UpdateUI();
 	}
 
 	/// <summary>
@@ -87,10 +77,7 @@ public class StampablePlacementController : PlacementControllerBase
 	{
 		if (_selectedEntity != null && entity == _selectedEntity)
 		{
-			if (_selectedEntityVertAnimator != null)
-			{
-				_selectedEntityVertAnimator.PlayAnimation(VertexAnimationConstants.Instance.SquishAnimationData, true);
-			}
+			SquishSelectedEntity();
 			return true;
 		}
 		foreach (KeyValuePair<GameObject, ProtoItemAmount[]> entry in _stampedThisSession)
@@ -101,16 +88,6 @@ public class StampablePlacementController : PlacementControllerBase
 				return true;
 			}
 		}
-		return false;
-	}
-
-	protected override bool HandleTapOnDifferentKindEntity(GameObject entity, SVDataScript dataScript, Vector3 gesturePosition)
-	{
-		return false;
-	}
-
-	protected override bool HandleHoldOnGameBoard(Vector3 gesturePosition)
-	{
 		return false;
 	}
 
@@ -284,19 +261,7 @@ public class StampablePlacementController : PlacementControllerBase
 			}
 			return;
 		}
-		GameObject owner = _selectedEntityOwner != null ? _selectedEntityOwner : _selectedEntity;
-		if (_selectedEntityVertAnimator != null)
-		{
-			_selectedEntityVertAnimator.EndPulsing();
-		}
-		_selectedEntity.transform.parent = transform.parent;
-		_selectedEntity = null;
-		_selectedEntityOwner = null;
-		_selectedEntityDataScript = null;
-		_selectedEntityObstruction = null;
-		_selectedEntityRotationScript = null;
-		_selectedEntityVertAnimator = null;
-		_collidersOnSelectedEntity = null;
+		GameObject owner = ReleaseSelection();
 		UpdateUI();
 		SVEngineNotifications.RaiseDeletingStreetTile(owner);
 		SVEngineNotifications.RaisePlacementDone(owner, false);

@@ -105,6 +105,27 @@ public static class UIHelper
 	}
 
 	/// <summary>
+	/// The T on the object of FindInChildren, or null.
+	/// </summary>
+	public static T FindInChildren<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = FindInChildren(parent, name);
+		return child != null ? child.GetComponent<T>() : null;
+	}
+
+	/// <summary>
+	/// Sets the text (null as empty) of the label on the object of FindInChildren, if there is one.
+	/// </summary>
+	public static void SetChildLabel(GameObject parent, string name, string text)
+	{
+		UILabel label = FindInChildren<UILabel>(parent, name);
+		if (label != null)
+		{
+			label.text = text ?? string.Empty;
+		}
+	}
+
+	/// <summary>
 	/// The first descendant whose name ends with ending (depth first), or null.
 	/// </summary>
 	public static GameObject GetChildByEnding(GameObject parent, string ending)

@@ -24,7 +24,7 @@ public class BoardTests
 		commands.AddRange(new[]
 		{
 			// Onto the starting house: refused; cancel takes the bought one away unpaid.
-			"drag 651 432 549 380", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
+			"drag 650 487 556 455", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
 			// Again, left where it lands (free ground), and confirmed.
 			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
 			"quit"
@@ -144,7 +144,7 @@ public class BoardTests
 		{
 			game.Run("wait 1");
 			OpenMarketTab(game, "business");
-			game.Run("drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1");
+			game.Run("drag 640 140 620 445", "wait 1", "screen", "tap ConfirmButton", "wait 1");
 			Assert.Equal(new Vector3(45, 0, 46) * SVObstructionManager.tileSize, GameObject.Find("Cafe_L1").transform.position);
 			string cafe = game.Screen();
 			Assert.Contains("pick Pick_RoadNeeded over Cafe_L1", cafe);

@@ -72,8 +72,8 @@ public class EconomyTests
 		HostRun run = HostRun.Start(data,
 			"tap Cafe_L1", "wait 1", "screen", "tap Pick_FundWithGoods", "wait 1", "screen",
 			"tap GoodsSupplyButton", "wait 10",
-			// Two taps on open ground close the bar (the supply button's forced UI swallow may take the first).
-			"tap 1100 300", "wait 1", "tap 1100 300", "wait 1", "screen",
+			// A tap on open ground closes the bar.
+			"tap 1100 300", "wait 1", "screen",
 			"tap House_Pro", "wait 3", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();

@@ -1,11 +1,11 @@
-// Guilds between two players' games meeting one store of the stand-in servers: each buys a guild hall, whose tap
-// opens the guild manager; one creates a guild there, the other finds it in the browse list, joins it, writes in the
-// guild's chat and asks the guild for the hall's amount of goods with the chat's request button; the first reads the
-// line and finds the request in their next session, and donates goods from its tile in the chat, which the second
-// collects from the same tile in their next session. The guild's weekly event: a task one member starts and finishes
-// over two sessions scores its points, which the guild's entry on the event board and another member's game show.
-// The guild manager's other actions: search, join, leave; the leader promotes, demotes and removes a member from the
-// member's profile, and edits the guild.
+// Guilds between two players meeting one store of the stand-in servers. From the host, two players each buy a guild
+// hall, whose tap opens the guild manager; one creates a guild there, the other finds it in the browse list and joins
+// it. In-process (the guild chat has no opener on the HUD): a member writes in the guild's chat and asks the guild for
+// the hall's amount of goods with the chat's request button; the other reads the line and finds the request in their
+// next session, and donates goods from its tile in the chat, which the first collects from the same tile in their
+// next session. The guild's weekly event: a task one member starts and finishes over two sessions scores its points,
+// which the guild's entry on the event board and another member's game show. The guild manager's other actions:
+// search, join, leave; the leader promotes, demotes and removes a member from the member's profile, and edits the guild.
 using DateTimeOffset = System.DateTimeOffset;
 using System.Collections.Generic;
 using System.IO;
@@ -20,52 +20,72 @@ using GuildEventTask = GuildEventManager.GuildEventTask;
 
 public class GuildTests
 {
-	// Buys the guild hall on the market's industry tab, places it where the card is dragged, and taps it: the guild
-	// building opens the guild manager.
-	private static void OpenGuildManager(InProcessGame game)
+	// Buys the guild hall on the market's industry tab (at 726 290), places its card (at 745 140) where it is
+	// dragged, and taps it: the guild building opens the guild manager.
+	private static readonly string[] OpenGuildHall =
 	{
-		game.Run("wait 1", "tap MarketButton", "wait 1");
-		Match tab = Regex.Match(game.Screen(), @"label Name ""Category_Name_industry_short"" at \((\d+),(\d+)\)");
-		game.Run("tap " + tab.Groups[1].Value + " " + tab.Groups[2].Value, "wait 1");
-		Match card = Regex.Match(game.Screen(), @"sprite Card_GuildHall_L1 \S+ at \((\d+),(\d+)\)");
-		Assert.True(card.Success, "no guild hall on the market");
-		game.Run("drag " + card.Groups[1].Value + " 140 760 480", "wait 1", "screen", "tap ConfirmButton", "wait 1");
-		game.Screen();
-		game.Run("tap GuildHall_L1", "wait 1");
-		Assert.Contains("dialog GuildManagerDialog", game.Screen());
+		"wait 1", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 760 480", "wait 1", "tap ConfirmButton", "wait 1",
+		"tap GuildHall_L1", "wait 1", "screen",
+	};
+
+	// A host run's commands: the guild hall's, then these.
+	private static string[] AtTheGuildHall(params string[] commands)
+	{
+		return OpenGuildHall.Concat(commands).Concat(new[] { "quit" }).ToArray();
 	}
 
 	[Fact]
-	public void AGuildCreatedByOnePlayerIsJoinedByAnotherWhoseChatLineAndGoodsRequestTheFirstReceives()
+	public void AGuildCreatedAtOnePlayersGuildHallIsJoinedByAnotherFromTheBrowseList()
+	{
+		string store = HostRun.NewPlayerFolder();
+		HostRun leader = HostRun.StartWithStore(HostRun.NewDataFolder(), store, AtTheGuildHall(
+			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2", "screen"));
+		List<string> screens = leader.Screens();
+		Assert.Contains("dialog GuildManagerDialog", screens[0]);
+		// The new guild's page, with the leader's edit button.
+		Assert.Contains(@"label GuildName ""Builders""", screens[1]);
+		Assert.Contains(@"label MemberCount ""1""", screens[1]);
+		Assert.Contains("button EditButton", screens[1]);
+
+		// The other player's guild manager opens on the browse list, whose guild's page has the join button.
+		HostRun member = HostRun.StartWithStore(HostRun.NewDataFolder(), store, AtTheGuildHall(
+			"tap MoreInfoButton", "wait 1", "screen", "tap JoinButton", "wait 2", "screen"));
+		screens = member.Screens();
+		Assert.Contains(@"label Name ""Builders""", screens[0]);
+		Assert.Contains("button JoinButton", screens[1]);
+		Assert.Contains(@"label GuildName ""Builders""", screens[2]);
+		Assert.Contains(@"label MemberCount ""2""", screens[2]);
+		Assert.Contains("button LeaveButton", screens[2]);
+	}
+
+	// The guild's chat: a member's line and goods request reach the other member, who donates from the request's
+	// tile, and the first collects the donation. (The guild chat has no opener on the HUD: opened in-process.)
+	[Fact]
+	public void AGuildMembersChatLineAndGoodsRequestReachAnotherMemberWhoseDonationTheyCollect()
 	{
 		ServiceHost.StoreRoot = HostRun.NewDataFolder();
 		try
 		{
+			string guildId = null;
 			string leaderData = HostRun.NewDataFolder();
 			using (InProcessGame leader = new InProcessGame(leaderData))
 			{
-				OpenGuildManager(leader);
-				leader.Run("tap TabCreate", "wait 0.5");
-				leader.Screen();
-				Object.FindObjectOfType<GuildCreatePanel>().GetComponentInChildren<UIInput>().value = "Builders";
-				leader.Run("tap CreateButton", "wait 2");
-				Assert.NotNull(GuildManager.CurrentGuild);
-				Assert.Equal("Builders", GuildManager.CurrentGuild.Name);
+				leader.Run("wait 1");
+				Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+				leader.Run("wait 1");
 			}
 
 			string memberId;
 			string memberData = HostRun.NewDataFolder();
+			// The guild hall sets the amount of goods a request asks for: the member buys and places one first.
+			HostRun.StartWithStore(memberData, ServiceHost.StoreRoot, AtTheGuildHall());
 			using (InProcessGame member = new InProcessGame(memberData))
 			{
+				member.Run("wait 1");
 				memberId = SVGameManager.PlayerIDString;
-				OpenGuildManager(member);
-				string browse = member.Screen();
-				Assert.Contains(@"label Name ""Builders""", browse);
-				member.Run("tap MoreInfoButton", "wait 1");
-				member.Screen();
-				member.Run("tap JoinButton", "wait 2");
-				Assert.NotNull(GuildManager.CurrentGuild);
-				Assert.Equal(2, GuildManager.CurrentGuild.Members.Count);
+				Pending.PostRequestOrInvite(guildId, null, null);
+				member.Run("wait 1", "tap GuildHall_L1", "wait 1");
+				Assert.Contains("dialog GuildManagerDialog", member.Screen());
 
 				// A chat line to the guild.
 				TabbedConversationCell.ShowGuildChat(SVUIManager.Instance.CurrentHud.transform);

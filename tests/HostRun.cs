@@ -43,6 +43,15 @@ public sealed class HostRun
 
 	public static HostRun Start(string dataFolder, params string[] commands)
 	{
+		return StartWithStore(dataFolder, null, commands);
+	}
+
+	/// <summary>
+	/// The host with the stand-in servers' store in the given folder (its --store): games given the same store
+	/// are different players meeting one server side. A null store keeps it in the data folder.
+	/// </summary>
+	public static HostRun StartWithStore(string dataFolder, string store, params string[] commands)
+	{
 		string commandFile = Path.Combine(dataFolder, "..", Path.GetFileName(dataFolder) + ".commands");
 		File.WriteAllLines(commandFile, commands);
 		ProcessStartInfo info = new ProcessStartInfo("dotnet")
@@ -56,6 +65,11 @@ public sealed class HostRun
 		info.ArgumentList.Add(dataFolder);
 		info.ArgumentList.Add("--commands");
 		info.ArgumentList.Add(commandFile);
+		if (store != null)
+		{
+			info.ArgumentList.Add("--store");
+			info.ArgumentList.Add(store);
+		}
 		using (Process process = Process.Start(info))
 		{
 			System.Threading.Tasks.Task<string> log = process.StandardError.ReadToEndAsync();

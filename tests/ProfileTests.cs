@@ -1,9 +1,9 @@
-// Profiles, in two players' games meeting one store of the stand-in servers: a neighbour's profile, opened from the
-// neighbour bar, shows their city and stats; from it the player reports the neighbour, blocks and unblocks them.
+// Profiles, between two players meeting one store of the stand-in servers (the host's --store): a neighbour's profile,
+// opened from the neighbour bar in the player's host run, shows their city and stats; from it the player reports the
+// neighbour, blocks and unblocks them.
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
-using ServiceStandIns;
+using System.Linq;
 using Xunit;
 
 public class ProfileTests
@@ -11,66 +11,36 @@ public class ProfileTests
 	[Fact]
 	public void ANeighboursProfileShowsTheirCityAndFromItThePlayerReportsBlocksAndUnblocksThem()
 	{
-		ServiceHost.StoreRoot = HostRun.NewDataFolder();
-		try
+		string store = HostRun.NewPlayerFolder();
+		string neighbourId = VisitTests.Neighbour(store, "QACity.txt");
+
+		HostRun run = HostRun.StartWithStore(HostRun.NewDataFolder(), store, VisitTests.OpenNeighboursProfile.Concat(new[]
 		{
-			string neighbourId;
-			using (InProcessGame neighbour = new InProcessGame(HostRun.NewDataFolder()))
-			{
-				neighbourId = SVGameManager.PlayerIDString;
-				neighbour.Run("wait 1");
-			}
-			Dictionary<string, object> profile = SocialServer.GetProfiles(new[] { neighbourId })[neighbourId];
-			profile["name"] = "Anna Maria Berg";
-			profile["lvl"] = 5;
-			SocialServer.PutProfile(neighbourId, profile);
+			"tap ReportBlockButton", "wait 1", "screen", "tap ReportButton", "wait 1", "screen", "tap ConfirmReportButton", "wait 1", "screen",
+			"tap ReportBlockButton", "wait 1", "tap BlockButton", "wait 1", "screen", "tap ConfirmBlockButton", "wait 1",
+			"tap ReportBlockButton", "wait 1", "screen", "tap UnblockButton", "wait 1", "screen", "tap ConfirmUnblockButton", "wait 1",
+			"tap ReportBlockButton", "wait 1", "screen", "quit",
+		}).ToArray());
+		List<string> screens = run.Screens();
+		Assert.Contains("dialog ProfileDialog", screens[1]);
+		Assert.Contains(@"label PlayerName ""Anna B.""", screens[1]);
+		Assert.Contains(@"label Name ""Profile_StatNumHouses""", screens[1]);
+		Assert.Contains("button VisitButton", screens[1]);
 
-			using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
-			{
-				game.Run("wait 1");
-				game.Screen();
-				game.Run("tap NeighborBarButton", "wait 1");
-				game.Screen();
-				game.Run("tap TabExplore", "wait 1");
-				Match cell = Regex.Match(game.Screen(), @"label Name ""Anna B\."" at \((\d+),(\d+)\)");
-				game.Run("tap " + cell.Groups[1].Value + " " + cell.Groups[2].Value, "wait 1");
-				string shown = game.Screen();
-				Assert.Contains("dialog ProfileDialog", shown);
-				Assert.Contains(@"label PlayerName ""Anna B.""", shown);
-				Assert.Contains(@"label Name ""Profile_StatNumHouses""", shown);
-				Assert.Contains("button VisitButton", shown);
+		// Report: the menu, then its confirm dialog, whose button files the report for customer support.
+		Assert.Contains(@"label Body ""Profile_ReportBlockBody""", screens[2]);
+		Assert.Contains(@"label Body ""Profile_ReportBody""", screens[3]);
+		Assert.DoesNotContain("dialog ReportConfirmDialog", screens[4]);
+		string reports = File.ReadAllText(Path.Combine(store, "social", "reports_all.json"));
+		Assert.Contains(@"""target"":""" + neighbourId + @"""", reports);
+		Assert.Contains(@"""category"":""profile""", reports);
 
-				// Report: the menu, then its confirm dialog, whose button files the report for customer support.
-				game.Run("tap ReportBlockButton", "wait 1");
-				Assert.Contains(@"label Body ""Profile_ReportBlockBody""", game.Screen());
-				game.Run("tap ReportButton", "wait 1");
-				Assert.Contains(@"label Body ""Profile_ReportBody""", game.Screen());
-				game.Run("tap ConfirmReportButton", "wait 1");
-				Assert.DoesNotContain("dialog ReportConfirmDialog", game.Screen());
-				string reports = File.ReadAllText(Path.Combine(SocialServer.StoreFolder, "reports_all.json"));
-				Assert.Contains(@"""target"":""" + neighbourId + @"""", reports);
-				Assert.Contains(@"""category"":""profile""", reports);
-
-				// Block, and the menu then offers to unblock.
-				game.Run("tap ReportBlockButton", "wait 1");
-				game.Screen();
-				game.Run("tap BlockButton", "wait 1");
-				Assert.Contains(@"label Body ""Profile_BlockBody""", game.Screen());
-				game.Run("tap ConfirmBlockButton", "wait 1");
-				Assert.True(SocialManager.Instance.IsBlocked(neighbourId));
-				game.Run("tap ReportBlockButton", "wait 1");
-				string menu = game.Screen();
-				Assert.Contains("button UnblockButton", menu);
-				Assert.DoesNotContain("button BlockButton", menu);
-				game.Run("tap UnblockButton", "wait 1");
-				Assert.Contains(@"label Body ""Profile_UnblockBody""", game.Screen());
-				game.Run("tap ConfirmUnblockButton", "wait 1");
-				Assert.False(SocialManager.Instance.IsBlocked(neighbourId));
-			}
-		}
-		finally
-		{
-			ServiceHost.StoreRoot = null;
-		}
+		// Block, and the menu then offers to unblock; unblocked, it offers to block again.
+		Assert.Contains(@"label Body ""Profile_BlockBody""", screens[5]);
+		Assert.Contains("button UnblockButton", screens[6]);
+		Assert.DoesNotContain("button BlockButton", screens[6]);
+		Assert.Contains(@"label Body ""Profile_UnblockBody""", screens[7]);
+		Assert.Contains("button BlockButton", screens[8]);
+		Assert.DoesNotContain("button UnblockButton", screens[8]);
 	}
 }

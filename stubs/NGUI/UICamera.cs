@@ -4,10 +4,14 @@
 // and sends the object under the finger "OnPress"(true/false), "OnDrag"(delta) once the finger has moved more than
 // the drag threshold, "OnClick" when it is lifted over the object it pressed without having dragged, and
 // "OnSelect"(true/false) as the pressed object becomes or stops being the selected one. A touch that hits no UI
-// goes to fallThrough. The first UI camera feeds each frame's touches from Input through ProcessTouch.
+// goes to fallThrough. The first UI camera feeds each frame's touches from Input through ProcessTouch, before
+// FingerGestures recognizes its gestures from them; in the frame of a click, Raycast at the click's point still finds
+// the clicked object, so that touch's gestures count as on the UI.
 using System.Collections.Generic;
 using UnityEngine;
 
+// UI events come before the gestures FingerGestures recognizes from the same touches (the game's script order).
+[DefaultExecutionOrder(-100)]
 [RequireComponent(typeof(Camera))]
 public class UICamera : MonoBehaviour
 {
@@ -70,6 +74,10 @@ public class UICamera : MonoBehaviour
 	public static GameObject hoveredObject;
 
 	private static GameObject mSelected;
+	// The object the last click hit, where and in which frame (see Raycast).
+	private static GameObject mClicked;
+	private static Vector2 mClickPos;
+	private static int mClickFrame = -1;
 	private static readonly Dictionary<int, MouseOrTouch> mTouches = new Dictionary<int, MouseOrTouch>();
 
 	private Camera mCam;
@@ -163,6 +171,13 @@ public class UICamera : MonoBehaviour
 	/// </summary>
 	public static bool Raycast(Vector3 inPos)
 	{
+		// A touch that clicked stays on what it clicked for the rest of that frame, even when the click hid or
+		// disabled it: the same touch's gestures, recognized after the UI's events, are on the UI.
+		if (mClickFrame == Time.frameCount && mClickPos == (Vector2)inPos && mClicked != null)
+		{
+			hoveredObject = mClicked;
+			return true;
+		}
 		for (int i = 0; i < list.Count; ++i)
 		{
 			UICamera uiCam = list[i];
@@ -296,6 +311,9 @@ public class UICamera : MonoBehaviour
 				Notify(wasPressed, "OnPress", false);
 				if (!touch.dragStarted && wasPressed == touch.current)
 				{
+					mClicked = wasPressed;
+					mClickPos = position;
+					mClickFrame = Time.frameCount;
 					Notify(wasPressed, "OnClick", null);
 				}
 			}

@@ -66,16 +66,7 @@ public class UIGrid : UIWidgetContainer
 	/// </summary>
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf)
-			{
-				list.Add(t);
-			}
-		}
+		List<Transform> list = CollectChildren(transform, hideInactive);
 		if (sorting == Sorting.Alphabetic)
 		{
 			StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
@@ -91,7 +82,28 @@ public class UIGrid : UIWidgetContainer
 		return list;
 	}
 
-	private static void StableSort(List<Transform> list, System.Comparison<Transform> cmp)
+	/// <summary>
+	/// The children of parent in child order, the inactive ones left out when hideInactive
+	/// (UITable's too).
+	/// </summary>
+	internal static List<Transform> CollectChildren(Transform parent, bool hideInactive)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (!hideInactive || t.gameObject.activeSelf)
+			{
+				list.Add(t);
+			}
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Sorts by cmp, keeping the child order among equals (UITable's too).
+	/// </summary>
+	internal static void StableSort(List<Transform> list, System.Comparison<Transform> cmp)
 	{
 		List<Transform> sorted = new List<Transform>(list);
 		int index = 0;

@@ -68,25 +68,10 @@ public class UITable : UIWidgetContainer
 	/// </summary>
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf)
-			{
-				list.Add(t);
-			}
-		}
+		List<Transform> list = UIGrid.CollectChildren(transform, hideInactive);
 		if (sorting == Sorting.Alphabetic)
 		{
-			List<Transform> sorted = new List<Transform>(list);
-			sorted.Sort((a, b) =>
-			{
-				int c = string.CompareOrdinal(a.name, b.name);
-				return c != 0 ? c : list.IndexOf(a).CompareTo(list.IndexOf(b));
-			});
-			return sorted;
+			UIGrid.StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
 		}
 		return list;
 	}

@@ -41,6 +41,18 @@ namespace UnityEngine
 		}
 	}
 
+	// The project's script execution order: Update and LateUpdate of lower orders run first (0 when unmarked).
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public int order;
+
+		public DefaultExecutionOrder(int order)
+		{
+			this.order = order;
+		}
+	}
+
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute
 	{

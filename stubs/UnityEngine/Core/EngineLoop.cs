@@ -1,6 +1,7 @@
 // Part of the engine stand-in (its own API, not Unity's): the player loop that the host and the tests drive.
 // Each Frame advances Time by a fixed step, then runs Start once for new enabled scripts, Update, due Invoke
 // calls, coroutines, LateUpdate, end-of-frame coroutines, and finally the pending destroys and scene load.
+// Update and LateUpdate go by [DefaultExecutionOrder] (lowest first), scripts of one order in creation order.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,7 @@ namespace UnityEngine
 
 		private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static readonly List<PendingInvoke> s_invokes = new List<PendingInvoke>();
+		private static readonly Dictionary<Type, int> s_orders = new Dictionary<Type, int>();
 
 		// Seconds of game time per frame (before timeScale); 1/30 s unless the host sets it.
 		public static float FrameStep
@@ -153,13 +155,26 @@ namespace UnityEngine
 
 		private static void RunUpdates(string method)
 		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			// In creation order within one execution order (a stable sort).
+			foreach (MonoBehaviour mb in s_behaviours.OrderBy(ExecutionOrder).ToArray())
 			{
 				if (mb.m_started && mb.m_enabledState && !mb.m_destroyed)
 				{
 					MagicMethods.Call(mb, method);
 				}
 			}
+		}
+
+		private static int ExecutionOrder(MonoBehaviour mb)
+		{
+			int order;
+			if (!s_orders.TryGetValue(mb.GetType(), out order))
+			{
+				DefaultExecutionOrder attribute = (DefaultExecutionOrder)Attribute.GetCustomAttribute(mb.GetType(), typeof(DefaultExecutionOrder));
+				order = attribute != null ? attribute.order : 0;
+				s_orders[mb.GetType()] = order;
+			}
+			return order;
 		}
 
 		internal static void AddInvoke(MonoBehaviour target, string methodName, float delay)

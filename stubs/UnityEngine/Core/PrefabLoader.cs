@@ -5,7 +5,7 @@
 //   {
 //     "name": "Dialog",            name of the object (the root defaults to the file name)
 //     "active": true,              activeSelf (default true)
-//     "layer": 5, "tag": "...",    (defaults 0 and "Untagged")
+//     "layer": 13, "tag": "...",    (defaults 0 and "Untagged")
 //     "position": [x, y, z],       local position (default 0,0,0)
 //     "rotation": [x, y, z],       local rotation as euler angles in degrees (default 0,0,0)
 //     "scale": [x, y, z],          local scale (default 1,1,1)

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.LayerMask (engine stand-in): a bit mask of layers, and the project's layer names.
 // Layers 0-7 are the engine's built-in ones; the game's own layers follow from 8 in a fixed order, so a
-// number means the same layer in every run.
+// number means the same layer in every run. The game's UI lives on "2D_UI" (13, SVUIManager.UI_LAYER), which UI
+// prefabs give as their "layer".
 using System;
 using System.Collections.Generic;
 
