@@ -1,7 +1,7 @@
-// The store. The game opens it only when a premium-currency spend finds too little (HardCurrencyHelper ->
-// IAPDialog, reason OOR): here a factory order the player cannot pay for, whose missing coins are bought for premium
-// currency twice, the second time with too little. From the host the purchase is answered unpaid; in the test
-// process (only a test may make the billing stand-in pay) it is paid.
+// The store. The game opens it from the HUD's store button and when a premium-currency spend finds too little
+// (HardCurrencyHelper -> IAPDialog, reason OOR): here a factory order the player cannot pay for, whose missing coins
+// are bought for premium currency twice, the second time with too little. From the host the purchase is answered
+// unpaid; in the test process (only a test may make the billing stand-in pay) it is paid.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -48,11 +48,7 @@ public class StoreTests
 		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
 		{
 			for (int i = 0; i < 600 && !InAppPurchaseInitializer.Initialized; i++) EngineLoop.Frame();
-			foreach (string command in OpenStore)
-			{
-				if (command == "screen") game.Screen();
-				else game.Run(command);
-			}
+			game.Run("wait 1", "tap StoreButton", "wait 1");
 			IInventory cash = SVInventoryManager.Instance.GetInventory("Currency");
 			int before = cash.GetCount("HC");
 
