@@ -1,5 +1,5 @@
 // The host's `screen` command: what the screen shows, as text. Open dialogs and the HUD with their labels, sprite
-// names, text fields and buttons, then the world objects in view (entities, then pedestrians and vehicles), each with its screen
+// names (not those faded out), text fields and buttons, then the world objects in view (entities, then pedestrians and vehicles), each with its screen
 // position in pixels.
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +20,7 @@ public static class HostScreen
 		SortedDictionary<string, List<string>> groups = new SortedDictionary<string, List<string>>();
 		foreach (UIWidget widget in Object.FindObjectsOfType<UIWidget>())
 		{
-			if (!widget.gameObject.activeInHierarchy || !widget.enabled) continue;
+			if (!widget.gameObject.activeInHierarchy || !widget.enabled || FadedOut(widget.transform)) continue;
 			string line = null;
 			UILabel label = widget as UILabel;
 			UISprite sprite = widget as UISprite;
@@ -68,6 +68,17 @@ public static class HostScreen
 	{
 		Describe();
 		return s_lastPositions.TryGetValue(name, out at);
+	}
+
+	// A widget draws nothing when it, or a widget or panel above it, has faded to alpha 0.
+	private static bool FadedOut(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			UIRect rect = t.GetComponent<UIRect>();
+			if (rect != null && rect.alpha <= 0f) return true;
+		}
+		return false;
 	}
 
 	private static void AddActor(StringBuilder text, Camera camera, string kind, GameObject actor)
