@@ -1,4 +1,4 @@
-// The interstitial ad, in the test process: tried twice through the game's adapter.
+// The interstitial ad, from the host: the game tries one each time a city has loaded, here in two runs of one player.
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -8,21 +8,15 @@ public class AdTests
 	[Fact]
 	public void AnInterstitialShowsOnceAndTheNextIsHeldBackByItsCooldown()
 	{
+		// Ads wait for the first-time tutorial to be over: this city is past it.
 		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			// Ads wait for the first-time tutorial to be over.
-			FlagsHelper.SetFlag(GoalsManager.FTUE_COMPLETE_FLAG);
+		HostRun.Start(data, "wait 2", "quit");
+		// The next run reads the shown-ad history back from its blob.
+		HostRun run = HostRun.Start(data, "wait 2", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
 
-			new Cityville.InterstitialAdAdapter().TryExecute();
-			game.Run("wait 1");
-			// A new adapter reads the shown-ad history back from its blob.
-			new Cityville.InterstitialAdAdapter().TryExecute();
-			game.Run("wait 1");
-
-			string[] shown = File.ReadAllLines(Path.Combine(data, "Ads", "ads.jsonl")).Where(l => l.Contains("\"call\":\"show\"")).ToArray();
-			Assert.Single(shown);
-			Assert.Contains("\"type\":\"Interstitial\"", shown[0]);
-		}
+		string[] shown = File.ReadAllLines(Path.Combine(data, "Ads", "ads.jsonl")).Where(l => l.Contains("\"call\":\"show\"")).ToArray();
+		Assert.Single(shown);
+		Assert.Contains("\"type\":\"Interstitial\"", shown[0]);
 	}
 }

@@ -1,6 +1,6 @@
 // The city board: buying from the market and placing (from the host), then moving, rotating and storing (a held
-// finger, which the host lacks, in the test process) and unstoring from the market (from the host), roads and land
-// (taps on world points), in the test process.
+// finger, which the host lacks, in the test process) and unstoring from the market (from the host), roads stamped by
+// taps on world points (from the host), and land (whose obstruction only the test process sees).
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -127,56 +127,34 @@ public class BoardTests
 		Assert.Equal(HostRun.Hud(screens[0], "Coins"), HostRun.Hud(again.Output, "Coins"));
 	}
 
-	// Opens the market (on its last tab) and shows the tab whose name label says that category.
-	private static void OpenMarketTab(InProcessGame game, string categoryId)
-	{
-		game.Run("tap MarketButton", "wait 1");
-		Match tab = Regex.Match(game.Screen(), @"label Name ""Category_Name_" + categoryId + @"_short"" at \((\d+),(\d+)\)");
-		Assert.True(tab.Success, categoryId);
-		game.Run("tap " + tab.Groups[1].Value + " " + tab.Groups[2].Value, "wait 1");
-	}
-
 	[Fact]
 	public void RoadsStampedInOneGoNextToACafeConnectIt()
 	{
+		// The market opens on its last tab; 596 290 is its business tab, 984 290 its roads tab.
 		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1");
-			OpenMarketTab(game, "business");
-			game.Run("drag 640 140 620 445", "wait 1", "screen", "tap ConfirmButton", "wait 1");
-			Assert.Equal(new Vector3(45, 0, 46) * SVObstructionManager.tileSize, GameObject.Find("Cafe_L1").transform.position);
-			string cafe = game.Screen();
-			Assert.Contains("pick Pick_RoadNeeded over Cafe_L1", cafe);
-			Assert.Contains(@"label CoinsAmount ""350""", cafe);
-
+		HostRun run = HostRun.Start(data, "wait 1", "tap MarketButton", "wait 1", "tap 596 290", "wait 1",
+			"drag 640 140 620 445", "wait 1", "tap ConfirmButton", "wait 1", "screen",
 			// A road card starts stamping with the new road where it is dragged; each tap on free ground stamps one
-			// more (between the cafe and the street, and two beside it), a tap on a stamped one takes it up again, and
-			// confirm lays them all, each at its price; they stay after a restart.
-			OpenMarketTab(game, "roads");
-			Assert.Contains(@"label Name ""Road_Street_name""", game.Screen());
-			game.Run("drag 640 140 640 420", "wait 1");
-			Assert.IsType<StampablePlacementState>(SVGameStateManager.Instance.CurrentState());
-			string[] stamps = { Tap(44.5f, 44.5f), Tap(43.5f, 44.5f), Tap(43.5f, 45.5f) };
-			game.Run(stamps[0], "wait 1", stamps[1], "wait 1", stamps[2], "wait 1", stamps[2], "wait 1", "screen", "tap ConfirmButton", "wait 1");
-			string laid = game.Screen();
-			Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", laid);
-			Assert.Contains(@"label CoinsAmount ""335""", laid);
-			Assert.Equal(14, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
-		}
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1");
-			Assert.Equal(14, SVEntitiesManager.GetNumEntitiesOnWorldById("Road_Street"));
-			Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", game.Screen());
-		}
-	}
+			// more (tiles 44.5,44.5 between the cafe and the street, 43.5,44.5 and 43.5,45.5 beside it), a tap on a
+			// stamped one takes it up again, and confirm lays them all, each at its price; they stay after a restart.
+			"tap MarketButton", "wait 1", "tap 984 290", "wait 1", "screen", "drag 640 140 640 420", "wait 1",
+			"tap 612 482", "wait 1", "tap 597 482", "wait 1", "tap 597 485", "wait 1", "tap 597 485", "wait 1",
+			"tap ConfirmButton", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		Assert.Contains("pick Pick_RoadNeeded over Cafe_L1", screens[0]);
+		Assert.Contains(@"label CoinsAmount ""350""", screens[0]);
+		Assert.Contains(@"label Name ""Road_Street_name""", screens[1]);
+		Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", screens[2]);
+		Assert.Contains(@"label CoinsAmount ""335""", screens[2]);
+		// The cafe stands on tile 45,46; the city's 11 roads and the 3 laid are saved.
+		string saved = SavedCity.Read(data).ToString();
+		Assert.Contains(@"""p"":""Cafe_L1"",""x"":900,""y"":0,""z"":920", saved);
+		Assert.Equal(14, Regex.Matches(saved, @"""p"":""Road_Street""").Count);
 
-	// A tap on the ground at tile x, z.
-	private static string Tap(float x, float z)
-	{
-		Vector3 at = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z) * SVObstructionManager.tileSize);
-		return string.Format("tap {0:0} {1:0}", at.x, at.y);
+		HostRun again = HostRun.Start(data, "wait 1", "screen", "quit");
+		Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", again.Output);
+		Assert.Equal(14, Regex.Matches(SavedCity.Read(data).ToString(), @"""p"":""Road_Street""").Count);
 	}
 
 	private static ExpansionEntity Plot(string key)

@@ -1,35 +1,37 @@
-// Goals on a new city (in the test process: the first goal's task is finished through the game's debug hook, as QA does,
-// and the factory's order is started through the game's own call that its dialog makes).
-using UnityEngine;
+// Goals, from the host: the starting house counts toward the first goal; a city saved with that goal's task done
+// (src/Resources/TestBlobs/GoalCollectCity.txt) collects it in the goals dialog, and the factory's order advances the
+// next goal of the chain.
+using System.Collections.Generic;
+using System.Text.Json;
 using Xunit;
 
 public class GoalsTests
 {
+	private static JsonElement SavedGoals(string data)
+	{
+		return SavedCity.Read(data).GetProperty("Components").GetProperty("GoalsManager");
+	}
+
 	[Fact]
 	public void TheGoodsGoalAdvancesWhenGoodsAreOrderedAndItsRewardIsCollected()
 	{
-		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
-		{
-			// The starting house counts toward Goal_BuildHouse (two houses) as soon as it starts.
-			game.Run("wait 6");
-			Assert.Equal(1, GoalsManager.Instance.GetActiveGoal("Goal_BuildHouse").tasks[0].Progress);
-			Assert.Null(GoalsManager.Instance.GetActiveGoal("Goal_MakeGoods"));
+		// The starting house counts toward Goal_BuildHouse (two houses) as soon as it starts.
+		string data = HostRun.NewDataFolder();
+		HostRun.Start(data, "wait 6", "quit");
+		JsonElement goal = Assert.Single(SavedGoals(data).GetProperty("a").EnumerateArray());
+		Assert.Equal("Goal_BuildHouse", goal.GetProperty("id").GetString());
+		Assert.Equal(1, goal.GetProperty("0").GetInt32());
 
-			// Once its task is done it is collected: its reward is granted and the next goal of the chain starts.
-			GoalsManager.Instance.Debug_FinishTasks("Goal_BuildHouse");
-			game.Run("wait 1");
-			Assert.Equal(10, InventoryHelper.GetItemCount("Xp"));
-			GoalObject goal = GoalsManager.Instance.GetActiveGoal("Goal_MakeGoods");
-			Assert.Equal(0, goal.tasks[0].Progress);
-
-			ProductionBuilding factory = GameObject.Find("Factory_L1").GetComponent<ProductionBuilding>();
-			ProductionOrderErrorType error;
-			factory.StartProductionOrder(SVProtoDatabase.GetDataByTypeAndId<ProtoProductionOrderOption>("Order_Goods_Small"), out error);
-			Assert.Equal(1, goal.tasks[0].Progress);
-			// A goal without a peep is collected by itself once its tasks are done.
-			game.Run("wait 1");
-			Assert.True(GoalsManager.Instance.IsGoalComplete("Goal_MakeGoods"));
-			Assert.Equal(20, InventoryHelper.GetItemCount("Xp"));
-		}
+		// Once its task is done it is collected: its reward is granted and the next goal of the chain starts.
+		data = SavedCity.FromTestBlob("GoalCollectCity.txt");
+		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
+			"tap CloseButton", "wait 1", "tap Factory_L1", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 2", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 10, HostRun.Hud(screens[1], "Xp"));
+		Assert.Contains(@"label FictionLabel ""Goal_MakeGoods_Text""", screens[1]);
+		// A goods order completes Goal_MakeGoods, which has no peep, so it is collected by itself.
+		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 20, HostRun.Hud(screens[2], "Xp"));
+		Assert.Equal("[\"Goal_BuildHouse\",\"Goal_MakeGoods\"]", SavedGoals(data).GetProperty("f").GetRawText());
 	}
 }

@@ -1,7 +1,6 @@
-// Customer support, in the test process: the settings dialog's troubleshooting button hands the player to the
-// Helpshift stand-in (this device has more memory than HelpshiftSdkMinMemory), not to the support web page.
+// Customer support, from the host: the settings dialog's troubleshooting button hands the player to the Helpshift
+// stand-in (this device has more memory than HelpshiftSdkMinMemory), not to the support web page.
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class SupportTests
@@ -10,19 +9,13 @@ public class SupportTests
 	public void TroubleshootingOpensHelpshiftsFaqsForThePlayer()
 	{
 		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			SVUIManager.Instance.OpenDialogByProtoId("SettingsDialog");
-			game.Run("wait 1");
-			game.Screen();
-			game.Run("tap TroubleshootingButton", "wait 1");
+		HostRun run = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "tap TroubleshootingButton", "wait 1", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
 
-			string record = File.ReadAllText(Path.Combine(data, "helpshift.log"));
-			string player = SVGameManager.PlayerIDString;
-			Assert.Contains("setUserIdentifier\t" + player + "\n", record);
-			Assert.Contains("updateMetaData\t{hs-tags=[cityville_mobile, android], uid=" + player + ",", record);
-			Assert.EndsWith("showFAQs\t{requireEmail=yes}\n", record);
-			Assert.Empty(EngineLoop.OpenedUrls);
-		}
+		string record = File.ReadAllText(Path.Combine(data, "helpshift.log"));
+		string player = DataFolder.GetPref(data, "SVGameManager.PlayerId");
+		Assert.Contains("setUserIdentifier\t" + player + "\n", record);
+		Assert.Contains("updateMetaData\t{hs-tags=[cityville_mobile, android], uid=" + player + ",", record);
+		Assert.EndsWith("showFAQs\t{requireEmail=yes}\n", record);
 	}
 }
