@@ -10,6 +10,8 @@ public sealed class InProcessGame : IDisposable
 
 	public InProcessGame(string dataFolder)
 	{
+		// A new process starts without a touch left to swallow from an earlier game in this one.
+		typeof(GeneralGameEventsUIManager).GetField("_uiSwallowedTouch", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
 		Program.Boot(dataFolder);
 	}
 
