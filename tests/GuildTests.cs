@@ -66,14 +66,8 @@ public class GuildTests
 		ServiceHost.StoreRoot = HostRun.NewDataFolder();
 		try
 		{
-			string guildId = null;
 			string leaderData = HostRun.NewDataFolder();
-			using (InProcessGame leader = new InProcessGame(leaderData))
-			{
-				leader.Run("wait 1");
-				Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
-				leader.Run("wait 1");
-			}
+			string guildId = CreateGuild(leaderData);
 
 			string memberId;
 			string memberData = HostRun.NewDataFolder();
@@ -253,20 +247,27 @@ public class GuildTests
 		return game.Screen();
 	}
 
+	// The leader's game creates the guild "Builders"; its id.
+	private static string CreateGuild(string leaderData)
+	{
+		string guildId = null;
+		using (InProcessGame leader = new InProcessGame(leaderData))
+		{
+			leader.Run("wait 1");
+			Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+			leader.Run("wait 1");
+		}
+		return guildId;
+	}
+
 	[Fact]
 	public void AGuildFoundBySearchIsJoinedAndLeftAndItsLeaderPromotesDemotesAndRemovesAMemberAndEditsIt()
 	{
 		ServiceHost.StoreRoot = HostRun.NewDataFolder();
 		try
 		{
-			string guildId = null;
 			string leaderData = HostRun.NewDataFolder();
-			using (InProcessGame leader = new InProcessGame(leaderData))
-			{
-				leader.Run("wait 1");
-				Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
-				leader.Run("wait 1");
-			}
+			string guildId = CreateGuild(leaderData);
 
 			string memberId;
 			using (InProcessGame member = new InProcessGame(HostRun.NewDataFolder()))
