@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public class GoalCompleteDialog : CityUIDialog
@@ -11,6 +12,9 @@ public class GoalCompleteDialog : CityUIDialog
 
 	[SerializeField]
 	protected SVButtonCallDelegate _acceptButtonDelegate;
+
+	[SerializeField]
+	protected SVButtonCallDelegate _shareButtonDelegate;
 
 	[SerializeField]
 	protected GameObject _screenshotContainer;
@@ -29,9 +33,25 @@ public class GoalCompleteDialog : CityUIDialog
 		CloseDialog(false, false);
 	}
 
+	// Hands the captured city and the headline to the device's share, through a picture in its
+	// external storage.
+	private void HandleShareClicked(object sender, System.EventArgs e)
+	{
+		if (_screenshotTexture == null)
+		{
+			return;
+		}
+		string folder = SharePanel.GetShareImagePath();
+		Directory.CreateDirectory(folder);
+		string imagePath = Path.Combine(folder, "newspaper.png");
+		File.WriteAllBytes(imagePath, _screenshotTexture.EncodeToPNG());
+		SharePanel.ShareImageAndTextAndLink(imagePath, _titleLabel.text, _titleLabel.text, dialogIdentifier);
+	}
+
 	protected override void DialogStart()
 	{
 		_acceptButtonDelegate.Clicked += HandleClicked;
+		_shareButtonDelegate.Clicked += HandleShareClicked;
 		SharePanelScreenCapture sharePanelScreenCapture = Object.FindObjectOfType<SharePanelScreenCapture>();
 		if (sharePanelScreenCapture != null)
 		{
@@ -53,6 +73,7 @@ public class GoalCompleteDialog : CityUIDialog
 		// Unsubscribes the handler added in DialogStart so a destroyed dialog is not called on
 		// click.
 		_acceptButtonDelegate.Clicked -= HandleClicked;
+		_shareButtonDelegate.Clicked -= HandleShareClicked;
 		if (_screenshotTexture != null)
 		{
 			// Destroying the captured texture releases it when the dialog goes away.

@@ -1,16 +1,20 @@
 using System.Collections.Generic;
 using System.Globalization;
+using LitJson;
 using UnityEngine;
 using Wellezo.Dravalin.ZLocalization;
 
 /// <summary>
 /// Owns the current locale (such as "en_US"). It remembers the player's choice in PlayerPrefs and
 /// installs the localizer of that locale as ZLoc.instance, so every ZLoc lookup answers in it.
+/// A locale's string table is the resource named after it under Localization (en_US's is
+/// Localization/en_US.json: packages of key and text); a locale without one gets en_US's.
 /// </summary>
 public class ZLocManager : MonoBehaviour
 {
 	public const string DefaultLocale = "en_US";
 	private const string LocalePrefsKey = "ZLocManager_Locale";
+	private const string TableFolder = "Localization/";
 
 	private string _locale;
 
@@ -87,6 +91,22 @@ public class ZLocManager : MonoBehaviour
 			foreach (KeyValuePair<string, object> replacement in previous.GlobalReplacements)
 			{
 				localizer.SetGlobalReplacement(replacement.Key, replacement.Value);
+			}
+		}
+		TextAsset table = UnityEngine.Resources.Load<TextAsset>(TableFolder + _locale);
+		if (table == null)
+		{
+			table = UnityEngine.Resources.Load<TextAsset>(TableFolder + DefaultLocale);
+		}
+		if (table != null)
+		{
+			JsonData packages = JsonMapper.ToObject(table.text);
+			foreach (string package in packages.Keys)
+			{
+				foreach (string key in packages[package].Keys)
+				{
+					localizer.SetText(package, key, (string)packages[package][key]);
+				}
 			}
 		}
 		ZLoc.instance = localizer;

@@ -244,10 +244,12 @@ public class EconomyTests
 			game.Run("wait 1");
 			string screen = game.Screen();
 			Assert.Contains("dialog CityInventoryDialog", screen);
-			// A card per specialist item of the data (labels show their localization keys).
+			// A card per specialist item of the data (names show their localization keys), with its quantity, and
+			// the total of the full inventory, through the string table's formats.
 			Assert.Contains(@"label TitleLabel ""Specialists_name""", screen);
-			Assert.Contains(@"label NameLabel ""Pro_Chef_name""", screen);
-			Assert.Contains(@"label NameLabel ""Pro_Mechanic_name""", screen);
+			Assert.Matches(@"label NameLabel ""Pro_Chef_name"" at \S+\n  label AmountLabel ""3""", screen);
+			Assert.Matches(@"label NameLabel ""Pro_Mechanic_name"" at \S+\n  label AmountLabel """ + (cap - 3) + @"""", screen);
+			Assert.Contains(@"label QuantityLabel """ + cap + "/" + cap + @"""", screen);
 			Assert.Contains("button UpgradeButton", screen);
 
 			// The storage upgrade: level 2 of the specialists' storage, for its four costs, raises the cap by 10.

@@ -1,35 +1,41 @@
-// The goal newspaper (in the test process, which supplies the one string the game's table lacks). A city saved with
-// its first story goal's task done (src/Resources/TestBlobs/GoalCollectCity.txt) shows the goal ready to collect in
-// the goals dialog; collecting it grants its rewards and, as the goal has a newspaper headline in the string table,
-// the newspaper dialog follows with the headline; its button closes it.
-using Wellezo.Dravalin.ZLocalization;
+// The goal newspaper, from the host. A city saved with its first story goal's task done
+// (src/Resources/TestBlobs/GoalCollectCity.txt) collects it in the goals dialog; as the shipped string table has the
+// goal's newspaper headline, the newspaper follows with it, holding the city shot by SharePanelScreenCapture (on the
+// main camera). Its share button hands the shot and the headline to the device's share (the Java stand-in records
+// it in shares.log); its accept button closes it.
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class GoalCompleteDialogTests
 {
 	[Fact]
-	public void CollectingAGoalWithANewspaperHeadlineShowsTheNewspaper()
+	public void CollectingAGoalWithANewspaperShowsTheNewspaperWhoseShareSendsTheShotAndHeadline()
 	{
 		string data = SavedCity.FromTestBlob("GoalCollectCity.txt");
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			ZLoc.instance.SetText("Goals", "Goal_BuildHouse_NewspaperTitle", "Second house opens its doors");
-			game.Run("wait 3", "screen", "tap GoalsButton", "wait 1");
-			string goals = game.Screen();
-			Assert.Contains("dialog GoalInfoDialog", goals);
-			Assert.Contains("button CollectButton", goals);
+		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
+			"tap ShareButton", "wait 1", "tap AcceptButton", "wait 1", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("button CollectButton", screens[0]);
+		Assert.DoesNotContain("dialog GoalInfoDialog", screens[1]);
+		Assert.Contains("dialog GoalCompleteDialog", screens[1]);
+		Assert.Contains(@"label TitleLabel ""Second house opens its doors""", screens[1]);
+		Assert.Contains(@"label SubtitleLabel ""DefaultCityName welcomes its new neighbours""", screens[1]);
+		Assert.Equal(550, HostRun.Hud(screens[1], "Coins"));
+		// The shot's camera is back where it was: the factory stands at the same place on screen.
+		string factory = Regex.Match(screens[0], "world Factory_L1 .*").Value;
+		Assert.StartsWith("world", factory);
+		Assert.Contains(factory, screens[1]);
 
-			game.Run("tap CollectButton", "wait 2");
-			string newspaper = game.Screen();
-			Assert.DoesNotContain("dialog GoalInfoDialog", newspaper);
-			Assert.Contains("dialog GoalCompleteDialog", newspaper);
-			Assert.Contains(@"label TitleLabel ""Second house opens its doors""", newspaper);
-			Assert.Contains(@"label SubtitleLabel ""Goal_BuildHouse_NewspaperSubtitle""", newspaper);
-			Assert.Equal(550, HostRun.Hud(newspaper, "Coins"));
+		string[] share = File.ReadAllText(Path.Combine(data, "shares.log")).Split('\t', '\n');
+		Assert.Equal(new[] { "Second house opens its doors", "Second house opens its doors", "" }, share[1..]);
+		// A PNG of the 1280x720 screen shot at 1024x576 (at most 1024 on the long side).
+		byte[] image = File.ReadAllBytes(share[0]);
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, image[0..4]);
+		Assert.Equal(new byte[] { 0, 0, 4, 0, 0, 0, 2, 64 }, image[16..24]);
 
-			game.Run("tap AcceptButton", "wait 1");
-			Assert.DoesNotContain("dialog GoalCompleteDialog", game.Screen());
-			Assert.True(GoalsManager.Instance.IsGoalComplete("Goal_BuildHouse"));
-		}
+		Assert.DoesNotContain("dialog GoalCompleteDialog", screens[2]);
+		Assert.Contains("Goal_BuildHouse", SavedCity.Read(data).GetProperty("Components").GetProperty("GoalsManager").GetProperty("f").GetRawText());
 	}
 }

@@ -22,9 +22,11 @@ public class GoalsTests
 		Assert.Equal("Goal_BuildHouse", goal.GetProperty("id").GetString());
 		Assert.Equal(1, goal.GetProperty("0").GetInt32());
 
-		// Once its task is done it is collected: its reward is granted and the next goal of the chain starts.
+		// Once its task is done it is collected: its reward is granted (its newspaper is closed) and the next goal of
+		// the chain starts.
 		data = SavedCity.FromTestBlob("GoalCollectCity.txt");
-		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
+		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "tap AcceptButton",
+			"wait 1", "tap GoalsButton", "wait 1", "screen",
 			"tap CloseButton", "wait 1", "tap Factory_L1", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 2", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();

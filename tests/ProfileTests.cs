@@ -24,7 +24,9 @@ public class ProfileTests
 		List<string> screens = run.Screens();
 		Assert.Contains("dialog ProfileDialog", screens[1]);
 		Assert.Contains(@"label PlayerName ""Anna B.""", screens[1]);
-		Assert.Contains(@"label Name ""Profile_StatNumHouses""", screens[1]);
+		// Stats and counts show their numbers through the string table's formats: the neighbour has two houses.
+		Assert.Matches(@"label Name ""Profile_StatNumHouses"" at \S+\n  label Amount ""2""", screens[1]);
+		Assert.Contains(@"label Population ""Population: 10""", screens[1]);
 		Assert.Contains("button VisitButton", screens[1]);
 
 		// Report: the menu, then its confirm dialog, whose button files the report for customer support.

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Texture2D (engine stand-in): a texture whose pixels are kept in an array (rows from
 // the bottom); Apply uploads nothing. An image loaded from bytes takes the image's size; its art is a blank
-// placeholder.
+// placeholder. EncodeToPNG writes the pixels as a real PNG image.
 using System;
+using System.IO;
+using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -124,6 +126,67 @@ namespace UnityEngine
 				for (int col = 0; col < w; col++)
 					SetPixel(destX + col, destY + row, Color.black);
 			}
+		}
+
+		/// <summary>The pixels as an 8-bit RGBA PNG image (its rows from the top).</summary>
+		public byte[] EncodeToPNG()
+		{
+			MemoryStream rows = new MemoryStream();
+			using (ZLibStream zlib = new ZLibStream(rows, CompressionLevel.Optimal, true))
+			{
+				// Each row: filter type 0 (none), then the pixels.
+				byte[] row = new byte[1 + 4 * m_Width];
+				for (int y = m_Height - 1; y >= 0; y--)
+				{
+					for (int x = 0; x < m_Width; x++)
+					{
+						Color32 c = GetPixel(x, y);
+						row[1 + 4 * x] = c.r;
+						row[2 + 4 * x] = c.g;
+						row[3 + 4 * x] = c.b;
+						row[4 + 4 * x] = c.a;
+					}
+					zlib.Write(row, 0, row.Length);
+				}
+			}
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+			byte[] header = new byte[13];
+			WriteBigEndian(header, 0, (uint)m_Width);
+			WriteBigEndian(header, 4, (uint)m_Height);
+			header[8] = 8;
+			header[9] = 6;
+			WriteChunk(png, "IHDR", header);
+			WriteChunk(png, "IDAT", rows.ToArray());
+			WriteChunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		private static void WriteChunk(Stream png, string type, byte[] data)
+		{
+			byte[] chunk = new byte[data.Length + 12];
+			WriteBigEndian(chunk, 0, (uint)data.Length);
+			for (int i = 0; i < 4; i++)
+				chunk[4 + i] = (byte)type[i];
+			Array.Copy(data, 0, chunk, 8, data.Length);
+			// CRC-32 of the type and data.
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < data.Length + 8; i++)
+			{
+				crc ^= chunk[i];
+				for (int bit = 0; bit < 8; bit++)
+					crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			WriteBigEndian(chunk, data.Length + 8, ~crc);
+			png.Write(chunk, 0, chunk.Length);
+		}
+
+		private static void WriteBigEndian(byte[] buffer, int offset, uint value)
+		{
+			buffer[offset] = (byte)(value >> 24);
+			buffer[offset + 1] = (byte)(value >> 16);
+			buffer[offset + 2] = (byte)(value >> 8);
+			buffer[offset + 3] = (byte)value;
 		}
 
 		/// <summary>Takes the size of a PNG or JPEG image; the pixels are a blank (white) placeholder.
