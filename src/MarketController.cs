@@ -58,8 +58,8 @@ public class MarketController : MonoBehaviour
 	#region Placement
 
 	/// <summary>
-	/// Starts placing a bought record. Without the resources to pay, the out-of-resources flow is
-	/// offered instead and placement starts once the missing items are bought.
+	/// Starts placing a bought record. Without a free builder or the resources to pay, the
+	/// out-of-resources flow is offered instead and placement starts once they are bought.
 	/// </summary>
 	public void InitiatePlacement(IProtoMarketInfo info, string categoryId)
 	{
@@ -76,6 +76,14 @@ public class MarketController : MonoBehaviour
 
 		bool fromStorage = MarketDialog.IsStorageTab(categoryId);
 		ProtoItemAmount[] costs = info.marketInvestment != null ? info.marketInvestment.costs : null;
+		if (!fromStorage && !BuilderManager.Instance.IsBuilderAvailable(info as IProtoBuildable))
+		{
+			InventoryHelper.OutOfResources(costs, true, true, "Market", delegate(int hcSpent, List<ProtoItemAmount> missingItems)
+			{
+				InitiatePlacement(info, categoryId);
+			}, null);
+			return;
+		}
 		if (!fromStorage && costs != null && !InventoryHelper.CheckItems(costs))
 		{
 			InventoryHelper.OutOfResources(costs, true, "Market", delegate(int hcSpent, List<ProtoItemAmount> missingItems)

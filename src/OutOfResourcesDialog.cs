@@ -5,8 +5,9 @@ using UnityEngine;
 using Wellezo.Dravalin.ZLocalization;
 
 /// <summary>
-/// Tells the player which items they lack and offers to buy them for hard currency. Buying adds
-/// the missing items and calls the purchase callback with the price and the items; a failed
+/// Tells the player which items they lack (and, when a builder is needed, that none is free) and
+/// offers to buy them for hard currency. Buying adds the missing items, rushes the builder's job
+/// that ends first, and calls the purchase callback with the price and the items; a failed
 /// payment calls the reset callback; closing without buying calls the cancel callback.
 /// </summary>
 public class OutOfResourcesDialog : CityUIDialog
@@ -48,9 +49,16 @@ public class OutOfResourcesDialog : CityUIDialog
 		{
 			_missing = new List<ProtoItemAmount>();
 		}
+		List<ProtoItemAmount> shown = new List<ProtoItemAmount>(_missing);
+		if (_needsBuilder)
+		{
+			// Freeing a builder is priced as rushing the job that would free one first.
+			_hcCost += HardCurrencyHelper.GetHCCostForTime((int)(BuilderManager.Instance.NextBuilderAvailableTime - SVTime.CurrentTime), true);
+			shown.Add(new ProtoItemAmount(BuilderManager.BUILDER_ITEM_NAME, 1));
+		}
 		if (_missingItemsLabel != null)
 		{
-			_missingItemsLabel.text = DescribeItems(_missing);
+			_missingItemsLabel.text = DescribeItems(shown);
 		}
 		if (_costLabel != null)
 		{
@@ -103,6 +111,10 @@ public class OutOfResourcesDialog : CityUIDialog
 			() =>
 			{
 				InventoryHelper.AddItems(missing, "out_of_resources", HudResourceUpdateActionType.Instant);
+				if (_needsBuilder && BuilderManager.Instance.BuildersAvailable == 0)
+				{
+					BuilderManager.Instance.RushInUseBuilder();
+				}
 				if (_onPurchased != null)
 				{
 					_onPurchased(cost, missing);
