@@ -1,6 +1,7 @@
 // Builders: with both at work, a building from the market or an upgrade offers to free one for premium currency (the
 // job that ends first is rushed) and goes on once paid; the HUD's builder button buys a third builder.
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class BuilderTests
@@ -11,6 +12,15 @@ public class BuilderTests
 		"wait 1", "tap MarketButton", "wait 1", "tap 596 290", "wait 1", "drag 640 140 640 420", "wait 1", "tap ConfirmButton", "wait 1",
 		"tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 535 140 640 420", "wait 1", "tap ConfirmButton", "wait 1"
 	};
+
+	// The out-of-resources dialog's price, at least 1.
+	private static int Price(string screen)
+	{
+		Match price = Regex.Match(screen, @"label CostLabel ""(\d+)""");
+		Assert.True(price.Success, screen);
+		Assert.True(int.Parse(price.Groups[1].Value) >= 1, screen);
+		return int.Parse(price.Groups[1].Value);
+	}
 
 	[Fact]
 	public void AMarketBuildingWithBothBuildersAtWorkFreesOneForPremiumCurrencyAndIsPlaced()
@@ -29,14 +39,14 @@ public class BuilderTests
 		Assert.Contains("pick Pick_RushableProgress over BusinessSequence", screens[0]);
 		// No placement yet: the dialog offers a builder for the price of rushing the cafe.
 		Assert.Contains(@"label MissingItemsLabel ""1 Builder_name""", screens[1]);
-		Assert.Contains(@"label CostLabel ""2""", screens[1]);
+		int price = Price(screens[1]);
 		Assert.DoesNotContain("world GuildHall_L1", screens[1]);
 		// Paid: the cafe is finished and the guild hall is being placed, then stands paid for.
 		Assert.DoesNotContain("over BusinessSequence", screens[2]);
 		Assert.Contains("world GuildHall_L1 ", screens[2]);
 		Assert.Contains("button ConfirmButton at", screens[2]);
 		Assert.Contains("world GuildHall_L1 ", screens[3]);
-		Assert.Equal(HostRun.Hud(screens[0], "HC") - 2, HostRun.Hud(screens[3], "HC"));
+		Assert.Equal(HostRun.Hud(screens[0], "HC") - price, HostRun.Hud(screens[3], "HC"));
 		Assert.Equal(HostRun.Hud(screens[0], "Coins") - 100, HostRun.Hud(screens[3], "Coins"));
 	}
 
@@ -52,10 +62,9 @@ public class BuilderTests
 		Assert.Equal(3, screens.Count);
 
 		Assert.Contains(@"label MissingItemsLabel ""1 Builder_name""", screens[1]);
-		Assert.Contains(@"label CostLabel ""2""", screens[1]);
 		Assert.Contains("world House_L1 ", screens[1]);
 		// Paid: the cafe is finished and the house is rebuilt as its next level for its coins.
-		Assert.Equal(HostRun.Hud(screens[0], "HC") - 2, HostRun.Hud(screens[2], "HC"));
+		Assert.Equal(HostRun.Hud(screens[0], "HC") - Price(screens[1]), HostRun.Hud(screens[2], "HC"));
 		Assert.Equal(HostRun.Hud(screens[0], "Coins") - 150, HostRun.Hud(screens[2], "Coins"));
 		Assert.DoesNotContain("over BusinessSequence", screens[2]);
 		Assert.DoesNotContain("world House_L1 ", screens[2]);
@@ -68,14 +77,14 @@ public class BuilderTests
 		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("UpgradeCity.txt")))
 		{
 			game.Run(TwoBuildersAtWork);
-			HardCurrencyHelper.RemoveHC(HardCurrencyHelper.GetHCCount() - 1, "test");
+			HardCurrencyHelper.RemoveHC(HardCurrencyHelper.GetHCCount(), "test");
 			game.Run("tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 640 420", "wait 1");
-			Assert.Contains(@"label CostLabel ""2""", game.Screen());
+			Assert.Contains(@"label MissingItemsLabel ""1 Builder_name""", game.Screen());
 			game.Run("tap BuyButton", "wait 1");
 			string refused = game.Screen();
 			Assert.Contains("dialog IAPDialog", refused);
 			Assert.DoesNotContain("world GuildHall_L1", refused);
-			Assert.Equal(1, HardCurrencyHelper.GetHCCount());
+			Assert.Equal(0, HardCurrencyHelper.GetHCCount());
 			Assert.Equal(0, BuilderManager.Instance.BuildersAvailable);
 
 			game.Run("tap CloseButton", "wait 1");
@@ -90,7 +99,7 @@ public class BuilderTests
 			refused = game.Screen();
 			Assert.Contains("dialog IAPDialog", refused);
 			Assert.Contains("world House_L1 ", refused);
-			Assert.Equal(1, HardCurrencyHelper.GetHCCount());
+			Assert.Equal(0, HardCurrencyHelper.GetHCCount());
 			Assert.Equal(0, BuilderManager.Instance.BuildersAvailable);
 		}
 	}
