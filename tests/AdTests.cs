@@ -14,6 +14,8 @@ public class AdTests
 		// The next run reads the shown-ad history back from its blob.
 		HostRun run = HostRun.Start(data, "wait 2", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
+		// The ad reads the device's memory (java.lang.Runtime, android.os.Debug) without an error.
+		Assert.DoesNotContain("[Error]", run.Log);
 
 		string[] shown = File.ReadAllLines(Path.Combine(data, "Ads", "ads.jsonl")).Where(l => l.Contains("\"call\":\"show\"")).ToArray();
 		Assert.Single(shown);
