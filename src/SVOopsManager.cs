@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Fetches, once the device is signed in, the "oops" notices the live service holds for this
-/// player (service host route "oops/"); OnOopsDataReceived is raised when they have arrived.
+/// player (service host route "oops/"); OnOopsDataReceived is raised when they have arrived and
+/// the city has loaded.
 /// MotdManager shows one in an OopsDialog; when the player has taken it, CompleteOopsFlow tells
 /// the service, which then no longer sends that notice to the player.
 /// </summary>
@@ -30,6 +31,7 @@ public class SVOopsManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		SVEntityChunkManager.LoadAddedEntitiesComplete -= RaiseOopsDataReceived;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -120,6 +122,20 @@ public class SVOopsManager : MonoBehaviour
 		}
 		_configurations = configurations;
 		LogDiag("{0} oops notices arrived", configurations.Count);
+		// MotdManager reads the player's level when told, so it is told once the city has loaded.
+		if (SVEntityChunkManager.AllEntitiesLoaded)
+		{
+			RaiseOopsDataReceived();
+		}
+		else
+		{
+			SVEntityChunkManager.LoadAddedEntitiesComplete += RaiseOopsDataReceived;
+		}
+	}
+
+	private void RaiseOopsDataReceived()
+	{
+		SVEntityChunkManager.LoadAddedEntitiesComplete -= RaiseOopsDataReceived;
 		if (OnOopsDataReceived != null)
 		{
 			OnOopsDataReceived();

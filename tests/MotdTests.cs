@@ -25,3 +25,26 @@ public class MotdTests
 		Assert.DoesNotContain("dialog MotdDialog", next.Output);
 	}
 }
+
+public class OopsTests
+{
+	[Fact]
+	public void AnOopsNoticeForALevel5PlayerOpensAfterLoadAndGrantsItsGiftOnce()
+	{
+		string data = SavedCity.FromTestBlob("TimedProjectCity.txt");
+		Directory.CreateDirectory(Path.Combine(data, "Services", "Oops"));
+		File.WriteAllText(Path.Combine(data, "Services", "Oops", "notices.json"), @"[{""id"": ""outage1"", ""title"": {""en_US"": ""Sorry!""},
+			""body"": {""en_US"": ""We were down.""}, ""button"": {""en_US"": ""Thanks""}, ""currency"": ""HC"", ""amount"": 10}]");
+		HostRun run = HostRun.Start(data, "wait 4", "screen", "tap OkButton", "wait 1", "screen", "quit");
+		HostRun next = HostRun.Start(data, "wait 4", "screen", "quit");
+		System.Collections.Generic.List<string> screens = run.Screens();
+		Assert.Contains("dialog OopsDialog", screens[0]);
+		Assert.Contains(@"label TitleLabel ""Sorry!""", screens[0]);
+		Assert.Contains(@"label RewardAmount ""10""", screens[0]);
+		Assert.DoesNotContain("OopsDialog", screens[1]);
+		Assert.Equal(HostRun.Hud(screens[0], "HC") + 10, HostRun.Hud(screens[1], "HC"));
+		Assert.DoesNotContain("OopsDialog", next.Output);
+		Assert.Equal(HostRun.Hud(screens[1], "HC"), HostRun.Hud(next.Screens()[0], "HC"));
+		Assert.DoesNotContain("[Error]", run.Log + next.Log);
+	}
+}
