@@ -36,6 +36,7 @@ namespace UnityEngine
 			{ "com.wellezo.SharePanel.SharePanel", new SharePanelStandIn() },
 			{ "java.lang.Runtime", new JavaRuntimeStandIn() },
 			{ "android.os.Debug", new JavaDebugStandIn() },
+			{ "com.wellezo.notifications.LocalNotifications", new LocalNotificationsStandIn() },
 		};
 
 		public static JavaClassStandIn Find(string className)
