@@ -134,6 +134,9 @@ public class CityMobileStartup : MonoBehaviour
         // Proto Database Loader
         this.SafeAddComponent<GameProtoDatabaseLoader>();
 
+        // Experiments: the player's overrides of the game data
+        this.SafeAddComponent<SVExperimentManager>();
+
         // Game -> Engine shim
         this.SafeAddComponent<GameToEngineShim>();
 
