@@ -1,5 +1,6 @@
 // The message of the day: the live service's autopop list names the card; once the first-time tutorial is done
-// (its flag), the card opens after the city loads, once.
+// (its flag), the card opens after the city loads, once. The patch notes card opens while their text is one the
+// player has not seen. An oops notice the service holds for a level-5 player opens after load and grants its gift.
 using System.IO;
 using Xunit;
 
@@ -23,6 +24,22 @@ public class MotdTests
 		// Shown once: closed, and not again on the next load.
 		Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Output, "dialog MotdDialog"));
 		Assert.DoesNotContain("dialog MotdDialog", next.Output);
+	}
+
+	[Fact]
+	public void PatchNotesNotSeenYetShowOnce()
+	{
+		string data = HostRun.NewDataFolder();
+		Directory.CreateDirectory(Path.Combine(data, "Services", "ClientProperty"));
+		File.WriteAllText(Path.Combine(data, "Services", "ClientProperty", "values.json"), "{\"MotdAutopopList\": \"Motd_PatchNotes\"}");
+		HostRun run = HostRun.Start(data, "wait 2", "screen", "tap CloseButton", "wait 1", "screen", "quit");
+		HostRun next = HostRun.Start(data, "wait 2", "screen", "quit");
+		System.Collections.Generic.List<string> screens = run.Screens();
+		Assert.Contains("dialog PatchNotesDialog", screens[0]);
+		Assert.Contains(@"label BodyLabel ""Body""", screens[0]);
+		Assert.DoesNotContain("PatchNotesDialog", screens[1]);
+		Assert.DoesNotContain("PatchNotesDialog", next.Output);
+		Assert.DoesNotContain("[Error]", run.Log + next.Log);
 	}
 }
 
