@@ -34,6 +34,9 @@ namespace UnityEngine
 		{
 			{ "com.wellezo.payments.GooglePlayBillingService", new GooglePlayBillingStandIn.JavaClass() },
 			{ "com.wellezo.SharePanel.SharePanel", new SharePanelStandIn() },
+			{ "java.lang.Runtime", new JavaRuntimeStandIn() },
+			{ "android.os.Debug", new JavaDebugStandIn() },
+			{ "com.wellezo.notifications.LocalNotifications", new LocalNotificationsStandIn() },
 		};
 
 		public static JavaClassStandIn Find(string className)
