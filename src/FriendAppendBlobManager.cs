@@ -6,7 +6,7 @@ using Wellezo.Core.UnityUtil;
 /// <summary>
 /// The local player's side of the friend append blobs: leaves transactions in other players' blobs (and, while
 /// visiting, in the player's own, to be replayed at home), and every "FriendAppendBlobPollSeconds" (runtime
-/// setting, 5 by default) outside visit mode takes the transactions left for the local player and hands each to
+/// setting, 5 by default) outside visit mode, once the city's save is loaded, takes the transactions left for the local player and hands each to
 /// ProcessFriendRequest. The game's manager (VisitCounterBlobManager) also counts visits to the city.
 /// </summary>
 public abstract class FriendAppendBlobManager : MonoBehaviour
@@ -49,7 +49,8 @@ public abstract class FriendAppendBlobManager : MonoBehaviour
 
 	private void Update()
 	{
-		if (Time.realtimeSinceStartup < _nextPoll || SVVisitModeManager.VisitMode || !SocialManager.FastConnectivityCheck())
+		// Not before the city's save is restored, which would drop what the transactions added.
+		if (Time.realtimeSinceStartup < _nextPoll || SVVisitModeManager.VisitMode || !SVGameManager.Instance.IsUserBlobLoaded || !SocialManager.FastConnectivityCheck())
 		{
 			return;
 		}

@@ -734,11 +734,12 @@ public class SVSequenceManager : MonoBehaviour , IUserBlobCallbacksBase, IUserBl
 
     #region IUserBlobCallbacksBase
     /// <summary>
-    /// In visit mode, saved progress is ignored entirely.
+    /// In visit mode, saved progress is ignored entirely; so is a reload once started (the home city
+    /// coming back after a visit), since the manager kept its sequences meanwhile.
     /// </summary>
     public void RestoreFromBlobData( Dictionary<string, object> membersAndValues )
     {
-        if ( SVVisitModeManager.VisitMode )
+        if ( SVVisitModeManager.VisitMode || _started )
         {
             return;
         }

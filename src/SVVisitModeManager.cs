@@ -113,6 +113,12 @@ public class SVVisitModeManager : MonoBehaviour
 			return;
 		}
 
+		if (toVisit)
+		{
+			// Still at home, so goal and guild tasks take the visit, and the save below keeps it.
+			NeighborVisitManager.RaiseVisitFriend(friend.PlayerID);
+		}
+
 		if (toVisit && _savePause == null)
 		{
 			// Home as it is now is what comes back after the visit.

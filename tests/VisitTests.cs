@@ -18,10 +18,16 @@ public class VisitTests
 	/// </summary>
 	public static string Neighbour(string store, string testCity)
 	{
+		return NeighbourPlaying(store, SavedCity.FromTestBlob(testCity));
+	}
+
+	/// <summary>The same neighbour, playing the city in the data folder.</summary>
+	public static string NeighbourPlaying(string store, string city)
+	{
 		ServiceHost.StoreRoot = store;
 		try
 		{
-			HostRun.StartWithStore(SavedCity.FromTestBlob(testCity), store, "wait 1", "quit");
+			HostRun.StartWithStore(city, store, "wait 1", "quit");
 			string profileFile = Directory.GetFiles(SocialServer.StoreFolder, "profile_*.json").Single();
 			string neighbourId = Path.GetFileNameWithoutExtension(profileFile).Substring("profile_".Length);
 			Dictionary<string, object> profile = SocialServer.GetProfiles(new[] { neighbourId })[neighbourId];
@@ -79,5 +85,67 @@ public class VisitTests
 		{
 			ServiceHost.StoreRoot = null;
 		}
+	}
+
+	// B visits A twice from the neighbour bar. A's next session shows the visitor train in at A's train station (its
+	// host rewards pick, with B's face), whose tap opens the host rewards rolled from the drop table; collecting one
+	// grants it and sends the train away.
+	[Fact]
+	public void AVisitedPlayersTrainBringsHostRewardsRolledFromTheDropTableWhoseCollectGrantsOneAndSendsTheTrainAway()
+	{
+		string store = HostRun.NewPlayerFolder();
+		string host = HostRun.NewDataFolder();
+		// TODO(merge): HUD_Social comes from the level-2 sequence FTUE_L2_1 (issue 17, /work/wt/flags.md); until then
+		// the host's city is given the flag here.
+		using (InProcessGame game = new InProcessGame(host))
+		{
+			game.Run("wait 1");
+			FlagsHelper.SetFlag("HUD_Social");
+		}
+		string hostId = NeighbourPlaying(store, host);
+
+		string[] visit = OpenNeighboursProfile.Concat(new[] { "tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6" }).ToArray();
+		HostRun visitor = HostRun.StartWithStore(HostRun.NewDataFolder(), store, visit.Concat(visit).Concat(new[] { "screen", "quit" }).ToArray());
+		Assert.Contains("hud HUD_Play", visitor.Screens().Last());
+		// Returning home restores the home city once.
+		Assert.DoesNotContain("[Error] SVGameManager", visitor.Log);
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			// One visit counts per train cycle.
+			Assert.Equal(1, SocialServer.GetVisitCount(hostId));
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+
+		int coins = Currency(host, "Coins");
+		// TrainStation_Visits_3's rewards (fewer than 3 visits count as 3): 30 Coins and 3 Goods; its Hearts wait for
+		// HUD_Hearts. The Coins' cell is tapped where its amount shows.
+		HostRun run = HostRun.StartWithStore(host, store, "wait 3", "screen", "tap Pick_HostRewards", "wait 1", "screen",
+			"tap RewardAmount", "wait 1", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("pick Pick_HostRewards over TrainStation_L1", screens[0]);
+		Assert.Contains("sprite Face icon_visitor", screens[0]);
+		Assert.Contains("dialog HostRewardsDialog", screens[1]);
+		Assert.Equal(new[] { "30", "3" }, Regex.Matches(screens[1], @"label RewardAmount ""(\d+)""").Select(m => m.Groups[1].Value));
+		Assert.DoesNotContain("dialog HostRewardsDialog", screens[2]);
+		Assert.DoesNotContain("Pick_HostRewards", screens[2]);
+		Assert.Equal(coins + 30, Currency(host, "Coins"));
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			Assert.Equal(0, SocialServer.GetVisitCount(hostId));
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+	}
+
+	private static int Currency(string data, string item)
+	{
+		return SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Currency").GetProperty("items").GetProperty(item).GetInt32();
 	}
 }
