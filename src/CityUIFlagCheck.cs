@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps UI behind a flag: the component is enabled while the flag is set (or has no flag), and
-/// its targets are shown exactly while it is enabled. It keeps listening to flag changes while
-/// disabled, so it can enable itself again.
+/// its targets are shown exactly while it is enabled. It keeps listening to flag changes (and to the
+/// game's load, which brings the saved flags) while disabled, so it can enable itself again.
 /// </summary>
 public class CityUIFlagCheck : MonoBehaviour
 {
@@ -16,6 +16,8 @@ public class CityUIFlagCheck : MonoBehaviour
 		FlagsHelper.FlagEnabled += OnFlagEvent;
 		FlagsHelper.FlagDisabled -= OnFlagEvent;
 		FlagsHelper.FlagDisabled += OnFlagEvent;
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
 		SetTargetsActive(true);
 		OnFlagChanged(IsFlagSet());
 	}
@@ -29,6 +31,13 @@ public class CityUIFlagCheck : MonoBehaviour
 	{
 		FlagsHelper.FlagEnabled -= OnFlagEvent;
 		FlagsHelper.FlagDisabled -= OnFlagEvent;
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
+	}
+
+	// The saved flags are in once the game has loaded; a check made before then is made again.
+	private void OnGameDidLoad()
+	{
+		OnFlagChanged(IsFlagSet());
 	}
 
 	private bool IsFlagSet()

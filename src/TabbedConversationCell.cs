@@ -1,14 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// The conversation tabs of the social area. ShowGuildChat puts the guild chat (the prefab that the
-/// ProtoUIManagerData entry "GuildChat" names, a GuildChatContainerPanel holding the GuildChatPanel)
-/// under a parent, in place of any guild chat shown there before, so that it reads the
-/// conversation afresh.
+/// The conversation tabs of the social area: a tap on the cell shows the guild chat under chatParent.
+/// ShowGuildChat puts the guild chat (the prefab that the ProtoUIManagerData entry "GuildChat" names,
+/// a GuildChatContainerPanel holding the GuildChatPanel) under a parent, in place of any guild chat
+/// shown there before, so that it reads the conversation afresh.
 /// </summary>
 public class TabbedConversationCell : MonoBehaviour
 {
 	private const string kGuildChatUIId = "GuildChat";
+
+	public Transform chatParent;
+
+	private void OnClick()
+	{
+		ShowGuildChat(chatParent);
+	}
 
 	public static void ShowGuildChat(Transform parent)
 	{

@@ -1,11 +1,12 @@
 // Guilds between two players meeting one store of the stand-in servers. From the host, two players each buy a guild
 // hall, whose tap opens the guild manager; one creates a guild there, the other finds it in the browse list and joins
-// it. In-process (the guild chat has no opener on the HUD): a member writes in the guild's chat and asks the guild for
-// the hall's amount of goods with the chat's request button; the other reads the line and finds the request in their
-// next session, and donates goods from its tile in the chat, which the first collects from the same tile in their
-// next session. The guild's weekly event: a task one member starts and finishes over two sessions scores its points,
-// which the guild's entry on the event board and another member's game show. The guild manager's other actions:
-// search, join, leave; the leader promotes, demotes and removes a member from the member's profile, and edits the guild.
+// it; a member opens the guild chat from the HUD's button and sends a line. In-process: a member writes in the guild's
+// chat and asks the guild for the hall's amount of goods with the chat's request button; the other reads the line and
+// finds the request in their next session, and donates goods from its tile in the chat, which the first collects from
+// the same tile in their next session. The guild's weekly event: a task one member starts and finishes over two
+// sessions scores its points, which the guild's entry on the event board and another member's game show; a visit to a
+// neighbour does the task GuildTask_VisitFriend. The guild manager's other actions: search, join, leave; the leader
+// promotes, demotes and removes a member from the member's profile, and edits the guild.
 using DateTimeOffset = System.DateTimeOffset;
 using System.Collections.Generic;
 using System.IO;
@@ -59,7 +60,7 @@ public class GuildTests
 	}
 
 	// The guild's chat: a member's line and goods request reach the other member, who donates from the request's
-	// tile, and the first collects the donation. (The guild chat has no opener on the HUD: opened in-process.)
+	// tile, and the first collects the donation. (The chat is opened in-process, as the HUD's guild chat button opens it.)
 	[Fact]
 	public void AGuildMembersChatLineAndGoodsRequestReachAnotherMemberWhoseDonationTheyCollect()
 	{
@@ -344,5 +345,70 @@ public class GuildTests
 			}
 		}
 		return null;
+	}
+
+	// A guild member's HUD has the guild chat button (once HUD_Social is set and the city has a guild hall), whose tap
+	// opens the guild's chat, where the member sends a line.
+	[Fact]
+	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALine()
+	{
+		string store = HostRun.NewPlayerFolder();
+		string data = HostRun.NewDataFolder();
+		// TODO(merge): HUD_Social comes from the level-2 sequence FTUE_L2_1 (issue 17, /work/wt/flags.md); until then
+		// the city is given the flag here.
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1");
+			FlagsHelper.SetFlag("HUD_Social");
+		}
+		HostRun leader = HostRun.StartWithStore(data, store, new[] { "wait 1", "screen" }.Concat(AtTheGuildHall(
+			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2")).ToArray());
+		Assert.DoesNotContain("GuildChatButton", leader.Screens()[0]);
+
+		HostRun chat = HostRun.StartWithStore(data, store, "wait 2", "screen", "tap GuildChatButton", "wait 1", "screen",
+			"type ChatInput Hello builders", "tap SendButton", "wait 1", "screen", "quit");
+		List<string> screens = chat.Screens();
+		Assert.Contains("button GuildChatButton", screens[0]);
+		Assert.Contains("button SendButton", screens[1]);
+		Assert.Contains(@"label ChatText ""Hello builders""", screens[2]);
+	}
+
+	// A visit to a neighbour from the neighbour bar is a step of the weekly guild task GuildTask_VisitFriend (one
+	// visit), which its points score for the guild.
+	[Fact]
+	public void AVisitToANeighbourDoesTheWeeklyGuildTaskVisitFriend()
+	{
+		string store = HostRun.NewDataFolder();
+		VisitTests.Neighbour(store, "QACity.txt");
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			string data = HostRun.NewDataFolder();
+			JoinedLastWeek(CreateGuild(data));
+			using (InProcessGame member = new InProcessGame(data))
+			{
+				member.Run("wait 2");
+				bool started = false;
+				GuildEventManager.Instance.StartTask(GuildEventManager.Instance.GetTasks().First(t => t.data.protoData.id == "GuildTask_VisitFriend"), ok => started = ok);
+				member.Run("wait 1");
+				Assert.True(started);
+				GuildManager.Refresh();
+				member.Run("wait 1");
+				Assert.Equal(1, GuildEventManager.Instance.TaskTotal);
+				Assert.Equal(0, GuildEventManager.Instance.TaskProgress);
+
+				member.Run(VisitTests.OpenNeighboursProfile);
+				member.Run("tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6");
+				Assert.Contains("hud HUD_Play", member.Screen());
+				Assert.Equal(1, GuildEventManager.Instance.TaskProgress);
+				GuildManager.Refresh();
+				member.Run("wait 2");
+				Assert.Equal(5, GuildEventManager.Instance.GetScore());
+			}
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
 	}
 }

@@ -1,6 +1,7 @@
 // Visiting a neighbour: two players meeting one store of the stand-in servers (the host's --store). The neighbour's
 // city (two houses and a factory) is there; the player, a host process, finds it in the neighbour bar, visits it from
-// the profile, taps a building's visit pick, and goes home, where the queued tap grants the reward.
+// the profile, taps a building's visit pick, and goes home, where the queued tap grants the reward. The visited player's
+// train station then brings the visitor train with the host rewards.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
