@@ -353,14 +353,7 @@ public class GuildTests
 	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALine()
 	{
 		string store = HostRun.NewPlayerFolder();
-		string data = HostRun.NewDataFolder();
-		// TODO(merge): HUD_Social comes from the level-2 sequence FTUE_L2_1 (issue 17, /work/wt/flags.md); until then
-		// the city is given the flag here.
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1");
-			FlagsHelper.SetFlag("HUD_Social");
-		}
+		string data = VisitTests.WithHudSocial(HostRun.NewDataFolder());
 		HostRun leader = HostRun.StartWithStore(data, store, new[] { "wait 1", "screen" }.Concat(AtTheGuildHall(
 			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2")).ToArray());
 		Assert.DoesNotContain("GuildChatButton", leader.Screens()[0]);
