@@ -3,6 +3,7 @@
 // next goal of the chain.
 using System.Collections.Generic;
 using System.Text.Json;
+using Wellezo.Dravalin.ZLocalization;
 using Xunit;
 
 public class GoalsTests
@@ -25,13 +26,34 @@ public class GoalsTests
 		// Once its task is done it is collected: its reward is granted and the next goal of the chain starts.
 		data = SavedCity.FromTestBlob("GoalCollectCity.txt");
 		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
-			"tap CloseButton", "wait 1", "tap Factory_L1", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 2", "screen", "quit");
+			"tap CloseButton", "wait 1", "tap Factory_L1", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 2", "tap CloseButton", "wait 1",
+			"tap GoalsButton", "wait 1", "tap CollectButton", "wait 2", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();
 		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 10, HostRun.Hud(screens[1], "Xp"));
 		Assert.Contains(@"label FictionLabel ""Goal_MakeGoods_Text""", screens[1]);
-		// A goods order completes Goal_MakeGoods, which has no peep, so it is collected by itself.
+		// A goods order completes Goal_MakeGoods; like every story goal it has a peep, so it is collected in the dialog.
 		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 20, HostRun.Hud(screens[2], "Xp"));
 		Assert.Equal("[\"Goal_BuildHouse\",\"Goal_MakeGoods\"]", SavedGoals(data).GetProperty("f").GetRawText());
+	}
+
+	[Fact]
+	public void ANewPlayersFirstGoalIsIntroducedByItsPeepBeforeTheGoalsDialogOpens()
+	{
+		// In the test process, which supplies the intro's string: its presence is what gives a goal an intro.
+		using (InProcessGame game = new InProcessGame(HostRun.NewPlayerFolder()))
+		{
+			ZLoc.instance.SetText("Goals", "Goal_BuildHouse_Intro", "Hi, I'm Sam! Could you build a second house?");
+			game.Run("wait 3", "tap CloseButton", "wait 1", "type Input Springfield", "tap NameOkButton", "wait 1", "tap GoalsButton", "wait 2");
+			string intro = game.Screen();
+			Assert.Contains("dialog PeepDialog", intro);
+			Assert.Contains(@"label BodyLabel ""Hi, I'm Sam! Could you build a second house?""", intro);
+			Assert.DoesNotContain("dialog GoalInfoDialog", intro);
+
+			game.Run("tap CloseButton", "wait 2");
+			string goals = game.Screen();
+			Assert.DoesNotContain("dialog PeepDialog", goals);
+			Assert.Contains(@"label FictionLabel ""Goal_BuildHouse_Text""", goals);
+		}
 	}
 }

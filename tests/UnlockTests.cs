@@ -1,0 +1,40 @@
+// Features unlock through the game's own sequences as a player reaches them (src/Resources/Sequences): the first
+// tutorial shows the goals, level 2 unlocks upgrades and the visitor train, level 3 the hearts.
+using System.Collections.Generic;
+using System.Text.Json;
+using Xunit;
+
+public class UnlockTests
+{
+	private static JsonElement Flags(string data)
+	{
+		return SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Flags").GetProperty("items");
+	}
+
+	[Fact]
+	public void TheSecondHouseLevelsANewCityUpWhichUnlocksUpgradesAndTheHouseIsUpgraded()
+	{
+		string data = HostRun.NewDataFolder();
+		Assert.True(Flags(data).TryGetProperty("HUD_Goals", out _));
+		Assert.False(Flags(data).TryGetProperty("HUD_Inventory", out _));
+
+		// A second house from the market completes the first goal; its reward brings level 2.
+		HostRun run = HostRun.Start(data, "wait 1", "tap MarketButton", "wait 1", "drag 430 140 430 420", "wait 1", "tap ConfirmButton",
+			"wait 12", "tap GoalsButton", "wait 1", "tap CollectButton", "wait 1", "tap CloseButton", "wait 1", "screen",
+			"tap CollectButton", "wait 1", "tap House_L1", "wait 1", "tap UpgradeButton", "wait 1", "tap PurchaseButton", "wait 1", "screen",
+			"quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		Assert.Matches(@"dialog LevelUpDialog\n(  .*\n)*  label LevelLabel ""2""", screens[0]);
+		Assert.Contains("world House_L2 ", screens[1]);
+		JsonElement flags = Flags(data);
+		Assert.True(flags.TryGetProperty("HUD_Inventory", out _));
+		Assert.True(flags.TryGetProperty("HUD_Social", out _));
+		Assert.False(flags.TryGetProperty("HUD_Hearts", out _));
+
+		// A city at level 4 has the hearts too, a moment after it loads.
+		data = SavedCity.FromTestBlob("ProjectsCity.txt");
+		HostRun.Start(data, "wait 2", "quit");
+		Assert.True(Flags(data).TryGetProperty("HUD_Hearts", out _));
+	}
+}
