@@ -209,4 +209,23 @@ public class BoardTests
 		}
 	}
 
+	[Fact]
+	public void AFewCoinsMissingForALandPlotCostAtLeastOnePremiumCurrency()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			game.Run("wait 1");
+			InventoryHelper.RemoveItem("Coins", 380, "test", HudResourceUpdateActionType.Instant, string.Empty, null);
+			int hc = HardCurrencyHelper.GetHCCount();
+			// 80 coins short of the plot's 200: the out-of-resources dialog prices them at 1, and buying spends it.
+			game.Run("tap " + ScreenPosition("5,6"), "wait 1", "tap PurchaseButton", "wait 1");
+			string offer = game.Screen();
+			Assert.Matches(@"dialog OutOfResourcesDialog\n(  .*\n)*  label MissingItemsLabel ""80 Coins_name""(.*\n)*  label CostLabel ""1""", offer);
+			game.Run("tap BuyButton", "wait 1");
+			Assert.Equal(hc - 1, HardCurrencyHelper.GetHCCount());
+			Assert.Equal(0, InventoryHelper.GetItemCount("Coins"));
+			game.Run("tap " + ScreenPosition("5,6"), "wait 1");
+			Assert.True(Plot("5,6").Complete);
+		}
+	}
 }

@@ -66,6 +66,8 @@ public class CityProjectsTests
 		JsonElement currency = components.GetProperty("Inventory_Currency").GetProperty("items");
 		int hearts = currency.TryGetProperty("Hearts", out JsonElement h) ? h.GetInt32() : 0;
 		Assert.True(rewardSum > 0);
+		// Every row the reward roll can pick (rewardTiltingChart) gives hearts as well as XP.
+		Assert.True(hearts > 0, "the project's reward held no hearts");
 		Assert.Equal(100 + rewardSum, currency.GetProperty("Xp").GetInt32() + hearts);
 		// Its cost: one of the specialists the city held three of.
 		JsonElement specialists = components.GetProperty("Inventory_Specialists").GetProperty("items");
