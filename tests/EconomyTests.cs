@@ -206,6 +206,8 @@ public class EconomyTests
 		string data = SavedCity.FromTestBlob("LevelUpCity.txt");
 		HostRun run = HostRun.Start(data, "screen", "tap Cafe_L1", "wait 1", "screen", "tap CollectButton", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
+		// The city's peeps dance while the dialog shows (their prefab maps the dance animation).
+		Assert.DoesNotContain("[Error]", run.Log);
 		List<string> screens = run.Screens();
 
 		Assert.Contains(@"label LevelAmount ""1""", screens[0]);
