@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class FestivalTests
@@ -119,5 +120,21 @@ public class FestivalTests
 		Assert.DoesNotContain("dialog Festival", screens[4]);
 		Assert.Contains("dialog FestivalDialog", screens[5]);
 		Assert.Contains("button FestivalOrderCell", screens[5]);
+	}
+
+	[Fact]
+	public void TheActiveGroundsPlayTheirSetpieceAPeepDancingOnTheirStage()
+	{
+		// In the test process, which sees where the peeps stand: the active state's setpiece (festival_fair_active_anim)
+		// brings a peep onto the grounds' Stage, where it dances and then fades away.
+		using (InProcessGame game = new InProcessGame(SavedCity.FromTestBlob("FestivalCity.txt")))
+		{
+			game.Run("wait 3");
+			FestivalBuildingState active = Object.FindObjectsOfType<FestivalBuildingState>().Single(s => s.setpieceAnimation == "festival_fair_active_anim");
+			Vector3 stage = active.transform.Find("Stage").position;
+			Assert.Contains(Object.FindObjectsOfType<Peep>(), p => p.transform.position == stage);
+			game.Run("wait 30");
+			Assert.DoesNotContain(Object.FindObjectsOfType<Peep>(), p => p.transform.position == stage);
+		}
 	}
 }
