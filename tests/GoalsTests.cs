@@ -1,6 +1,6 @@
 // Goals, from the host: the starting house counts toward the first goal; a city saved with that goal's task done
 // (src/Resources/TestBlobs/GoalCollectCity.txt) collects it in the goals dialog, and the factory's order advances the
-// next goal of the chain.
+// next goal of the chain, whose goal is collected there too. A new player's first goal is introduced by its peep first.
 using System.Collections.Generic;
 using System.Text.Json;
 using Wellezo.Dravalin.ZLocalization;
@@ -29,6 +29,8 @@ public class GoalsTests
 			"tap CloseButton", "wait 1", "tap Factory_L1", "wait 1", "tap ProductionOrderOption_Order_Goods_Small", "wait 2", "tap CloseButton", "wait 1",
 			"tap GoalsButton", "wait 1", "tap CollectButton", "wait 2", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
+		// Each goal names its peep, whom the goals dialog's tabs show.
+		Assert.DoesNotContain("[Error]", run.Log);
 		List<string> screens = run.Screens();
 		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 10, HostRun.Hud(screens[1], "Xp"));
 		Assert.Contains(@"label FictionLabel ""Goal_MakeGoods_Text""", screens[1]);
