@@ -1,6 +1,6 @@
 // Goals, from the host: the starting house counts toward the first goal; a city saved with that goal's task done
 // (src/Resources/TestBlobs/GoalCollectCity.txt) collects it in the goals dialog, and the factory's order advances the
-// next goal of the chain, whose goal is collected there too. A new player's first goal is introduced by its peep first.
+// next goal of the chain, whose goal is collected there too. A started goal is introduced by its peep first.
 using System.Collections.Generic;
 using System.Text.Json;
 using Wellezo.Dravalin.ZLocalization;
@@ -40,13 +40,14 @@ public class GoalsTests
 	}
 
 	[Fact]
-	public void ANewPlayersFirstGoalIsIntroducedByItsPeepBeforeTheGoalsDialogOpens()
+	public void AStartedGoalIsIntroducedByItsPeepBeforeTheGoalsDialogOpens()
 	{
-		// In the test process, which supplies the intro's string: its presence is what gives a goal an intro.
-		using (InProcessGame game = new InProcessGame(HostRun.NewPlayerFolder()))
+		// In the test process, which supplies the intro's string: its presence is what gives a goal an intro. The new
+		// city's first goal has not been introduced yet.
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
 		{
 			ZLoc.instance.SetText("Goals", "Goal_BuildHouse_Intro", "Hi, I'm Sam! Could you build a second house?");
-			game.Run("wait 3", "tap CloseButton", "wait 1", "type Input Springfield", "tap NameOkButton", "wait 1", "tap GoalsButton", "wait 2");
+			game.Run("wait 1", "tap GoalsButton", "wait 2");
 			string intro = game.Screen();
 			Assert.Contains("dialog PeepDialog", intro);
 			Assert.Contains(@"label BodyLabel ""Hi, I'm Sam! Could you build a second house?""", intro);

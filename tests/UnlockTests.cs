@@ -19,9 +19,10 @@ public class UnlockTests
 		Assert.False(Flags(data).TryGetProperty("HUD_Inventory", out _));
 
 		// A second house from the market completes the first goal; its reward brings level 2. (Where the string table
-		// holds the goal's newspaper headline, the newspaper follows the collect and its AcceptButton closes it.)
+		// holds the goal's intro, its peep's card comes first and its NextArrow leads on to the goals; where it holds
+		// the goal's newspaper headline, the newspaper follows the collect and its AcceptButton closes it.)
 		HostRun run = HostRun.Start(data, "wait 1", "tap MarketButton", "wait 1", "drag 430 140 430 420", "wait 1", "tap ConfirmButton",
-			"wait 12", "tap GoalsButton", "wait 1", "tap CollectButton", "wait 2", "tap AcceptButton", "wait 1", "tap CloseButton", "wait 1", "screen",
+			"wait 12", "tap GoalsButton", "wait 2", "tap NextArrow", "wait 2", "tap CollectButton", "wait 2", "tap AcceptButton", "wait 1", "tap CloseButton", "wait 1", "screen",
 			"tap CollectButton", "wait 1", "tap House_L1", "wait 1", "tap UpgradeButton", "wait 1", "tap PurchaseButton", "wait 1", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
