@@ -1,5 +1,5 @@
 // The host: plays the Unity player's part and no more. It creates the startup object carrying CityMobileStartup
-// (the scene's root), runs frames, and reads one command a line (tap, drag, type, wait, screen, quit).
+// (the scene's root), runs frames, and reads one command a line (tap, drag, hold, pinch, type, wait, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,6 +9,10 @@ using UnityEngine;
 public static class Program
 {
 	private const int FramesPerStep = 6;
+
+	// The finger a `hold` left down (a `drag` next moves it on; any other command lifts it first), or null.
+	private static Vector2? s_held;
+	private static Vector2[] s_last = new Vector2[0];
 
 	public static int Main(string[] args)
 	{
@@ -57,23 +61,60 @@ public static class Program
 		{
 			return true;
 		}
+		if (s_held != null && words[0] != "drag")
+		{
+			Lift(s_held.Value);
+		}
+		float[] n;
 		switch (words[0])
 		{
 			case "tap":
 				Vector2 at;
-				if (words.Length == 3) at = new Vector2(Number(words[1]), Number(words[2]));
-				else if (!HostScreen.TryFind(string.Join(" ", words, 1, words.Length - 1), out at)) { Console.WriteLine("no such object on screen"); return true; }
-				Touch(at, at, 1);
+				if (words.Length == 3 && (n = Numbers(words, 2, null)) != null) at = new Vector2(n[0], n[1]);
+				else if (words.Length < 2 || !HostScreen.TryFind(string.Join(" ", words, 1, words.Length - 1), out at)) { Console.WriteLine("no such object on screen"); return true; }
+				Fingers(TouchPhase.Began, at);
+				Fingers(TouchPhase.Moved, at);
+				Lift(at);
 				break;
 			case "drag":
-				Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), 10);
+				if ((n = Numbers(words, 4, "drag X1 Y1 X2 Y2")) == null) break;
+				// After a hold the held finger moves on from where it is; else a finger goes down at X1 Y1.
+				Vector2 from = s_held ?? new Vector2(n[0], n[1]);
+				if (s_held == null) Fingers(TouchPhase.Began, from);
+				s_held = null;
+				Vector2 to = new Vector2(n[2], n[3]);
+				for (int i = 1; i <= 10; i++)
+				{
+					Fingers(TouchPhase.Moved, from + (to - from) * (i / 10f));
+				}
+				Lift(to);
+				break;
+			case "hold":
+				if ((n = Numbers(words, 3, "hold X Y SECONDS")) == null) break;
+				Vector2 held = new Vector2(n[0], n[1]);
+				Fingers(TouchPhase.Began, held);
+				for (float t = 0f; t < n[2]; t += EngineLoop.FrameStep)
+				{
+					Fingers(TouchPhase.Moved, held);
+				}
+				s_held = held;
+				break;
+			case "pinch":
+				if ((n = Numbers(words, 4, "pinch X Y FROM TO")) == null) break;
+				Vector2 centre = new Vector2(n[0], n[1]);
+				for (int i = 0; i <= 11; i++)
+				{
+					Vector2 half = new Vector2(Mathf.Lerp(n[2], n[3], Mathf.Min(i, 10) / 10f) / 2f, 0f);
+					Fingers(i == 0 ? TouchPhase.Began : i == 11 ? TouchPhase.Ended : TouchPhase.Moved, centre - half, centre + half);
+				}
+				EngineLoop.RunFrames(FramesPerStep);
 				break;
 			case "type":
-				if (!HostScreen.Type(words[1], string.Join(" ", words, 2, words.Length - 2))) Console.WriteLine("no such text field on screen");
+				if (words.Length < 2 || !HostScreen.Type(words[1], string.Join(" ", words, 2, words.Length - 2))) Console.WriteLine("no such text field on screen");
 				EngineLoop.RunFrames(FramesPerStep);
 				break;
 			case "wait":
-				EngineLoop.RunSeconds(Number(words[1]));
+				if ((n = Numbers(words, 1, "wait SECONDS")) != null) EngineLoop.RunSeconds(n[0]);
 				break;
 			case "screen":
 				Console.Write(HostScreen.Describe());
@@ -91,32 +132,51 @@ public static class Program
 
 	public static void Quit()
 	{
+		if (s_held != null)
+		{
+			Lift(s_held.Value);
+		}
 		EngineLoop.SendApplicationPause(true);
 		EngineLoop.Quit();
 	}
 
-	// One finger: down at from, moved to to over the given number of frames, then up.
-	private static void Touch(Vector2 from, Vector2 to, int moveFrames)
+	// The fingers on the screen for one frame: finger i at at[i], moved by the distance from where it was the frame
+	// before (still when it has not moved).
+	private static void Fingers(TouchPhase phase, params Vector2[] at)
 	{
-		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began, tapCount = 1 });
-		EngineLoop.Frame();
-		Vector2 last = from;
-		for (int i = 1; i <= moveFrames; i++)
+		Touch[] touches = new Touch[at.Length];
+		for (int i = 0; i < at.Length; i++)
 		{
-			Vector2 p = from + (to - from) * ((float)i / moveFrames);
-			TouchPhase phase = p == last ? TouchPhase.Stationary : TouchPhase.Moved;
-			Input.SetTouches(new Touch { fingerId = 0, position = p, deltaPosition = p - last, deltaTime = Time.deltaTime, phase = phase, tapCount = 1 });
-			EngineLoop.Frame();
-			last = p;
+			Vector2 delta = phase == TouchPhase.Began || i >= s_last.Length ? Vector2.zero : at[i] - s_last[i];
+			TouchPhase fingerPhase = phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : phase;
+			touches[i] = new Touch { fingerId = i, position = at[i], deltaPosition = delta, deltaTime = Time.deltaTime, phase = fingerPhase, tapCount = 1 };
 		}
-		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended, tapCount = 1 });
+		Input.SetTouches(touches);
 		EngineLoop.Frame();
+		s_last = at;
+	}
+
+	// One finger lifted at at; the game gets a few frames to answer.
+	private static void Lift(Vector2 at)
+	{
+		s_held = null;
+		Fingers(TouchPhase.Ended, at);
 		EngineLoop.RunFrames(FramesPerStep);
 	}
 
-	private static float Number(string word)
+	// The command's numbers after its word, or null (and its usage printed, if given) when it lacks them.
+	private static float[] Numbers(string[] words, int count, string usage)
 	{
-		return float.Parse(word, CultureInfo.InvariantCulture);
+		float[] numbers = new float[count];
+		for (int i = 0; i < count; i++)
+		{
+			if (i + 1 >= words.Length || !float.TryParse(words[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]))
+			{
+				if (usage != null) Console.WriteLine("usage: " + usage);
+				return null;
+			}
+		}
+		return numbers;
 	}
 
 	// src/Resources of this checkout, found upwards from the program's folder.

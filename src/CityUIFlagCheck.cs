@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps UI behind a flag: the component is enabled while the flag is set (or has no flag), and
-/// its targets are shown exactly while it is enabled. It keeps listening to flag changes while
-/// disabled, so it can enable itself again.
+/// its targets are shown exactly while it is enabled. It keeps listening to flag changes, and
+/// checks again once the game (with its saved flags) has loaded, while disabled, so it can enable
+/// itself again.
 /// </summary>
 public class CityUIFlagCheck : MonoBehaviour
 {
@@ -16,6 +17,8 @@ public class CityUIFlagCheck : MonoBehaviour
 		FlagsHelper.FlagEnabled += OnFlagEvent;
 		FlagsHelper.FlagDisabled -= OnFlagEvent;
 		FlagsHelper.FlagDisabled += OnFlagEvent;
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
 		SetTargetsActive(true);
 		OnFlagChanged(IsFlagSet());
 	}
@@ -29,6 +32,12 @@ public class CityUIFlagCheck : MonoBehaviour
 	{
 		FlagsHelper.FlagEnabled -= OnFlagEvent;
 		FlagsHelper.FlagDisabled -= OnFlagEvent;
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
+	}
+
+	private void OnGameDidLoad()
+	{
+		OnFlagChanged(IsFlagSet());
 	}
 
 	private bool IsFlagSet()

@@ -46,6 +46,14 @@ public class SVHud : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The HUD's inventory button (shown once the flag HUD_Inventory is set): opens the inventory.
+	/// </summary>
+	public void OnInventoryClicked()
+	{
+		SVUIManager.Instance.OpenDialogByProtoId("CityInventoryDialog");
+	}
+
+	/// <summary>
 	/// Same as GetHudDisplayForResourceName.
 	/// </summary>
 	public SVHudResourceDisplay FindDisplayForResource(string resourceName)

@@ -1,8 +1,9 @@
-// The city board: buying from the market and placing (from the host), then moving, rotating and storing (a held
-// finger, which the host lacks, in the test process) and unstoring from the market (from the host), roads stamped by
-// taps on world points (from the host), and land (whose obstruction only the test process sees).
+// The city board: buying from the market and placing, then moving, rotating and storing (a held finger) and
+// unstoring from the market (all from the host), roads stamped by taps on world points (from the host), and land
+// (whose obstruction only the test process sees).
 using System.Collections.Generic;
 using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -59,62 +60,41 @@ public class BoardTests
 		Assert.Contains(@"label CoinsAmount ""470""", again.Output);
 	}
 
-	// A finger held still for a second and a third on what the last `screen` listed (the host has taps and drags only).
-	private static void Hold(string name)
-	{
-		Vector2 at;
-		Assert.True(HostScreen.TryFind(name, out at), name);
-		Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Began, tapCount = 1 });
-		EngineLoop.Frame();
-		for (int i = 0; i < 40; i++)
-		{
-			Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Stationary, tapCount = 1 });
-			EngineLoop.Frame();
-		}
-		Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Ended, tapCount = 1 });
-		EngineLoop.Frame();
-		EngineLoop.RunFrames(5);
-	}
-
 	[Fact]
-	public void AHeldHouseIsRotatedMovedAndStoredAndItsStorageCardPutsItBack()
+	public void AHeldHouseIsMovedRotatedAndStoredAndItsStorageCardPutsItBack()
 	{
+		// The finger held on the house a second and a half drags it on; it is turned and confirmed off the road.
 		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1", "screen");
-			Hold("House_L1");
-			string edit = game.Screen();
-			Assert.Contains("button RotateButton at", edit);
-			Assert.Contains("button StorageButton at", edit);
-			GameObject house = GameObject.Find("House_L1");
-			game.Run("tap RotateButton", "wait 1", "drag 543 329 560 400", "wait 1", "screen", "tap ConfirmButton", "wait 1");
-			Assert.Equal(new Vector3(42, 0, 46) * SVObstructionManager.tileSize, house.transform.position);
-			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
-			// Off the road now.
-			Assert.Contains("pick Pick_RoadNeeded over House_L1", game.Screen());
-		}
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			// The next session restores where it stands and how it is turned.
-			game.Run("wait 1", "screen");
-			GameObject house = GameObject.Find("House_L1");
-			Assert.Equal(new Vector3(42, 0, 46) * SVObstructionManager.tileSize, house.transform.position);
-			Assert.Equal(BuildingRotation.OrientationState.Mirrored, house.GetComponent<BuildingRotation>().State);
+		HostRun moved = HostRun.Start(data, "wait 1", "screen", "hold 544 326 1.5", "drag 544 326 561 397", "wait 1", "screen",
+			"tap RotateButton", "wait 1", "tap ConfirmButton", "wait 1", "screen", "quit");
+		List<string> screens = moved.Screens();
+		Assert.Contains("world House_L1 House_L1 at (544,326)", screens[0]);
+		Assert.Contains("button RotateButton at", screens[1]);
+		Assert.Contains("button StorageButton at", screens[1]);
+		Assert.DoesNotContain("House_L1 at (544,326)", screens[1]);
+		Assert.Contains("pick Pick_RoadNeeded over House_L1", screens[2]);
 
-			// Held again and stored: off the board, its pick with it, into building storage.
-			Hold("House_L1");
-			game.Run("screen", "tap StorageButton", "wait 1");
-			string stored = game.Screen();
-			Assert.DoesNotContain("House_L1", stored);
-			Assert.Contains(@"label StoredAmount ""1""", stored);
-		}
+		// The next session restores where it stands and how it is turned, and saves them again.
+		HostRun.Start(data, "wait 1", "quit");
+		JsonElement saved = SavedCity.Read(data).GetProperty("Components");
+		JsonElement house = saved.GetProperty("SVEntitiesManager").GetProperty("e")[0];
+		Assert.Equal("House_L1", house.GetProperty("p").GetString());
+		Assert.Equal(42 * SVObstructionManager.tileSize, house.GetProperty("x").GetSingle());
+		Assert.Equal(46 * SVObstructionManager.tileSize, house.GetProperty("z").GetSingle());
+		Assert.Equal((int)BuildingRotation.OrientationState.Mirrored, saved.GetProperty("entity/1/BuildingRotation").GetProperty("s").GetInt32());
+
+		// Held again and stored: off the board, its pick with it, into building storage.
+		HostRun stored = HostRun.Start(data, "wait 1", "screen", "hold 550 392 1.5", "tap StorageButton", "wait 1", "screen", "quit");
+		Assert.Contains("world House_L1 House_L1 at (550,392)", stored.Screens()[0]);
+		Assert.DoesNotContain("House_L1", stored.Screens()[1]);
+		Assert.Contains(@"label StoredAmount ""1""", stored.Screens()[1]);
+
 		// From the host: the market's storage tab holds its card; dragged onto the board and confirmed, the house stands
 		// again, free, and stays after a restart.
 		HostRun run = HostRun.Start(data, "wait 1", "screen", "tap MarketButton", "wait 1", "tap 1112 290", "wait 1", "screen",
 			"drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
-		List<string> screens = run.Screens();
+		screens = run.Screens();
 		Assert.Equal(3, screens.Count);
 		Assert.DoesNotContain("world House_L1 ", screens[1]);
 		Assert.Contains(@"label Title ""Category_Name_BuildingStorage_short""", screens[1]);

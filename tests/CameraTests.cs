@@ -1,64 +1,50 @@
-// The city camera: a one-finger drag pans, a tapped building is centred, a pinch zooms (two fingers, which the
-// host lacks, so in the test process) and the view stays on the board.
+// The city camera: a one-finger drag pans, a tapped building is centred and a two-finger pinch zooms (from the host),
+// and the view stays on the board.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class CameraTests
 {
-	private static Vector2 At(InProcessGame game, string name)
+	private static Vector2 At(string screen, string name)
 	{
-		string screen = game.Screen();
-		Vector2 at;
-		Assert.True(HostScreen.TryFind(name, out at), name + "\n" + screen);
-		return at;
-	}
-
-	// Two fingers spread apart from the middle of the screen by `by` pixels each, over 10 frames.
-	private static void Spread(float by)
-	{
-		for (int i = 0; i <= 11; i++)
-		{
-			float gap = 40f + by * Mathf.Min(i, 10) / 10f;
-			TouchPhase phase = i == 0 ? TouchPhase.Began : i == 11 ? TouchPhase.Ended : TouchPhase.Moved;
-			Input.SetTouches(
-				new Touch { fingerId = 0, position = new Vector2(640f - gap, 360f), phase = phase },
-				new Touch { fingerId = 1, position = new Vector2(640f + gap, 360f), phase = phase });
-			EngineLoop.Frame();
-		}
-		EngineLoop.RunFrames(30);
+		Match match = Regex.Match(screen, "world " + name + @" \S+ at \((\d+),(\d+)\)");
+		Assert.True(match.Success, name + "\n" + screen);
+		return new Vector2(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
 	}
 
 	[Fact]
-	public void TheCameraPansWithTheFingerCentresATappedBuildingZoomsWithAPinchAndStaysOnTheBoard()
+	public void TheCameraPansWithTheFingerCentresATappedBuildingAndZoomsWithAPinch()
+	{
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(), "wait 1", "screen", "drag 640 360 540 400", "wait 1", "screen",
+			"tap Factory_L1", "wait 2", "screen", "tap CloseButton", "wait 1", "screen", "pinch 640 360 80 120", "wait 1", "screen", "quit");
+		List<string> screens = run.Screens();
+		Vector2 panned = At(screens[1], "House_L1") - At(screens[0], "House_L1");
+		Assert.InRange(panned.x, -105f, -95f);
+		Assert.InRange(panned.y, 35f, 45f);
+
+		// The factory opens its dialog and the camera moves to put it in the middle.
+		Vector2 factory = At(screens[2], "Factory_L1");
+		Assert.InRange(factory.x, 638f, 642f);
+		Assert.InRange(factory.y, 358f, 362f);
+
+		// Spreading the fingers brings the buildings apart on screen.
+		float gap = At(screens[3], "Factory_L1").x - At(screens[3], "House_L1").x;
+		float zoomed = At(screens[4], "Factory_L1").x - At(screens[4], "House_L1").x;
+		Assert.True(zoomed > gap * 1.1f, gap + " -> " + zoomed);
+	}
+
+	[Fact]
+	public void HoweverFarThePlayerDragsTheCameraLooksAtNoPointOffTheBoardsFarCorner()
 	{
 		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
 		{
-			game.Run("wait 1");
-			Vector2 house = At(game, "House_L1");
-			game.Run("drag 640 360 540 400", "wait 1");
-			Vector2 panned = At(game, "House_L1");
-			Assert.InRange(panned.x - house.x, -105f, -95f);
-			Assert.InRange(panned.y - house.y, 35f, 45f);
-
-			// The factory opens its dialog and the camera moves to put it in the middle.
-			game.Run("tap Factory_L1", "wait 2");
-			Vector2 factory = At(game, "Factory_L1");
-			Assert.InRange(factory.x, 638f, 642f);
-			Assert.InRange(factory.y, 358f, 362f);
-			game.Run("tap CloseButton", "wait 1");
-
-			// Spreading the fingers brings the buildings apart on screen.
-			float gap = At(game, "Factory_L1").x - At(game, "House_L1").x;
-			Spread(20f);
-			float zoomed = At(game, "Factory_L1").x - At(game, "House_L1").x;
-			Assert.True(zoomed > gap * 1.1f, gap + " -> " + zoomed);
-
-			// However far the player drags, the camera looks at no point off the board's far corner.
-			CityCameraController camera = CityCameraController.MainGameCamera;
 			for (int i = 0; i < 8; i++)
 			{
 				game.Run("drag 1200 700 80 20", "wait 0.5");
 			}
+			CityCameraController camera = CityCameraController.MainGameCamera;
 			float edgeX = SVObstructionManager.ObstructionToIso(SVObstructionManager.WORLD_MAX_EDGE_X + 1);
 			float edgeZ = SVObstructionManager.ObstructionToIso(SVObstructionManager.WORLD_MAX_EDGE_Y + 1);
 			Assert.Equal(edgeX, camera.focus.x, 2);

@@ -52,6 +52,15 @@ public sealed class HostRun
 	/// </summary>
 	public static HostRun StartWithStore(string dataFolder, string store, params string[] commands)
 	{
+		return StartExpectingErrors(new string[0], dataFolder, store, commands);
+	}
+
+	/// <summary>
+	/// The host as StartWithStore runs it. The test fails on an `[Error]` line of the log unless it contains one of
+	/// expectedErrors (the errors a test's bad input is meant to log).
+	/// </summary>
+	public static HostRun StartExpectingErrors(string[] expectedErrors, string dataFolder, string store, params string[] commands)
+	{
 		string commandFile = Path.Combine(dataFolder, "..", Path.GetFileName(dataFolder) + ".commands");
 		File.WriteAllLines(commandFile, commands);
 		ProcessStartInfo info = new ProcessStartInfo("dotnet")
@@ -79,6 +88,9 @@ public sealed class HostRun
 				process.Kill();
 				throw new TimeoutException("the host did not quit");
 			}
+			List<string> unexpected = new List<string>(log.Result.Replace("\r", "").Split('\n'));
+			unexpected.RemoveAll(line => !line.StartsWith("[Error]") || Array.Exists(expectedErrors, line.Contains));
+			Assert.True(unexpected.Count == 0, "unexpected errors in the log:\n" + string.Join("\n", unexpected));
 			return new HostRun { Output = output, Log = log.Result };
 		}
 	}
@@ -95,7 +107,7 @@ public sealed class HostRun
 				screens.Add(current);
 				current = "";
 			}
-			else if (!line.StartsWith("no such ") && !line.StartsWith("unknown command"))
+			else if (!line.StartsWith("no such ") && !line.StartsWith("unknown command") && !line.StartsWith("usage: "))
 			{
 				current += line + "\n";
 			}

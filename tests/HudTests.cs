@@ -41,4 +41,28 @@ public class HudTests
 		Assert.DoesNotContain("TabFriends", screens[3]);
 		Assert.Contains("TabFriends", screens[4]);
 	}
+
+	[Fact]
+	public void TheInventoryButtonShowsOnceItsFlagIsSetAndOpensTheInventoryWithItsQuantities()
+	{
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1");
+			Assert.DoesNotContain("InventoryButton", game.Screen());
+			// TODO(issue 17): set by hand until the data that gives a player HUD_Inventory lands; then play to it instead.
+			FlagsHelper.SetFlag("HUD_Inventory");
+			// Three specialists, as a harvest brings them, for the inventory to list.
+			InventoryHelper.SpecialistInventory.Add("Pro_Chef", 3);
+			game.Run("wait 1");
+			Assert.Contains("button InventoryButton", game.Screen());
+		}
+		// The next session shows the button once the saved flags are loaded.
+		HostRun run = HostRun.Start(data, "wait 1", "tap InventoryButton", "wait 1", "screen", "quit");
+		string screen = run.Screens()[0];
+		Assert.Contains("dialog CityInventoryDialog", screen);
+		Assert.Contains(@"label TitleLabel ""Specialists_name""", screen);
+		Assert.Contains("label QuantityLabel ", screen);
+		Assert.Matches(@"label NameLabel ""Pro_Chef_name"".*\n  label AmountLabel ", screen);
+	}
 }

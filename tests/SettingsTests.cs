@@ -27,4 +27,50 @@ public class SettingsTests
 		Assert.Contains("sprite AdvancedNotifsOn toggle_on", screen);
 		Assert.Single(Regex.Matches(screen, "sprite NotifOn toggle_on"));
 	}
+
+	[Fact]
+	public void SpendConfirmationSwitchedOffInItsDialogStaysOffAfterARestartAndASpendGoesThroughUnconfirmed()
+	{
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "tap SpendConfirmationToggle", "wait 1", "screen",
+			"tap OffButton", "wait 1", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("dialog SpendConfirmDialog", screens[0]);
+		Assert.Contains("button OffButton", screens[0]);
+		Assert.DoesNotContain("dialog SpendConfirmDialog", screens[1]);
+		Assert.Contains("sprite SpendConfirmationOff toggle_off", screens[1]);
+
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1", "tap SettingsButton", "wait 1");
+			Assert.Contains("sprite SpendConfirmationOff toggle_off", game.Screen());
+			// A spend of 50 premium currency, which waits for the confirm dialog while confirmation is on, is made at
+			// once (a new city holds 25, so the test adds some).
+			HardCurrencyHelper.AddHC(100, "test");
+			int hc = HardCurrencyHelper.GetHCCount();
+			int spent = 0;
+			HardCurrencyHelper.TryRemoveHC(50, "test", () => spent++);
+			game.Run("wait 1");
+			Assert.Equal(1, spent);
+			Assert.Equal(hc - 50, HardCurrencyHelper.GetHCCount());
+			Assert.DoesNotContain("dialog HCConfirmDialog", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void TheLanguagePickedInTheMenuBecomesTheLocaleAndStaysAfterARestart()
+	{
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "tap LanguageButton", "wait 1", "screen",
+			"tap Language_fr_FR", "wait 3", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains(@"label LanguageName ""English""", screens[0]);
+		Assert.Matches(@"sprite Language_fr_FR .*\n  label LanguageLabel ""Français""", screens[0]);
+		// The pick closes the dialogs and the game reloads in the new locale.
+		Assert.DoesNotContain("dialog SettingsDialog", screens[1]);
+		Assert.Contains("hud HUD_Play", screens[1]);
+
+		HostRun again = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "screen", "quit");
+		Assert.Contains(@"label LanguageName ""Français""", again.Output);
+	}
 }

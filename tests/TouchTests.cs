@@ -40,4 +40,11 @@ public class TouchTests
 		Assert.DoesNotContain("dialog ", screens[4]);
 	}
 
+	[Fact]
+	public void ACommandWithoutItsNumbersPrintsItsUsageAndTheHostGoesOn()
+	{
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(), "wait", "hold 544 326", "screen", "quit");
+		Assert.Contains("usage: wait SECONDS\nusage: hold X Y SECONDS\n", run.Output);
+		Assert.Contains("world House_L1 ", run.Screens()[0]);
+	}
 }
