@@ -50,7 +50,8 @@ public class HudTests
 		{
 			game.Run("wait 1");
 			Assert.DoesNotContain("InventoryButton", game.Screen());
-			// TODO(issue 17): set by hand until the data that gives a player HUD_Inventory lands; then play to it instead.
+			// TODO(issue 17): set by hand until its sequence FTUE_L2_1 (HUD_Inventory at level 2, /work/wt/flags.md) merges;
+			// then reach level 2 instead (LevelUpCity.txt: "tap Cafe_L1", "wait 1", "tap CollectButton", "wait 2").
 			FlagsHelper.SetFlag("HUD_Inventory");
 			// Three specialists, as a harvest brings them, for the inventory to list.
 			InventoryHelper.SpecialistInventory.Add("Pro_Chef", 3);
