@@ -14,7 +14,7 @@ public class GoalCompleteDialogTests
 	public void CollectingAGoalWithANewspaperShowsTheNewspaperWhoseShareSendsTheShotAndHeadline()
 	{
 		string data = SavedCity.FromTestBlob("GoalCollectCity.txt");
-		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
+		HostRun run = HostRun.Start(data, "wait 3", "tap GoalsButton", "wait 2", "tap CloseButton", "wait 1", "tap GoalsButton", "wait 1", "screen", "tap CollectButton", "wait 2", "screen",
 			"tap ShareButton", "wait 1", "tap AcceptButton", "wait 1", "screen", "quit");
 		List<string> screens = run.Screens();
 		Assert.Contains("button CollectButton", screens[0]);

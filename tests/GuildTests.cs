@@ -353,7 +353,7 @@ public class GuildTests
 	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALine()
 	{
 		string store = HostRun.NewPlayerFolder();
-		string data = VisitTests.WithHudSocial(HostRun.NewDataFolder());
+		string data = HostRun.LevelTwoDataFolder();
 		HostRun leader = HostRun.StartWithStore(data, store, new[] { "wait 1", "screen" }.Concat(AtTheGuildHall(
 			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2")).ToArray());
 		Assert.DoesNotContain("GuildChatButton", leader.Screens()[0]);

@@ -41,6 +41,28 @@ public sealed class HostRun
 		return File.ReadAllBytes(Path.Combine(folder, "UserBlob"));
 	});
 
+	/// <summary>
+	/// A new player's data folder holding a city at level 2: the player has built a second house and collected the first
+	/// goal, whose reward levelled the city up (level 2 unlocks upgrades, the inventory button and the visitor train).
+	/// </summary>
+	public static string LevelTwoDataFolder()
+	{
+		string folder = NewPlayerFolder();
+		File.WriteAllBytes(Path.Combine(folder, "UserBlob"), LevelTwo.Value);
+		return folder;
+	}
+
+	/// <summary>The steps from a new city past its tutorial to level 2 (the goal's intro, its collect, the level-up, the newspaper).</summary>
+	public static readonly string[] ToLevelTwo = { "wait 1", "tap MarketButton", "wait 1", "drag 430 140 430 420", "wait 1", "tap ConfirmButton",
+		"wait 12", "tap GoalsButton", "wait 2", "tap CloseButton", "wait 2", "tap CollectButton", "wait 2", "tap CollectButton", "wait 2", "tap AcceptButton", "wait 1" };
+
+	private static readonly Lazy<byte[]> LevelTwo = new Lazy<byte[]>(() =>
+	{
+		string folder = NewDataFolder();
+		Start(folder, new List<string>(ToLevelTwo) { "quit" }.ToArray());
+		return File.ReadAllBytes(Path.Combine(folder, "UserBlob"));
+	});
+
 	public static HostRun Start(string dataFolder, params string[] commands)
 	{
 		return StartWithStore(dataFolder, null, commands);

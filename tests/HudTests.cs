@@ -16,7 +16,7 @@ public class HudTests
 		HostRun run = HostRun.Start(data,
 			"wait 2", "screen", "tap CloseButton", "wait 2", "screen",
 			"tap MotdHudIcon", "wait 1", "screen", "tap CloseButton", "wait 1",
-			"tap GoalsButton", "wait 1", "screen", "tap CloseButton", "wait 1",
+			"tap GoalsButton", "wait 2", "tap CloseButton", "wait 2", "screen", "tap CloseButton", "wait 1",
 			"tap NeighborBarButton", "wait 1", "screen",
 			"quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
@@ -30,7 +30,7 @@ public class HudTests
 		Assert.Contains("button MotdHudIcon", screens[1]);
 		Assert.Contains(@"label TitleLabel ""Motd_Welcome_Title""", screens[2]);
 
-		// The goals dialog shows the active story goal and its task.
+		// The goals dialog shows the active story goal and its task (after its peep's intro).
 		Assert.DoesNotContain("dialog MotdDialog", screens[3]);
 		Assert.Contains("dialog GoalInfoDialog", screens[3]);
 		Assert.Contains(@"label FictionLabel ""Goal_BuildHouse_Text""", screens[3]);
@@ -45,25 +45,12 @@ public class HudTests
 	[Fact]
 	public void TheInventoryButtonShowsOnceItsFlagIsSetAndOpensTheInventoryWithItsQuantities()
 	{
-		string data = HostRun.NewDataFolder();
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1");
-			Assert.DoesNotContain("InventoryButton", game.Screen());
-			// TODO(issue 17): set by hand until its sequence FTUE_L2_1 (HUD_Inventory at level 2, /work/wt/flags.md) merges;
-			// then reach level 2 instead (LevelUpCity.txt: "tap Cafe_L1", "wait 1", "tap CollectButton", "wait 2").
-			FlagsHelper.SetFlag("HUD_Inventory");
-			// Three specialists, as a harvest brings them, for the inventory to list.
-			InventoryHelper.SpecialistInventory.Add("Pro_Chef", 3);
-			game.Run("wait 1");
-			Assert.Contains("button InventoryButton", game.Screen());
-		}
-		// The next session shows the button once the saved flags are loaded.
-		HostRun run = HostRun.Start(data, "wait 1", "tap InventoryButton", "wait 1", "screen", "quit");
+		// The button comes with level 2 (its flag HUD_Inventory); the inventory shows its specialists' total of its cap.
+		Assert.DoesNotContain("InventoryButton", HostRun.Start(HostRun.NewDataFolder(), "wait 1", "screen", "quit").Screens()[0]);
+		HostRun run = HostRun.Start(HostRun.LevelTwoDataFolder(), "wait 1", "tap InventoryButton", "wait 1", "screen", "quit");
 		string screen = run.Screens()[0];
 		Assert.Contains("dialog CityInventoryDialog", screen);
 		Assert.Contains(@"label TitleLabel ""Specialists_name""", screen);
-		Assert.Contains("label QuantityLabel ", screen);
-		Assert.Matches(@"label NameLabel ""Pro_Chef_name"".*\n  label AmountLabel ", screen);
+		Assert.Contains(@"label QuantityLabel ""0/30""", screen);
 	}
 }

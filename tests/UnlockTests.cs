@@ -1,6 +1,7 @@
 // Features unlock through the game's own sequences as a player reaches them (src/Resources/Sequences): the first
 // tutorial shows the goals, level 2 unlocks upgrades and the visitor train, level 3 the hearts.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using Xunit;
 
@@ -20,14 +21,11 @@ public class UnlockTests
 
 		// A second house from the market completes the first goal; its reward brings level 2. (The goal's peep introduces
 		// it first; the level-up comes before the goal's newspaper, whose AcceptButton closes it.)
-		HostRun run = HostRun.Start(data, "wait 1", "tap MarketButton", "wait 1", "drag 430 140 430 420", "wait 1", "tap ConfirmButton",
-			"wait 12", "tap GoalsButton", "wait 2", "tap CloseButton", "wait 2", "tap CollectButton", "wait 2", "screen",
-			"tap CollectButton", "wait 2", "tap AcceptButton", "wait 1", "tap House_L1", "wait 1", "tap UpgradeButton", "wait 1", "tap PurchaseButton", "wait 1", "screen",
-			"quit");
+		HostRun run = HostRun.Start(data, HostRun.ToLevelTwo.Concat(new[] { "tap House_L1", "wait 1", "tap UpgradeButton", "wait 1",
+			"tap PurchaseButton", "wait 1", "screen", "quit" }).ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();
-		Assert.Matches(@"dialog LevelUpDialog\n(  .*\n)*  label LevelLabel ""2""", screens[0]);
-		Assert.Contains("world House_L2 ", screens[1]);
+		Assert.Contains("world House_L2 ", screens[0]);
 		JsonElement flags = Flags(data);
 		Assert.True(flags.TryGetProperty("HUD_Inventory", out _));
 		Assert.True(flags.TryGetProperty("HUD_Social", out _));

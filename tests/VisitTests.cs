@@ -95,7 +95,7 @@ public class VisitTests
 	public void AVisitedPlayersTrainBringsHostRewardsRolledFromTheDropTableWhoseCollectGrantsOneAndSendsTheTrainAway()
 	{
 		string store = HostRun.NewPlayerFolder();
-		string host = WithHudSocial(HostRun.NewDataFolder());
+		string host = HostRun.LevelTwoDataFolder();
 		string hostId = NeighbourPlaying(store, host);
 
 		string[] visit = OpenNeighboursProfile.Concat(new[] { "tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6" }).ToArray();
@@ -136,21 +136,6 @@ public class VisitTests
 		{
 			ServiceHost.StoreRoot = null;
 		}
-	}
-
-	/// <summary>
-	/// The city in the data folder with the flag HUD_Social, which brings the visitor train and the guild chat button.
-	/// TODO(merge): the flag comes from the level-2 sequence FTUE_L2_1 (issue 17, /work/wt/flags.md); until then the
-	/// city is given it here.
-	/// </summary>
-	public static string WithHudSocial(string data)
-	{
-		using (InProcessGame game = new InProcessGame(data))
-		{
-			game.Run("wait 1");
-			FlagsHelper.SetFlag("HUD_Social");
-		}
-		return data;
 	}
 
 	private static int Currency(string data, string item)
