@@ -113,7 +113,7 @@ public class AmbientAnimationSpawner : MonoBehaviour
                 xpCollected += xpAmount;
             }
             _controller.RunInteraction(new PIAnimate("tap"));
-            _controller.EnqueueInteraction(new PIFadeOut(0.25f));
+            _controller.EnqueueInteraction(new PIFadeOut(0.25f, false), OnFadeDone);
             // Clearing _isPlaying stops QueueAnimation from queueing further moves.
             _isPlaying = false;
             PeepTouchListener.OnTapPeep -= HandleOnTapPeep;
@@ -164,7 +164,7 @@ public class AmbientAnimationSpawner : MonoBehaviour
     {
         yield return new WaitForSeconds(Duration);
         _isPlaying = false;
-        _controller.RunInteraction(new PIFadeOut(0.25f), OnFadeDone, true);
+        _controller.RunInteraction(new PIFadeOut(0.25f, false), OnFadeDone, true);
     }
 
     void OnFadeDone(Interaction interact, GameObject obj)

@@ -36,7 +36,12 @@ using Wellezo.Core.UnityUtil;
 
         private void Awake()
         {
+            SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+        }
 
+        private void OnDestroy()
+        {
+            SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
         }
 
         // Use this for initialization

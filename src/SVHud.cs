@@ -46,6 +46,14 @@ public class SVHud : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The HUD's DebugPanelButton (usable during forced flows): opens the QA panel.
+	/// </summary>
+	public void OnDebugPanelClicked()
+	{
+		SVUIManager.Instance.OpenDialogByProtoId("DebugPanel");
+	}
+
+	/// <summary>
 	/// Same as GetHudDisplayForResourceName.
 	/// </summary>
 	public SVHudResourceDisplay FindDisplayForResource(string resourceName)

@@ -34,6 +34,8 @@ namespace UnityEngine
 		{
 			{ "com.wellezo.payments.GooglePlayBillingService", new GooglePlayBillingStandIn.JavaClass() },
 			{ "com.wellezo.SharePanel.SharePanel", new SharePanelStandIn() },
+			{ "java.lang.Runtime", new JavaRuntimeStandIn() },
+			{ "android.os.Debug", new JavaDebugStandIn() },
 		};
 
 		public static JavaClassStandIn Find(string className)

@@ -49,6 +49,7 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			System.Diagnostics.Stopwatch frameClock = System.Diagnostics.Stopwatch.StartNew();
 			Time.Advance();
 			Input.BeginFrame();
 			s_behaviours.RemoveAll(b => b.m_destroyed);
@@ -69,6 +70,7 @@ namespace UnityEngine
 			Object.ProcessDestroys();
 			SceneManager.ProcessPendingLoad();
 			Input.EndFrame();
+			FrameTimingManager.Record(frameClock.Elapsed.TotalMilliseconds);
 		}
 
 		public static void RunFrames(int count)
