@@ -22,10 +22,12 @@ public class AmbientLifeTests
 		}
 		// The scene's ambient actor stands beside the road; a tap gives its XP.
 		commands.AddRange(new[] { "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen" });
-		// It comes back within the XP limit (one per five minutes): a tap now gives nothing.
-		commands.AddRange(new[] { "wait 60", "screen", "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen", "quit" });
+		// It comes back to its spot within the XP limit (one per five minutes): a tap now gives nothing. After its
+		// time is up it fades and comes back to its spot again (it never joins the walkers).
+		commands.AddRange(new[] { "wait 60", "screen", "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen", "wait 200", "screen", "quit" });
 		HostRun run = HostRun.Start(HostRun.NewDataFolder(), commands.ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
+		Assert.DoesNotContain("[Error]", run.Log);
 		Assert.DoesNotContain("no such object", run.Output);
 
 		// Walkers (numbered clones of the peep prefabs) and cars: each seen at several places, all on the road.
@@ -48,7 +50,10 @@ public class AmbientLifeTests
 		string[] screens = run.Output.Split("hud HUD_Play");
 		Assert.Equal("0", xp[15]);
 		Assert.Equal("1", xp[16]);
-		Assert.Contains("world peep_adultMaleGeneric(Clone) peep at", screens[screens.Length - 2]);
+		string spot = "world peep_adultMaleGeneric(Clone) peep at " + Regex.Match(screens[16], @"world peep_adultMaleGeneric\(Clone\) peep at (\S+)").Groups[1].Value;
+		Assert.DoesNotContain("world peep_adultMaleGeneric(Clone) peep", screens[17]);
+		Assert.Contains(spot, screens[18]);
 		Assert.Equal("1", xp[18]);
+		Assert.Contains(spot, screens[screens.Length - 1]);
 	}
 }

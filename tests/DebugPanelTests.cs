@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+public class DebugPanelTests
+{
+	private static float Stat(string screen, string name)
+	{
+		Match match = Regex.Match(screen, @"label Output "".*\b" + name + @" ([0-9.E-]+) ");
+		Assert.True(match.Success, name + " in\n" + screen);
+		return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
+	public void ThePanelShowsFrameStatsSavesTheBlobAndLoadsATestBlob()
+	{
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data, "tap DebugPanelButton", "wait 1", "tap StatsButton", "wait 1", "screen",
+			"tap SaveBlobButton", "wait 1", "screen", "tap LoadBlobButton", "wait 3", "screen", "quit");
+		Assert.DoesNotContain("[Error]", run.Log);
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+
+		Assert.True(Stat(screens[0], "frametimeMin") > 0f);
+		Assert.True(Stat(screens[0], "frametimeAvg") >= Stat(screens[0], "frametimeMin"));
+		Assert.True(Stat(screens[0], "frametimeMax") >= Stat(screens[0], "frametimeAvg"));
+		Assert.True(Stat(screens[0], "drawcallCount") > 0f);
+		Assert.InRange(Stat(screens[0], "Fps"), 29f, 31f);
+		Assert.True(Stat(screens[0], "appLoadTime") > 0f);
+
+		Assert.Contains(@"label Output ""SaveUserBlob QABlob.txt: True""", screens[1]);
+		Assert.True(File.Exists(Path.Combine(data, "QABlob.txt")));
+
+		// The test blob's city replaces the running one.
+		Assert.Equal(4321, HostRun.Hud(screens[2], "Coins"));
+		Assert.DoesNotContain("JobBoard", screens[2]);
+	}
+
+	[Fact]
+	public void ThePanelRunsTheAutomatorForADayOnANewCityAndItStops()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			game.Run("tap DebugPanelButton", "wait 1", "tap SimulateButton");
+			CitySimulationManager simulator = CitySimulationManager.Instance;
+			Assert.True(simulator.IsSimulating);
+			for (int i = 0; i < 60 && simulator.IsSimulating; i++)
+			{
+				game.Run("wait 10");
+			}
+
+			Assert.False(simulator.IsSimulating);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(CitySimulationSessionManager.Instance.CurrentSimulationTimeSpan.Days >= 1);
+			Assert.True(CityLoggingManager.Instance.GetLogs(100, new List<LogType> { LogType.Log }, "CitySimulation session").Count >= 3);
+			Assert.Empty(CityLoggingManager.Instance.GetLogs(100, new List<LogType> { LogType.Error, LogType.Exception }, string.Empty));
+		}
+	}
+
+	[Fact]
+	public void ThePanelUploadsTheBlobToALocalReceiverAndOpensTheLogConsole()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string url = "http://127.0.0.1:" + port + "/citymobile/userblob/";
+
+		using (HttpListener receiver = new HttpListener())
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			receiver.Prefixes.Add(url);
+			receiver.Start();
+			Task<string> received = receiver.GetContextAsync().ContinueWith(t =>
+			{
+				string body = new StreamReader(t.Result.Request.InputStream, Encoding.Latin1).ReadToEnd();
+				t.Result.Response.StatusCode = 200;
+				t.Result.Response.Close();
+				return body;
+			});
+			SVProtoDatabase.GetSetting("QABlobUploadUrl").stringValue = url;
+
+			game.Run("tap DebugPanelButton", "wait 1", "tap UploadBlobButton");
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!received.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(20))
+			{
+				game.Run("wait 0.2");
+			}
+			Assert.True(received.IsCompleted, "the upload did not reach the receiver");
+			Assert.Contains("name=fileUpload; filename=QABlob.txt", received.Result);
+
+			// An error of the session (a test blob that is not shipped) shows in the console the panel opens.
+			CityDebugHooks.LoadTestBlob("NoSuchBlob").MoveNext();
+			game.Run("tap LogConsoleButton", "wait 1", "tap ErrorCheck", "wait 1");
+			string screen = game.Screen();
+			Assert.DoesNotContain("dialog DebugPanel", screen);
+			Assert.Contains(@"label Label ""Could not find file TestBlobs/NoSuchBlob""", screen);
+		}
+	}
+}
