@@ -1,6 +1,7 @@
 // Part of the engine stand-in (its own API, not Unity's): the player loop that the host and the tests drive.
 // Each Frame advances Time by a fixed step, then runs Start once for new enabled scripts, Update, due Invoke
-// calls, coroutines, LateUpdate, end-of-frame coroutines, and finally the pending destroys and scene load.
+// calls, coroutines, LateUpdate, the cameras' OnPostRender, end-of-frame coroutines, and finally the pending
+// destroys and scene load.
 // Update and LateUpdate go by [DefaultExecutionOrder] (lowest first), scripts of one order in creation order.
 using System;
 using System.Collections.Generic;
@@ -66,6 +67,7 @@ namespace UnityEngine
 			RunInvokes();
 			Coroutine.RunPhase(false);
 			RunUpdates("LateUpdate");
+			RenderCameras();
 			Coroutine.RunPhase(true);
 			Object.ProcessDestroys();
 			SceneManager.ProcessPendingLoad();
@@ -164,6 +166,28 @@ namespace UnityEngine
 				{
 					MagicMethods.Call(mb, method);
 				}
+			}
+		}
+
+		// The cameras render (drawing nothing): after each enabled camera, lowest depth first, the scripts on its
+		// object get OnPostRender.
+		private static void RenderCameras()
+		{
+			List<MonoBehaviour> scripts = new List<MonoBehaviour>();
+			foreach (MonoBehaviour mb in s_behaviours)
+			{
+				if (mb.m_started && mb.m_enabledState && !mb.m_destroyed && MagicMethods.Find(mb.GetType(), "OnPostRender") != null)
+				{
+					Camera camera = mb.GetComponent<Camera>();
+					if (camera != null && camera.enabled)
+					{
+						scripts.Add(mb);
+					}
+				}
+			}
+			foreach (MonoBehaviour mb in scripts.OrderBy(s => s.GetComponent<Camera>().depth).ToArray())
+			{
+				MagicMethods.Call(mb, "OnPostRender");
 			}
 		}
 

@@ -42,7 +42,7 @@
 //
 // <path>.asset - one ScriptableObject: { "type": "ColorTintPaletteLibrary", "fields": { ...as above... } }
 //
-// Art that is not shipped (textures, materials, meshes, sounds, animation clips) loads as a blank placeholder of
+// Art that is not shipped (textures, materials, shaders, meshes, sounds, animation clips) loads as a blank placeholder of
 // the kind asked for, named after the file (a texture is 1x1 and clear). A missing prefab loads as null.
 using System;
 using System.Collections;
@@ -136,6 +136,10 @@ namespace UnityEngine
 			else if (type == typeof(Material))
 			{
 				art = new Material((Shader)null);
+			}
+			else if (type == typeof(Shader))
+			{
+				art = Shader.Find(Path.GetFileName(path));
 			}
 			else if (type == typeof(Mesh) || type == typeof(AudioClip) || type == typeof(AnimationClip))
 			{
