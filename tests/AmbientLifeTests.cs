@@ -24,7 +24,13 @@ public class AmbientLifeTests
 		commands.AddRange(new[] { "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen" });
 		// It comes back to its spot within the XP limit (one per five minutes): a tap now gives nothing. After its
 		// time is up it fades and comes back to its spot again (it never joins the walkers).
-		commands.AddRange(new[] { "wait 60", "screen", "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen", "wait 200", "screen", "quit" });
+		commands.AddRange(new[] { "wait 60", "screen", "tap peep_adultMaleGeneric(Clone)", "wait 1", "screen" });
+		for (int i = 0; i < 20; i++)
+		{
+			commands.Add("wait 10");
+			commands.Add("screen");
+		}
+		commands.Add("quit");
 		HostRun run = HostRun.Start(HostRun.NewDataFolder(), commands.ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
 		Assert.DoesNotContain("[Error]", run.Log);
@@ -54,6 +60,7 @@ public class AmbientLifeTests
 		Assert.DoesNotContain("world peep_adultMaleGeneric(Clone) peep", screens[17]);
 		Assert.Contains(spot, screens[18]);
 		Assert.Equal("1", xp[18]);
-		Assert.Contains(spot, screens[screens.Length - 1]);
+		Assert.All(Regex.Matches(run.Output, @"world peep_adultMaleGeneric\(Clone\) peep at \S+"), m => Assert.Equal(spot, m.Value));
+		Assert.Contains(screens.Skip(20), screen => screen.Contains(spot));
 	}
 }
