@@ -107,3 +107,22 @@ public class DebugPanelTests
 		}
 	}
 }
+
+public class MemoryStatsTests
+{
+	[Fact]
+	public void TheScenesMemoryStatsSampleOnlyWhileTheirPrefIsOn()
+	{
+		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
+		{
+			DetailedMemoryStats stats = UnityEngine.Object.FindObjectOfType<DetailedMemoryStats>();
+			Assert.False(stats.enabled);
+			Assert.Null(stats.GetSectionSummary());
+
+			stats.PersistedEnabled = true;
+			game.Run("wait 0.1");
+			Assert.Equal(1, PlayerPrefs.GetInt("DetailedMemoryStatsEnabled"));
+			Assert.NotEmpty(stats.GetSectionSummary());
+		}
+	}
+}
