@@ -13,37 +13,17 @@ public class DebugHooksTests
 	public void QaUploadsTheBlobToALocalReceiverTurnsCloudSyncOffAndLoadsATestBlob()
 	{
 		string data = HostRun.NewDataFolder();
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string url = "http://127.0.0.1:" + port + "/citymobile/userblob/";
-
-		using (HttpListener receiver = new HttpListener())
+		string url;
+		Task<string> received;
+		using (HttpListener receiver = Receiver(out url, out received))
 		using (InProcessGame game = new InProcessGame(data))
 		{
-			receiver.Prefixes.Add(url);
-			receiver.Start();
-			Task<string> received = receiver.GetContextAsync().ContinueWith(t =>
-			{
-				HttpListenerContext context = t.Result;
-				string body = new StreamReader(context.Request.InputStream, Encoding.Latin1).ReadToEnd();
-				context.Response.StatusCode = 200;
-				context.Response.Close();
-				return body;
-			});
-
 			// The shipped setting names a local port; the test points it at its own receiver.
 			Assert.StartsWith("http://127.0.0.1:", (string)SVProtoDatabase.GetSetting("QABlobUploadUrl"));
 			SVProtoDatabase.GetSetting("QABlobUploadUrl").stringValue = url;
 			byte[] blob = File.ReadAllBytes(Path.Combine(data, "UserBlob"));
 			CityDebugHooks.Instance.StartCoroutine(CityDebugHooks.UploadBlob("qa-city.txt", true));
-			Stopwatch clock = Stopwatch.StartNew();
-			while (!received.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(20))
-			{
-				game.Run("wait 0.2");
-			}
-			Assert.True(received.IsCompleted, "the upload did not reach the receiver");
+			WaitFor(game, received);
 			Assert.Contains("name=fileUpload; filename=qa-city.txt", received.Result);
 			Assert.Contains(Encoding.Latin1.GetString(blob), received.Result);
 
@@ -73,5 +53,38 @@ public class DebugHooksTests
 		Assert.DoesNotContain("cloud sync", run.Log);
 		Assert.Matches(@"label CoinsAmount ""4321""", run.Output);
 		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(run.Output, "world House_L1 House_L1 at").Count);
+	}
+
+	/// <summary>A receiver on a free local port for one upload; received is the request's body once it has come.</summary>
+	internal static HttpListener Receiver(out string url, out Task<string> received)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		url = "http://127.0.0.1:" + port + "/citymobile/userblob/";
+		HttpListener receiver = new HttpListener();
+		receiver.Prefixes.Add(url);
+		receiver.Start();
+		received = receiver.GetContextAsync().ContinueWith(t =>
+		{
+			HttpListenerContext context = t.Result;
+			string body = new StreamReader(context.Request.InputStream, Encoding.Latin1).ReadToEnd();
+			context.Response.StatusCode = 200;
+			context.Response.Close();
+			return body;
+		});
+		return receiver;
+	}
+
+	/// <summary>The game runs until the upload has reached the receiver (20 s at most).</summary>
+	internal static void WaitFor(InProcessGame game, Task<string> received)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!received.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(20))
+		{
+			game.Run("wait 0.2");
+		}
+		Assert.True(received.IsCompleted, "the upload did not reach the receiver");
 	}
 }

@@ -1,11 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -69,33 +65,14 @@ public class DebugPanelTests
 	[Fact]
 	public void ThePanelUploadsTheBlobToALocalReceiverAndOpensTheLogConsole()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string url = "http://127.0.0.1:" + port + "/citymobile/userblob/";
-
-		using (HttpListener receiver = new HttpListener())
+		string url;
+		Task<string> received;
+		using (HttpListener receiver = DebugHooksTests.Receiver(out url, out received))
 		using (InProcessGame game = new InProcessGame(HostRun.NewDataFolder()))
 		{
-			receiver.Prefixes.Add(url);
-			receiver.Start();
-			Task<string> received = receiver.GetContextAsync().ContinueWith(t =>
-			{
-				string body = new StreamReader(t.Result.Request.InputStream, Encoding.Latin1).ReadToEnd();
-				t.Result.Response.StatusCode = 200;
-				t.Result.Response.Close();
-				return body;
-			});
 			SVProtoDatabase.GetSetting("QABlobUploadUrl").stringValue = url;
-
 			game.Run("tap DebugPanelButton", "wait 1", "tap UploadBlobButton");
-			Stopwatch clock = Stopwatch.StartNew();
-			while (!received.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(20))
-			{
-				game.Run("wait 0.2");
-			}
-			Assert.True(received.IsCompleted, "the upload did not reach the receiver");
+			DebugHooksTests.WaitFor(game, received);
 			Assert.Contains("name=fileUpload; filename=QABlob.txt", received.Result);
 
 			// An error of the session (a test blob that is not shipped) shows in the console the panel opens.
