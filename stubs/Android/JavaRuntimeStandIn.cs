@@ -1,12 +1,28 @@
-// Stand-in for the Java classes java.lang.Runtime and android.os.Debug (reached through Android's Java bridge,
-// device stand-in): the Java heap is this process's managed heap, the native heap the rest of its private memory.
+// Stand-in for the Java classes java.lang.Runtime and android.os.Debug (device stand-in): the memory figures a
+// device reports, read from this process: the Java heap is the managed heap, the native heap what the process uses
+// besides it.
 using System;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
 	internal class JavaRuntimeStandIn : JavaClassStandIn
 	{
+		private class Runtime : JavaObjectStandIn
+		{
+			public override object Call(string methodName, object[] args)
+			{
+				long total = Math.Max(GC.GetGCMemoryInfo().HeapSizeBytes, GC.GetTotalMemory(false));
+				switch (methodName)
+				{
+					case "totalMemory":
+						return total;
+					case "freeMemory":
+						return total - GC.GetTotalMemory(false);
+				}
+				return null;
+			}
+		}
+
 		public override JavaObjectStandIn New(object[] args)
 		{
 			return new Runtime();
@@ -16,34 +32,17 @@ namespace UnityEngine
 		{
 			return methodName == "getRuntime" ? new AndroidJavaObject("java.lang.Runtime") : null;
 		}
-
-		private class Runtime : JavaObjectStandIn
-		{
-			public override object Call(string methodName, object[] args)
-			{
-				GCMemoryInfo info = GC.GetGCMemoryInfo();
-				switch (methodName)
-				{
-					case "totalMemory": return info.HeapSizeBytes;
-					case "freeMemory": return Math.Max(0L, info.HeapSizeBytes - GC.GetTotalMemory(false));
-					default: return null;
-				}
-			}
-		}
 	}
 
 	internal class JavaDebugStandIn : JavaClassStandIn
 	{
 		public override object CallStatic(string methodName, object[] args)
 		{
-			if (methodName != "getNativeHeapAllocatedSize")
+			if (methodName == "getNativeHeapAllocatedSize")
 			{
-				return null;
+				return Math.Max(0L, Environment.WorkingSet - GC.GetTotalMemory(false));
 			}
-			using (Process process = Process.GetCurrentProcess())
-			{
-				return Math.Max(0L, process.PrivateMemorySize64 - GC.GetTotalMemory(false));
-			}
+			return null;
 		}
 	}
 }
