@@ -138,7 +138,7 @@ public class BoardTests
 			// more (tiles 44.5,44.5 between the cafe and the street, 43.5,44.5 and 43.5,45.5 beside it), a tap on a
 			// stamped one takes it up again, and confirm lays them all, each at its price; they stay after a restart.
 			"tap MarketButton", "wait 1", "tap 984 290", "wait 1", "screen", "drag 640 140 640 420", "wait 1",
-			"tap 610 464", "wait 1", "tap 594 464", "wait 1", "tap 594 467", "wait 1", "tap 594 467", "wait 1",
+			"tap 612 482", "wait 1", "tap 597 482", "wait 1", "tap 597 485", "wait 1", "tap 597 485", "wait 1",
 			"tap ConfirmButton", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();
