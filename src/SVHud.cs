@@ -30,6 +30,14 @@ public class SVHud : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The HUD's DebugPanelButton (usable during forced flows): opens the QA panel.
+	/// </summary>
+	public void OnDebugPanelClicked()
+	{
+		SVUIManager.Instance.OpenDialogByProtoId("DebugPanel");
+	}
+
+	/// <summary>
 	/// The HUD's premium-currency button: opens the store.
 	/// </summary>
 	public void OnStoreClicked()
@@ -43,14 +51,6 @@ public class SVHud : MonoBehaviour
 	public void OnSettingsClicked()
 	{
 		SVUIManager.Instance.OpenDialogByProtoId("SettingsDialog");
-	}
-
-	/// <summary>
-	/// The HUD's DebugPanelButton (usable during forced flows): opens the QA panel.
-	/// </summary>
-	public void OnDebugPanelClicked()
-	{
-		SVUIManager.Instance.OpenDialogByProtoId("DebugPanel");
 	}
 
 	/// <summary>
