@@ -68,20 +68,16 @@ public sealed class HostRun
 		return StartWithStore(dataFolder, null, commands);
 	}
 
-	/// <summary>
-	/// The host with the stand-in servers' store in the given folder (its --store): games given the same store
-	/// are different players meeting one server side. A null store keeps it in the data folder.
-	/// </summary>
-	public static HostRun StartWithStore(string dataFolder, string store, params string[] commands)
-	{
-		return StartExpectingErrors(new string[0], dataFolder, store, commands);
-	}
+	// What the game's own code logs as an error on good input: a player with no franchise has no franchise blob on the
+	// storage server, whose "not found" FranchiseBlobLoadingManager logs whenever it looks that player up.
+	private static readonly string[] GoodInputErrors = { "[FranchiseBlobLoadingManager] error=\"Storage status code failure w/ " };
 
 	/// <summary>
-	/// The host as StartWithStore runs it. The test fails on an `[Error]` line of the log unless it contains one of
-	/// expectedErrors (the errors a test's bad input is meant to log).
+	/// The host with the stand-in servers' store in the given folder (its --store): games given the same store
+	/// are different players meeting one server side. A null store keeps it in the data folder. The test fails on an
+	/// `[Error]` line of the log but for GoodInputErrors.
 	/// </summary>
-	public static HostRun StartExpectingErrors(string[] expectedErrors, string dataFolder, string store, params string[] commands)
+	public static HostRun StartWithStore(string dataFolder, string store, params string[] commands)
 	{
 		string commandFile = Path.Combine(dataFolder, "..", Path.GetFileName(dataFolder) + ".commands");
 		File.WriteAllLines(commandFile, commands);
@@ -111,7 +107,7 @@ public sealed class HostRun
 				throw new TimeoutException("the host did not quit");
 			}
 			List<string> unexpected = new List<string>(log.Result.Replace("\r", "").Split('\n'));
-			unexpected.RemoveAll(line => !line.StartsWith("[Error]") || Array.Exists(expectedErrors, line.Contains));
+			unexpected.RemoveAll(line => !line.StartsWith("[Error]") || Array.Exists(GoodInputErrors, line.Contains));
 			Assert.True(unexpected.Count == 0, "unexpected errors in the log:\n" + string.Join("\n", unexpected));
 			return new HostRun { Output = output, Log = log.Result };
 		}

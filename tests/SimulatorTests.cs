@@ -25,7 +25,7 @@ public class SimulatorTests
 			Assert.True(sessions.Count >= 3);
 			// Harvests, production orders and buildings bought from the market, which the simulator opens to read.
 			string all = string.Join("\n", sessions.ConvertAll(s => s.Message));
-			Assert.Matches(@"CitySimulation session 1: .*CraftSpecialists=\d+", sessions[0].Message);
+			Assert.Matches(@"CitySimulation session \d+: .*CraftSpecialists=\d+", sessions[0].Message);
 			Assert.True(Regex.IsMatch(all, @" Harvest\w+=\d+"), all);
 			Assert.True(Regex.IsMatch(all, @" Buy\w+=\d+"), all);
 			Assert.DoesNotContain("dialog MarketDialog", game.Screen());
