@@ -29,11 +29,69 @@ public class GoalsManagerUI : MonoBehaviour
 	private void Start()
 	{
 		GoalsTask.GoalTaskFinished += HandleTaskFinished;
+		GoalsTask.GoalTaskProgress += HandleTaskProgress;
+		GoalObject.GoalFinished += HandleGoalFinished;
+		GoalsManager.AllGoalsUpdated += SpawnGoalPeeps;
+		GoalsManager.GoalCompleted += HandleGoalCompleted;
 	}
 
 	private void OnDestroy()
 	{
 		GoalsTask.GoalTaskFinished -= HandleTaskFinished;
+		GoalsTask.GoalTaskProgress -= HandleTaskProgress;
+		GoalObject.GoalFinished -= HandleGoalFinished;
+		GoalsManager.AllGoalsUpdated -= SpawnGoalPeeps;
+		GoalsManager.GoalCompleted -= HandleGoalCompleted;
+	}
+
+	private void HandleTaskProgress(GoalsTask task)
+	{
+		if (!string.IsNullOrEmpty(task.parentGoal.data.peepID) && !task.parentGoal.IsFinished())
+		{
+			ShowGoalProgressToaster(task.parentGoal);
+		}
+	}
+
+	private void HandleGoalFinished(GoalObject goal)
+	{
+		if (!string.IsNullOrEmpty(goal.data.peepID))
+		{
+			ShowGoalCompletedToaster(goal);
+		}
+	}
+
+	/// <summary>
+	/// After every goals pass (started and loaded goals alike), each active peep goal's peep stands in
+	/// the city with its two picks; a peep shows one goal at a time. SpawnCustomPeep starts a peep at
+	/// the bus stop when no spawner can spawn, so only a city with a bus stop has goal peeps.
+	/// </summary>
+	private void SpawnGoalPeeps()
+	{
+		foreach (GoalObject goal in GoalsManager.Instance.GetActiveVisibleGoals())
+		{
+			if (!string.IsNullOrEmpty(goal.data.peepID) && BusStopController.Instance != null)
+			{
+				GameObject peep = SpawnGoalPeep(goal);
+				PickDisplay pd = peep.GetComponent<PickDisplay>();
+				if (pd == null || !pd.HasPick(PEEP_GOAL_PICK_NAME))
+				{
+					SpawnPeepGoalPick(peep, goal);
+					SpawnGoalCompletedPick(peep, goal);
+				}
+			}
+		}
+	}
+
+	private void HandleGoalCompleted(GoalObject goal, bool dismissed)
+	{
+		GameObject peep = string.IsNullOrEmpty(goal.data.peepID) ? null : PeepManager.Instance.GetCustomPeep(goal.data.peepID);
+		PickDisplay pd = peep != null ? peep.GetComponent<PickDisplay>() : null;
+		if (pd != null)
+		{
+			pd.RemovePickData(pd.GetPick(PEEP_GOAL_PICK_NAME));
+			pd.RemovePickData(pd.GetPick(PEEP_GOAL_COMPLETE_PICK_NAME));
+			SpawnGoalPeeps();
+		}
 	}
 
     private void HandleTaskFinished(GoalsTask task)

@@ -1,6 +1,7 @@
 // Goals, from the host: the starting house counts toward the first goal; a city saved with that goal's task done
 // (src/Resources/TestBlobs/GoalCollectCity.txt) collects it in the goals dialog, and the factory's order advances the
-// next goal of the chain, whose goal is collected there too. A started goal is introduced by its peep first.
+// next goal of the chain, whose goal is collected there too. A started goal is introduced by its peep first; the goal's
+// peep stands in the city, her pick opening her dialog and, once the goal is finished, collecting it.
 using System.Collections.Generic;
 using System.Text.Json;
 using Xunit;
@@ -38,6 +39,24 @@ public class GoalsTests
 		// A goods order completes Goal_MakeGoods; like every story goal it has a peep, so it is collected in the dialog.
 		Assert.Equal(HostRun.Hud(screens[0], "Xp") + 20, HostRun.Hud(screens[2], "Xp"));
 		Assert.Equal("[\"Goal_BuildHouse\",\"Goal_MakeGoods\"]", SavedGoals(data).GetProperty("f").GetRawText());
+	}
+
+	[Fact]
+	public void TheGoalsPeepStandsInTheCityWithItsPickThatOpensItsStoryAndCollectsItOnceFinished()
+	{
+		// In a new city the first goal's peep walks from the bus stop with the goal's pick over her; tapped, it opens her
+		// dialog with the goal's story. With the second house built her completed pick collects the goal.
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data, "wait 10", "screen", "tap GoalPick_Female_Sam", "wait 1", "screen", "tap CloseButton", "wait 1",
+			"tap CloseButton", "wait 1", "tap MarketButton", "wait 1", "drag 430 140 430 420", "wait 1", "tap ConfirmButton", "wait 12", "screen",
+			"tap GoalCompletedPick_Female_Sam", "wait 2", "screen", "quit");
+		List<string> screens = run.Screens();
+		Assert.Contains("pick GoalPick_Female_Sam over peep_", screens[0]);
+		Assert.Contains("dialog PeepDialog", screens[1]);
+		Assert.Contains(@"label BodyLabel ""Goal_BuildHouse_Body""", screens[1]);
+		Assert.Contains("pick GoalCompletedPick_Female_Sam over peep_", screens[2]);
+		Assert.Equal(HostRun.Hud(screens[2], "Xp") + 10, HostRun.Hud(screens[3], "Xp"));
+		Assert.Equal("[\"Goal_BuildHouse\"]", SavedGoals(data).GetProperty("f").GetRawText());
 	}
 
 	[Fact]
