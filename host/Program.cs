@@ -1,5 +1,5 @@
 // The host: plays the Unity player's part and no more. It creates the startup object carrying CityMobileStartup
-// (the scene's root), runs frames, and reads one command a line (tap, drag, hold, pinch, type, wait, screen, quit).
+// (the scene's root), runs frames, and reads one command a line (tap, drag, hold, pinch, type, back, wait, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -111,6 +111,13 @@ public static class Program
 				break;
 			case "type":
 				if (words.Length < 2 || !HostScreen.Type(words[1], string.Join(" ", words, 2, words.Length - 2))) Console.WriteLine("no such text field on screen");
+				EngineLoop.RunFrames(FramesPerStep);
+				break;
+			case "back":
+				// The device's back button (the Escape key): down for one frame, then up.
+				Input.SetKey(KeyCode.Escape, true);
+				EngineLoop.Frame();
+				Input.SetKey(KeyCode.Escape, false);
 				EngineLoop.RunFrames(FramesPerStep);
 				break;
 			case "wait":

@@ -47,4 +47,16 @@ public class TouchTests
 		Assert.Contains("usage: wait SECONDS\nusage: hold X Y SECONDS\n", run.Output);
 		Assert.Contains("world House_L1 ", run.Screens()[0]);
 	}
+
+	[Fact]
+	public void TheBackButtonLeavesTheFirstTutorialCardOpenAndClosesSettings()
+	{
+		List<string> screens = HostRun.Start(HostRun.NewPlayerFolder(),
+			"wait 3", "back", "wait 1", "screen",
+			"tap CloseButton", "wait 1", "type Input Springfield", "tap NameOkButton", "wait 1",
+			"tap SettingsButton", "wait 1", "screen", "back", "wait 1", "screen", "quit").Screens();
+		Assert.Contains(@"label TitleLabel ""FTUE_Welcome_Title""", screens[0]);
+		Assert.Contains("dialog SettingsDialog", screens[1]);
+		Assert.DoesNotContain("dialog SettingsDialog", screens[2]);
+	}
 }
