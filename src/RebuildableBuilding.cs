@@ -296,7 +296,7 @@ public class RebuildableBuilding : MonoBehaviour, IComponentInterface, IBuilderC
 			else
 			{
 				//Builder is being used or they do NOT have the required amount. Check both and present a specific dialog to the player
-				InventoryHelper.OutOfResources(costs, true, true, "rebuild_building", (hcSpent, missingItems) => {
+				InventoryHelper.OutOfResources(costs, true, !BuilderManager.Instance.IsBuilderAvailable(BuildableData), "rebuild_building", (hcSpent, missingItems) => {
 					RebuildableBuilding.RaiseRebuildableBuildingResourcesPurchased(hcSpent, missingItems, this);
 					TryRebuild();
 				}, () => TryRebuild(), null, "festival", "festival_repair");

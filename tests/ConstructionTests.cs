@@ -1,6 +1,6 @@
 // Construction and upgrades in a saved level-2 city past the tutorial (src/Resources/TestBlobs/UpgradeCity.txt): the
 // house upgraded through its core dialog is rebuilt as its next level by a builder, and rushes are paid in premium
-// currency. Ruined festival grounds are rebuilt for their cost.
+// currency. Ruined festival grounds are rebuilt for their cost; short of it, a builder is billed only when none is free.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -120,5 +120,33 @@ public class ConstructionTests
 				RebuildableBuilding.BuildingRebuilt -= onRebuilt;
 			}
 		}
+	}
+
+	[Fact]
+	public void ARebuildShortOfCoinsAsksForABuilderOnlyWhenNoneIsFree()
+	{
+		// Both houses' upgrades (150 coins each) take the two builders; rushing one frees a builder.
+		string[] upgrade = { "tap House_L1", "wait 1", "tap UpgradeButton", "wait 1", "tap PurchaseButton", "wait 1" };
+		string[] rebuild = { "tap Festival_Fair", "wait 1", "tap PurchaseButton", "wait 1", "screen" };
+		List<string> commands = new List<string> { "wait 3" };
+		commands.AddRange(upgrade);
+		commands.AddRange(upgrade);
+		commands.AddRange(rebuild);
+		commands.AddRange(new[] { "tap CloseButton", "wait 1", "tap Pick_RushableProgress", "wait 1", "tap RushButton", "wait 1" });
+		commands.AddRange(rebuild);
+		commands.AddRange(new[] { "tap BuyButton", "wait 1", "screen", "quit" });
+		List<string> screens = HostRun.Start(SavedCity.FromTestBlob("RuinedFestivalCity.txt"), commands.ToArray()).Screens();
+
+		Assert.Contains(@"label BuildersAmount ""0""", screens[0]);
+		Assert.Contains(@"label MissingItemsLabel ""300 Coins_name 1 Builder_name""", screens[0]);
+		// With a builder free only the coins are billed; buying them starts the rebuild and rushes no other job.
+		Assert.Contains(@"label BuildersAmount ""1""", screens[1]);
+		Assert.Contains(@"label MissingItemsLabel ""300 Coins_name""", screens[1]);
+		int price = int.Parse(Regex.Match(screens[1], @"label CostLabel ""(\d+)""").Groups[1].Value);
+		Assert.Equal(HostRun.Hud(screens[1], "HC") - price, HostRun.Hud(screens[2], "HC"));
+		Assert.Equal(0, HostRun.Hud(screens[2], "Coins"));
+		Assert.Contains("pick Pick_RushableProgress over Festival_Fair", screens[2]);
+		Assert.Contains("pick Pick_RushableProgress over CivicSequence", screens[2]);
+		Assert.Contains(@"label BuildersAmount ""0""", screens[2]);
 	}
 }

@@ -254,7 +254,7 @@ public class EconomyTests
 			Assert.Contains(@"label QuantityLabel """ + cap + "/" + cap + @"""", screen);
 			Assert.Contains("button UpgradeButton", screen);
 
-			// The storage upgrade: level 2 of the specialists' storage, for its four costs, raises the cap by 10.
+			// The storage upgrade: level 2 of the specialists' storage, for its three costs, raises the cap by 10.
 			IInventory currency = SVInventoryManager.Instance.GetInventory("Currency");
 			currency.Add("Permits", 2);
 			IInventory items = SVInventoryManager.Instance.GetInventory("Items");

@@ -47,10 +47,14 @@ public class HudTests
 	{
 		// The button comes with level 2 (its flag HUD_Inventory); the inventory shows its specialists' total of its cap.
 		Assert.DoesNotContain("InventoryButton", HostRun.Start(HostRun.NewDataFolder(), "wait 1", "screen", "quit").Screens()[0]);
-		HostRun run = HostRun.Start(HostRun.LevelTwoDataFolder(), "wait 1", "tap InventoryButton", "wait 1", "screen", "quit");
+		HostRun run = HostRun.Start(HostRun.LevelTwoDataFolder(), "wait 1", "tap InventoryButton", "wait 1", "screen", "tap UpgradeButton", "wait 1", "screen", "quit");
 		string screen = run.Screens()[0];
 		Assert.Contains("dialog CityInventoryDialog", screen);
 		Assert.Contains(@"label TitleLabel ""Specialists_name""", screen);
 		Assert.Contains(@"label QuantityLabel ""0/30""", screen);
+		// Its upgrade (30 to 40) shows its three costs, each held/needed: coins, permits, keys.
+		screen = run.Screens()[1];
+		Assert.Matches(@"label FromAmountLabel ""30""(.*\n)*  label ToAmountLabel ""40""", screen);
+		Assert.Matches(@"label Amount ""\d+/100"" .*\n  label Amount ""0/2"" .*\n  label Amount ""0/4"" ", screen);
 	}
 }
