@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The frame the guild chat sits in; Content is the object the chat's cells live under. Close
-/// takes the frame away (sliding it out first when animated).
+/// The frame the guild chat sits in; Content is what the frame shows under the parent it was put
+/// in (the guild chat prefab's own root), where the chat reopens. Close takes the frame away
+/// (sliding it out first when animated).
 /// </summary>
 public class GuildChatContainerPanel : MonoBehaviour
 {

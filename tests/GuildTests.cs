@@ -349,9 +349,10 @@ public class GuildTests
 	}
 
 	// A guild member's HUD has the guild chat button (once HUD_Social is set and the city has a guild hall), whose tap
-	// opens the guild's chat, where the member sends a line.
+	// opens the guild's chat, where the member sends a line and asks for goods; the chat reopens in place of itself
+	// after the request, and its close button closes it until the HUD's button opens it again.
 	[Fact]
-	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALine()
+	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALineAsksForGoodsAndClosesIt()
 	{
 		string store = HostRun.NewPlayerFolder();
 		string data = HostRun.LevelTwoDataFolder();
@@ -360,11 +361,16 @@ public class GuildTests
 		Assert.DoesNotContain("GuildChatButton", leader.Screens()[0]);
 
 		HostRun chat = HostRun.StartWithStore(data, store, "wait 2", "screen", "tap GuildChatButton", "wait 1", "screen",
-			"type ChatInput Hello builders", "tap SendButton", "wait 1", "screen", "quit");
+			"type ChatInput Hello builders", "tap SendButton", "wait 1", "screen", "tap RequestButton", "wait 1", "screen",
+			"tap CloseButton", "wait 1", "screen", "tap GuildChatButton", "wait 1", "screen", "quit");
 		List<string> screens = chat.Screens();
 		Assert.Contains("button GuildChatButton", screens[0]);
 		Assert.Contains("button SendButton", screens[1]);
 		Assert.Contains(@"label ChatText ""Hello builders""", screens[2]);
+		Assert.Single(Regex.Matches(screens[3], "button SendButton"));
+		Assert.Single(Regex.Matches(screens[3], "button RequestButton"));
+		Assert.DoesNotContain("SendButton", screens[4]);
+		Assert.Contains("button SendButton", screens[5]);
 	}
 
 	// A visit to a neighbour from the neighbour bar is a step of the weekly guild task GuildTask_VisitFriend (one
