@@ -1,7 +1,7 @@
 // Visiting a neighbour: two players meeting one store of the stand-in servers (the host's --store). The neighbour's
 // city (two houses and a factory) is there; the player, a host process, finds it in the neighbour bar, visits it from
 // the profile, taps a building's visit pick, and goes home, where the queued tap grants the reward. The visited player's
-// train station then brings the visitor train with the host rewards.
+// train station then brings the visitor train with the host rewards, whose dialog shows the visits and the visitors.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -29,18 +29,24 @@ public class VisitTests
 		try
 		{
 			HostRun.StartWithStore(city, store, "wait 1", "quit");
-			string profileFile = Directory.GetFiles(SocialServer.StoreFolder, "profile_*.json").Single();
-			string neighbourId = Path.GetFileNameWithoutExtension(profileFile).Substring("profile_".Length);
-			Dictionary<string, object> profile = SocialServer.GetProfiles(new[] { neighbourId })[neighbourId];
-			profile["name"] = "Anna Maria Berg";
-			profile["lvl"] = 5;
-			SocialServer.PutProfile(neighbourId, profile);
-			return neighbourId;
+			return Name(null, "Anna Maria Berg");
 		}
 		finally
 		{
 			ServiceHost.StoreRoot = null;
 		}
+	}
+
+	// Names the one player in the store (ServiceHost.StoreRoot) but the given one, at level 5; their id.
+	private static string Name(string otherId, string name)
+	{
+		string playerId = Directory.GetFiles(SocialServer.StoreFolder, "profile_*.json")
+			.Select(file => Path.GetFileNameWithoutExtension(file).Substring("profile_".Length)).Single(id => id != otherId);
+		Dictionary<string, object> profile = SocialServer.GetProfiles(new[] { playerId })[playerId];
+		profile["name"] = name;
+		profile["lvl"] = 5;
+		SocialServer.PutProfile(playerId, profile);
+		return playerId;
 	}
 
 	// From the HUD: the neighbour bar's Explore tab (no social-network friends: the neighbour is found by
@@ -108,6 +114,7 @@ public class VisitTests
 		{
 			// One visit counts per train cycle.
 			Assert.Equal(1, SocialServer.GetVisitCount(hostId));
+			Name(hostId, "Bo Lind");
 		}
 		finally
 		{
@@ -116,13 +123,17 @@ public class VisitTests
 
 		int coins = Currency(host, "Coins");
 		// TrainStation_Visits_3's rewards (fewer than 3 visits count as 3): 30 Coins and 3 Goods; its Hearts wait for
-		// HUD_Hearts. The Coins' cell is tapped where its amount shows.
+		// HUD_Hearts. The dialog lists the visitor beside two stand-ins for the three. The Coins' cell is tapped where its
+		// amount shows.
 		HostRun run = HostRun.StartWithStore(host, store, "wait 3", "screen", "tap Pick_HostRewards", "wait 1", "screen",
 			"tap RewardAmount", "wait 1", "screen", "quit");
 		List<string> screens = run.Screens();
 		Assert.Contains("pick Pick_HostRewards over TrainStation_L1", screens[0]);
 		Assert.Contains("sprite Face icon_visitor", screens[0]);
 		Assert.Contains("dialog HostRewardsDialog", screens[1]);
+		Assert.Contains(@"label NumVisits ""3 visits""", screens[1]);
+		Assert.Contains(@"label Name ""Bo L.""", screens[1]);
+		Assert.Equal(3, Regex.Matches(screens[1], "sprite MiniProfile").Count);
 		Assert.Equal(new[] { "30", "3" }, Regex.Matches(screens[1], @"label RewardAmount ""(\d+)""").Select(m => m.Groups[1].Value));
 		Assert.DoesNotContain("dialog HostRewardsDialog", screens[2]);
 		Assert.DoesNotContain("Pick_HostRewards", screens[2]);
