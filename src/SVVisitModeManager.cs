@@ -56,6 +56,9 @@ public class SVVisitModeManager : MonoBehaviour
 	// board meanwhile, so nothing may be saved over it.
 	private IDisposable _savePause;
 
+	// Friends whose city came on the board since leaving home: each visit counts once home is back.
+	private readonly List<string> _visited = new List<string>();
+
 	void Awake()
 	{
 		Instance = this;
@@ -113,12 +116,6 @@ public class SVVisitModeManager : MonoBehaviour
 			return;
 		}
 
-		if (toVisit)
-		{
-			// Still at home, so goal and guild tasks take the visit, and the save below keeps it.
-			NeighborVisitManager.RaiseVisitFriend(friend.PlayerID);
-		}
-
 		if (toVisit && _savePause == null)
 		{
 			// Home as it is now is what comes back after the visit.
@@ -154,6 +151,10 @@ public class SVVisitModeManager : MonoBehaviour
 					}
 					ChangeVisitMode(null);
 					return;
+				}
+				if (toVisit)
+				{
+					_visited.Add(playerId);
 				}
 				FinishChange(toVisit);
 			});
@@ -229,6 +230,15 @@ public class SVVisitModeManager : MonoBehaviour
 		{
 			// Home is played again.
 			SVGameStateManager.Instance.PopGameState(VisitState.Instance);
+		}
+		if (!toVisit)
+		{
+			// The visits really began; goal and guild tasks take no progress away from home.
+			foreach (string visited in _visited)
+			{
+				NeighborVisitManager.RaiseVisitFriend(visited);
+			}
+			_visited.Clear();
 		}
 		if (VisitModeChanged != null)
 		{

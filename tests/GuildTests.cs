@@ -374,12 +374,12 @@ public class GuildTests
 	}
 
 	// A visit to a neighbour from the neighbour bar is a step of the weekly guild task GuildTask_VisitFriend (one
-	// visit), which its points score for the guild.
+	// visit), which its points score for the guild; a visit abandoned because the neighbour has no saved city is none.
 	[Fact]
-	public void AVisitToANeighbourDoesTheWeeklyGuildTaskVisitFriend()
+	public void AVisitToANeighbourDoesTheWeeklyGuildTaskVisitFriendButNotOneToANeighbourWithNoSavedCity()
 	{
 		string store = HostRun.NewDataFolder();
-		VisitTests.Neighbour(store, "QACity.txt");
+		string neighbourId = VisitTests.Neighbour(store, "QACity.txt");
 		ServiceHost.StoreRoot = store;
 		try
 		{
@@ -396,6 +396,18 @@ public class GuildTests
 				member.Run("wait 1");
 				Assert.Equal(1, GuildEventManager.Instance.TaskTotal);
 				Assert.Equal(0, GuildEventManager.Instance.TaskProgress);
+
+				// With the neighbour's saved city away the visit is abandoned, with its dialog, and counts for nothing.
+				string city = Path.Combine(CloudStorageService.RootFolder, neighbourId, "v3.blob");
+				File.Move(city, city + ".away");
+				member.Run(VisitTests.OpenNeighboursProfile);
+				member.Run("tap VisitButton", "wait 2");
+				string screen = member.Screen();
+				Assert.Contains(@"label Title ""NeighborVisit_VersionConflict_Title""", screen);
+				Assert.Contains("hud HUD_Play", screen);
+				Assert.Equal(0, GuildEventManager.Instance.TaskProgress);
+				File.Move(city + ".away", city);
+				member.Run("tap OkButton");
 
 				member.Run(VisitTests.OpenNeighboursProfile);
 				member.Run("tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6");
