@@ -349,9 +349,10 @@ public class GuildTests
 	}
 
 	// A guild member's HUD has the guild chat button (once HUD_Social is set and the city has a guild hall), whose tap
-	// opens the guild's chat, where the member sends a line.
+	// opens the guild's chat, where the member sends a line and asks for goods; the chat reopens in place of itself
+	// after the request, and its close button closes it until the HUD's button opens it again.
 	[Fact]
-	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALine()
+	public void AGuildMemberOpensTheGuildChatFromTheHudAndSendsALineAsksForGoodsAndClosesIt()
 	{
 		string store = HostRun.NewPlayerFolder();
 		string data = HostRun.LevelTwoDataFolder();
@@ -360,20 +361,25 @@ public class GuildTests
 		Assert.DoesNotContain("GuildChatButton", leader.Screens()[0]);
 
 		HostRun chat = HostRun.StartWithStore(data, store, "wait 2", "screen", "tap GuildChatButton", "wait 1", "screen",
-			"type ChatInput Hello builders", "tap SendButton", "wait 1", "screen", "quit");
+			"type ChatInput Hello builders", "tap SendButton", "wait 1", "screen", "tap RequestButton", "wait 1", "screen",
+			"tap CloseButton", "wait 1", "screen", "tap GuildChatButton", "wait 1", "screen", "quit");
 		List<string> screens = chat.Screens();
 		Assert.Contains("button GuildChatButton", screens[0]);
 		Assert.Contains("button SendButton", screens[1]);
 		Assert.Contains(@"label ChatText ""Hello builders""", screens[2]);
+		Assert.Single(Regex.Matches(screens[3], "button SendButton"));
+		Assert.Single(Regex.Matches(screens[3], "button RequestButton"));
+		Assert.DoesNotContain("SendButton", screens[4]);
+		Assert.Contains("button SendButton", screens[5]);
 	}
 
 	// A visit to a neighbour from the neighbour bar is a step of the weekly guild task GuildTask_VisitFriend (one
-	// visit), which its points score for the guild.
+	// visit), which its points score for the guild; a visit abandoned because the neighbour has no saved city is none.
 	[Fact]
-	public void AVisitToANeighbourDoesTheWeeklyGuildTaskVisitFriend()
+	public void AVisitToANeighbourDoesTheWeeklyGuildTaskVisitFriendButNotOneToANeighbourWithNoSavedCity()
 	{
 		string store = HostRun.NewDataFolder();
-		VisitTests.Neighbour(store, "QACity.txt");
+		string neighbourId = VisitTests.Neighbour(store, "QACity.txt");
 		ServiceHost.StoreRoot = store;
 		try
 		{
@@ -390,6 +396,18 @@ public class GuildTests
 				member.Run("wait 1");
 				Assert.Equal(1, GuildEventManager.Instance.TaskTotal);
 				Assert.Equal(0, GuildEventManager.Instance.TaskProgress);
+
+				// With the neighbour's saved city away the visit is abandoned, with its dialog, and counts for nothing.
+				string city = Path.Combine(CloudStorageService.RootFolder, neighbourId, "v3.blob");
+				File.Move(city, city + ".away");
+				member.Run(VisitTests.OpenNeighboursProfile);
+				member.Run("tap VisitButton", "wait 2");
+				string screen = member.Screen();
+				Assert.Contains(@"label Title ""NeighborVisit_VersionConflict_Title""", screen);
+				Assert.Contains("hud HUD_Play", screen);
+				Assert.Equal(0, GuildEventManager.Instance.TaskProgress);
+				File.Move(city + ".away", city);
+				member.Run("tap OkButton");
 
 				member.Run(VisitTests.OpenNeighboursProfile);
 				member.Run("tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6");
