@@ -5,10 +5,8 @@ using UnityEngine;
 /// source and the floating bonus label shown when a source gives its bonus. Set on the scene's
 /// assets object; made empty on first use when there is none.
 /// </summary>
-public class AreaOfEffectAssets : MonoBehaviour
+public class AreaOfEffectAssets : MonoBehaviourSingleton<AreaOfEffectAssets>
 {
-	private static AreaOfEffectAssets _instance;
-
 	// The range indicator sits on a child of its prefab (a recycled indicator's parent is the instance's root), so the
 	// prefabs are held as their root objects; callers take their gameObject.
 	[SerializeField]
@@ -19,20 +17,7 @@ public class AreaOfEffectAssets : MonoBehaviour
 
 	public static AreaOfEffectAssets Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<AreaOfEffectAssets>();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("AreaOfEffectAssets");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<AreaOfEffectAssets>();
-				}
-			}
-			return _instance;
-		}
+		get { return Singleton; }
 	}
 
 	public GameObject AreaOfEffectIndicatorPrefab
@@ -43,21 +28,5 @@ public class AreaOfEffectAssets : MonoBehaviour
 	public GameObject AreaOfEffectBonusIndicatorPrefab
 	{
 		get { return _areaOfEffectBonusIndicatorPrefab; }
-	}
-
-	void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
 	}
 }

@@ -22,7 +22,7 @@ using UnityEngine;
 /// entering and leaving its range are raised as selection events, bent towards it with the
 /// vortex vertex animation, and the placement start / move / done are passed on for the views.
 /// </summary>
-public class AreaOfEffectManager : MonoBehaviour
+public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 {
 	/// <summary>
 	/// How the range indicator of one type is drawn.
@@ -50,8 +50,6 @@ public class AreaOfEffectManager : MonoBehaviour
 	public static event AreaOfEffectObstructionHandler OnAreaOfEffectMovedIntoNewCell;
 	public static event AreaOfEffectObstructionHandler OnAreaOfEffectPlacementDone;
 
-	private static AreaOfEffectManager _instance;
-
 	[SerializeField]
 	protected List<AreaOfEffectInfo> _areaOfEffectInfos = new List<AreaOfEffectInfo>();
 
@@ -77,20 +75,7 @@ public class AreaOfEffectManager : MonoBehaviour
 	/// </summary>
 	public static AreaOfEffectManager Instance
 	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType<AreaOfEffectManager>();
-				if (_instance == null)
-				{
-					GameObject go = new GameObject("AreaOfEffectManager");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<AreaOfEffectManager>();
-				}
-			}
-			return _instance;
-		}
+		get { return Singleton; }
 	}
 
 	/// <summary>
@@ -99,14 +84,6 @@ public class AreaOfEffectManager : MonoBehaviour
 	public bool loadingBuildings
 	{
 		get { return !SVEntityChunkManager.AllEntitiesLoaded; }
-	}
-
-	void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
 	}
 
 	void OnEnable()
@@ -137,14 +114,6 @@ public class AreaOfEffectManager : MonoBehaviour
 		SVEngineNotifications.PlacementStarted -= HandlePlacementStarted;
 		SVEngineNotifications.EntityMoveIntoNewCell -= HandleEntityMoveIntoNewCell;
 		SVEngineNotifications.PlacementDone -= HandlePlacementDone;
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
 	}
 
 	#region Indicator look
