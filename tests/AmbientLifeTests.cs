@@ -5,10 +5,11 @@ using Xunit;
 
 public class AmbientLifeTests
 {
-	// The starting road runs across the screen at y 352, from the house (x 544) to the factory (x 736).
+	// The starting road runs across the screen at y 352, from its entry (x 511) past the house (x 544) and the factory
+	// (x 736) to the jobs' entry at its end (x 793).
 	private static bool OnRoad(int x, int y)
 	{
-		return y >= 335 && y <= 365 && x >= 500 && x <= 780;
+		return y >= 335 && y <= 365 && x >= 500 && x <= 805;
 	}
 
 	[Fact]
@@ -62,5 +63,12 @@ public class AmbientLifeTests
 		Assert.Equal("1", xp[18]);
 		Assert.All(Regex.Matches(run.Output, @"world peep_adultMaleGeneric\(Clone\) peep at \S+"), m => Assert.Equal(spot, m.Value));
 		Assert.Contains(screens.Skip(20), screen => screen.Contains(spot));
+
+		// Walkers keep coming along the road (beside the actor and the goal's peep, who walks under her pick): one is in
+		// view at least once in every 50 s of the last 200.
+		string goalPeep = Regex.Match(run.Output, @"pick GoalPick_\w+ over (\S+)").Groups[1].Value;
+		List<bool> walkers = screens.TakeLast(20).Select(screen => Regex.Matches(screen, @"^world (\S+) peep at", RegexOptions.Multiline)
+			.Any(m => m.Groups[1].Value != goalPeep && m.Groups[1].Value != "peep_adultMaleGeneric(Clone)")).ToList();
+		Assert.All(Enumerable.Range(0, 16), i => Assert.Contains(true, walkers.GetRange(i, 5)));
 	}
 }

@@ -2,10 +2,11 @@
 // out their cooldown between searches instead of being searched for on every check. From the host, in a level-4 city
 // that owns a specialist house and a job board (src/Resources/TestBlobs/ProjectsCity.txt): normal projects spawn on
 // its streets and show as cards of the job board dialog; one is started there with its specialist cost and, after
-// the board's cooldown, collected at the board with its rewards; another is dismissed (confirmed in a message
-// dialog) and its dismissal rushed, which frees its card for a new project. In a level-5 city with a cafe on the
-// street (TimedProjectCity.txt) a timed project's peep waits by the cafe; its pick opens the city project dialog,
-// where it is started with its costs; when done its collect pick grants the rewards.
+// the board's cooldown, collected at the board with its rewards; another is dismissed
+// (confirmed in a message dialog) and its dismissal rushed, which frees its card for a new project. In a level-5 city
+// with a cafe on the street (TimedProjectCity.txt) a timed project's peep waits by the cafe; its pick opens the city
+// project dialog, where it is started with its costs; when done its collect pick grants the rewards. A new city's job
+// is started with a specialist bought for cash and collected at the board.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -72,6 +73,21 @@ public class CityProjectsTests
 		// Its cost: one of the specialists the city held three of.
 		JsonElement specialists = components.GetProperty("Inventory_Specialists").GetProperty("items");
 		Assert.Equal(5, specialists.GetProperty("Pro_Chef").GetInt32() + specialists.GetProperty("Pro_Mechanic").GetInt32());
+	}
+
+	[Fact]
+	public void ANewCitysJobIsStartedWithABoughtSpecialistAndCollectedAtTheBoard()
+	{
+		// The job's van comes in from the road's end (Road_ProjectEntry) when the job is done.
+		string data = HostRun.NewDataFolder();
+		HostRun run = HostRun.Start(data, "wait 15", "tap JobBoard", "wait 1", "tap StartButton", "wait 1", "tap BuyButton",
+			"wait 65", "screen", "tap JobBoard", "wait 2", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		Assert.Contains("pick Pick_CityProjectCollect over JobBoard", screens[0]);
+		Assert.DoesNotContain("pick Pick_CityProjectCollect", screens[1]);
+		Assert.True(HostRun.Hud(screens[1], "Xp") > HostRun.Hud(screens[0], "Xp"));
+		Assert.True(SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Currency").GetProperty("items").GetProperty("Hearts").GetInt32() > 0);
 	}
 
 	[Fact]
