@@ -33,6 +33,7 @@ public class GoalsManagerUI : MonoBehaviour
 		GoalObject.GoalFinished += HandleGoalFinished;
 		GoalsManager.AllGoalsUpdated += SpawnGoalPeeps;
 		GoalsManager.GoalCompleted += HandleGoalCompleted;
+		NavigationNotifications.PeepDestroyed += HandlePeepDespawned;
 	}
 
 	private void OnDestroy()
@@ -42,6 +43,20 @@ public class GoalsManagerUI : MonoBehaviour
 		GoalObject.GoalFinished -= HandleGoalFinished;
 		GoalsManager.AllGoalsUpdated -= SpawnGoalPeeps;
 		GoalsManager.GoalCompleted -= HandleGoalCompleted;
+		NavigationNotifications.PeepDestroyed -= HandlePeepDespawned;
+	}
+
+	/// <summary>
+	/// A despawned goal peep (as when its city is left) goes with its picks rather than back to the
+	/// walkers' pool; SpawnGoalPeeps stands a new one in the player's own city.
+	/// </summary>
+	private void HandlePeepDespawned(GameObject peep)
+	{
+		PickDisplay pd = peep.GetComponent<PickDisplay>();
+		if (pd != null && pd.HasPick(PEEP_GOAL_PICK_NAME))
+		{
+			Destroy(peep);
+		}
 	}
 
 	private void HandleTaskProgress(GoalsTask task)
@@ -62,11 +77,16 @@ public class GoalsManagerUI : MonoBehaviour
 
 	/// <summary>
 	/// After every goals pass (started and loaded goals alike), each active peep goal's peep stands in
-	/// the city with its two picks; a peep shows one goal at a time. SpawnCustomPeep starts a peep at
-	/// the bus stop when no spawner can spawn, so only a city with a bus stop has goal peeps.
+	/// the player's own city (none while visiting) with its two picks; a peep shows one goal at a time.
+	/// SpawnCustomPeep starts a peep at the bus stop when no spawner can spawn, so only a city with a
+	/// bus stop has goal peeps.
 	/// </summary>
 	private void SpawnGoalPeeps()
 	{
+		if (SVVisitModeManager.VisitMode)
+		{
+			return;
+		}
 		foreach (GoalObject goal in GoalsManager.Instance.GetActiveVisibleGoals())
 		{
 			if (!string.IsNullOrEmpty(goal.data.peepID) && BusStopController.Instance != null)

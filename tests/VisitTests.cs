@@ -98,9 +98,13 @@ public class VisitTests
 		string host = HostRun.LevelTwoDataFolder();
 		string hostId = NeighbourPlaying(store, host);
 
-		string[] visit = OpenNeighboursProfile.Concat(new[] { "tap VisitButton", "wait 2", "tap ExitVisitButton", "wait 6" }).ToArray();
-		HostRun visitor = HostRun.StartWithStore(HostRun.NewDataFolder(), store, visit.Concat(visit).Concat(new[] { "screen", "quit" }).ToArray());
-		Assert.Contains("hud HUD_Play", visitor.Screens().Last());
+		string[] visit = OpenNeighboursProfile.Concat(new[] { "tap VisitButton", "wait 8", "screen", "tap ExitVisitButton", "wait 6" }).ToArray();
+		HostRun visitor = HostRun.StartWithStore(HostRun.NewDataFolder(), store, visit.Concat(visit).Concat(new[] { "wait 6", "screen", "quit" }).ToArray());
+		List<string> visitorScreens = visitor.Screens();
+		Assert.Contains("hud HUD_Play", visitorScreens.Last());
+		// The visitor's goal peep (her first goal's Sam) stands once at home, with one pick, and not in the visited city.
+		Assert.DoesNotContain("GoalPick_", visitorScreens[2] + visitorScreens[5]);
+		Assert.Single(Regex.Matches(visitorScreens.Last(), "pick GoalPick_Female_Sam over "));
 		// Returning home restores the home city once.
 		Assert.DoesNotContain("[Error] SVGameManager", visitor.Log);
 		ServiceHost.StoreRoot = store;
