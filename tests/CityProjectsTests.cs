@@ -2,7 +2,7 @@
 // out their cooldown between searches instead of being searched for on every check. From the host, in a level-4 city
 // that owns a specialist house and a job board (src/Resources/TestBlobs/ProjectsCity.txt): normal projects spawn on
 // its streets and show as cards of the job board dialog; one is started there with its specialist cost and, after
-// the board's cooldown, collected at the board with its rewards; another is dismissed
+// the board's cooldown, collected at the board with its rewards, its hearts shown on the HUD; another is dismissed
 // (confirmed in a message dialog) and its dismissal rushed, which frees its card for a new project. In a level-5 city
 // with a cafe on the street (TimedProjectCity.txt) a timed project's peep waits by the cafe; its pick opens the city
 // project dialog, where it is started with its costs; when done its collect pick grants the rewards. A new city's job
@@ -70,6 +70,8 @@ public class CityProjectsTests
 		// Every row the reward roll can pick (rewardTiltingChart) gives hearts as well as XP.
 		Assert.True(hearts > 0, "the project's reward held no hearts");
 		Assert.Equal(100 + rewardSum, currency.GetProperty("Xp").GetInt32() + hearts);
+		// A city past level 3 shows its hearts on the HUD.
+		Assert.Equal(hearts, HostRun.Hud(screens[9], "Hearts"));
 		// Its cost: one of the specialists the city held three of.
 		JsonElement specialists = components.GetProperty("Inventory_Specialists").GetProperty("items");
 		Assert.Equal(5, specialists.GetProperty("Pro_Chef").GetInt32() + specialists.GetProperty("Pro_Mechanic").GetInt32());
@@ -78,7 +80,8 @@ public class CityProjectsTests
 	[Fact]
 	public void ANewCitysJobIsStartedWithABoughtSpecialistAndCollectedAtTheBoard()
 	{
-		// The job's van comes in from the road's end (Road_ProjectEntry) when the job is done.
+		// The job's van comes in from the road's end (Road_ProjectEntry) when the job is done. A level-1 city earns the
+		// job's hearts but does not show them yet (HUD_Hearts comes at level 3).
 		string data = HostRun.NewDataFolder();
 		HostRun run = HostRun.Start(data, "wait 15", "tap JobBoard", "wait 1", "tap StartButton", "wait 1", "tap BuyButton",
 			"wait 65", "screen", "tap JobBoard", "wait 2", "screen", "quit");
@@ -88,6 +91,7 @@ public class CityProjectsTests
 		Assert.DoesNotContain("pick Pick_CityProjectCollect", screens[1]);
 		Assert.True(HostRun.Hud(screens[1], "Xp") > HostRun.Hud(screens[0], "Xp"));
 		Assert.True(SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Currency").GetProperty("items").GetProperty("Hearts").GetInt32() > 0);
+		Assert.DoesNotContain("HeartsAmount", screens[1]);
 	}
 
 	[Fact]
