@@ -1,7 +1,8 @@
 // Visiting a neighbour: two players meeting one store of the stand-in servers (the host's --store). The neighbour's
 // city (two houses and a factory) is there; the player, a host process, finds it in the neighbour bar, visits it from
-// the profile, taps a building's visit pick, and goes home, where the queued tap grants the reward. The visited player's
-// train station then brings the visitor train with the host rewards, whose dialog shows the visits and the visitors.
+// the profile, opens the profile again from the visit HUD, taps a building's visit pick, and goes home, where the
+// queued tap grants the reward. The visited player's train station then brings the visitor train with the host
+// rewards, whose dialog shows the visits and the visitors.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -66,7 +67,7 @@ public class VisitTests
 		string data = HostRun.NewDataFolder();
 		HostRun run = HostRun.StartWithStore(data, store, OpenNeighboursProfile.Concat(new[]
 		{
-			"tap VisitButton", "wait 2", "screen", "tap Pick_VisitAction", "wait 1", "screen",
+			"tap VisitButton", "wait 2", "screen", "tap 80 640", "wait 1", "screen", "back", "wait 1", "tap Pick_VisitAction", "wait 1", "screen",
 			"tap ExitVisitButton", "wait 6", "screen", "quit",
 		}).ToArray());
 		List<string> screens = run.Screens();
@@ -75,9 +76,11 @@ public class VisitTests
 		Assert.Contains("hud HUD_Visit", screens[2]);
 		Assert.Equal(2, Regex.Matches(screens[2], "world House_L1 House_L1 at").Count);
 		Assert.Contains("Pick_VisitAction", screens[2]);
-		Assert.DoesNotContain("Pick_VisitAction", screens[3]);
-		Assert.Contains("hud HUD_Play", screens[4]);
-		Assert.Single(Regex.Matches(screens[4], "world House_L1 House_L1 at"));
+		// The visit HUD's card of the neighbour (at 80 640) opens their profile.
+		Assert.Contains(@"label PlayerName ""Anna B.""", screens[3]);
+		Assert.DoesNotContain("Pick_VisitAction", screens[4]);
+		Assert.Contains("hud HUD_Play", screens[5]);
+		Assert.Single(Regex.Matches(screens[5], "world House_L1 House_L1 at"));
 
 		// At home the queued tap grants its reward: a new neighbour's factory gives twice VisitActionHeartsDrop (1)
 		// to the player, who had no Hearts.
