@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -137,6 +138,7 @@ public class SVInventory : MonoBehaviour, IInventory, IUserBlobCallbacksBase, IU
 		{
 			return;
 		}
+		List<string> held = _inventory.Keys();
 		_inventory.Clear();
 		foreach (KeyValuePair<string, object> pair in items)
 		{
@@ -146,7 +148,8 @@ public class SVInventory : MonoBehaviour, IInventory, IUserBlobCallbacksBase, IU
 				_inventory.Set(pair.Key, count);
 			}
 		}
-		foreach (string itemName in _inventory.Keys())
+		// Items held before (the starting contents) and not saved are announced as gone.
+		foreach (string itemName in held.Union(_inventory.Keys()))
 		{
 			SVEngineNotifications.RaiseResourceChanged(_name, itemName, GetCount(itemName), 0, kRestoreReason);
 		}

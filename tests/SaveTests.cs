@@ -22,4 +22,14 @@ public class SaveTests
 		Assert.Contains("button ProductionSlotRush_Slot_0", screens[1]);
 		Assert.Equal(HostRun.Hud(ordered, "Coins"), SavedCity.Detail(data, "Coins"));
 	}
+
+	[Fact]
+	public void CoinsAllSpentShowNoneAfterARestart()
+	{
+		// The festival grounds' rebuild takes all 500 coins; restarted, the HUD shows none, not a new city's 500.
+		string data = SavedCity.FromTestBlob("RuinedFestivalCity.txt");
+		HostRun.Start(data, "wait 3", "tap Festival_Fair", "wait 1", "tap PurchaseButton", "wait 1", "quit");
+		Assert.Equal(0, SavedCity.Detail(data, "Coins"));
+		Assert.Equal(0, HostRun.Hud(HostRun.Start(data, "wait 2", "screen", "quit").Screens()[0], "Coins"));
+	}
 }
