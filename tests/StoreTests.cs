@@ -31,6 +31,8 @@ public class StoreTests
 		Assert.Contains(@"label NormalPrice ""$0.99""", screens[0]);
 		Assert.Contains(@"label GrantedItemAmount ""550""", screens[0]);
 		Assert.Contains(@"label NormalPrice ""$4.99""", screens[0]);
+		// 550 for $4.99 gives about 10% more cash a dollar than the base pack's 100 for $0.99.
+		Assert.Contains(@"label PercentMoreLabel ""10% more""", screens[0]);
 		Assert.Contains(@"label SalePrice ""$49.99""", screens[0]);
 		Assert.Contains("button cash_slot_4", screens[0]);
 
