@@ -583,11 +583,20 @@ public class SVUIManager : MonoBehaviour
 			Debug.LogError("SVUIManager.OpenDialog: no dialog prefab");
 			return null;
 		}
-		// Each dialog sits in a panel of its own, drawn above the HUD by the dialog's panel depth.
+		// Each dialog sits in a panel of its own, drawn above the HUD by the dialog's panel depth and above the
+		// dialogs already open.
 		GameObject container = NGUITools.AddChild(Root.gameObject);
 		container.name = dialogPrefab.name + "Container";
 		UIPanel panel = container.AddComponent<UIPanel>();
 		panel.depth = dialogPrefab.dialogPanelDepth + _openDialogs.Count;
+		foreach (SVDialog open in _openDialogs)
+		{
+			UIPanel below = open != null && open.dialogContainer != null ? open.dialogContainer.GetComponent<UIPanel>() : null;
+			if (below != null)
+			{
+				panel.depth = Mathf.Max(panel.depth, below.depth + 1);
+			}
+		}
 
 		GameObject instance = NGUITools.AddChild(container, dialogPrefab.gameObject);
 		instance.name = dialogPrefab.name;

@@ -63,7 +63,7 @@ public class GoalsTests
 	public void AStartedGoalIsIntroducedByItsPeepBeforeTheGoalsDialogOpens()
 	{
 		// A new player's first goal, started in the tutorial's session, has its intro string in the shipped table.
-		HostRun run = HostRun.Start(HostRun.NewPlayerFolder(), "wait 3", "tap CloseButton", "wait 1", "tap GoalsButton", "wait 2", "screen",
+		HostRun run = HostRun.Start(HostRun.NewPlayerFolder(), "wait 3", "tap CloseButton", "wait 1", "tap CloseButton", "wait 1", "tap GoalsButton", "wait 2", "screen",
 			"tap CloseButton", "wait 2", "screen", "quit");
 		List<string> screens = run.Screens();
 		Assert.Contains("dialog PeepDialog", screens[0]);

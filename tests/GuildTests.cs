@@ -83,7 +83,8 @@ public class GuildTests
 				member.Run("wait 1", "tap GuildHall_L1", "wait 1");
 				Assert.Contains("dialog GuildManagerDialog", member.Screen());
 
-				// A chat line to the guild.
+				// A chat line to the guild, once the guild's dialog is closed.
+				member.Run("tap CloseButton", "wait 1");
 				TabbedConversationCell.ShowGuildChat(SVUIManager.Instance.CurrentHud.transform);
 				member.Run("wait 1");
 				member.Screen();

@@ -32,11 +32,13 @@ public class SettingsTests
 	public void SpendConfirmationSwitchedOffInItsDialogStaysOffAfterARestartAndASpendGoesThroughUnconfirmed()
 	{
 		string data = HostRun.NewDataFolder();
-		HostRun run = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "tap SpendConfirmationToggle", "wait 1", "screen",
-			"tap OffButton", "wait 1", "screen", "quit");
+		// The dialog is modal: a tap on the settings toggle under it does nothing.
+		HostRun run = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "tap SpendConfirmationToggle", "wait 1",
+			"tap AdvancedNotifsToggle", "wait 1", "screen", "tap OffButton", "wait 1", "screen", "quit");
 		List<string> screens = run.Screens();
 		Assert.Contains("dialog SpendConfirmDialog", screens[0]);
 		Assert.Contains("button OffButton", screens[0]);
+		Assert.Contains("sprite AdvancedNotifsOff toggle_off", screens[0]);
 		Assert.DoesNotContain("dialog SpendConfirmDialog", screens[1]);
 		Assert.Contains("sprite SpendConfirmationOff toggle_off", screens[1]);
 

@@ -229,18 +229,25 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The depth a hit on go counts with: the highest depth of the widgets on it, or below it when it has none.
+	/// The depth a hit on go counts with: the highest depth of the panels it is in first (a dialog's panel over the one
+	/// below it, so a modal dialog's full-screen collider takes the taps meant for the dialog under it), then the
+	/// highest depth of the widgets on it, or below it when it has none.
 	/// </summary>
 	private static int CalculateRaycastDepth(GameObject go)
 	{
+		int panelDepth = 0;
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			UIPanel panel = t.GetComponent<UIPanel>();
+			if (panel != null)
+			{
+				panelDepth = Mathf.Max(panelDepth, panel.depth * 1000);
+			}
+		}
 		UIWidget[] widgets = go.GetComponents<UIWidget>();
 		if (widgets.Length == 0)
 		{
 			widgets = go.GetComponentsInChildren<UIWidget>();
-		}
-		if (widgets.Length == 0)
-		{
-			return 0;
 		}
 		int depth = int.MinValue;
 		foreach (UIWidget w in widgets)
@@ -250,7 +257,7 @@ public class UICamera : MonoBehaviour
 				depth = Mathf.Max(depth, w.depth);
 			}
 		}
-		return depth == int.MinValue ? 0 : depth;
+		return panelDepth + (depth == int.MinValue ? 0 : depth);
 	}
 
 	/// <summary>
