@@ -1206,6 +1206,10 @@ public class CityProjectsManager : MonoBehaviour, IUserBlobCallbacksBase, IUserB
 			{
 				findCompleteCallback(qualifiedNormalProjects, bypassUnlockRequirements);
 			}
+
+			// A pass that created nothing is tried again next frame, not in this one (with fewer projects
+			// than NUM_PROJECTS_CHECKED_PER_FRAME the checks above never yield).
+			yield return null;
 		}
 		_creatingNormalEvents = false;
 	}
