@@ -71,5 +71,6 @@ public class GoalsTests
 		Assert.DoesNotContain("dialog GoalInfoDialog", screens[0]);
 		Assert.DoesNotContain("dialog PeepDialog", screens[1]);
 		Assert.Contains(@"label FictionLabel ""Goal_BuildHouse_Text""", screens[1]);
+		Assert.Contains(@"""Chapter 1""", screens[1]);
 	}
 }
