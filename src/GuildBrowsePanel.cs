@@ -77,7 +77,7 @@ public class GuildBrowsePanel : GuildBasePanel
 		{
 			if (row != null)
 			{
-				Destroy(row);
+				NGUITools.Destroy(row);
 			}
 		}
 		_rows.Clear();

@@ -117,7 +117,7 @@ public class GuildMoreInfoPanel : GuildBasePanel
 		{
 			if (card != null)
 			{
-				Destroy(card.gameObject);
+				NGUITools.Destroy(card.gameObject);
 			}
 		}
 		_cards.Clear();

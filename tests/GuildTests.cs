@@ -48,6 +48,8 @@ public class GuildTests
 		Assert.Contains(@"label GuildName ""Builders""", screens[1]);
 		Assert.Contains(@"label MemberCount ""1""", screens[1]);
 		Assert.Contains("button EditButton", screens[1]);
+		// The page of the player's own guild is a tab of its own, with no back button.
+		Assert.DoesNotContain("BackButton", screens[1]);
 
 		// The other player's guild manager opens on the browse list, whose guild's page has the join button.
 		HostRun member = HostRun.StartWithStore(HostRun.NewDataFolder(), store, AtTheGuildHall(
