@@ -24,8 +24,9 @@ public class BoardTests
 		List<string> commands = new List<string>(BuyPark);
 		commands.AddRange(new[]
 		{
-			// Onto the starting house: refused; cancel takes the bought one away unpaid.
-			"drag 650 487 556 455", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
+			// Onto the starting house: refused, and a tap on the dimmed confirm stays on the action bar (it does not
+			// move the park to the ground under it); cancel takes the bought one away unpaid.
+			"drag 650 487 556 455", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
 			// Again, left where it lands (free ground), and confirmed.
 			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
 			"quit"
@@ -33,7 +34,7 @@ public class BoardTests
 		HostRun run = HostRun.Start(data, commands.ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();
-		Assert.Equal(7, screens.Count);
+		Assert.Equal(8, screens.Count);
 
 		Assert.Contains(@"label CoinsAmount ""500""", screens[0]);
 		// The market's decoration tab: the park, at its price.
@@ -47,13 +48,14 @@ public class BoardTests
 		Assert.Contains("world Deco_Park ", screens[2]);
 		Assert.Contains("button ConfirmButton at", screens[2]);
 		Assert.Contains("button ConfirmButton (disabled)", screens[3]);
-		Assert.DoesNotContain("world Deco_Park ", screens[4]);
-		Assert.Contains(@"label CoinsAmount ""500""", screens[4]);
+		Assert.Contains("button ConfirmButton (disabled)", screens[4]);
+		Assert.DoesNotContain("world Deco_Park ", screens[5]);
+		Assert.Contains(@"label CoinsAmount ""500""", screens[5]);
 
-		Assert.Contains("button ConfirmButton at", screens[5]);
-		Assert.DoesNotContain("button ConfirmButton", screens[6]);
-		Assert.Contains("world Deco_Park ", screens[6]);
-		Assert.Contains(@"label CoinsAmount ""470""", screens[6]);
+		Assert.Contains("button ConfirmButton at", screens[6]);
+		Assert.DoesNotContain("button ConfirmButton", screens[7]);
+		Assert.Contains("world Deco_Park ", screens[7]);
+		Assert.Contains(@"label CoinsAmount ""470""", screens[7]);
 
 		HostRun again = HostRun.Start(data, "wait 1", "screen", "quit");
 		Assert.Contains("world Deco_Park ", again.Output);
@@ -132,9 +134,11 @@ public class BoardTests
 		Assert.Contains(@"""p"":""Cafe_L1"",""x"":900,""y"":0,""z"":920", saved);
 		Assert.Equal(14, Regex.Matches(saved, @"""p"":""Road_Street""").Count);
 
-		HostRun again = HostRun.Start(data, "wait 1", "screen", "quit");
-		Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", again.Output);
-		Assert.Equal(14, Regex.Matches(SavedCity.Read(data).ToString(), @"""p"":""Road_Street""").Count);
+		// A held road (the one beside the cafe's) is edited as roads are stamped: sold, it leaves the city.
+		HostRun again = HostRun.Start(data, "wait 1", "screen", "hold 582 368 1.5", "wait 1", "screen", "tap SellButton", "wait 1", "quit");
+		Assert.DoesNotContain("pick Pick_RoadNeeded over Cafe_L1", again.Screens()[0]);
+		Assert.Contains("button SellButton at", again.Screens()[1]);
+		Assert.Equal(13, Regex.Matches(SavedCity.Read(data).ToString(), @"""p"":""Road_Street""").Count);
 	}
 
 	private static ExpansionEntity Plot(string key)
