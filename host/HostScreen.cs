@@ -110,11 +110,18 @@ public static class HostScreen
 		{
 			Vector3 p = camera.WorldToScreenPoint(world);
 			line += " at " + Position(p);
-			if (!s_lastPositions.ContainsKey(name)) s_lastPositions[name] = new Vector2(p.x, p.y);
+			// Of several objects of one name, the one a tap at its position reaches (not one under a dialog).
+			Vector2 known;
+			if (!s_lastPositions.TryGetValue(name, out known) || (!Reaches(known, name) && Reaches(p, name))) s_lastPositions[name] = new Vector2(p.x, p.y);
 		}
 		List<string> lines;
 		if (!groups.TryGetValue(owner, out lines)) groups[owner] = lines = new List<string>();
 		lines.Add(line);
+	}
+
+	private static bool Reaches(Vector2 at, string name)
+	{
+		return UICamera.Raycast(new Vector3(at.x, at.y, 0f)) && UICamera.hoveredObject.name == name;
 	}
 
 	// The dialog, HUD or pick (over its building) a widget sits in, by its nearest such ancestor.
