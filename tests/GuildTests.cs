@@ -41,7 +41,8 @@ public class GuildTests
 	{
 		string store = HostRun.NewPlayerFolder();
 		HostRun leader = HostRun.StartWithStore(HostRun.NewDataFolder(), store, AtTheGuildHall(
-			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2", "screen"));
+			"tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2", "screen",
+			"tap TabBrowse", "wait 1", "screen", "tap TabBrowse", "wait 1", "screen"));
 		List<string> screens = leader.Screens();
 		Assert.Contains("dialog GuildManagerDialog", screens[0]);
 		// The new guild's page, with the leader's edit button.
@@ -50,6 +51,10 @@ public class GuildTests
 		Assert.Contains("button EditButton", screens[1]);
 		// The page of the player's own guild is a tab of its own, with no back button.
 		Assert.DoesNotContain("BackButton", screens[1]);
+		// The browse list shown again shows the guild's row where it was.
+		string row = Regex.Match(screens[2], @"label Name ""Builders"" at \(\d+,\d+\)").Value;
+		Assert.NotEmpty(row);
+		Assert.Contains(row, screens[3]);
 
 		// The other player's guild manager opens on the browse list, whose guild's page has the join button.
 		HostRun member = HostRun.StartWithStore(HostRun.NewDataFolder(), store, AtTheGuildHall(
