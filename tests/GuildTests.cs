@@ -129,6 +129,8 @@ public class GuildTests
 				leader.Run("tap DonateButton", "wait 1");
 				Assert.Equal(goods - 1, InventoryHelper.GetItemCount("Goods"));
 				Assert.Equal(1, request.Payload.Filled);
+				// Only the requester collects: the donor's tile has no collect button.
+				Assert.DoesNotContain("CollectButton", leader.Screen());
 			}
 
 			// The member's next session collects the donation from their request's tile.
