@@ -206,6 +206,10 @@ public class ProductionSlotUI : MonoBehaviour
 				_fictionLabel.text = LocHelper.GetItemNameFromFictionName(Order.Data.fictionName);
 			}
 		}
+		else if(_fictionLabel != null)
+		{
+			_fictionLabel.text = "";
+		}
 		
 		// The handler is removed before it is added, so repeated configures keep a single
 		// subscription.

@@ -37,6 +37,8 @@ public class ProductionTests
 		Assert.Equal(HostRun.Hud(screens[0], "Goods"), HostRun.Hud(screens[2], "Goods"));
 		Assert.Equal(HostRun.Hud(screens[0], "Goods") + 3, HostRun.Hud(screens[3], "Goods"));
 		Assert.DoesNotContain("sprite Collect ", screens[3]);
+		// The emptied slots show no order's name.
+		Assert.DoesNotMatch(@"sprite ProductionSlot_Slot_\d production_slot_bg[^\n]*\n  label Name", screens[3]);
 
 		// 2000 coins are more than the player has: no order starts, the out-of-resources toast names the cost,
 		// and a tap on it opens the dialog that offers the missing coins for premium currency.
