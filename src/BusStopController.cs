@@ -24,6 +24,9 @@ public class BusStopController : SVTouchBehavior
                 Vector3 textPos = gameObject.transform.position;
                 // Lifts the text 100 units above the building's origin.
                 textPos.y += 100;
+                // Mapped onto the HUD camera's far plane, as the train station's fly-off text is.
+                textPos = SVUIManager.Instance.HudCamera.ViewportToWorldPoint(Camera.main.WorldToViewportPoint(textPos));
+                textPos.z = SVUIManager.Instance.HudCamera.farClipPlane;
                 SVFlyOffTextManager.Instance.SpawnText(LocHelper.TDialog("Drainer_Empty"), textPos, 2.0f, Color.white, true, true);
             }
             else

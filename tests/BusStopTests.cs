@@ -48,8 +48,8 @@ public class BusStopTests
 		Assert.Contains(@"label Button0Label ""Yes""", screens[1]);
 		Assert.DoesNotContain("dialog", screens[2]);
 		Assert.DoesNotContain("Pick_CityProjectDrainer", screens[2]);
-		// With nothing waiting the stop only says so.
+		// With nothing waiting the stop only says so, on the screen.
 		Assert.DoesNotContain("dialog BusStopDialog", screens[3]);
-		Assert.Contains(@"label FlyOffText ""Drainer_Empty""", screens[3]);
+		Assert.Matches(@"label FlyOffText ""Drainer_Empty"" at \(\d{1,4},\d{1,3}\)", screens[3]);
 	}
 }
