@@ -170,7 +170,7 @@ public class BoardTests
 			game.Run("tap " + ScreenPosition("6,6"), "wait 1");
 			string refused = game.Screen();
 			Assert.Contains("dialog ExpansionDialog", refused);
-			Assert.Contains(@"label PreReqLabel ""CostPreReq_LevelReq""", refused);
+			Assert.Contains(@"label PreReqLabel ""Requires level 2""", refused);
 			game.Run("tap PurchaseButton", "wait 1", "screen", "tap CloseButton", "wait 1");
 			Assert.Contains(@"label CoinsAmount ""500""", game.Screen());
 			Assert.False(Plot("6,6").Complete);
