@@ -3,10 +3,11 @@
 // it; a member opens the guild chat from the HUD's button and sends a line. In-process: a member writes in the guild's
 // chat and asks the guild for the hall's amount of goods with the chat's request button; the other reads the line and
 // finds the request in their next session, and donates goods from its tile in the chat, which the first collects from
-// the same tile in their next session. The guild's weekly event: a task one member starts and finishes over two
-// sessions scores its points, which the guild's entry on the event board and another member's game show; a visit to a
-// neighbour does the task GuildTask_VisitFriend. The guild manager's other actions: search, join, leave; the leader
-// promotes, demotes and removes a member from the member's profile, and edits the guild.
+// the same tile in their next session; a closed guild's leader accepts or rejects join requests in the chat. The
+// guild's weekly event: a task one member starts and finishes over two sessions scores its points, which the guild's
+// entry on the event board and another member's game show; a visit to a neighbour does the task GuildTask_VisitFriend.
+// The guild manager's other actions: search, join, leave; the leader promotes, demotes and removes a member from the
+// member's profile, and edits the guild.
 using DateTimeOffset = System.DateTimeOffset;
 using System.Collections.Generic;
 using System.IO;
@@ -123,14 +124,19 @@ public class GuildTests
 				Assert.Equal("Goods", request.Payload.ResourceId);
 				Assert.Equal(5, request.Payload.Amount);
 
-				// The leader donates from the request's tile in the chat (one Goods a tap: donationPoints 1).
-				leader.Screen();
+				// The leader donates twice from the request's tile in the chat (one Goods a tap: donationPoints 1), which
+				// shows who asks for what, and how much of it is donated.
+				string tile = leader.Screen();
+				Assert.Contains(@"label NameLabel ""DefaultCityName asks for Goods_name""", tile);
+				Assert.Contains(@"label DonatedLabel ""0 of 5 donated""", tile);
 				int goods = InventoryHelper.GetItemCount("Goods");
-				leader.Run("tap DonateButton", "wait 1");
-				Assert.Equal(goods - 1, InventoryHelper.GetItemCount("Goods"));
-				Assert.Equal(1, request.Payload.Filled);
+				leader.Run("tap DonateButton", "wait 1", "tap DonateButton", "wait 1");
+				Assert.Equal(goods - 2, InventoryHelper.GetItemCount("Goods"));
+				Assert.Equal(2, request.Payload.Filled);
+				tile = leader.Screen();
+				Assert.Contains(@"label DonatedLabel ""2 of 5 donated""", tile);
 				// Only the requester collects: the donor's tile has no collect button.
-				Assert.DoesNotContain("CollectButton", leader.Screen());
+				Assert.DoesNotContain("CollectButton", tile);
 			}
 
 			// The member's next session collects the donation from their request's tile.
@@ -139,10 +145,13 @@ public class GuildTests
 				member.Run("wait 2");
 				TabbedConversationCell.ShowGuildChat(SVUIManager.Instance.CurrentHud.transform);
 				member.Run("wait 4");
-				member.Screen();
+				string tile = member.Screen();
+				Assert.Contains(@"label DonatedLabel ""2 of 5 donated""", tile);
+				Assert.Contains(@"label CanCollectLabel ""2 to collect""", tile);
 				int goods = InventoryHelper.GetItemCount("Goods");
 				member.Run("tap CollectButton", "wait 2");
-				Assert.Equal(goods + 1, InventoryHelper.GetItemCount("Goods"));
+				Assert.Equal(goods + 2, InventoryHelper.GetItemCount("Goods"));
+				Assert.Contains(@"label CollectedLabel ""2 of 5 collected""", member.Screen());
 			}
 		}
 		finally
@@ -270,6 +279,57 @@ public class GuildTests
 			leader.Run("wait 1");
 		}
 		return guildId;
+	}
+
+	// A closed guild: a player's join is a request, which shows in its leader's chat with the player's name; the leader's
+	// accept makes them a member, a reject of another player's request does not.
+	[Fact]
+	public void AJoinRequestToAClosedGuildShowsInItsLeadersChatWhereTheLeaderAcceptsOrRejectsIt()
+	{
+		ServiceHost.StoreRoot = HostRun.NewDataFolder();
+		try
+		{
+			string leaderData = HostRun.NewDataFolder();
+			string guildId = null;
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				leader.Run("wait 1");
+				Guilds.Create("Builders", string.Empty, string.Empty, false, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+				leader.Run("wait 1");
+			}
+			string[] requesters = new string[2];
+			for (int i = 0; i < 2; i++)
+			{
+				using (InProcessGame requester = new InProcessGame(HostRun.NewDataFolder()))
+				{
+					requester.Run("wait 1");
+					requesters[i] = SVGameManager.PlayerIDString;
+					Pending.PostRequestOrInvite(guildId, null, null);
+					requester.Run("wait 1");
+				}
+			}
+
+			using (InProcessGame leader = new InProcessGame(leaderData))
+			{
+				leader.Run("wait 2");
+				TabbedConversationCell.ShowGuildChat(SVUIManager.Instance.CurrentHud.transform);
+				leader.Run("wait 2");
+				string chat = leader.Screen();
+				Assert.Equal(2, Regex.Matches(chat, @"label JoinText ""DefaultCityName asks to join""").Count);
+				Assert.Equal(2, Regex.Matches(chat, "button AcceptButton").Count);
+				// The first request's tile is the upper one.
+				leader.Run("tap AcceptButton", "wait 2");
+				Assert.Equal("member", Role(guildId, requesters[0]));
+				Assert.Single(Regex.Matches(leader.Screen(), "button RejectButton"));
+				leader.Run("tap RejectButton", "wait 2");
+				Assert.Null(Role(guildId, requesters[1]));
+				Assert.Contains(@"label SystemText ""DefaultCityName was not let in""", leader.Screen());
+			}
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
 	}
 
 	[Fact]

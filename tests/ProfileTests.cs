@@ -19,7 +19,7 @@ public class ProfileTests
 			"tap ReportBlockButton", "wait 1", "screen", "tap ReportButton", "wait 1", "screen", "tap ConfirmReportButton", "wait 1", "screen",
 			"tap ReportBlockButton", "wait 1", "tap BlockButton", "wait 1", "screen", "tap ConfirmBlockButton", "wait 1",
 			"tap ReportBlockButton", "wait 1", "screen", "tap UnblockButton", "wait 1", "screen", "tap ConfirmUnblockButton", "wait 1",
-			"tap ReportBlockButton", "wait 1", "screen", "quit",
+			"tap ReportBlockButton", "wait 1", "screen", "tap 900 450", "wait 1", "screen", "tap 100 660", "wait 1", "screen", "quit",
 		}).ToArray());
 		List<string> screens = run.Screens();
 		Assert.Contains("dialog ProfileDialog", screens[1]);
@@ -44,5 +44,10 @@ public class ProfileTests
 		Assert.Contains(@"label Body ""Profile_UnblockBody""", screens[7]);
 		Assert.Contains("button BlockButton", screens[8]);
 		Assert.DoesNotContain("button UnblockButton", screens[8]);
+
+		// A tap beside the menu, on the profile, closes the menu and leaves the profile; a tap outside the profile closes it.
+		Assert.DoesNotContain("dialog ReportBlockDialog", screens[9]);
+		Assert.Contains("dialog ProfileDialog", screens[9]);
+		Assert.DoesNotContain("dialog ProfileDialog", screens[10]);
 	}
 }
