@@ -302,7 +302,7 @@ public class MarketCardStatsTooltip : MonoBehaviour
     {
         IProtoDropTable dropTable = _marketInfo as IProtoDropTable;
 
-        if (dropTable != null)
+        if (dropTable != null && dropTable.harvestDropTable != null)
         {
             ProtoDropTable table = dropTable.harvestDropTable;
             ProtoItem professionalItem = null;
@@ -383,7 +383,7 @@ public class MarketCardStatsTooltip : MonoBehaviour
     void SetupAreaOfEffectBoost()
     {
         IProtoAreaOfEffect aoe = _marketInfo as IProtoAreaOfEffect;
-        if(aoe != null)
+        if(aoe != null && aoe.areaOfEffect != null)
         {
             //boost title
             string titleKey = null;
@@ -430,7 +430,7 @@ public class MarketCardStatsTooltip : MonoBehaviour
     void SetupAreaOfEffectRange()
     {
         IProtoAreaOfEffect aoe = _marketInfo as IProtoAreaOfEffect;
-        if(aoe != null)
+        if(aoe != null && aoe.areaOfEffect != null)
         {
             //icon name
             string iconName = null;

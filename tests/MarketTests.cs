@@ -1,10 +1,12 @@
 // The player market between two players' games meeting one store of the stand-in servers. No game screen reaches
 // WellezoMarket, so the test calls it as the library's caller would, in each player's session: one lists goods, the
 // other finds the listing by a search and buys it, and the first then fetches it bought. Media upload
-// (WellezoMediaManager) sends an image under the player's own session.
+// (WellezoMediaManager) sends an image under the player's own session. A tap on a building market card (from the host)
+// opens its stats tooltip.
 using System.Collections.Generic;
 using System.IO;
 using ServiceStandIns;
+using UnityEngine;
 using Wellezo.Dravalin;
 using Xunit;
 
@@ -77,5 +79,28 @@ public class MarketTests
 		{
 			ServiceHost.StoreRoot = null;
 		}
+	}
+
+	[Fact]
+	public void AMarketCardsTooltipShowsTheStatsOfItsBuildingType()
+	{
+		// The cafe's card on the business tab, then the park's on the decoration tab.
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(), "wait 1", "tap MarketButton", "wait 1", "tap 596 290", "wait 1",
+			"tap 640 140", "wait 1", "screen", "tap 830 290", "wait 1", "tap 640 140", "wait 1", "screen", "quit");
+		Assert.DoesNotContain("[Exception]", run.Log);
+		List<string> screens = run.Screens();
+		SVProtoDatabase.instance = SVProtoDatabase.LoadFromBytes(File.ReadAllBytes(Path.Combine(GameDataTests.ResourcesFolder(), "ProtoDatabase.bytes")));
+
+		// The cafe: its supply cost, the time between harvests and the coins of a harvest.
+		ProtoBusiness cafe = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>("Cafe_L1");
+		Assert.Contains("label SupplyCostLabel \"" + cafe.fundingItemAmount + "\"", screens[0]);
+		Assert.Contains("label SupplyTimeLabel \"" + SVTime.SecondsAsFormattedString(cafe.timeBetweenHarvests, 2) + "\"", screens[0]);
+		Assert.Contains("label SupplyRewardLabel \"" + cafe.harvestLoot.GetItemCount("Coins") + "\"", screens[0]);
+
+		// The park: its boost to businesses in range, and that range.
+		ProtoDecoration park = SVProtoDatabase.GetDataByTypeAndId<ProtoDecoration>("Deco_Park");
+		Assert.Contains("label BoostLabel \"+" + Mathf.RoundToInt(park.areaOfEffect.effectiveness) + "%\"", screens[1]);
+		Assert.Contains("label RangeLabel \"" + park.areaOfEffect.rangeX + "\"", screens[1]);
+		Assert.DoesNotContain("SupplyCostLabel", screens[1]);
 	}
 }
