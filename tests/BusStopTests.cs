@@ -20,7 +20,7 @@ public class BusStopTests
 
 		string dialog = screens[1];
 		Assert.Contains("dialog BusStopDialog", dialog);
-		Assert.Contains(@"label SubTitleLabel ""DrainerCityProject_subtitle""", dialog);
+		Assert.Contains(@"label SubTitleLabel ""A visitor is looking for a Pro_", dialog);
 		Match cost = Regex.Match(dialog, @"label CostAmount ""(\d+)/(\d+)""");
 		Assert.True(cost.Success, dialog);
 		int reward = int.Parse(Regex.Match(dialog, @"label RewardAmount ""(\d+)""").Groups[1].Value);

@@ -25,6 +25,11 @@ public class FestivalTests
 		Assert.Contains("button CompleteButton (disabled)", dialog);
 		List<string> cells = Regex.Matches(dialog, @"button FestivalOrderCell at \((\d+),(\d+)\)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToList();
 		Assert.NotEmpty(cells);
+		// The round's time left, each order's held/asked and each reward's amount (the permits' is the 3 granted below).
+		Assert.Matches(@"label TimeLabel ""23h \d+m left""", dialog);
+		Assert.Equal(cells.Count, Regex.Matches(dialog, @"label OrderAmount ""\d+/\d+""").Count);
+		Assert.Equal(Regex.Matches(dialog, "label RewardAmount").Count, Regex.Matches(dialog, @"label RewardAmount ""x\d+""").Count);
+		Assert.Contains(@"label RewardAmount ""x3""", dialog);
 
 		// The round's orders were saved; the next start shows the same ones. Each is selected and supplied.
 		List<string> commands = new List<string> { "wait 2", "screen", "tap Festival_Fair", "wait 1" };
@@ -113,7 +118,7 @@ public class FestivalTests
 			"tap Festival_Fair", "wait 1", "screen", "quit").Screens();
 		Assert.Contains("button DismissButton at", screens[0]);
 		Assert.Contains("dialog FestivalDismiss", screens[1]);
-		Assert.Contains(@"label TimeLabel ""Festival_Dismiss_Body""", screens[1]);
+		Assert.Contains(@"label TimeLabel ""The next round starts in 1h.""", screens[1]);
 		Assert.DoesNotContain("dialog Festival", screens[2]);
 		Assert.Contains("dialog FestivalCooldown", screens[3]);
 		Assert.Contains("button RushButton", screens[3]);

@@ -46,7 +46,7 @@ public class FranchiseTests
 		Assert.Contains(@"label AddLocationCostLabel ""45""", screens[2]);
 		// Its header shows the franchise's name and its locations (FranchiseHQ_FranchiseName, FranchiseHQ_Locations).
 		Assert.Contains(@"label LocationsLabel ""0/10 locations""", screens[2]);
-		Assert.Contains(@"label AdSentLabel ""FranchiseHQ_AdSent""", screens[3]);
+		Assert.Contains(@"label AdSentLabel ""Ad sent for Sunny Cafes""", screens[3]);
 		JsonElement currency = SavedCity.Read(ownerData).GetProperty("Components").GetProperty("Inventory_Currency").GetProperty("items");
 		Assert.Equal(10, currency.GetProperty("Hearts").GetInt32());
 

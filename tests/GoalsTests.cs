@@ -71,6 +71,8 @@ public class GoalsTests
 		Assert.DoesNotContain("dialog GoalInfoDialog", screens[0]);
 		Assert.DoesNotContain("dialog PeepDialog", screens[1]);
 		Assert.Contains(@"label FictionLabel ""Goal_BuildHouse_Text""", screens[1]);
+		// Its task reads its count and building (Task_HaveBuilding_ID).
+		Assert.Contains(@"label TaskLabel ""Have 2 House_name""", screens[1]);
 		Assert.Contains(@"""Chapter 1""", screens[1]);
 	}
 }

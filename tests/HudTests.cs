@@ -34,7 +34,7 @@ public class HudTests
 		Assert.DoesNotContain("dialog MotdDialog", screens[3]);
 		Assert.Contains("dialog GoalInfoDialog", screens[3]);
 		Assert.Contains(@"label FictionLabel ""Goal_BuildHouse_Text""", screens[3]);
-		Assert.Contains(@"label TaskLabel ""Task_HaveBuilding_ID""", screens[3]);
+		Assert.Contains(@"label TaskLabel ""Have 2 House_name""", screens[3]);
 
 		// The neighbour bar opens on its first tab.
 		Assert.DoesNotContain("dialog GoalInfoDialog", screens[4]);

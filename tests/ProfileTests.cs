@@ -30,18 +30,18 @@ public class ProfileTests
 		Assert.Contains("button VisitButton", screens[1]);
 
 		// Report: the menu, then its confirm dialog, whose button files the report for customer support.
-		Assert.Contains(@"label Body ""Profile_ReportBlockBody""", screens[2]);
-		Assert.Contains(@"label Body ""Profile_ReportBody""", screens[3]);
+		Assert.Contains(@"label Body ""Report or block Anna B.?""", screens[2]);
+		Assert.Contains(@"label Body ""Report Anna B.?""", screens[3]);
 		Assert.DoesNotContain("dialog ReportConfirmDialog", screens[4]);
 		string reports = File.ReadAllText(Path.Combine(store, "social", "reports_all.json"));
 		Assert.Contains(@"""target"":""" + neighbourId + @"""", reports);
 		Assert.Contains(@"""category"":""profile""", reports);
 
 		// Block, and the menu then offers to unblock; unblocked, it offers to block again.
-		Assert.Contains(@"label Body ""Profile_BlockBody""", screens[5]);
+		Assert.Contains(@"label Body ""Block Anna B.?""", screens[5]);
 		Assert.Contains("button UnblockButton", screens[6]);
 		Assert.DoesNotContain("button BlockButton", screens[6]);
-		Assert.Contains(@"label Body ""Profile_UnblockBody""", screens[7]);
+		Assert.Contains(@"label Body ""Unblock Anna B.?""", screens[7]);
 		Assert.Contains("button BlockButton", screens[8]);
 		Assert.DoesNotContain("button UnblockButton", screens[8]);
 	}
