@@ -436,7 +436,9 @@ public class GuildTests
 		List<string> screens = chat.Screens();
 		Assert.Contains("button GuildChatButton", screens[0]);
 		Assert.Contains("button SendButton", screens[1]);
-		Assert.Contains(@"label ChatText ""Hello builders""", screens[2]);
+		// The line's tile (520 wide) stands on the chat's background (600 wide, at the screen's middle).
+		int x = int.Parse(Regex.Match(screens[2], @"sprite \w+_chat \S+ at \((\d+),").Groups[1].Value);
+		Assert.InRange(x, 600, 680);
 		Assert.Single(Regex.Matches(screens[3], "button SendButton"));
 		Assert.Single(Regex.Matches(screens[3], "button RequestButton"));
 		Assert.DoesNotContain("SendButton", screens[4]);
