@@ -268,14 +268,14 @@ public class GuildTests
 		return game.Screen();
 	}
 
-	// The leader's game creates the guild "Builders"; its id.
-	private static string CreateGuild(string leaderData)
+	// The leader's game creates the guild "Builders", open or closed; its id.
+	private static string CreateGuild(string leaderData, bool open = true)
 	{
 		string guildId = null;
 		using (InProcessGame leader = new InProcessGame(leaderData))
 		{
 			leader.Run("wait 1");
-			Guilds.Create("Builders", string.Empty, string.Empty, true, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
+			Guilds.Create("Builders", string.Empty, string.Empty, open, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
 			leader.Run("wait 1");
 		}
 		return guildId;
@@ -290,13 +290,7 @@ public class GuildTests
 		try
 		{
 			string leaderData = HostRun.NewDataFolder();
-			string guildId = null;
-			using (InProcessGame leader = new InProcessGame(leaderData))
-			{
-				leader.Run("wait 1");
-				Guilds.Create("Builders", string.Empty, string.Empty, false, 0, result => guildId = result.ResponseContainer.SingleItem.Id);
-				leader.Run("wait 1");
-			}
+			string guildId = CreateGuild(leaderData, false);
 			string[] requesters = new string[2];
 			for (int i = 0; i < 2; i++)
 			{
