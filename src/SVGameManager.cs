@@ -240,6 +240,13 @@ public partial class SVGameManager : MonoBehaviour
 			}
 		}
 		PurgeDestroyed();
+		// Each entity hears of the save around it, so one being moved is saved where it stood (PlacementControllerBase).
+		List<GameObject> entities = new List<GameObject>();
+		if (SVEntitiesManager.Instance != null)
+		{
+			SVEntitiesManager.Instance.VisitEntities((protoId, set) => entities.AddRange(set));
+		}
+		entities.ForEach(SVEngineNotifications.RaiseEntityBeforeSave);
 		foreach (IUserBlobCallbacks2 component in _registered)
 		{
 			BlobSaveDictionary data = component.GetBlobDataToSave();
@@ -248,6 +255,7 @@ public partial class SVGameManager : MonoBehaviour
 				components[KeyOf(component)] = BlobSaveCollectionsUtil.ConvertBlobSaveDictionaryToDictionary(data);
 			}
 		}
+		entities.ForEach(SVEngineNotifications.RaiseEntityDidSave);
 
 		Dictionary<string, object> blob = new Dictionary<string, object>();
 		blob[kMetaDataKey] = BuildMetaData(_progressCallbacks != null ? _progressCallbacks.GetBlobProgressDetailsToSave() : new Dictionary<string, object>());

@@ -63,6 +63,32 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void AMoveNotConfirmedIsNotSavedAndAConfirmedOneIs()
+	{
+		// The factory dragged to a new spot and the game quit mid-move: the save keeps it where it stood.
+		string data = HostRun.NewDataFolder();
+		string[] move = { "wait 1", "hold 736 326 1.5", "drag 736 326 729 407", "wait 1", "screen" };
+		Assert.Contains("world Factory_L1 Factory_L1 at (730,389)", HostRun.Start(data, new List<string>(move) { "quit" }.ToArray()).Output);
+		Assert.Equal(new Vector2(50 * 20, 42 * 20), SavedFactory(data));
+
+		// Confirmed, the move is kept (a tile is 20 wide).
+		HostRun.Start(data, new List<string>(move) { "tap ConfirmButton", "wait 1", "quit" }.ToArray());
+		Assert.NotEqual(new Vector2(50 * 20, 42 * 20), SavedFactory(data));
+	}
+
+	private static Vector2 SavedFactory(string data)
+	{
+		foreach (JsonElement entity in SavedCity.Read(data).GetProperty("Components").GetProperty("SVEntitiesManager").GetProperty("e").EnumerateArray())
+		{
+			if (entity.GetProperty("p").GetString() == "Factory_L1")
+			{
+				return new Vector2(entity.GetProperty("x").GetSingle(), entity.GetProperty("z").GetSingle());
+			}
+		}
+		return Vector2.zero;
+	}
+
+	[Fact]
 	public void AHeldHouseIsMovedRotatedAndStoredAndItsStorageCardPutsItBack()
 	{
 		// The finger held on the house a second and a half drags it on; it is turned and confirmed off the road.
