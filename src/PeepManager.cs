@@ -1102,7 +1102,7 @@ public class PeepManager : MonoBehaviour {
     }
 
     public void HandleOnDefconChanged( int level ) {
-        UpdatePeepLimitFromDefcon();
+        UpdatePeepLimit();
     }
 
     // ---------------------------- Event Handlers ---------------------------------------

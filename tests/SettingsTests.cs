@@ -1,7 +1,10 @@
 // The settings dialog, from the host: opened with the HUD's settings button, toggled, then the game is quit and
 // started again on the same data folder.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class SettingsTests
@@ -74,5 +77,50 @@ public class SettingsTests
 
 		HostRun again = HostRun.Start(data, "wait 1", "tap SettingsButton", "wait 1", "screen", "quit");
 		Assert.Contains(@"label LanguageName ""Français""", again.Output);
+	}
+
+	[Fact]
+	public void TheCommunityAndGamesLinksOpenTheirPagesAndCountTheTaps()
+	{
+		string data = HostRun.NewDataFolder();
+		using (InProcessGame game = new InProcessGame(data))
+		{
+			game.Run("wait 1", "tap SettingsButton", "wait 1");
+			string screen = game.Screen();
+			Assert.Contains(@"label LinkLabel ""Community""", screen);
+			Assert.Contains(@"label GameLabel ""More games""", screen);
+			Assert.Contains(@"label GameSubText ""Try another of our games""", screen);
+			game.Run("tap CommunityLink", "wait 1", "tap GamesLink", "wait 1");
+			Assert.Equal(new[] { "https://example.org/community", "https://example.org/games" }, EngineLoop.OpenedUrls);
+		}
+		string record = File.ReadAllText(Path.Combine(data, "Services", "Track", "events.jsonl"));
+		Assert.Contains("\"counter\":\"settings\",\"value\":1,\"kingdom\":\"click\",\"phylum\":\"community\",\"class\":\"community\"}", record);
+		Assert.Contains("\"counter\":\"settings\",\"value\":1,\"kingdom\":\"click\",\"phylum\":\"moregames\",\"class\":\"game\",\"family\":\"org.example.game\"}", record);
+	}
+
+	[Fact]
+	public void BatterySaverKeepsTheWalkersWithinItsLevelAndTurnedOffBringsThemBack()
+	{
+		string[] toggle = { "tap SettingsButton", "wait 1", "tap BatterySaverToggle", "wait 1", "tap CloseButton", "wait 30" };
+		List<string> commands = new List<string> { "wait 30" };
+		for (int phase = 0; phase < 2; phase++)
+		{
+			commands.AddRange(toggle);
+			for (int i = 0; i < 12; i++)
+			{
+				commands.Add("wait 5");
+				commands.Add("screen");
+			}
+		}
+		commands.Add("quit");
+		HostRun run = HostRun.Start(HostRun.NewDataFolder(), commands.ToArray());
+		Assert.DoesNotContain("[Exception]", run.Log);
+		// Walkers are the numbered peep clones but for the goal's peep, who stands under her pick.
+		string goalPeep = Regex.Match(run.Output, @"pick GoalPick_\w+ over (\S+)").Groups[1].Value;
+		List<int> walkers = run.Screens().Select(screen => Regex.Matches(screen, @"^world (\S+\(Clone\)\d+) peep at", RegexOptions.Multiline)
+			.Count(m => m.Groups[1].Value != goalPeep)).ToList();
+		// "defcon1" allows one peep; the default level lets them come back.
+		Assert.All(walkers.Take(12), count => Assert.True(count <= 1, string.Join(",", walkers)));
+		Assert.Contains(walkers.Skip(12), count => count >= 2);
 	}
 }

@@ -19,12 +19,14 @@ using LitJson;
 /// a KeyValuePair from { "key": k, "value": v } or [k, v], a class with a constructor taking one
 /// string (ProtoExpression) from a string, byte[] from base64, any other class from a JSON object
 /// of its members; a nested object may name its own "type" when the member's type is a base class.
+/// A record whose class has a member called "type" names its class under "class" instead.
 ///
 /// Usage: ProtoDatabaseBuilder &lt;input.json&gt; &lt;output.bytes&gt;
 /// </summary>
 public static class Program
 {
 	private const string TYPE_KEY = "type";
+	private const string CLASS_KEY = "class";
 
 	private static readonly Assembly _gameAssembly = typeof(ProtoData).Assembly;
 
@@ -77,7 +79,7 @@ public static class Program
 		{
 			JsonData record = root[i];
 			string where = "record " + i;
-			if (record == null || !record.IsObject || !record.ContainsKey(TYPE_KEY))
+			if (record == null || !record.IsObject || !(record.ContainsKey(TYPE_KEY) || record.ContainsKey(CLASS_KEY)))
 			{
 				throw new BuildException(where + ": expected an object with a \"type\"");
 			}
@@ -122,9 +124,10 @@ public static class Program
 	private static object Build(Type declared, JsonData json, string where)
 	{
 		Type type = declared;
-		if (json.ContainsKey(TYPE_KEY))
+		string classKey = json.ContainsKey(CLASS_KEY) ? CLASS_KEY : TYPE_KEY;
+		if (json.ContainsKey(classKey))
 		{
-			string typeName = (string)json[TYPE_KEY];
+			string typeName = (string)json[classKey];
 			type = _gameAssembly.GetType(typeName);
 			if (type == null || !declared.IsAssignableFrom(type))
 			{
@@ -138,7 +141,7 @@ public static class Program
 		object result = Activator.CreateInstance(type, true);
 		foreach (string key in json.Keys)
 		{
-			if (key == TYPE_KEY)
+			if (key == classKey)
 			{
 				continue;
 			}
