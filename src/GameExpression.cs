@@ -85,6 +85,7 @@ public class GameExpression : MonoBehaviour
 		ProtoExpression.RegisterFunction("IsGoalComplete", IsGoalComplete).ReturnsBool().TakesString("id");
 
 		ProtoExpression.RegisterFunction("patchNotesUpdated", PatchNotesDialog.HasTextBeenUpdatedSinceLastView).ReturnsBool();
+		ProtoExpression.RegisterFunction("canShowRateGameMotd", RateGameContent.canShowRateGameMotd).ReturnsBool();
 	}
 	
 	public static ProtoExpression.Variant GetIdCount(ProtoExpressionEvalContext evalContext, List<ProtoExpression.Variant> args)

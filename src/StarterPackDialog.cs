@@ -28,10 +28,21 @@ public class StarterPackDialog : CityUIDialog
             card.transform.localPosition = Vector3.zero;
             
             _iapCards[idx] = card.GetComponent<IAPCard>();
-            ProtoInAppPurchase iap = SVProtoDatabase.GetDataByTypeAndId<ProtoInAppPurchase>(anchor.name);   // each anchor is named after the pack it shows
+            _iapCards[idx].Clicked += this.OnCardClicked;
+        }
+        StartCoroutine(InitializeCards());
+    }
+
+    // The cards show the store's packs and prices, which arrive after the city loads (when a news card may already open this).
+    private System.Collections.IEnumerator InitializeCards()
+    {
+        while (!InAppPurchaseInitializer.Initialized)
+            yield return null;
+        for (int idx = 0; idx < _iapCards.Length; idx++)
+        {
+            ProtoInAppPurchase iap = SVProtoDatabase.GetDataByTypeAndId<ProtoInAppPurchase>(_iapCardAnchors[idx].name);   // each anchor is named after the pack it shows
             Wellezo.Payments.IAP.PurchasableItem item = Locator<Wellezo.Payments.IAP.IInAppPurchaseLocator>.Instance.InAppPurchase.PurchasableItemsById[iap.itemCode];
             _iapCards[idx].Initialize(iap, item, item);
-            _iapCards[idx].Clicked += this.OnCardClicked;
         }
     }
 

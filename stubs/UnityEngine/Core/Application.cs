@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application (engine stand-in): the running player. persistentDataPath is the data
-// folder the host or test chose (EngineLoop.Initialize); OpenURL only records the address (EngineLoop.OpenedUrls).
+// folder the host or test chose (EngineLoop.Initialize); OpenURL records the address (EngineLoop.OpenedUrls)
+// and logs it, as the device would show the page.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,6 +35,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			s_openedUrls.Add(url);
+			Debug.Log("OpenURL " + url);
 		}
 
 		internal static void ResetStatics()
