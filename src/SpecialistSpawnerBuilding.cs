@@ -246,6 +246,8 @@ public class SpecialistSpawnerBuilding : SVTouchBehavior, IUserBlobCallbacksBase
     {
         if (membersAndValues.ContainsKey(CACHED_LOOT_KEY))
         {
+            // A restored board's buildings get their data back before Start, which the pick below reads.
+            _dropTableData = gameObject.GetComponent<SVDataScript>().Data as IProtoDropTable;
             List<object> serializedLoot = membersAndValues[CACHED_LOOT_KEY] as List<object>;
 
             _currentLoot = new ProtoItemAmount[serializedLoot.Count];

@@ -6,8 +6,11 @@
 // (confirmed in a message dialog) and its dismissal rushed, which frees its card for a new project. In a level-5 city
 // with a cafe on the street (TimedProjectCity.txt) a timed project's peep waits by the cafe; its pick opens the city
 // project dialog, where it is started with its costs; when done its collect pick grants the rewards. A new city's job
-// is started with a specialist bought for cash and collected at the board.
+// is started with a specialist bought for cash and collected at the board. In a level-3 city (PushbackCity.txt) whose
+// experiment makes every funding draw a pushback, supplying the cafe schedules one that, once due, locks the house out.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -121,5 +124,43 @@ public class CityProjectsTests
 		// Its specialist costs were taken.
 		JsonElement specialists = SavedCity.Read(data).GetProperty("Components").GetProperty("Inventory_Specialists").GetProperty("items");
 		Assert.True(specialists.GetProperty("Pro_Chef").GetInt32() + specialists.GetProperty("Pro_Mechanic").GetInt32() < 6);
+	}
+
+	[Fact]
+	public void AFundedBusinessSchedulesAPushbackThatLocksAHouseOutUntilItIsPaidForAndDone()
+	{
+		// The zoo's chefs qualify the pushback; the specialist house beside the cafe is the city's only house.
+		string data = SavedCity.FromTestBlob("PushbackCity.txt");
+		Directory.CreateDirectory(Path.Combine(data, "Services", "Experiments"));
+		File.WriteAllText(Path.Combine(data, "Services", "Experiments", "experiments.json"),
+			@"[{""name"": ""EveryFundingAPushback"", ""overrides"": [{""id"": ""CityProjectDataTables"", ""field"": ""15"", ""value"": 10}]}]");
+		HostRun.Start(data, "wait 2", "tap Cafe_L1", "wait 1", "tap Pick_FundWithGoods", "wait 1", "tap GoodsSupplyButton", "wait 5", "quit");
+		// Saved with its time, 10 to 30 minutes on (CityProjects_PushbackEvent_Delay_Min/Max).
+		long delay = SavedCity.Read(data).GetProperty("Components").GetProperty("CityProjectsManager").GetProperty("pbse")
+			.EnumerateObject().Single().Value.GetInt64() - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Assert.InRange(delay, 590, 1800);
+
+		HostRun run = HostRun.Start(data, "wait " + (delay + 3), "screen", "tap House_Pro", "wait 1", "screen", "tap CloseButton", "wait 1",
+			"tap PushbackIcon", "wait 1", "tap StartButton", "wait 1", "screen", "tap BuyButton", "wait 125", "screen",
+			"tap CollectIcon", "wait 2", "screen", "tap House_Pro", "wait 3", "screen", "quit");
+		List<string> screens = run.Screens();
+		// The house, charged by the supply, is locked out: a tap opens the pushback's dialog and collects nothing.
+		Assert.Contains("pick Pick_CityProjectPushback over House_Pro", screens[0]);
+		Assert.Contains(@"label Title ""Pushback_", screens[1]);
+		Assert.Contains(@"label DescriptionLabel ""PushbackCityProject_description""", screens[1]);
+		Assert.Equal(HostRun.Hud(screens[0], "Coins"), HostRun.Hud(screens[1], "Coins"));
+		int[] rewards = Regex.Matches(screens[1], @"label CostAmount ""(\d+)""").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+		// Opened from its pick, the dialog's start with no chef is refused; the chef bought for premium currency pays it.
+		Assert.Contains(@"label MissingItemsLabel ""1 Pro_Chef_name""", screens[2]);
+		Assert.Contains("dialog CityProjectDialog", screens[2]);
+		Assert.Equal(HostRun.Hud(screens[2], "HC") - 1, HostRun.Hud(screens[3], "HC"));
+
+		// Done: its collect pick gives the hearts and XP, and the house is released, so a tap collects its drop.
+		Assert.Contains("pick Pick_CityProjectCollect over House_Pro", screens[3]);
+		Assert.Equal(HostRun.Hud(screens[3], "Hearts") + rewards[0], HostRun.Hud(screens[4], "Hearts"));
+		Assert.Equal(HostRun.Hud(screens[3], "Xp") + rewards[1], HostRun.Hud(screens[4], "Xp"));
+		Assert.DoesNotContain("Pick_CityProject", screens[4]);
+		Assert.Equal(HostRun.Hud(screens[4], "Coins") + 20, HostRun.Hud(screens[5], "Coins"));
 	}
 }
