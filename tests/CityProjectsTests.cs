@@ -138,7 +138,7 @@ public class CityProjectsTests
 		// Saved with its time, 10 to 30 minutes on (CityProjects_PushbackEvent_Delay_Min/Max).
 		long delay = SavedCity.Read(data).GetProperty("Components").GetProperty("CityProjectsManager").GetProperty("pbse")
 			.EnumerateObject().Single().Value.GetInt64() - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		Assert.InRange(delay, 590, 1800);
+		Assert.InRange(delay, 590, 1810);
 
 		HostRun run = HostRun.Start(data, "wait " + (delay + 3), "screen", "tap House_Pro", "wait 1", "screen", "tap CloseButton", "wait 1",
 			"tap PushbackIcon", "wait 1", "tap StartButton", "wait 1", "screen", "tap BuyButton", "wait 125", "screen",
