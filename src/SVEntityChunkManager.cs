@@ -54,6 +54,14 @@ public class SVEntityChunkManager : MonoBehaviour
 			StopCoroutine(_loading);
 		}
 		AllEntitiesLoaded = false;
+		// The entities' touch controller gives up its slot when the city switches (the scene's Entities object was
+		// the city's own); enabled again, it takes the slot for the city coming on the board.
+		if (EntityTouchController.Instance == null && SVEntitiesManager.Instance != null)
+		{
+			EntityTouchController touch = SVEntitiesManager.Instance.GetComponent<EntityTouchController>();
+			touch.enabled = false;
+			touch.enabled = true;
+		}
 		_loading = StartCoroutine(LoadEntitiesCoroutine(new List<EntityRecord>(records)));
 	}
 

@@ -3,7 +3,8 @@ using Wellezo.Core.UnityUtil;
 
 /// <summary>
 /// The game manager's side of a visit: another player's city is given to the registered components
-/// as if it were the player's own, and nothing is saved over the player's blob meanwhile (see
+/// as if it were the player's own (those that keep a visited city apart get it through
+/// IVisitBlobCallbacks.RestoreOnVisit), and nothing is saved over the player's blob meanwhile (see
 /// SVVisitModeManager, which brings home back through LoadUserBlob).
 /// </summary>
 public partial class SVGameManager

@@ -390,7 +390,16 @@ public partial class SVGameManager : MonoBehaviour
 			}
 			try
 			{
-				component.RestoreFromBlobData(values);
+				// A visited city goes to the components that keep it apart from the player's own.
+				IVisitBlobCallbacks visited = SVVisitModeManager.VisitMode ? component as IVisitBlobCallbacks : null;
+				if (visited != null)
+				{
+					visited.RestoreOnVisit(values);
+				}
+				else
+				{
+					component.RestoreFromBlobData(values);
+				}
 			}
 			catch (Exception e)
 			{

@@ -133,6 +133,11 @@ public class SVInventory : MonoBehaviour, IInventory, IUserBlobCallbacksBase, IU
 	/// </summary>
 	public virtual void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
 	{
+		// A visited city's counts are not the visitor's: while visiting, the player holds their own.
+		if (SVVisitModeManager.VisitMode)
+		{
+			return;
+		}
 		Dictionary<string, object> items = WellezoUtil.GetDictionary(membersAndValues, kItemsKey);
 		if (items == null)
 		{

@@ -95,7 +95,7 @@ public static class UIPrefabHelper
 	/// </summary>
 	public static MiniProfile AddMiniProfile(UIWidget container)
 	{
-		GameObject prefab = SVAssetManager.Load<GameObject>("UIPrefabs/MiniProfile");
+		GameObject prefab = SVAssetManager.Load<GameObject>("UI/MiniProfile");
 		if (container == null || prefab == null)
 		{
 			return null;

@@ -4,11 +4,13 @@
 // supplied from the inventory with its reward; once all are done the festival is completed for its bonus rewards,
 // and the grounds then show the cooldown dialog. The first round of newly rebuilt grounds starts the festival tutorial.
 // Help can be asked for orders, up to a quota for everyone; past it the festival offers to join a guild. A round
-// nobody has touched can be dismissed, and the cooldown that follows rushed.
+// nobody has touched can be dismissed, and the cooldown that follows rushed. A guild member visiting from the guild
+// chat donates to an asked order, which the asker's next session shows helped.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using ServiceStandIns;
 using UnityEngine;
 using Xunit;
 
@@ -125,6 +127,90 @@ public class FestivalTests
 		Assert.DoesNotContain("dialog Festival", screens[4]);
 		Assert.Contains("dialog FestivalDialog", screens[5]);
 		Assert.Contains("button FestivalOrderCell", screens[5]);
+	}
+
+	// Two players of one guild, each with the festival city and a guild hall bought on the market's industry tab and
+	// placed beside the city; one creates the guild, the other joins it. The round repeats its three stacks in turn, so
+	// orders 0 and 3 (the first column's top two cells) ask for the same; the asker asks help for both. The other
+	// member, holding one stack of it, visits from the festival tile in the guild chat: the visited festival's dialog
+	// opens by itself, the donation to order 0 goes through and the one to order 3 is refused. At home the donor pays
+	// the stack and gets the order's rewards, with the donor's own festival as it was; the asker's next session shows
+	// order 0 helped, with the helper's mini profile.
+	[Fact]
+	public void AGuildMemberVisitingFromTheChatDonatesToOneAskedOrderWhichTheAskersNextSessionShowsHelped()
+	{
+		string store = HostRun.NewPlayerFolder();
+		string asker, visitor;
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			asker = SavedCity.FromTestBlob("FestivalCity.txt");
+			visitor = SavedCity.FromTestBlob("FestivalCity.txt");
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+		string[] guildHall = { "wait 1", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 900 480", "wait 1", "tap ConfirmButton", "wait 3", "tap GuildHall_L1", "wait 1" };
+		HostRun.StartWithStore(asker, store, guildHall.Concat(new[] { "tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2",
+			"tap CloseButton", "wait 1", "tap Festival_Fair", "wait 1", "tap 240 510", "wait 1", "tap AskButton", "wait 2", "tap 240 395", "wait 1", "tap AskButton", "wait 2", "quit" }).ToArray());
+		HostRun.StartWithStore(visitor, store, guildHall.Concat(new[] { "tap MoreInfoButton", "wait 1", "tap JoinButton", "wait 2", "quit" }).ToArray());
+		JsonElement orders = Components(asker).GetProperty("FestivalManager").GetProperty("Festival_Fair").GetProperty("o");
+		Assert.Equal(orders[0].GetProperty("i").GetString(), orders[3].GetProperty("i").GetString());
+		string[] stack = orders[0].GetProperty("i").GetString().Split("__");
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			using (InProcessGame game = new InProcessGame(visitor))
+			{
+				game.Run("wait 1");
+				InventoryHelper.RemoveItem(stack[0], InventoryHelper.GetItemCount(stack[0]) - int.Parse(stack[1]), "test");
+				game.Run("wait 1");
+			}
+		}
+		finally
+		{
+			ServiceHost.StoreRoot = null;
+		}
+		JsonElement before = Components(visitor);
+
+		List<string> screens = HostRun.StartWithStore(visitor, store, "wait 2", "tap GuildChatButton", "wait 3", "screen", "tap VisitButton", "wait 4", "screen",
+			"tap 240 510", "wait 1", "tap DonateButton", "wait 2", "tap 240 395", "wait 1", "screen", "tap DonateButton", "wait 2", "tap CloseButton", "wait 1",
+			"tap Festival_Fair", "wait 1", "screen", "tap CloseButton", "wait 1", "tap ExitVisitButton", "wait 6", "quit").Screens();
+		Assert.Contains("button VisitButton", screens[0]);
+		Assert.Contains("hud HUD_Visit", screens[1]);
+		Assert.Contains("dialog FestivalDialog", screens[1]);
+		Assert.Contains("button DonateButton (disabled)", screens[2]);
+		// A tap on the visited grounds opens the dialog again, with order 0 done.
+		Assert.Contains("sprite DoneStamp festival_order_done at (240,510)", screens[3]);
+
+		// At home the donation's transaction pays the stack and gives the order's rewards, once.
+		JsonElement after = Components(visitor);
+		Assert.Equal(0, Count(after, "Inventory_Specialists", stack[0]));
+		foreach (JsonElement reward in orders[0].GetProperty("r").EnumerateArray())
+		{
+			string[] amount = reward.GetString().Split("__");
+			Assert.Equal(Count(before, "Inventory_Currency", amount[0]) + int.Parse(amount[1]), Count(after, "Inventory_Currency", amount[0]));
+		}
+		Assert.Equal(before.GetProperty("FestivalManager").GetRawText(), after.GetProperty("FestivalManager").GetRawText());
+
+		string helped = HostRun.StartWithStore(asker, store, "wait 3", "tap Festival_Fair", "wait 2", "screen", "quit").Screens()[0];
+		Assert.Contains("sprite DoneStamp festival_order_done at (240,510)", helped);
+		Assert.Contains("sprite MiniProfile", helped);
+		Assert.Contains("sprite AskedIcon icon_ask_help at (195,440)", helped);
+		orders = Components(asker).GetProperty("FestivalManager").GetProperty("Festival_Fair").GetProperty("o");
+		Assert.Equal(DataFolder.GetPref(visitor, "SVGameManager.PlayerId"), orders[0].GetProperty("h").GetString());
+		Assert.Equal("", orders[3].GetProperty("h").GetString());
+	}
+
+	private static JsonElement Components(string data)
+	{
+		return SavedCity.Read(data).GetProperty("Components");
+	}
+
+	private static int Count(JsonElement components, string inventory, string item)
+	{
+		return components.GetProperty(inventory).GetProperty("items").TryGetProperty(item, out JsonElement count) ? count.GetInt32() : 0;
 	}
 
 	[Fact]
