@@ -401,6 +401,11 @@ public class MarketCardStatsTooltip : MonoBehaviour
                     iconName = "icon_coin";
                 break;
 
+                case AreaOfEffectType.FARM_GOODS:
+                    titleKey = "MarketCard_Tooltip_AOE_FarmGoods";
+                    iconName = UIPrefabHelper.GoodsIconName;
+                break;
+
                 default:
                     Debug.LogError("Unsupported aoe type : " + type + " for stats on item : " + _marketInfo.id + " !");
                     break;
@@ -443,6 +448,10 @@ public class MarketCardStatsTooltip : MonoBehaviour
 
                 case AreaOfEffectType.BUSINESS_DECO:
                     iconName = "icon_aoe_coin";
+                break;
+
+                case AreaOfEffectType.FARM_GOODS:
+                    iconName = "icon_aoe_goods";
                 break;
 
                 default:

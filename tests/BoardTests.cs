@@ -14,7 +14,7 @@ public class BoardTests
 	private static readonly string[] BuyPark =
 	{
 		"wait 1", "screen", "tap MarketButton", "wait 1", "tap 830 290", "wait 1", "screen",
-		"drag 640 140 640 420", "wait 1", "screen"
+		"drag 535 140 640 420", "wait 1", "screen"
 	};
 
 	[Fact]
@@ -26,9 +26,9 @@ public class BoardTests
 		{
 			// Onto the starting house: refused, and a tap on the dimmed confirm stays on the action bar (it does not
 			// move the park to the ground under it); cancel takes the bought one away unpaid.
-			"drag 650 487 556 455", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
+			"drag 692 487 598 455", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen", "tap CancelButton", "wait 1", "screen",
 			// Again, left where it lands (free ground), and confirmed.
-			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 640 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
+			"tap MarketButton", "wait 1", "tap 830 290", "wait 1", "drag 535 140 640 420", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen",
 			"quit"
 		});
 		HostRun run = HostRun.Start(data, commands.ToArray());

@@ -10,7 +10,7 @@ public class BuilderTests
 	private static readonly string[] TwoBuildersAtWork =
 	{
 		"wait 1", "tap MarketButton", "wait 1", "tap 596 290", "wait 1", "drag 640 140 640 420", "wait 1", "tap ConfirmButton", "wait 1",
-		"tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 535 140 640 420", "wait 1", "tap ConfirmButton", "wait 1"
+		"tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 640 140 640 420", "wait 1", "tap ConfirmButton", "wait 1"
 	};
 
 	// The out-of-resources dialog's price, at least 1.
@@ -27,7 +27,7 @@ public class BuilderTests
 	{
 		List<string> commands = new List<string>(TwoBuildersAtWork);
 		// The guild hall (industry tab), a third job.
-		commands.AddRange(new[] { "screen", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 640 420", "wait 1", "screen",
+		commands.AddRange(new[] { "screen", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 850 140 640 420", "wait 1", "screen",
 			"tap BuyButton", "wait 1", "screen", "tap ConfirmButton", "wait 1", "screen", "quit" });
 		HostRun run = HostRun.Start(HostRun.NewDataFolder(), commands.ToArray());
 		Assert.DoesNotContain("[Exception]", run.Log);
@@ -78,7 +78,7 @@ public class BuilderTests
 		{
 			game.Run(TwoBuildersAtWork);
 			HardCurrencyHelper.RemoveHC(HardCurrencyHelper.GetHCCount(), "test");
-			game.Run("tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 640 420", "wait 1");
+			game.Run("tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 850 140 640 420", "wait 1");
 			Assert.Contains(@"label MissingItemsLabel ""1 Builder_name""", game.Screen());
 			game.Run("tap BuyButton", "wait 1");
 			string refused = game.Screen();

@@ -22,12 +22,12 @@ using GuildEventTask = GuildEventManager.GuildEventTask;
 
 public class GuildTests
 {
-	// Buys the guild hall on the market's industry tab (at 726 290), places its card (at 745 140) where it is
+	// Buys the guild hall on the market's industry tab (at 726 290), places its card (at 850 140) where it is
 	// dragged, and taps it (a few seconds on, when no walker on the road in front of it takes the tap): the guild building
 	// opens the guild manager.
 	private static readonly string[] OpenGuildHall =
 	{
-		"wait 1", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 745 140 760 480", "wait 1", "tap ConfirmButton", "wait 3",
+		"wait 1", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 850 140 760 480", "wait 1", "tap ConfirmButton", "wait 3",
 		"tap GuildHall_L1", "wait 1", "screen",
 	};
 

@@ -86,7 +86,7 @@ public class MarketTests
 	{
 		// The cafe's card on the business tab, then the park's on the decoration tab.
 		HostRun run = HostRun.Start(HostRun.NewDataFolder(), "wait 1", "tap MarketButton", "wait 1", "tap 596 290", "wait 1",
-			"tap 640 140", "wait 1", "screen", "tap 830 290", "wait 1", "tap 640 140", "wait 1", "screen", "quit");
+			"tap 640 140", "wait 1", "screen", "tap 830 290", "wait 1", "tap 535 140", "wait 1", "screen", "quit");
 		Assert.DoesNotContain("[Exception]", run.Log);
 		List<string> screens = run.Screens();
 		SVProtoDatabase.instance = SVProtoDatabase.LoadFromBytes(File.ReadAllBytes(Path.Combine(GameDataTests.ResourcesFolder(), "ProtoDatabase.bytes")));
