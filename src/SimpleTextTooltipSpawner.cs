@@ -14,7 +14,8 @@ public class SimpleTextTooltipSpawner : MonoBehaviour
 	{
 		INFO,
 		RESOURCE,
-		RESOURCE_ITEM,
+		// The name the cells and cost displays set; TooltipDataHelper reads it as RESOURCE.
+		RESOURCE_ITEM = RESOURCE,
 		ITEM_NAME_ONLY,
 		ITEM_CRAFT_SOURCE,
 		ITEM_HOUSE_SOURCE,
@@ -36,7 +37,8 @@ public class SimpleTextTooltipSpawner : MonoBehaviour
 
 	public void SetItemIdAndContext(string itemId, TooltipType tooltipType, params string[] additionalData)
 	{
-		SetItemIdAndContext(itemId, tooltipType, (IEnumerable<string>)additionalData);
+		// Given no data, the tooltip has none (TooltipDataHelper then formats its text without values).
+		SetItemIdAndContext(itemId, tooltipType, additionalData.Length > 0 ? (IEnumerable<string>)additionalData : null);
 	}
 
 	public void SetItemIdAndContext(string itemId, TooltipType tooltipType, IEnumerable<string> additionalData)
