@@ -96,6 +96,7 @@ public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 		SVEngineNotifications.PlacementStarted += HandlePlacementStarted;
 		SVEngineNotifications.EntityMoveIntoNewCell += HandleEntityMoveIntoNewCell;
 		SVEngineNotifications.PlacementDone += HandlePlacementDone;
+		ActionBarController.ActionBarDialogOpened += HandleActionBarOpened;
 
 		// Made after the city was loaded: catch up with what stands.
 		if (SVEntityChunkManager.AllEntitiesLoaded)
@@ -114,6 +115,7 @@ public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 		SVEngineNotifications.PlacementStarted -= HandlePlacementStarted;
 		SVEngineNotifications.EntityMoveIntoNewCell -= HandleEntityMoveIntoNewCell;
 		SVEngineNotifications.PlacementDone -= HandlePlacementDone;
+		ActionBarController.ActionBarDialogOpened -= HandleActionBarOpened;
 	}
 
 	#region Indicator look
@@ -653,6 +655,7 @@ public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 			return;
 		}
 		ClearSelection();
+		Refresh();
 		currentObstruction = obstruction;
 		_selection = new AreaOfEffect(data, obstruction);
 
@@ -661,14 +664,14 @@ public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 			OnAreaOfEffectPlacementStarted(obstruction);
 		}
 
-		// What it reaches already is shown as it is, without a change.
+		// What it reaches is shown as a gain: a source taken up from the board (its tiles freed) gives nothing until placed.
 		List<SVObstruction> targets = FindTargets(_selection);
 		for (int i = 0; i < targets.Count; i++)
 		{
 			_selectionTargets.Add(targets[i]);
 			if (OnAreaOfEffectTargetAddedToSelection != null)
 			{
-				OnAreaOfEffectTargetAddedToSelection(_selection, targets[i], false);
+				OnAreaOfEffectTargetAddedToSelection(_selection, targets[i], true);
 			}
 			AreaOfEffectVertexAnimationView.StartVertexAnimation(targets[i]);
 		}
@@ -732,6 +735,23 @@ public class AreaOfEffectManager : MonoBehaviourSingleton<AreaOfEffectManager>
 			OnAreaOfEffectPlacementDone(obstruction);
 		}
 		Refresh();
+	}
+
+	// A standing source's action bar shows what it gives: the buildings it reaches, whose bonus already holds its effect.
+	private void HandleActionBarOpened(ActionBarController source, ActionBar actionBar)
+	{
+		ProtoAreaOfEffect data;
+		SVObstruction obstruction = GetSourceObstruction(source.Target, out data);
+		if (obstruction == null || OnAreaOfEffectTargetAddedToSelection == null)
+		{
+			return;
+		}
+		AreaOfEffect aoe = new AreaOfEffect(data, obstruction);
+		List<SVObstruction> targets = FindTargets(aoe);
+		for (int i = 0; i < targets.Count; i++)
+		{
+			OnAreaOfEffectTargetAddedToSelection(aoe, targets[i], false);
+		}
 	}
 
 	private void ClearSelection()
