@@ -55,8 +55,8 @@ public class CityHudAreaOfEffectDisplay : MonoBehaviour
 				IProtoAreaOfEffect areaOfEffectSource = dataScript.Data as IProtoAreaOfEffect;
 				
 				// A building can be both a house and a matching source. Then the source bonus is
-				// written last and replaces the house text.
-				if (areaOfEffectSource != null && areaOfEffectSource.areaOfEffect.aoeType == _areaOfEffectType)
+				// written last and replaces the house text. Roads and storage carry no area of effect.
+				if (areaOfEffectSource != null && areaOfEffectSource.areaOfEffect != null && areaOfEffectSource.areaOfEffect.aoeType == _areaOfEffectType)
 				{
 					_areaOfEffect = areaOfEffectSource;
 					ShowAreaOfEffectBonus();
