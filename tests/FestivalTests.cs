@@ -140,17 +140,8 @@ public class FestivalTests
 	public void AGuildMemberVisitingFromTheChatDonatesToOneAskedOrderWhichTheAskersNextSessionShowsHelped()
 	{
 		string store = HostRun.NewPlayerFolder();
-		string asker, visitor;
-		ServiceHost.StoreRoot = store;
-		try
-		{
-			asker = SavedCity.FromTestBlob("FestivalCity.txt");
-			visitor = SavedCity.FromTestBlob("FestivalCity.txt");
-		}
-		finally
-		{
-			ServiceHost.StoreRoot = null;
-		}
+		string asker = SavedCity.FromTestBlob("FestivalCity.txt", store);
+		string visitor = SavedCity.FromTestBlob("FestivalCity.txt", store);
 		string[] guildHall = { "wait 1", "tap MarketButton", "wait 1", "tap 726 290", "wait 1", "drag 850 140 900 480", "wait 1", "tap ConfirmButton", "wait 3", "tap GuildHall_L1", "wait 1" };
 		HostRun.StartWithStore(asker, store, guildHall.Concat(new[] { "tap TabCreate", "wait 0.5", "type NameInput Builders", "tap CreateButton", "wait 2",
 			"tap CloseButton", "wait 1", "tap Festival_Fair", "wait 1", "tap 240 510", "wait 1", "tap AskButton", "wait 2", "tap 240 395", "wait 1", "tap AskButton", "wait 2", "quit" }).ToArray());

@@ -17,17 +17,8 @@ public class FranchiseTests
 	{
 		// The test cities are loaded in this process, signed in to the store that the host runs then share.
 		string store = HostRun.NewPlayerFolder();
-		string ownerData, memberData;
-		ServiceHost.StoreRoot = store;
-		try
-		{
-			ownerData = SavedCity.FromTestBlob("FranchiseCity.txt");
-			memberData = SavedCity.FromTestBlob("FranchiseCity.txt");
-		}
-		finally
-		{
-			ServiceHost.StoreRoot = null;
-		}
+		string ownerData = SavedCity.FromTestBlob("FranchiseCity.txt", store);
+		string memberData = SavedCity.FromTestBlob("FranchiseCity.txt", store);
 
 		HostRun owner = HostRun.StartWithStore(ownerData, store,
 			"wait 3", "tap FranchiseHQ", "wait 1", "tap NewFranchiseIcon", "wait 1", "screen",

@@ -44,4 +44,18 @@ public static class SavedCity
 		}
 		return data;
 	}
+
+	/// <summary>The test blob loaded signed in to the store that host runs given it share (another player of that server side).</summary>
+	public static string FromTestBlob(string blob, string store)
+	{
+		ServiceStandIns.ServiceHost.StoreRoot = store;
+		try
+		{
+			return FromTestBlob(blob);
+		}
+		finally
+		{
+			ServiceStandIns.ServiceHost.StoreRoot = null;
+		}
+	}
 }
