@@ -280,7 +280,8 @@ public class AreaOfEffectIndicator : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the default clip, then destroys the base renderer's object after the clip's length.
+    /// Plays the default clip, then, if selfDestructOnComplete is true, destroys the base renderer's
+    /// object after the clip's length.
     /// Nothing happens if no Animation was found.
     /// </summary>
     public void PlayAnimation(bool selfDestructOnComplete = true)
@@ -291,7 +292,10 @@ public class AreaOfEffectIndicator : MonoBehaviour
             _animation.Stop();
             _animation.Play();
 
-            StartCoroutine(DelayedDestroy(animationTime));
+            if (selfDestructOnComplete)
+            {
+                StartCoroutine(DelayedDestroy(animationTime));
+            }
         }
     }
 
