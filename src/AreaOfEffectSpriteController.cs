@@ -48,12 +48,12 @@ public class AreaOfEffectSpriteController : MonoBehaviour
 	private void InitializeBaseAmount(IProtoAreaOfEffect aoeSourceData)
 	{
 		var aoeItemName = AreaOfEffectInventoryTracker.GetItemNameForAreaOfEffectType(aoeSourceData.areaOfEffect.aoeType);
+		_baseAmount = 0;
+
 		if(aoeItemName != "Population") // we only currently show the base amount for population sources
 		{
 			return;
 		}
-
-		_baseAmount = 0;
 
 		var marketInfo = aoeSourceData as IProtoMarketInfo;
 		if(marketInfo != null)
@@ -176,6 +176,10 @@ public class AreaOfEffectSpriteController : MonoBehaviour
 					var amount = _baseAmount + Mathf.Lerp(fromAmount, toAmount, progress);
 					_effectLabel.text = AreaOfEffectLoc.GetFormattedAreaOfEffectBonusString(amount, _aoeData.aoeType);
 					yield return null;
+					if(_aoeData == null)
+					{
+						yield break;
+					}
 				}
 			}
 			
