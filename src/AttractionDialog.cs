@@ -463,6 +463,11 @@ public class AttractionDialog : CityUIDialog
 					protoItem = null;
 				}
 				
+				if (protoItem == null)
+				{
+					continue;
+				}
+				
 				GameObject specialistDisplayObject = NGUITools.AddChild(_rewardsGrid.gameObject, UIPrefabHelper.SpecialistRewardPrefab);
 				
 				UIGridCellWidget cellWidget = specialistDisplayObject.GetComponent<UIGridCellWidget>();
