@@ -92,7 +92,10 @@ public class BehaviorManager : MonoBehaviour
         if (!string.IsNullOrEmpty(name))
         {
             Behavior b = Instance.GetBehavior(name);
-            b.Run(target);
+            if (b != null)
+            {
+                b.Run(target);
+            }
         }
 
     }
