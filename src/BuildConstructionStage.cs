@@ -230,7 +230,7 @@ public class BuildConstructionStage : ConstructionStage, IComponentInterface, IR
 
         while (CanRush())
         {
-            if (_rushableBuilding.RushCost == 0 && _pick.IsFree() == false)
+            if (_rushableBuilding != null && _rushableBuilding.RushCost == 0 && _pick.IsFree() == false)
             {
                 _pick.SetIsFree();
             }
