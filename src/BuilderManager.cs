@@ -176,9 +176,16 @@ public class BuilderManager : MonoBehaviour
 	{
 		if (_activeBuilderConsumers.Count > 0)
 		{
-			// Expects every builder to be busy. When any is free the lookup returns null and this
-			// dereference throws.
-			BuilderConsumerBuilding nextBuilderConsumerAvailable = NextBuilderConsumerAvailable;
+			// Rushes the active consumer with the earliest FinishTime, whether or not a builder is
+			// free. On a tie the earlier-listed consumer wins.
+			BuilderConsumerBuilding nextBuilderConsumerAvailable = _activeBuilderConsumers[0];
+			for (int i = 1; i < _activeBuilderConsumers.Count; i++)
+			{
+				if (_activeBuilderConsumers[i].FinishTime < nextBuilderConsumerAvailable.FinishTime)
+				{
+					nextBuilderConsumerAvailable = _activeBuilderConsumers[i];
+				}
+			}
 			nextBuilderConsumerAvailable.builderConsumer.Rush();
 			// The builder is returned before the consumer is marked finishing, because
 			// FinishedUsingBuilder clears that mark. The consumer's own later finish event then
