@@ -192,8 +192,7 @@ public class BuildingStatesVisualization : AnimationStateControllerBase
 		SetSprite(_animatingSpritesHolder.sprite1, buildingVizStateClip.spriteName1);
 		SetSprite(_animatingSpritesHolder.sprite2, buildingVizStateClip.spriteName2);
 		SetSprite(_animatingSpritesHolder.sprite3, buildingVizStateClip.spriteName3);
-		if(SVGuitarPickManager.Instance.DebugPicksEnabled)
-			_animatingSpritesHolder.enabled = true;
+		_animatingSpritesHolder.enabled = true;
 	}
 	
 	/// <summary>
