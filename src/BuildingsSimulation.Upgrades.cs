@@ -783,7 +783,8 @@ public class UpgradeableBuilding : MonoBehaviour, IUserBlobCallbacks2, ISimulati
         if( IsUpgradeEligible() && 
 			BuilderManager.Instance.IsBuilderAvailable(_buildingData))
         {
-            ProtoItemAmount[] cost = this.GetCostOfUpgrade().costs;
+            ProtoInvestment upgradeInvestment = this.GetCostOfUpgrade();
+            ProtoItemAmount[] cost = upgradeInvestment != null ? upgradeInvestment.costs : null;
             // An action is only offered when the current inventory covers the cost.
             if(cost != null && InventoryHelper.CheckItems(cost))
             {
