@@ -131,6 +131,11 @@ public class BusStopDialog : CityUIDialog
         }
         else if (this.Views.CurrentView == (int)BusStopDialogState.SingleDrainerInSlot1)
         {
+            if (projectToDisplay.Count == 0)
+            {
+                CloseDialog(isCancel: false, immediately: true);
+                return;
+            }
             // With only one project left, dismissing closes the dialog.
             _drainerCells[0].Init(projectToDisplay[0], this, () => CloseDialog(isCancel: false, immediately: true) );
             RaiseCityProjectDialogOpened(projectToDisplay[0]);
