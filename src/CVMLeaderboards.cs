@@ -102,7 +102,7 @@ public static class CVMLeaderboards
 			delegate( LeaderboardsV2.CallbackArgs< LeaderboardTierBucketInfo > data )
 		{
 			waitingOnLBTop = false;
-			lbEntries = data.ResponseContainer.Data.Entries;
+			lbEntries = data?.ResponseContainer?.Data?.Entries;
 		} );
 		bool waitingOnCASResponse = true;
 		string cas = null;
@@ -125,7 +125,7 @@ public static class CVMLeaderboards
 			yield return null;
 		}
 
-		foreach( LeaderboardPlayerData lpd in lbEntries )
+		foreach( LeaderboardPlayerData lpd in lbEntries ?? new List<LeaderboardPlayerData>() )
 		{
 
 		}
