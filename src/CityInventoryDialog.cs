@@ -256,9 +256,12 @@ public class CityInventoryDialog : CityUIDialog
 		{
 			// The removed amount is subtracted from the current total, e.g. a total of 12 and an
 			// amount of 1 shows 11 against the cap.
-			int itemCount = itemInventory.GetTotalItemCount() - amount;
-			int inventoryCap = itemInventory.GetTotalCap();
-			this.ResourceDisplay.UpdateQuantity(itemCount, inventoryCap);
+			if (this.ShowQuantityMeter && null != this.ResourceDisplay)
+			{
+				int itemCount = itemInventory.GetTotalItemCount() - amount;
+				int inventoryCap = itemInventory.GetTotalCap();
+				this.ResourceDisplay.UpdateQuantity(itemCount, inventoryCap);
+			}
 			RaiseSpecialistDeleted(item, amount);
 		}
 	}
