@@ -22,8 +22,8 @@ public class CityLoggingManager : MonoBehaviour
 	private List<CityLogMessage> _logs;
 	public static List<LogType> ERROR_TYPE_LIST = new List<LogType>(){ LogType.Error };
 	
-	public string SessionLogPath = Application.persistentDataPath + "/SessionLog.txt";
-	public string PrevSessionLogPath = Application.persistentDataPath + "/PrevSessionLog.txt";
+	public string SessionLogPath;
+	public string PrevSessionLogPath;
 	
 	public static CityLoggingManager Instance
 	{
@@ -233,6 +233,9 @@ public class CityLoggingManager : MonoBehaviour
 		// Rotates at startup, so the file left by the last run becomes the previous-session file.
 		// The old previous file is deleted first because File.Move throws when the destination
 		// exists.
+		SessionLogPath = Application.persistentDataPath + "/SessionLog.txt";
+		PrevSessionLogPath = Application.persistentDataPath + "/PrevSessionLog.txt";
+
 		if (File.Exists(SessionLogPath))
 		{
 			if(File.Exists(PrevSessionLogPath))
