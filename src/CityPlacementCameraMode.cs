@@ -56,6 +56,7 @@ public class CityPlacementCameraMode : SVCameraMode
 			return;
 		}
 		
+		_zoomHeightOffset = heightOffset;
 		float zoomValue = landscapeZoom;
 		float zoomDistance = cityCam.cameraDistance;
 		
