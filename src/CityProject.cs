@@ -650,7 +650,7 @@ public class CityProject
 				
 				if(horizontal == true) 
 				{
-					if(TargetWorldCells[0].X > TargetWorldCells[TargetWorldCells.Count-1].X)
+					if(TargetWorldCells[0].Z > TargetWorldCells[TargetWorldCells.Count-1].Z)
 					{
 						_animationOrigin = cellManager.GetWorldPosition(TargetWorldCells[TargetWorldCells.Count / 2]);
 					}
@@ -661,7 +661,7 @@ public class CityProject
 				}
 				else
 				{
-					if(TargetWorldCells[0].Z < TargetWorldCells[TargetWorldCells.Count-1].Z)
+					if(TargetWorldCells[0].X < TargetWorldCells[TargetWorldCells.Count-1].X)
 					{
 						_animationOrigin = cellManager.GetWorldPosition(TargetWorldCells[TargetWorldCells.Count / 2]);
 					}
@@ -871,6 +871,7 @@ public class CityProject
 					// The target building no longer exists, so the owner removes the project
 					// through the delete callback.
 					RaiseEvent(_deleteProjectCallback);
+					return;
 				}
 				else
 				{
