@@ -234,7 +234,7 @@ public class CityProjectPick : SVGuitarPick
 	{
 		// The check mark is updated only in the Initial state; in other states it keeps its last
 		// value.
-		if (Project.State == CityProject.CityProjectState.Initial)
+		if (Project != null && Project.State == CityProject.CityProjectState.Initial)
 		{
 			bool completable = Project.IsCompletable();
 			
