@@ -175,6 +175,7 @@ public class CityUIDialog : SVDialog
 			}
 
 			ZTween.Sequence sequence = ZTween.CreateSequence();
+			_activeTweener = sequence;
 			ZTween.Group seq = sequence.AddGroup();
 
 			Vector3 defaultPosition = new Vector3(0.0f, 0.0f, _customZPosition);
