@@ -45,6 +45,14 @@ public class CityUITrackWidgetSize : MonoBehaviour
 		Initialize(null);
 	}
 
+	private void OnDisable()
+	{
+		if (_trackedWidget != null)
+		{
+			_trackedWidget.onChange -= UpdateWidget;
+		}
+	}
+
 	private void Initialize(UIWidget toTrack)
 	{
 		// Remove any existing callbacks to a now invalid tracking widget
