@@ -140,6 +140,8 @@ namespace Cityville
 			if ( this._protoData.MaxNumberOfImpressionsPerDay <= 0 )
 			{
 				this._adDisplayedHistory.Clear();
+				this._adDisplayedHistory.Add ( SVTime.CurrentTime );
+				this.SaveToDisk();
 			}
 			else
 			{
