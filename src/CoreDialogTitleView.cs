@@ -44,6 +44,7 @@ public class CoreDialogTitleView : CoreDialogView
 
 			if (isHelpButtonActive)
 			{
+				_helpButton.Clicked -= HandleClicked;
 				_helpButton.Clicked += HandleClicked;
 			}
 		}
