@@ -1482,6 +1482,7 @@ public class DetailedMemoryStats : MonoBehaviour
                 output += "Added "+classToMonitor.ToString()+"Name="+o.ToString()+", ";
             }
         }
+        Debug.Log(output);
         priorMonitorClassCount = newState;
     }
 
@@ -1649,6 +1650,8 @@ public class DetailedMemoryStats : MonoBehaviour
             }
         }
 
+        Debug.Log(output);
+
         if (die)
         {
             priorAllClassCount = typeNames_2_count;
@@ -1668,6 +1671,7 @@ public class DetailedMemoryStats : MonoBehaviour
         // Later calls overwrite the category of anything they reach again, so broad passes run
         // first and the specific subtrees (Entities, Peeps, UI) run last. Each call bumps
         // sampleCount, so each walk revisits objects reached by earlier ones.
+        CheckInit();
         bool debugPrintOnSub = false;
 
         // Order matters; these will mark a key object in each category if used
