@@ -587,7 +587,7 @@ public class Festival
 		// Triple the requests
 		for (int i = 0, amt = Mathf.Min(atoms.Count, TargetStackNumber); i < amt * 3; ++i)
 		{
-			FestivalOrder atom = atoms[i % atoms.Count];
+			FestivalOrder atom = atoms[i % amt];
 			l.Add(atom.Clone());
 		}
 		
