@@ -150,7 +150,7 @@ public class FestivalBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUserBl
     public void Awake()
     {
         SVGameManager.Instance.RegisterComponentForUserBlob(this);
-        _centerCameraComp = null;
+        _centerCameraComp = gameObject.GetComponent<CenterOnSelect>();
     }
 
     #region Building State
