@@ -153,9 +153,10 @@ public class FestivalOrderCell : MonoBehaviour
 			{
 				if(_miniProfile != null)
 				{
-					// Destroys only the MiniProfile component, and _miniProfile is not cleared, so
-					// the profile is not added again afterwards.
-					GameObject.Destroy(_miniProfile);
+					// Destroys the whole profile object and clears _miniProfile, so the profile
+					// can be added again afterwards.
+					GameObject.Destroy(_miniProfile.gameObject);
+					_miniProfile = null;
 				}
 			}
 		}
