@@ -79,7 +79,7 @@ public class FlagsHelper
     {
         if (flags != null)
         {
-            int value = IsFlagSet(flagName) ? -1 : 0;
+            int value = IsFlagSet(flagName) ? -flags.GetCount(flagName) : 0;
             SetFlagValueInternal(flagName, value, reason);
         }
     }
