@@ -313,7 +313,10 @@ public class ForcedQuestFlowState : ForcedFlowCompatibleState
 
         // Camera interaction over dialogs stays off while a forced flow is active; DeactivateState
         // turns it back on. This line also runs when Instance is null.
-        CityCameraController.MainGameCamera.allowCameraInteractionOverDialog = false;
+        if (CityCameraController.MainGameCamera != null)
+        {
+            CityCameraController.MainGameCamera.allowCameraInteractionOverDialog = false;
+        }
         return Instance;
     }
 
@@ -350,7 +353,10 @@ public class ForcedQuestFlowState : ForcedFlowCompatibleState
                 removedState = true;
             }
         }
-        CityCameraController.MainGameCamera.allowCameraInteractionOverDialog = true;
+        if (CityCameraController.MainGameCamera != null)
+        {
+            CityCameraController.MainGameCamera.allowCameraInteractionOverDialog = true;
+        }
 
         return removedState;
     }
