@@ -141,7 +141,7 @@ public sealed class FrameRateLabel : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{		
-		float updateDelta = Time.deltaTime * Time.timeScale;
+		float updateDelta = Time.unscaledDeltaTime;
 		// Example: at a steady 1/30 s delta the average settles near 0.0333, so fps reads about
 		// 30.
 		mAverageUpdateDelta = kScreenAreaFactor * mAverageUpdateDelta + kSmoothingFactor * updateDelta;

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal static double s_unscaledTime;
 		internal static double s_levelLoadTime;
 		internal static float s_deltaTime;
+		internal static float s_unscaledDeltaTime;
 		internal static int s_frameCount;
 		private static float s_timeScale = 1f;
 
@@ -23,6 +24,11 @@ namespace UnityEngine
 		public static float deltaTime
 		{
 			get { return s_deltaTime; }
+		}
+
+		public static float unscaledDeltaTime
+		{
+			get { return s_unscaledDeltaTime; }
 		}
 
 		// Follows the frame clock too (unscaled), not the wall clock.
@@ -51,6 +57,7 @@ namespace UnityEngine
 		{
 			s_frameCount++;
 			s_deltaTime = (float)(s_step * s_timeScale);
+			s_unscaledDeltaTime = (float)s_step;
 			s_unscaledTime += s_step;
 			s_time += s_step * s_timeScale;
 		}
@@ -62,6 +69,7 @@ namespace UnityEngine
 			s_unscaledTime = 0;
 			s_levelLoadTime = 0;
 			s_deltaTime = 0f;
+			s_unscaledDeltaTime = 0f;
 			s_frameCount = 0;
 			s_timeScale = 1f;
 		}
