@@ -165,6 +165,7 @@ public class FranchiseListingsManager : MonoBehaviour
         // Repeat this process until we have found a valid franchise for all (or at least as many as we want) matchmaking returned listings.
         while (numTries < maxRetryCount)
         {
+            fromCurrentIndex = fetchPagingOffsets[fetchPeriodOffset];
             InitQueryParams( startTimestamp, endTimestamp);
 
             bool waitForResponse = true;
