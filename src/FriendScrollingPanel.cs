@@ -24,8 +24,8 @@ public class FriendScrollingPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 	
 	public void Setup(List<string> friends, int numVisits)
 	{
-		// A fresh list each setup, so a pending Repopulate from the previous setup writes into the
-		// new one.
+		// A fresh list each setup, so a pending Repopulate from the previous setup is ignored
+		// and does not write into the new one.
 		_friends = new List<object>();
 		_numVisits = numVisits;
 		
@@ -39,10 +39,11 @@ public class FriendScrollingPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 	
 	private IEnumerator GetFriends(List<string> friends)
 	{		
+		List<object> requestList = _friends;
 		// Short delay before asking the social service for friend data.
 		yield return new WaitForSeconds(0.25f);
 		
-		SocialManager.Instance.GetMissingFriends(friends, (missing) => Repopulate(missing));
+		SocialManager.Instance.GetMissingFriends(friends, (missing) => { if (requestList == _friends) Repopulate(missing); });
 	}
 	
 	// placeholder NPC images
