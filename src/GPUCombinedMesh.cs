@@ -110,7 +110,9 @@ public class GPUCombinedMesh : MonoBehaviour {
         // indices so numbering restarts at 0.
         if (gpuskins.Count == 1)
         {
+            invalidSkinAnims.Remove(gpumesh);
             ClearMeshes();
+            gpumesh.RemovedFromCombinedMesh();
         }
         else
         {
@@ -284,6 +286,7 @@ public class GPUCombinedMesh : MonoBehaviour {
                     if (dirChanged) { prevForwardNext[i] = curDir; }
 
                     var prev = prevStartCur[i];
+                    bool skinChanged = false;
                     // Predicts where the shader has moved the object: start + heading × speed ×
                     // seconds since last write. For example, speed 2 over 1.5 s gives 3 units. An
                     // axis is rewritten only if it is more than 0.1 off.
@@ -299,7 +302,7 @@ public class GPUCombinedMesh : MonoBehaviour {
                         // is 36, which is column 4, row 1.
                         texNext.SetPixel((i * POS_STRIDE) % POS_TEX_SIZE, (i * POS_STRIDE) / POS_TEX_SIZE, color);
                         prevStartNext[i].x = curStart.x;
-                        changed = true;
+                        changed = skinChanged = true;
                     }
                     if (dirChanged || Mathf.Abs(curStart.y - prev.y) > 0.1)
                     {
@@ -307,7 +310,7 @@ public class GPUCombinedMesh : MonoBehaviour {
                         color.a = Mathf.InverseLerp(-1, 1, curDir.y);
                         texNext.SetPixel((i * POS_STRIDE + 1) % POS_TEX_SIZE, (i * POS_STRIDE + 1) / POS_TEX_SIZE, color);
                         prevStartNext[i].y = curStart.y;
-                        changed = true;
+                        changed = skinChanged = true;
                     }
                     if (dirChanged || Mathf.Abs(curStart.z - prev.z) > 0.1)
                     {
@@ -315,9 +318,9 @@ public class GPUCombinedMesh : MonoBehaviour {
                         color.a = Mathf.InverseLerp(-1, 1, curDir.z);
                         texNext.SetPixel((i * POS_STRIDE + 2) % POS_TEX_SIZE, (i * POS_STRIDE + 2) / POS_TEX_SIZE, color);
                         prevStartNext[i].z = curStart.z;
-                        changed = true;
+                        changed = skinChanged = true;
                     }
-                    if (dirChanged || changed)
+                    if (dirChanged || skinChanged)
                     {
                         // Writes _ObjectInfo0 to _ObjectInfo98: begin frame, end frame, write time
                         // and speed. curClip must index animations.
