@@ -247,7 +247,7 @@ using Wellezo.Core.UnityUtil;
 
 
                 // calculate difference
-                if (metricName == "fps")
+                if (metricName == "Fps")
                 {
                     // Both averages are inverted as 1000 / value. A zero average stays 0 rather
                     // than dividing by zero. For example, 50 becomes 20.
@@ -407,7 +407,7 @@ using Wellezo.Core.UnityUtil;
             // Resident bytes are converted to MiB, so 52428800 becomes 50.
             hash.Add("memoryused", new StatsEntry((float)memUsage / (1024 * 1024), "mb"));
 
-            hash.Add("memoryusedPSS", new StatsEntry(memoryProportionalBytes, "mb"));
+            hash.Add("memoryusedPSS", new StatsEntry((float)memoryProportionalBytes / (1024 * 1024), "mb"));
 
             return hash;
         }
