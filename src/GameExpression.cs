@@ -713,7 +713,7 @@ public class GameExpression : MonoBehaviour
 		{
 			throw new System.ArgumentException("deviceModelContains requires at least one modelName string to look for.");
 		}
-		foreach (string modelName in args.Cast<string>())
+		foreach (string modelName in args.Select(a => (string)a))
 		{
 		    // Case-insensitive substring match on SystemInfo.deviceModel. Returns true at the
 		    // first argument found, false if none match.
