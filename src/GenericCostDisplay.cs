@@ -53,6 +53,7 @@ public class GenericCostDisplay : MonoBehaviour
 		if (cost == null)
 		{
 			Debug.LogError("InitWithCost null cost");
+			return;
 		}
 		else
 		{
