@@ -326,7 +326,7 @@ public class GoalObject
 	{
 		var task = tasks.FirstOrDefault();
 		// The first task's Count is the N that scales each reward coefficient.
-		int N = task.Count;
+		int N = task != null ? task.Count : 0;
 		return GetRewardsForPlayerLevel(data, SVLevelManager.Instance.Level, N);
 	}
 
