@@ -847,6 +847,10 @@ public class GuildEventManager : MonoBehaviour, IUserBlobCallbacksBase, IUserBlo
 				callback(false);
 			}
 		}
+		else
+		{
+			callback(false);
+		}
 	}
 
 	public void CompleteTask(GuildEventTask task, Action<bool> callback)
@@ -915,8 +919,8 @@ public class GuildEventManager : MonoBehaviour, IUserBlobCallbacksBase, IUserBlo
 		ProtoGuildEventTier proto = SVProtoDatabase.GetDataByTypeAndId<ProtoGuildEventTier>("GuildEventTier_" + tier.ToString("D2"));
 		if (proto == null)
 		{
-			// Five zero thresholds mean no tier is reached, so no rewards are offered.
-			return new int[5];
+			// Five unreachable thresholds mean no tier is reached, so no rewards are offered.
+			return Enumerable.Repeat(int.MaxValue, 5).ToArray();
 		}
 		return proto.rewardThreshold;
 	}
