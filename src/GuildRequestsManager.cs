@@ -761,7 +761,7 @@ public sealed class GuildRequestsManager : MonoBehaviour
                 }
                 else
                 {
-                    this.rushed = (int)(this.GetNextRequestTimestamp() - SVTime.CurrentUnix());
+                    this.rushed += (int)(this.GetNextRequestTimestamp() - SVTime.CurrentUnix());
                 }
                 this.cache = null;
                 GuildChatMessage chatMessage = new GuildChatMessage("rush");
@@ -992,7 +992,7 @@ public sealed class GuildRequestsManager : MonoBehaviour
                             }
                             else
                             {
-                                this.rushed = (int)(this.GetNextRequestTimestamp() - SVTime.CurrentUnix());
+                                this.rushed += (int)(this.GetNextRequestTimestamp() - SVTime.CurrentUnix());
                             }
                             continue;
                     }
