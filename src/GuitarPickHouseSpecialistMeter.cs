@@ -136,7 +136,7 @@ public class GuitarPickHouseSpecialistMeter : MonoBehaviour {
 	}
 	
 	private void TweenChargeLabelNotReadyGain() {
-		if (GetComponent<Animation>().GetClip(TOOLTIP_JUMP_ANIM_NAME) != null) {
+		if (GetComponent<Animation>() != null && GetComponent<Animation>().GetClip(TOOLTIP_JUMP_ANIM_NAME) != null) {
 			GetComponent<Animation>().Play(TOOLTIP_JUMP_ANIM_NAME);
 		}
 		
