@@ -58,7 +58,7 @@ public class HarvestManager : MonoBehaviour
         }
 
         float currentGeneration = _itemGenerationMap.ContainsKey(itemName) ? _itemGenerationMap[itemName] : 0;
-        currentGeneration += generationDelta;
+        currentGeneration = !add && Mathf.Approximately(currentGeneration, hb.HarvestAmountPerSecond) ? 0 : currentGeneration + generationDelta;
         _itemGenerationMap[itemName] = currentGeneration;
     }
 
@@ -69,7 +69,7 @@ public class HarvestManager : MonoBehaviour
     public bool GenerationForItem(string itemName, out float generation)
     {
         generation = 0;
-        bool itemFound = _itemGenerationMap.TryGetValue(itemName, out generation);
+        bool itemFound = _itemGenerationMap.TryGetValue(itemName, out generation) && generation > 0;
         if (itemFound)
         {
             generation = 1 / generation;
