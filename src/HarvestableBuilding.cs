@@ -478,8 +478,8 @@ public class HarvestableBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUse
 	public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
 	{
 		HarvestTime = membersAndValues.GetOrDefaultInt64(HARVEST_TIME_KEY, 0);
-		// A missing pause key loads as 0, not -1.
-		_lastPauseTime = membersAndValues.GetOrDefaultInt64(LAST_PAUSE_TIME_KEY, 0);
+		// A missing pause key loads as -1, meaning not paused.
+		_lastPauseTime = membersAndValues.GetOrDefaultInt64(LAST_PAUSE_TIME_KEY, -1);
 		HarvestTimeBoostModifier = membersAndValues.GetOrDefaultSingle(HARVEST_TIME_MOD_KEY, 0);
 		string workingFictionId = membersAndValues.GetOrDefaultString(WORKING_FICTION_KEY, string.Empty);
 		if (!string.IsNullOrEmpty(workingFictionId))
@@ -632,7 +632,7 @@ public class HarvestableBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUse
 		int maxLoot = int.MaxValue;
 		for (int i = 0; i < _harvestLoot.Length; i++)
 		{
-			if (_harvestLoot[i].item == itemName)
+			if (_harvestLootMax != null && _harvestLoot[i].item == itemName)
 			{
 				maxLoot = _harvestLootMax[i];
 			}
@@ -966,7 +966,7 @@ public class HarvestableBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUse
 		{
 			PickDisplayManager pdMgr = PickDisplayManager.Instance;
 			// Create custom pick for picking up money
-			if (_showHarvestPick && !_pickDisplay.HasPick(PICK_HARVESTABLE_DATA_NAME))
+			if (_showHarvestPick && _pickDisplay != null && !_pickDisplay.HasPick(PICK_HARVESTABLE_DATA_NAME))
 			{
 				PickData harvestPickData = pdMgr.GetPickDataByName(PICK_HARVESTABLE_DATA_NAME);
 				SVGuitarPick harvestPickObject = SVGuitarPickManager.Instance.SpawnCustomPick(gameObject.transform, 10, null, harvestPickData.pick.gameObject, true);
