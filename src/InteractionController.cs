@@ -26,6 +26,8 @@ public class InteractionController : MonoBehaviour
 	}
 
 	private List<InteractionSpec> _queuedInteractions = null; 
+
+	private bool _replacingInteraction = false;
 	
 	public virtual void Awake()
 	{
@@ -35,7 +37,11 @@ public class InteractionController : MonoBehaviour
 	public bool RunInteraction( Interaction interaction, Action<Interaction, GameObject> onComplete = null, bool doCallback = true)
 	{
 		if (_currentInteraction != null)
+		{
+			_replacingInteraction = true;
 			Stop(doCallback);
+			_replacingInteraction = false;
+		}
 		
 		_currentInteraction = interaction;
 		_currentOnComplete = onComplete;
@@ -143,7 +149,7 @@ public class InteractionController : MonoBehaviour
 	
 	private bool RunNextInteraction()
 	{
-		if (_queuedInteractions.Count > 0)
+		if (!_replacingInteraction && _queuedInteractions.Count > 0)
 		{
 			var spec = _queuedInteractions[0];
 			_queuedInteractions.RemoveAt(0);
