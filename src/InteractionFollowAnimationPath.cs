@@ -91,6 +91,11 @@ public class InteractionFollowAnimationPath : Interaction
 
     protected override void OnExit ()
     {
+        if (_vehicle == null)
+        {
+            return;
+        }
+
         _vehicle.Navigation.Steering = _initialSteering;
         _animationPath.RemoveVehicle(_vehicle);
     }
