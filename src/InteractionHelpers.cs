@@ -41,7 +41,7 @@ public static class InteractionHelpers
             int zTravelStart = forwards ? -1 : 1;
             int zStep = forwards ? 1 : -1;
 
-            for (int x = xTravelStart; x >= -1 && x <= 1; x += xStep)
+            for (int x = xTravelStart; !roadFound && x >= -1 && x <= 1; x += xStep)
             {
                 for (int z = zTravelStart; z >= -1 && z <= 1; z += zStep)
                 {
