@@ -30,6 +30,7 @@ public class InteractionMoveInHouse : Interaction
     {
         if (_targetBuilding == movedItem)
         {
+            SVEngineNotifications.PlacementStarted -= HandlePlacementStarted;
             _controller.Stop(true);
         }
     }
