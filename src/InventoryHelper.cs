@@ -567,7 +567,7 @@ public class InventoryHelper
 					{
 						remainder.Add(new ProtoItemAmount(amount.item, snipped));
 					}
-					toAddMod.Add(new ProtoItemAmount(amount.item, holdingSpace));
+					toAddMod.Add(new ProtoItemAmount(amount.item, Mathf.Min(holdingSpace, amount.amount)));
 				}
 				else
 				{
