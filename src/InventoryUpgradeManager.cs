@@ -14,6 +14,7 @@ public class InventoryUpgradeManager : MonoBehaviour, IUserBlobCallbacksBase, IU
 	private const string ACTIVE_LIST_BLOB_DATA = "al";
 
 	private Dictionary<string,ProtoInventoryUpgrade> _currentUpgrades;
+	private Dictionary<string,int> _appliedIncreases = new Dictionary<string,int>();
 
 	private GenericPrereqPurchaseDialog _activeUpgradeDialog;
 	private CityInventoryUpgradeDialog _activeUpgradeDialog2;
@@ -356,6 +357,7 @@ public class InventoryUpgradeManager : MonoBehaviour, IUserBlobCallbacksBase, IU
 				    {
 				        InventoryHelper.IncreaseItemCap(inventoryUpgrade.inventoryName, sizeIncrease);
 				    }
+				    _appliedIncreases[inventoryUpgrade.inventoryName] = Mathf.Max(sizeIncrease, 0);
 				}
 			}
 			else
@@ -387,7 +389,12 @@ public class InventoryUpgradeManager : MonoBehaviour, IUserBlobCallbacksBase, IU
 				_currentUpgrades.Remove(inventoryUpgrade.inventoryName);
 				if (inventoryUpgrade.inventorySizeIncrease > 0)
 				{
-					InventoryHelper.DecreaseItemCap(inventoryUpgrade.inventoryName, inventoryUpgrade.inventorySizeIncrease);
+					int appliedIncrease;
+					if (!_appliedIncreases.TryGetValue(inventoryUpgrade.inventoryName, out appliedIncrease))
+						appliedIncrease = inventoryUpgrade.inventorySizeIncrease;
+					_appliedIncreases.Remove(inventoryUpgrade.inventoryName);
+					if (appliedIncrease > 0)
+						InventoryHelper.DecreaseItemCap(inventoryUpgrade.inventoryName, appliedIncrease);
 				}
 			}
 			else
