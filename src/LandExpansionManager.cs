@@ -261,7 +261,6 @@ public class LandExpansionManager : MonoBehaviour,
 	void Initialize(bool visitMode)
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this); 
-		StartCoroutine(LoadExpansionData());
 		// Replacing both dictionaries drops the previous board's data and entities, so entities
 		// must register again after a visit-mode change.
 		_expansionData = new Dictionary<string, ProtoLandExpansion>();
@@ -274,6 +273,7 @@ public class LandExpansionManager : MonoBehaviour,
 			visitorExpansionState.Clear();
 		}
 
+		StartCoroutine(LoadExpansionData());
 		StartCoroutine(UpdateAdjacencyOnExpansions());
 	}
 
@@ -424,6 +424,10 @@ public class LandExpansionManager : MonoBehaviour,
 					if (ex != null)
 					{
 						ex.StartExpansion(finishTime, startTime, true);
+					}
+					else
+					{
+						state.Working = true;
 					}
 				}
 			}
@@ -706,7 +710,7 @@ public class LandExpansionManager : MonoBehaviour,
 		{
 			// Candidates are unlockable plots that are not complete, not rushable, not waiting to
 			// finish, and that touch an unlocked plot.
-			if (entity.data.expansionType == LandExpansionType.Unlockable && !entity.Complete
+			if (entity.data != null && entity.data.expansionType == LandExpansionType.Unlockable && !entity.Complete
 				&& !entity.CanRush() && !entity.ReadyToFinish && HasAdjacentUnlockedExpansion(entity.X, entity.Z))
 			{
 				_nextToPlayableAreaExpansions.Add(entity.Key);
