@@ -94,7 +94,7 @@ public class LevelUpItemCell : MonoBehaviour
 	private void Update()
 	{
 		// The action is cleared before it is invoked, so it runs at most once even if it throws.
-		if (!this._buildingIconContainer.IsEmpty && this.buildingContainerAction != null)
+		if (this.buildingContainerAction != null && !this._buildingIconContainer.IsEmpty)
 		{
 			Action action = this.buildingContainerAction;
 			this.buildingContainerAction = null;
