@@ -281,9 +281,9 @@ public class MarketCardDragController : MonoBehaviour
     {
         yield return new WaitForEndOfFrame(); //delay so spring position has some time to tween
 
-        // This also keeps looping while no spring exists yet, because _springPosition is null
-        // until the first springing reset.
-        while(_buildingDragStarted || _springPosition == null || _springPosition.enabled)
+        // While no spring exists yet, because _springPosition is null until the first springing
+        // reset, the loop stops as soon as the drag ends.
+        while(_buildingDragStarted || (_springPosition != null && _springPosition.enabled))
         {
             ExecuteUpdateContainerWidgetAlpha();
             yield return new WaitForEndOfFrame();
