@@ -825,8 +825,13 @@ public class MeshMergeManager : MonoBehaviour {
 				ci.mesh = m.meshFilter.sharedMesh;
 				if (mirrored)
 				{
-					Array.Reverse(ci.mesh.triangles);
-					revertOderMeshes.Add(ci.mesh);
+					if (!revertOderMeshes.Contains(ci.mesh))
+					{
+						int[] reversedTris = ci.mesh.triangles;
+						Array.Reverse(reversedTris);
+						ci.mesh.triangles = reversedTris;
+						revertOderMeshes.Add(ci.mesh);
+					}
 
 				}
 
@@ -862,7 +867,7 @@ public class MeshMergeManager : MonoBehaviour {
 		}
 
 		// Create our mesh render object
-		GameObject combinedMesh = new GameObject("CombinedMesh_" + meshMaterial.name);
+		GameObject combinedMesh = new GameObject("CombinedMesh_" + (meshMaterial != null ? meshMaterial.name : string.Empty));
 
 		// Set parent 
 		combinedMesh.transform.parent = gameObject.transform;
@@ -877,9 +882,9 @@ public class MeshMergeManager : MonoBehaviour {
 		int manualIndexCheck = 0;
 		int indexCheck = 0;
 
-		for (int mIndex = 0; mIndex < meshesToCombine.Count; mIndex++)
+		for (int mIndex = 0; mIndex < combineList.Count; mIndex++)
 		{
-			manualIndexCheck += meshesToCombine[mIndex].meshFilter.sharedMesh.triangles.Length;
+			manualIndexCheck += key.meshMergeObjects[mIndex].meshFilter.sharedMesh.triangles.Length;
 			indexCheck += combineList[mIndex].mesh.triangles.Length;
 		}
 
@@ -919,7 +924,9 @@ public class MeshMergeManager : MonoBehaviour {
 
 		foreach (Mesh currentMesh in revertOderMeshes)
 		{
-			Array.Reverse(currentMesh.triangles);
+			int[] restoredTris = currentMesh.triangles;
+			Array.Reverse(restoredTris);
+			currentMesh.triangles = restoredTris;
 		}
 
 		generatedMesh.name = combinedMesh.name;
@@ -941,12 +948,15 @@ public class MeshMergeManager : MonoBehaviour {
 		{
 		}
 
-		if (!combinedMeshMap.ContainsKey(mergedMeshMaterial.name))
+		if (mergedMeshMaterial != null && !combinedMeshMap.ContainsKey(mergedMeshMaterial.name))
 		{
 			combinedMeshMap[mergedMeshMaterial.name] = new List<MergedMeshData>();
 		}
 
-		combinedMeshMap[mergedMeshMaterial.name].Add(mergedMesh);
+		if (mergedMeshMaterial != null)
+		{
+			combinedMeshMap[mergedMeshMaterial.name].Add(mergedMesh);
+		}
 
 		Dictionary<MeshMergeObject, Vector4> newDataMap = new Dictionary<MeshMergeObject, Vector4>();
 
