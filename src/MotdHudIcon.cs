@@ -147,11 +147,11 @@ public class MotdHudIcon : MonoBehaviour
 				base.gameObject.SetActive(true);
 			}
 			this.CycleHud();
-			// long.MaxValue means no countdown. Otherwise the poll lands just after expiry; for
-			// example, 30 seconds left gives a poll in 31 seconds instead of 60.
+			// long.MaxValue means no countdown. Otherwise the poll lands just after expiry when that
+			// is sooner than 60 seconds; for example, 30 seconds left gives a poll in 31 seconds instead of 60.
 			if (this._currentMotd != null && this._currentMotd.AutopopExpirationTime != 9223372036854775807L)
 			{
-				pollSeconds = 1 + (int)SVTime.SecondsUntil(this._currentMotd.AutopopExpirationTime);
+				pollSeconds = Math.Min(pollSeconds, 1 + (int)SVTime.SecondsUntil(this._currentMotd.AutopopExpirationTime));
 			}
 		}
 		this.nextPoll = SVDateTime.Now.AddSeconds((double)pollSeconds);
