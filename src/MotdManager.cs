@@ -430,7 +430,7 @@ public sealed class MotdManager : MonoBehaviour, IUserBlobCallbacksBase, IUserBl
 
 		foreach (ProtoMotd card in allCards.Values)
 		{
-			if (card.runtimeAutopopViewedCount > 0 && !autopopList.Contains(card.id))
+			if (card.runtimeAutopopViewedCount > 0 && !autopopList.Any(entry => string.Equals(entry.Split(kZrtInnerDelim)[0], card.id, StringComparison.OrdinalIgnoreCase)))
 			{
 				card.runtimeAutopopViewedCount = defaultRuntimeAutopopViewedCount;
 				SVGameManager.RequestSaveUserBlob();
