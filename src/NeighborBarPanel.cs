@@ -631,12 +631,13 @@ public class NeighborBarPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
             }
         }
 
-        _tab.SetNoFriends(_friends.Count == 0);
+        bool noFriends = _friends.Count == 0 || (_tabType == NeighborBarTab.TabType.Friends && _friends.All(f => f == null));
+        _tab.SetNoFriends(noFriends);
 
         bool loadFriends = false;
         // Only the first repopulate of this panel can switch to Explore. After the switch,
         // selecting Explore takes over and this panel is not refreshed.
-        if(_firstTime && _tabType == NeighborBarTab.TabType.Friends && _friends.Count == 0)
+        if(_firstTime && _tabType == NeighborBarTab.TabType.Friends && noFriends)
         {
             // Go to the Explore tab if the user has no friends.
             NeighborBarTab[] tabs = _tab.transform.parent.GetComponentsInChildren<NeighborBarTab>(true);
