@@ -700,7 +700,7 @@ sealed public class NeighborVisitManager : MonoBehaviour, IUserBlobCallbacksBase
 
 	public void ResetVisitActions()
 	{
-		StartVisitActionTimer(forceReset: true);
+		_visitActionTime = 0;
 
 		// prune any old visits
 		_visitTaps.Clear();
