@@ -31,6 +31,7 @@ public class PILookAtBuilding : PeepInteraction
 	void OnPlacementDone(GameObject movedItem, bool result)
 	{
 		_done = true;
+		SVEngineNotifications.PlacementDone -= OnPlacementDone;
 	}
 	
 	public override IEnumerator Run(InteractionController controller)
@@ -74,6 +75,8 @@ public class PILookAtBuilding : PeepInteraction
 		{
 			Debug.LogError("No animation mapping: " + animMapping);
 		}
+
+		SVEngineNotifications.PlacementDone -= OnPlacementDone;
 
 		// immediately do next interaction (ignoring queue!)
 		pic.EnqueueInteraction(new PIWalkTo(null, null, null, true));
