@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Scales the start values of every child particle system by size once, then rescales live particle
-/// velocities every frame.
+/// Scales the start values of every child particle system by size once, then rescales the velocity
+/// of each newly emitted particle once.
 /// </summary>
 public class ParticleResizer : MonoBehaviour
 {
@@ -67,8 +67,10 @@ public class ParticleResizer : MonoBehaviour
 		
 		sys.GetParticles(particles);
 		for (int i = 0; i<count; i++) {
-			velocity = VFXGlobals.MultVector3(particles[i].velocity, sizeVector3);
-			particles[i].velocity = velocity;
+			if (particles[i].startLifetime - particles[i].lifetime < Time.deltaTime) {
+				velocity = VFXGlobals.MultVector3(particles[i].velocity, sizeVector3);
+				particles[i].velocity = velocity;
+			}
 		}
 
 		sys.SetParticles(particles, count);
