@@ -184,6 +184,11 @@ public class Peep : MonoBehaviour
             return 0;
         }
 
+        if (_fadeInTween != null)
+        {
+            _fadeInTween.Reset();
+        }
+
         _fadeInTween = ZTween.CreateSequence(true);
         if (CityDefconManager.AreEffectsShown())
         {
@@ -245,6 +250,11 @@ public class Peep : MonoBehaviour
     /// </summary>
     public float FadeOut(float durationSecs, bool despawn = true)
     {
+        if (_fadeInTween != null)
+        {
+            _fadeInTween.Reset();
+        }
+
         _fadeInTween = ZTween.CreateSequence(true);
         if (CityDefconManager.AreEffectsShown())
         {
