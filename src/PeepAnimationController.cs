@@ -258,6 +258,8 @@ public class PeepAnimationController : MonoBehaviour
 			AnimationState state = _animationComp[name];
 			float oldWeight = state.weight;
 			float oldNormalizedTime = state.normalizedTime;
+			bool oldEnabled = state.enabled;
+			state.enabled = true;
 			state.weight = 1;
 			state.normalizedTime = 0f;
 			
@@ -279,6 +281,7 @@ public class PeepAnimationController : MonoBehaviour
 			// Reset the animation to the state before
 			state.weight = oldWeight;
 			state.normalizedTime = oldNormalizedTime;
+			state.enabled = oldEnabled;
 			// Resample so the pose goes back to what it was before measuring.
 			_animationComp.Sample();
 			
@@ -429,6 +432,7 @@ public class PeepAnimationController : MonoBehaviour
 						StartCoroutine(RestartMappingAfterDelay(previousMapping, animationDuration));
 					}
 				}
+				_currentMapping = _animationMappings.IndexOf(mapping);
 			}
 		}
 		
