@@ -99,6 +99,7 @@ public class PeepGoalPick : SVGuitarPick
 		if (_fadeInOutSequence.IsRunning())
 		{
 			_fadeInOutSequence.Reset();
+			UpdateActivePick(Goal);
 			
 			((ZTween.SequenceGroupInterface)_fadeInOutSequence).Custom(gameObject, 1.0f, FADE_TIME,
 				delegate(GameObject go, object to) { return _containerWidget.alpha; },
@@ -155,7 +156,7 @@ public class PeepGoalPick : SVGuitarPick
 
 		if (numSegments <= 0)
 		{
-			for (int i = 0; i < _progressBarSegments.Count-1; i++)
+			for (int i = 0; i < _progressBarSegments.Count; i++)
 			{
 				_progressBarSegments[i].gameObject.SetActive(false);
 			}
@@ -164,7 +165,7 @@ public class PeepGoalPick : SVGuitarPick
 		}
 		else
 		{
-			for (int i = 0; i < _progressBarSegments.Count-1; i++)
+			for (int i = 0; i < _progressBarSegments.Count; i++)
 			{
 				_progressBarSegments[i].gameObject.SetActive(true);
 			}
