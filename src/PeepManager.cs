@@ -144,6 +144,7 @@ public class PeepManager : MonoBehaviour {
         // InstantiatePeep parents every peep under this container, so destroying it takes all
         // peeps with it.
         Destroy( _peepContainer );
+        SVEngineNotifications.EntityDidLoadWithPin -= OnEntityDidLoad;
         NavigationNotifications.PeepDestroyed -= RemovePeep;
         NavigationNotifications.PeepDeactivated -= HandlePeepDeactivated;
 
@@ -154,6 +155,9 @@ public class PeepManager : MonoBehaviour {
         SVEngineNotifications.PlacementDone -= OnPlacementDone;
         UpgradeableBuilding.UpgradedBuildingStarted -= OnUpgrade;
         UpgradeableBuilding.UpgradeBuildingFinished -= OnUpgradeFinished;
+        HarvestableBuilding.BuildingBecameHarvestable -= OnHarvestEvent;
+        HarvestableBuilding.BuildingHarvestTimerStarted -= OnHarvestEvent;
+        HarvestableBuilding.BuildingHarvested -= OnHarvestEvent;
 
         SVVisitModeManager.VisitModeChanging -= HandleVisitModeChanging;
         SVVisitModeManager.VisitModeChanged -= HandleVisitModeChanged;
@@ -1011,7 +1015,7 @@ public class PeepManager : MonoBehaviour {
                 if ( middle > 0 ) {
                     var kvp2 = _managerData.peepCountAtPopulation[middle - 1];
                     if ( kvp2.Key < population ) {
-                        lower = middle - 1;
+                        lower = middle;
                         break;
                     } else {
                         upper = middle - 1;
