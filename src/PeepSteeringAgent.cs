@@ -33,6 +33,7 @@ public class PeepSteeringAgent : SteeringAgent
     public override void SteerAlongPath(NavigationAgent navigationAgent, Transform character, Vector3[] path, SimpleAI.Navigation.IPathTerrain pathTerrain, bool turn = true, System.Action onArrived = null, Vector3? initialVelocity = null)
     {
         base.SteerAlongPath(navigationAgent, character, path, pathTerrain, turn, onArrived, initialVelocity);
+        _lastLookaheadStart = -1;
     }
 
 
@@ -146,6 +147,7 @@ public class PeepSteeringAgent : SteeringAgent
     {
         base.Reset();
         ClearLastCells();
+        _lastLookaheadStart = -1;
     }
 
     public override void OnDestroy()
