@@ -1257,7 +1257,14 @@ public abstract class PlacementControllerBase : MonoBehaviour, IGestureListener
                 // being moved.
                 if (_footprintObject.IsObstructed)
                 {
-                    Destroy(_selectedEntity);
+                    GameObject entityToDestroy = _selectedEntity;
+                    SVObstruction obstructionToRemove = _selectedEntityObstruction;
+                    DeselectEntity();
+                    if (obstructionToRemove != null)
+                    {
+                        obstructionToRemove.Remove();
+                    }
+                    Destroy(entityToDestroy);
                     _selectedEntity = null;
                     UpdateUI();
                 }
@@ -1427,12 +1434,12 @@ public abstract class PlacementControllerBase : MonoBehaviour, IGestureListener
     void
     UndoMovement()
     {
-        MoveToNewPosition(_oldEntityLocation);
         if (_selectedEntityRotationScript != null)
         {
             _selectedEntityRotationScript.SetState(_oldRotationState);
         }
-
+        MoveToNewPosition(_oldEntityLocation);
+        UpdateUI();
     }
 
     public
