@@ -50,6 +50,8 @@ public class PlaySoundOnGesture : SVTouchBehavior {
 	}
 	
 	void StartGestureSound(){
+		if(delayCoroutine != null && isLooping && maxLoopCount == -1)
+			StopCoroutine(delayCoroutine);
 		delayCoroutine = OnEnableTimerEnumerator();
 		StartCoroutine(delayCoroutine);
 	}
