@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -876,7 +877,12 @@ public class ProductionBuilding : SVTouchBehavior, IUserBlobCallbacksBase, IUser
             {
                 // Uses the first reward of each completed order. The icon comes from the first
                 // order whose item is found.
-                var item = order.GetRewards()[0];
+                var rewards = order.GetRewards();
+                var item = rewards == null ? null : rewards.FirstOrDefault();
+                if (item == null)
+                {
+                    continue;
+                }
                 var data = SVProtoDatabase.GetDataByTypeAndId<ProtoItem>(item.item);
                 if (data != null)
                 {
