@@ -142,7 +142,7 @@ public class ProductionBuildingManager : MonoBehaviour, IUserBlobCallbacksBase, 
 			}
 
 			//look for building type with the most slots...
-			if (kvp.Key.StartsWith(protoId) && kvp.Value > highestSlots)
+			if ((kvp.Key == protoId || kvp.Key.StartsWith(protoId + " #")) && kvp.Value > highestSlots)
 			{
 				highestSlots = kvp.Value;
 				instanceId = kvp.Key;
