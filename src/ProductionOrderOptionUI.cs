@@ -186,7 +186,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 			this._costLabels[i].gameObject.SetActive(false);
 		}
 		
-		for(int i = rowIdx; i < this._costLabelsNotSatisfied.Length; i++){
+		for(int i = rowIdx; this._costLabelsNotSatisfied != null && i < this._costLabelsNotSatisfied.Length; i++){
 			this._costLabelsNotSatisfied[i].gameObject.SetActive(false);
 		}
 		
@@ -211,7 +211,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 
 				int rowIdx = 0;
 				
-				for(; rowIdx < this.Data.investment.costs.Length && rowIdx < this._costIcons.Length && rowIdx < this._costLabels.Length; rowIdx++){
+				for(; rowIdx < this.Data.investment.costs.Length && rowIdx < this._costIcons.Length; rowIdx++){
 					//We are using icons on prefab, and personalizing them here
 					if(this._costIcons[rowIdx] != null){
 						UIHelper.SetIconForProtoItem(this._costIcons[rowIdx], this.Data.investment.costs[rowIdx].item); 
@@ -232,7 +232,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 			}
 			
 			if(this._costTooltipColliders != null){
-				for(int i = 0; i < this._costTooltipColliders.Length && i < this.Data.investment.costs.Length;i++){
+				for(int i = 0; this.Data.investment.costs != null && i < this._costTooltipColliders.Length && i < this.Data.investment.costs.Length;i++){
 					if(this._costTooltipColliders[i] != null){
 						
 						// Tooltip colliders sit over the scroll view, so press and drag are
@@ -298,7 +298,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 					if(_costGroups[i] != null){
 						// A cost group is shown only for an existing cost row with a positive
 						// amount, so a zero-amount cost hides its group.
-						_costGroups[i].SetActive((i < Data.investment.costs.Length && Data.investment.costs[i].amount > 0));
+						_costGroups[i].SetActive((Data.investment.costs != null && i < Data.investment.costs.Length && Data.investment.costs[i].amount > 0));
 					}
 				}
 			}
@@ -333,6 +333,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 		this.SetFictionName(this.Data.fictionName);
 		
 		if(this._onClick != null){
+			this._onClick.Clicked -= ButtonClickHandler;
 			this._onClick.Clicked += ButtonClickHandler;
 		}
 		
@@ -364,6 +365,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 		this.SetFictionName(this.Data.fictionName);
 
 		if(this._onClick != null){
+			this._onClick.Clicked -= ButtonClickHandler;
 			this._onClick.Clicked += ButtonClickHandler;
 		}
 		
@@ -392,6 +394,7 @@ public class ProductionOrderOptionUI : MonoBehaviour
 		this.SetFictionName(this.Data.fictionName);
 
 		if(this._onClick != null){
+			this._onClick.Clicked -= ButtonClickHandler;
 			this._onClick.Clicked += ButtonClickHandler;
 		}
 		
