@@ -149,6 +149,7 @@ public class ProductionSlotUI : MonoBehaviour
 		_onClickCallback = onClickCallback;
 		_rushCallback = onRushCallback;
 		_doneCallback = onDoneCallback;
+		_wasFree = false;
 		
 		this.ConfigureUi();
 
