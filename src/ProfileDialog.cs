@@ -864,11 +864,12 @@ public class ProfileDialog : CityUIDialog
 					if (member != null)
 					{
 						long date = member.JoinDateMilliseconds;
-						// The join date is clamped to no earlier than the local player's
-						// first-play time, even on a friend's profile.
-						if(date < SocialManager.Instance.FirstPlayedTimestamp)
+						// The join date is clamped to no earlier than the viewed player's
+						// first-play time.
+						long firstPlayed = (_friend == null) ? SocialManager.Instance.FirstPlayedTimestamp : _friend.FirstPlayedTimestamp;
+						if(date < firstPlayed)
 						{
-							date = SocialManager.Instance.FirstPlayedTimestamp;
+							date = firstPlayed;
 						}
 						_guildJoined._amountLabel.text = FormatDate(date);
 						_guildJoined.gameObject.SetActive(true);
