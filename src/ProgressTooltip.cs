@@ -471,7 +471,7 @@ public class ProgressTooltip : MonoBehaviour
 		switch (_progressTooltipType)
 		{
 			case ProgressTooltipType.integer:
-				_amountLabel.text = ZLoc.T2("Dialogs", "Fraction", "current", _changeAmount, "total", _maxAmount);
+				_amountLabel.text = ZLoc.T2("Dialogs", "Fraction", "current", _currentAmount, "total", _maxAmount);
 				break;
 				
 			case ProgressTooltipType.percentage:
