@@ -24,8 +24,7 @@ public class ProtoBuilding : ProtoData, IProtoLocalized, IProto, IProtoData, IPr
 
         /// <summary>
         /// The tags array is shared with the source. capPreReqs is a shallow array clone, so its
-        /// elements are shared too. investmentData is deep-copied, and a null source investment
-        /// throws.
+        /// elements are shared too. investmentData is deep-copied when the source has one.
         /// </summary>
         public ProtoBuilding(ProtoBuilding source) : base(source) {
             this.prefab = source.prefab;
@@ -38,8 +37,16 @@ public class ProtoBuilding : ProtoData, IProtoLocalized, IProto, IProtoData, IPr
             }
             this.peepSpawnCount = source.peepSpawnCount;
             this.storable = source.storable;
-            this.investmentData = new ProtoInvestment(source.investmentData);
+            if (source.investmentData != null)
+            {
+                this.investmentData = new ProtoInvestment(source.investmentData);
+            }
             this.tags = source.tags;
+            this.marketBuildingIconYOffset = source.marketBuildingIconYOffset;
+            this.cardDetailsIcon = source.cardDetailsIcon;
+            this.helpDialog = source.helpDialog;
+            this.useBuildingLevelForLocId = source.useBuildingLevelForLocId;
+            this.isUnique = source.isUnique;
         }
 
         [ResourcePathValidator]
@@ -376,6 +383,7 @@ public class ProtoUpgradeableBuilding : ProtoBuilding, IProtoUpgradeable
 			nextLevelId = null;
 		}
 		building.nextLevelId = nextLevelId;
+		this.upgradeSound = source.upgradeSound;
 	}
 
             /// <summary>
