@@ -41,6 +41,15 @@ public class ProtoFestival : ProtoBuilding
 
 	public ProtoFestival(ProtoFestival source) : base(source)
 	{
+		festivalDurationInSeconds = source.festivalDurationInSeconds;
+		festivalCooldownInSeconds = source.festivalCooldownInSeconds;
+		festivalCooldownPricing = source.festivalCooldownPricing;
+		ruinedState = source.ruinedState;
+		rebuildingState = source.rebuildingState;
+		activeState = source.activeState;
+		cooldownState = source.cooldownState;
+		waitingState = source.waitingState;
+		uiOpenSound = source.uiOpenSound;
 	}
 
 	/// <summary>
