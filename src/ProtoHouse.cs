@@ -172,6 +172,12 @@ public class ProtoHouse : ProtoUpgradeableBuilding, IProtoAmbientAnimations, IPr
            this.timeBetweenHarvests = source.timeBetweenHarvests;
            this.harvestDropTableId = source.harvestDropTableId;
            this.startHarvestable = source.startHarvestable; 
+           this.dropTableModId_FullPop = source.dropTableModId_FullPop;
+           this.doorbellSound = source.doorbellSound;
+           this.ambientAnimationInterval = source.ambientAnimationInterval;
+           this.ambientAnimationChances = source.ambientAnimationChances != null ? (float[])source.ambientAnimationChances.Clone() : null;
+           this.ambientAnimationDurations = source.ambientAnimationDurations != null ? (int[])source.ambientAnimationDurations.Clone() : null;
+           this.ambientAnimations = source.ambientAnimations != null ? (string[])source.ambientAnimations.Clone() : null;
 
            if (source.customCosts != null) {
                 this.customCosts = (ProtoCustomCost[])source.customCosts.Clone();
