@@ -9,6 +9,7 @@ public class ProtoJobBoard: ProtoBuilding
 }
 public ProtoJobBoard(ProtoJobBoard source):base(source)
 {
+	boardPrefab = source.boardPrefab;
 }
 
 	/// <summary>
