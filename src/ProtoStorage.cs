@@ -65,6 +65,8 @@ public class ProtoStorage : ProtoUpgradeableBuilding, IProtoAreaOfEffect, IProto
     {
 		this.grantedResources = source.grantedResources.Copy();
 		this.grantedResourcesMax = source.grantedResourcesMax.Copy();
+		this.grantToCap = source.grantToCap;
+		this.areaOfEffect = source.areaOfEffect;
 	}
 
 	public override ProtoBuilding Clone()
