@@ -72,6 +72,7 @@ public class QueueAnimation : MonoBehaviour
 
 		// Setting enabled to true calls OnEnable only when the component was disabled. The
 		// _running guard keeps the explicit call from initializing twice.
+		_running = false;
 		if (!enabled)
 		{
 			enabled = true;
