@@ -246,12 +246,14 @@ public class RalraVioCamera : MonoBehaviour {
 	private void UpdateShadowTexture() {
 		UpdateShadowsEnabled();
 
-		// targetCameras[0] is dereferenced without a check here. With the texture cleared, the
+		// targetCameras[0] is dereferenced only when it is present. With the texture cleared, the
 		// camera has no render target.
 		if (!_shadowsEnabled) {
 			shadowTexture = null;
-			var cam = targetCameras[0].GetComponent<Camera>();
-			cam.targetTexture = shadowTexture;
+			if (targetCameras.Length > 0 && targetCameras[0] != null) {
+				var cam = targetCameras[0].GetComponent<Camera>();
+				cam.targetTexture = shadowTexture;
+			}
 			return;
 		}
 		
