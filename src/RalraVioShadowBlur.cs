@@ -82,6 +82,7 @@ public class RalraVioShadowBlur : MonoBehaviour
 				Destination = this.GetComponent<Camera>().targetTexture;
 			}
 		}
+		if( Source == null || Destination == null ) return;
 		
 		
 		Material mat = material;
