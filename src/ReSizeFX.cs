@@ -3,6 +3,7 @@ using UnityEngine;
 public class ReSizeFX : MonoBehaviour
 {
     private ParticleSystem[] FXtoReSize;
+    private float[] baseEmissionRates;
     public int xGridSize = 2;
     public int zGridSize = 2;
     public float yHeight = 1f;
@@ -15,6 +16,11 @@ public class ReSizeFX : MonoBehaviour
     void Start()
     {
         FXtoReSize = gameObject.GetComponentsInChildren<ParticleSystem>();
+        baseEmissionRates = new float[FXtoReSize.Length];
+        for(int i = 0; i < FXtoReSize.Length; i++)
+        {
+            baseEmissionRates[i] = Unity52to53.ParticleSystem.GetEmissionRate(FXtoReSize[i]);
+        }
     }
 
     void Update()
@@ -28,9 +34,10 @@ public class ReSizeFX : MonoBehaviour
             {
                 gameObject.transform.localScale = new Vector3(xGridSize / 2f, yHeight, zGridSize / 2f);
 
+                int fxIndex = 0;
                 foreach(ParticleSystem fx in FXtoReSize)
                 {
-                    float rateLeft = Unity52to53.ParticleSystem.GetEmissionRate(fx);
+                    float rateLeft = baseEmissionRates[fxIndex++];
                     // Emission is scaled by the footprint area relative to 2x2. For a 4x4 grid the
                     // scale is 2 on x and z, and the rate is multiplied by 2*2 = 4.
                     Unity52to53.ParticleSystem.SetEmissionRate(fx, rateLeft * ((xGridSize / 2f) * (zGridSize / 2f)));
