@@ -104,6 +104,7 @@ public class RequirementCostCell : MonoBehaviour
         if (_isRequirementMet)
             return;
         BuythroughCostLabel.text = string.Empty + hardCurrencyCost;
+        BuythroughButton.SetActive(true);
         BuythroughButton.GetComponent<SVButtonCallDelegate>().Clicked += OnBuythroughClicked;
         _buythroughCost = hardCurrencyCost;
         _buyThroughSuccessCallback = callback;
@@ -130,9 +131,9 @@ public class RequirementCostCell : MonoBehaviour
         {
             SetMet(true);
             InventoryQuantityLabels[labelIndex].text = string.Empty + _requirementCost;
+            // The callback runs only after a successful charge.
+            _buyThroughSuccessCallback(_resource.id);
         }
-        // The callback runs after either outcome of the charge.
-        _buyThroughSuccessCallback(_resource.id);
     }
 
     public bool GetIsMet()
