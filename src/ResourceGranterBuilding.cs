@@ -210,6 +210,7 @@ public class ResourceGranterBuilding : MonoBehaviour
 
 		if (!UpdateItemCap) {
 			AddGrantedResources(itemName, -amount);
+			removed = true;
 		} else {
 			for(int i = 0; i < grantedResources.Count; ++i) {
 				if (grantedResources[i].item == itemName) {
