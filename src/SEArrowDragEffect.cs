@@ -59,7 +59,7 @@ public class SEArrowDragEffect : SVSequenceEffect
         {
             Fail("Validation failed for end target finder!");
         }
-        else if (SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>(_ghostBuildingId) == null)
+        else if (!string.IsNullOrEmpty(_ghostBuildingId) && SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>(_ghostBuildingId) == null)
         {
             Fail("Couldn't find a building with id : " + _ghostBuildingId + " to load as a ghost building!");
         }
@@ -142,6 +142,7 @@ public class SEArrowDragEffect : SVSequenceEffect
             {
                 ghostBuilding = GameObject.Instantiate(modelRef.ModelPrefab) as GameObject;
                 ghostBuilding.name = modelRef.ModelPrefab.name;
+                ghostBuilding.transform.parent = _arrowFollower.transform;
 
                 ghostBuilding.transform.localPosition = Vector3.zero;
                 ghostBuilding.transform.localScale = Vector3.one;
