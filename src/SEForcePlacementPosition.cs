@@ -18,6 +18,7 @@ public class SEForcePlacementPosition : SVSequenceEffect
         if (!(curState is MoveState))
         {
             Fail("Must be in a MoveState to force placement position.");
+            return;
         }
         
         PlacementModeDelegator.Instance.ForcePlacementPosition(_placementPosition, true);
