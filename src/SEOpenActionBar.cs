@@ -44,6 +44,8 @@ public class SEOpenActionBar : SVSequenceEffect
 				// An action bar that is already open is left as it is.
 				if( !actionBarController.IsOpen )
 					actionBarController.SpawnActionBar();
+
+				Finish();
 			}
             else
 			{
