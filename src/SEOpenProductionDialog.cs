@@ -43,6 +43,10 @@ public class SEOpenProductionDialog : SVSequenceEffect
             SVEngineNotifications.UIOpenDialog += DialogOpened;
             _prodBuilding.OpenDialog();
         }
+        else
+        {
+            Finish();
+        }
     }
     
     private void DialogOpened(string dialogId)
