@@ -390,6 +390,12 @@ public class SVCloudSyncV3DefaultConflictResolver : MonoBehaviour, ISVCloudSyncC
             }
         }
 
+        if (localHistory == null || remoteHistory == null)
+        {
+            Log("Save history missing on both blobs. Cannot autoresolve.");
+            return false;
+        }
+
         string localLastChange = string.Empty;
         // A device with no entry leaves null, so two blobs without an entry for this device
         // compare equal below.
