@@ -62,10 +62,10 @@ public class SVFingerDownEvent : SVFingerGestureEvent<FingerDownEvent>
 public class SVFingerHoverEvent : SVFingerGestureEvent<FingerHoverEvent>
 {
 	/// <summary>
-	/// Set only when hoverPhase is read during an Enter event; 0 until then, and per instance, so a
-	/// separate Exit wrapper does not share it.
+	/// Set only when hoverPhase is read during an Enter event; 0 until then, and shared by all
+	/// instances, so a separate Exit wrapper sees it.
 	/// </summary>
-	private float hoverStartTime;
+	private static float hoverStartTime;
 	public SVFingerHoverEvent (FingerHoverEvent newEvent)
 	{
 		eventSource = newEvent;
@@ -88,7 +88,7 @@ public class SVFingerHoverEvent : SVFingerGestureEvent<FingerHoverEvent>
 	}
 	
 	/// <summary>
-	/// Seconds since hoverPhase last saw Enter on this object; e.g. Enter read at 3.0 and now 4.5
+	/// Seconds since hoverPhase last saw Enter on any hover wrapper; e.g. Enter read at 3.0 and now 4.5
 	/// gives 1.5. Without that read it counts from zero.
 	/// </summary>
 	public float ElapsedTime {
