@@ -329,7 +329,7 @@ public class SVSequenceManager : MonoBehaviour , IUserBlobCallbacksBase, IUserBl
     private SVSequence CreateSequenceInstance( ProtoSequence sequenceData )
     {
         GameObject sequencePrefab = SVAssetManager.Load<GameObject>( sequenceData.prefab );
-        GameObject sequenceObj = GameObject.Instantiate( sequencePrefab ) as GameObject;
+        GameObject sequenceObj = sequencePrefab != null ? GameObject.Instantiate( sequencePrefab ) as GameObject : null;
         SVSequence sequence = null;
         if ( sequenceObj )
         {
