@@ -23,19 +23,19 @@ public class SharedAnimationObject
         animObject = obj;
         prevPos = startPos = animObject.transform.localPosition;
         prevSize = startSize = animObject.transform.localScale.x;
-        // localRotation.x is the quaternion's x component, not an angle.
-        prevRotation = animObject.transform.localRotation.x;
+        // localEulerAngles.x is the rotation about the x axis, in degrees.
+        prevRotation = animObject.transform.localEulerAngles.x;
     }
 
     public void Update()
     {
         posDelta = animObject.transform.localPosition - prevPos;
-        rotationDelta = animObject.transform.localRotation.x - prevRotation;
+        rotationDelta = Mathf.DeltaAngle(prevRotation, animObject.transform.localEulerAngles.x);
         // sizeDelta is a ratio, not a difference; a zero previous x scale makes it Infinity or
         // NaN.
         sizeDelta = animObject.transform.localScale.x / prevSize;
         prevPos = animObject.transform.localPosition;
-        prevRotation = animObject.transform.localRotation.x;
+        prevRotation = animObject.transform.localEulerAngles.x;
         prevSize = animObject.transform.localScale.x;
     }
 }

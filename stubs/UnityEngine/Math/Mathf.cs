@@ -79,5 +79,18 @@ namespace UnityEngine
 			t = -2f * t * t * t + 3f * t * t;
 			return to * t + from * (1f - t);
 		}
+
+		public static bool Approximately(float a, float b)
+		{
+			return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+		}
+
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) % 360f;
+			if (delta < 0f)
+				delta += 360f;
+			return delta > 180f ? delta - 360f : delta;
+		}
 	}
 }
