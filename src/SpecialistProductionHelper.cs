@@ -543,6 +543,14 @@ public class SpecialistProductionHelper : MonoBehaviour {
 				// The level-1 entry is replaced so that its chain is not counted twice.
 				ownedBuildings.Remove(startingBuildingId);
 			}
+			// Any intermediate level of the chain already owned is replaced as well.
+			ProtoUpgradeableBuilding chainBuilding = SVProtoDatabase.GetDataByTypeAndId<ProtoUpgradeableBuilding>(startingBuildingId);
+			while(chainBuilding != null && chainBuilding.id != lastBuildingSeen.id){
+				ownedBuildings.Remove(chainBuilding.id);
+				if(chainBuilding.nextLevelId == null)
+					break;
+				chainBuilding = SVProtoDatabase.GetDataByTypeAndId<ProtoUpgradeableBuilding>(chainBuilding.nextLevelId);
+			}
 			ownedBuildings.Add(lastBuildingSeen.id, lastBuildingSeen as ProtoBuilding);
 			return true;
 		}
