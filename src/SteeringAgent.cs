@@ -285,7 +285,7 @@ public class SteeringAgent
         currentForwardDir.y = 0;
         currentForwardDir = currentForwardDir.normalized;
 
-        float dot = Vector3.Dot(currentForwardDir, _desiredForwardDir);
+        float dot = Mathf.Clamp(Vector3.Dot(currentForwardDir, _desiredForwardDir), -1f, 1f);
 
         float angle = Mathf.Acos(dot);
 
