@@ -95,7 +95,7 @@ public class StreetDetector : SVTouchBehavior, IExpansionCompleteListener
 	public void HandleExpansionComplete()
 	{
 		_isPolluted = false;
-		CheckForAdjacentRoads();
+		CheckForAdjacentRoads(true);
 	}
 
 	public void HandleConstructionComplete()
