@@ -266,12 +266,13 @@ public class TriggerManager : MonoBehaviour
         {
             // Listeners stay registered after firing, so they run again on each matching event
             // until StopListening.
-            for (int i = listeners.Count - 1; i >= 0; --i)
+            TriggerListener[] snapshot = listeners.ToArray();
+            for (int i = snapshot.Length - 1; i >= 0; --i)
             {
-                TriggerListener listener = listeners[i];
-                if (listener.listenerObject == triggerGameObject)
+                TriggerListener listener = snapshot[i];
+                if (listener.listenerObject == triggerGameObject && listeners.Contains(listener))
                 {
-                    listeners[i].callback();
+                    listener.callback();
                 }
             }
         }
