@@ -282,7 +282,7 @@ public class UI3DModel : MonoBehaviour
 	
 	private static float CalculatePixelHeight(Vector3 bounds, Quaternion rotation)
 	{
-		Vector3 v1 = (.5f * new Vector3(-bounds.x, -bounds.y, bounds.z)) - (.5f * new Vector3(-bounds.x, -bounds.y, bounds.z));
+		Vector3 v1 = (.5f * bounds) - (.5f * new Vector3(-bounds.x, -bounds.y, bounds.z));
 		Vector3 v2 = rotation * v1;
 		
 		float u2 = Vector3.Project(v2, Vector3.up).magnitude;
