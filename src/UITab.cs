@@ -16,7 +16,10 @@ public class UITab : MonoBehaviour
 
     void Awake()
     {
-        Initialize();
+        if (allTabs == null)
+        {
+            Initialize();
+        }
         SetStatus(StartsSelected); 
     }
 
