@@ -89,7 +89,7 @@ public static class Unity52to53
 			switch (rate.mode)
 			{
 				case ParticleSystemCurveMode.Constant:
-					return rate.constantMin;
+					return rate.constantMax;
 				default:
 					throw new NotSupportedException();
 			}
