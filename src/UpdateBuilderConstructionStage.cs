@@ -24,7 +24,7 @@ public class UpdateBuilderConstructionStage : ConstructionStage
 			}
 
 			// The below was added so the builder is freed up even if something went wrong earlier.
-			if (bcb == null || bcb.isBuilderInUse)
+			if (constructableBuilding != null && (bcb == null || bcb.isBuilderInUse))
 			{
 				constructableBuilding.RaiseFinishedUsingBuilder();
 			}
