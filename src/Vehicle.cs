@@ -132,6 +132,8 @@ public class Vehicle : MonoBehaviour
         _interactionController.Stop(true);    
 
         StopAllCoroutines();
+        _fadeProcess = null;
+        _fadeState = eFadeState.kNone;
         cachedRenderer = null;
 
         // The fade material came from MaterialPool. It goes back to the pool so a fade cut short
