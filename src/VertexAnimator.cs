@@ -429,14 +429,15 @@ public class VertexAnimator : MonoBehaviour
 
     public void StopAnimation()
     {
-        //check if we were playing and dispatch event
-        if (_currentAnimationData != null)
-        {
-            RaiseAnimationFinished(_currentAnimationData.AnimationName);
-        }
-
+        VertexAnimationData finishedData = _currentAnimationData;
         _currentAnimationData = null;
         ReturnToPreviousMode();
+
+        //check if we were playing and dispatch event
+        if (finishedData != null)
+        {
+            RaiseAnimationFinished(finishedData.AnimationName);
+        }
     }
 
     private bool CanPlayAnimation(VertexAnimationData newAttempt)
