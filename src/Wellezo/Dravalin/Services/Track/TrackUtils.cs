@@ -594,6 +594,26 @@ namespace Wellezo.Dravalin.Services.Track
             {
                 dictionary.Add("overrideExternalSendId", overrideExternalSendId.Value);
             }
+            if (!string.IsNullOrEmpty(overrideKey1))
+            {
+                dictionary.Add("overrideKey1", overrideKey1);
+            }
+            if (!string.IsNullOrEmpty(overrideKey2))
+            {
+                dictionary.Add("overrideKey2", overrideKey2);
+            }
+            if (!string.IsNullOrEmpty(overrideKey3))
+            {
+                dictionary.Add("overrideKey3", overrideKey3);
+            }
+            if (!string.IsNullOrEmpty(overrideKey4))
+            {
+                dictionary.Add("overrideKey4", overrideKey4);
+            }
+            if (!string.IsNullOrEmpty(overrideKey5))
+            {
+                dictionary.Add("overrideKey5", overrideKey5);
+            }
             if (setNewSendTime != null)
             {
                 dictionary.Add("setNewSendTime", setNewSendTime.Value);
@@ -867,6 +887,10 @@ namespace Wellezo.Dravalin.Services.Track
             {
                 dictionary.Add("kingdom", kingdom);
             }
+            if (!string.IsNullOrEmpty(phylum))
+            {
+                dictionary.Add("phylum", phylum);
+            }
             if (amount2 != null)
             {
                 dictionary.Add("amount2", amount2.Value);
@@ -1010,6 +1034,10 @@ namespace Wellezo.Dravalin.Services.Track
             if (sendKey != null)
             {
                 dictionary.Add("sendKey", sendKey);
+            }
+            if (overrideChannel != null)
+            {
+                dictionary.Add("overrideChannel", TrackServiceConstants.StringValue(overrideChannel.Value));
             }
             if (!string.IsNullOrEmpty(overrideKey1))
             {
