@@ -1396,7 +1396,7 @@ public class WorldCellManager : MonoBehaviour
     foreach (SVObstruction ob in nearestObstructions)
     {
       SVDataScript dataHolder = ob.GetComponent<SVDataScript>();
-      if (dataHolder.Data is T)
+      if (null != dataHolder && dataHolder.Data is T)
       {
         DoAction(dataHolder.Data as T);
       }
