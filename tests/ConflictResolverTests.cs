@@ -110,4 +110,17 @@ public class ConflictResolverTests : IClassFixture<BootedGame>
 		Assert.False(results.TakeRemoteBlob);
 		Assert.Equal(Code.RequiredAppUpdate, results.DebugResultCode);
 	}
+
+	[Fact]
+	public void ACloudSaveThatCannotBeReadBesideASaveWithoutHistoryLetsThePlayerChoose()
+	{
+		SVCloudSyncV3ConflictResolutionResults results = null;
+		UnityEngine.Object.FindObjectOfType<SVCloudSyncV3DefaultConflictResolver>().ResolveConflict(Save(100), new byte[] { 1, 2, 3 }, () => new CityCloudSyncBlobInfo(), r => results = r);
+		_booted.Game.Run("wait 1");
+		Assert.Contains("dialog CloudSyncDialog", _booted.Game.Screen());
+		_booted.Game.Run("tap LocalButton", "wait 1");
+		Assert.NotNull(results);
+		Assert.False(results.TakeRemoteBlob);
+		Assert.Equal(Code.ManualResolve, results.DebugResultCode);
+	}
 }
