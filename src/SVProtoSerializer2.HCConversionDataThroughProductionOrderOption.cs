@@ -10,291 +10,291 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	/// constructor values.
 	/// </summary>
 	private static ProtoHCConversionData ReadProtoHCConversionData(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoHCConversionData();
-		int num;
+		var result = new ProtoHCConversionData();
+		int fieldNumber;
 		// ReadFieldHeader returns 0 at the end of the current message or sub-item, which ends the
 		// loop.
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				// Field 148 holds a nested message of this same type. The nested result replaces
-				// __type outright, so fields read before it are dropped and fields after it are
+				// result outright, so fields read before it are dropped and fields after it are
 				// written onto the nested object.
 				case 148:
 				// StartSubItem limits the reader to the nested message's length. EndSubItem must
 				// follow to restore the outer limit before the next header is read.
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoHCConversionData)ReadProtoHCConversionData(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoHCConversionData)ReadProtoHCConversionData(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list150 = new List<ProtoHCConversionTier>();
+				var tiers = new List<ProtoHCConversionTier>();
 				// The field number is captured before the first element because TryReadFieldHeader
 				// compares the next header against it after each element.
-				int __fieldNumber151 = reader.FieldNumber;
+				int tiersField = reader.FieldNumber;
 				// The do/while consumes the element whose header was just read, then continues
 				// while the next header has the same field number. A later, separate run of field
 				// 1 starts a new list and replaces this array, so only the last run survives. Two
 				// consecutive tiers followed by another field give an array of length 2.
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list150.Add((ProtoHCConversionTier)ReadProtoHCConversionTier(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber151));
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					tiers.Add((ProtoHCConversionTier)ReadProtoHCConversionTier(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(tiersField));
 				// ToArray keeps wire order. The do/while always reads at least one element, so
 				// data can never produce an empty array here. An absent field leaves tiers as the
 				// constructor set it.
-				__type.tiers = __list150.ToArray();
+				result.tiers = tiers.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 
 	/// <summary>
 	/// Only the self-nesting field 149 is read for this type. Every other field is skipped.
 	/// </summary>
 	private static ProtoHudTooltip ReadProtoHudTooltip(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoHudTooltip();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoHudTooltip();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 149:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoHudTooltip)ReadProtoHudTooltip(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoHudTooltip)ReadProtoHudTooltip(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 
 	private static ProtoLandExpansionManagerData ReadProtoLandExpansionManagerData(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoLandExpansionManagerData();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoLandExpansionManagerData();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				// Same replacement rule as the other self-nesting fields. expansionData or
 				// unlockInvestments read before field 151 are lost.
 				case 151:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoLandExpansionManagerData)ReadProtoLandExpansionManagerData(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoLandExpansionManagerData)ReadProtoLandExpansionManagerData(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list155 = new List<ProtoLandExpansion>();
-				int __fieldNumber156 = reader.FieldNumber;
+				var expansionData = new List<ProtoLandExpansion>();
+				int expansionDataField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list155.Add((ProtoLandExpansion)ReadProtoLandExpansion(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber156));
-				__type.expansionData = __list155.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					expansionData.Add((ProtoLandExpansion)ReadProtoLandExpansion(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(expansionDataField));
+				result.expansionData = expansionData.ToArray();
 				break;
 				case 2:
-				var __list157 = new List<ProtoInvestment>();
-				int __fieldNumber158 = reader.FieldNumber;
+				var unlockInvestments = new List<ProtoInvestment>();
+				int unlockInvestmentsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list157.Add((ProtoInvestment)ReadProtoInvestment(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber158));
-				__type.unlockInvestments = __list157.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					unlockInvestments.Add((ProtoInvestment)ReadProtoInvestment(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(unlockInvestmentsField));
+				result.unlockInvestments = unlockInvestments.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 
 	/// <summary>
 	/// This type has no self-nesting field, so every known field sets a member directly.
 	/// </summary>
 	private static ProtoLandExpansion ReadProtoLandExpansion(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoLandExpansion();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoLandExpansion();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.expansionType = ReadLandExpansionType(reader);
+				result.expansionType = ReadLandExpansionType(reader);
 				break;
 				case 2:
 				// Nested messages need the sub-item bracket. The scalars and strings below are
 				// read straight from the reader.
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type.zonePreReq = (ProtoPreReqInfo)ReadProtoPreReqInfo(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result.zonePreReq = (ProtoPreReqInfo)ReadProtoPreReqInfo(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 3:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type.unlockInvestment = (ProtoInvestment)ReadProtoInvestment(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result.unlockInvestment = (ProtoInvestment)ReadProtoInvestment(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 4:
-				__type.x = reader.ReadInt32();
+				result.x = reader.ReadInt32();
 				break;
 				case 5:
-				__type.y = reader.ReadInt32();
+				result.y = reader.ReadInt32();
 				break;
 				case 6:
-				__type.checkForAdjacentExpansion = reader.ReadBoolean();
+				result.checkForAdjacentExpansion = reader.ReadBoolean();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoDropTable ReadProtoDropTable(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDropTable();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDropTable();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 152:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDropTable)ReadProtoDropTable(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDropTable)ReadProtoDropTable(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list160 = new List<ProtoDropItem>();
-				int __fieldNumber161 = reader.FieldNumber;
+				var dropItems = new List<ProtoDropItem>();
+				int dropItemsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list160.Add((ProtoDropItem)ReadProtoDropItem(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber161));
-				__type.dropItems = __list160.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					dropItems.Add((ProtoDropItem)ReadProtoDropItem(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(dropItemsField));
+				result.dropItems = dropItems.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoDropItem ReadProtoDropItem(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDropItem();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDropItem();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 153:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDropItem)ReadProtoDropItem(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDropItem)ReadProtoDropItem(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
 				// ReadFloat is a helper of this class. Its result is cast to float for storage.
-				__type.dropRate = (float)ReadFloat(reader);
+				result.dropRate = (float)ReadFloat(reader);
 				break;
 				case 2:
-				var __list162 = new List<ProtoItemAmount>();
-				int __fieldNumber163 = reader.FieldNumber;
+				var rewards = new List<ProtoItemAmount>();
+				int rewardsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list162.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber163));
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					rewards.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(rewardsField));
 				// If a drop item carries no field 2, rewards keeps its constructor value.
-				__type.rewards = __list162.ToArray();
+				result.rewards = rewards.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// No field 1 is read for this type. If present, it is skipped like any unknown field.
 	/// </summary>
 	private static ProtoMatch ReadProtoMatch(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoMatch();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoMatch();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 154:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoMatch)ReadProtoMatch(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoMatch)ReadProtoMatch(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 2:
 				// Repeated strings need no sub-item bracket, since each string carries its own
 				// length prefix.
-				var __list166 = new List<string>();
-				int __fieldNumber167 = reader.FieldNumber;
+				var matchRequirementProtoIds = new List<string>();
+				int matchRequirementProtoIdsField = reader.FieldNumber;
 				do {
-					__list166.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(__fieldNumber167));
+					matchRequirementProtoIds.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(matchRequirementProtoIdsField));
 				// The same last-run rule applies: a separate later run of field 2 replaces this
 				// array.
-				__type.matchRequirementProtoIds = __list166.ToArray();
+				result.matchRequirementProtoIds = matchRequirementProtoIds.ToArray();
 				break;
 				case 3:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type.combineInvestment = (ProtoInvestment)ReadProtoInvestment(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result.combineInvestment = (ProtoInvestment)ReadProtoInvestment(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 4:
-				__type.resultBuildingProtoId = reader.ReadString();
+				result.resultBuildingProtoId = reader.ReadString();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 
 	/// <summary>
 	/// Only scalar fields, with no self-nesting case, so no token is declared.
 	/// </summary>
 	private static ProtoAreaOfEffect ReadProtoAreaOfEffect(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoAreaOfEffect();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			switch (num) {
+		var result = new ProtoAreaOfEffect();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch (fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.aoeType = ReadAreaOfEffectType(reader);
+				result.aoeType = ReadAreaOfEffectType(reader);
 				break;
 				case 2:
-				__type.aoeActivationType = ReadAreaOfEffectActivationType(reader);
+				result.aoeActivationType = ReadAreaOfEffectActivationType(reader);
 				break;
 				case 3:
-				__type.rangeX = reader.ReadInt32();
+				result.rangeX = reader.ReadInt32();
 				break;
 				case 4:
-				__type.rangeZ = reader.ReadInt32();
+				result.rangeZ = reader.ReadInt32();
 				break;
 				case 5:
-				__type.effectiveness = (float)ReadFloat(reader);
+				result.effectiveness = (float)ReadFloat(reader);
 				break;
 				case 6:
-				__type.effectivenessMax = (float)ReadFloat(reader);
+				result.effectivenessMax = (float)ReadFloat(reader);
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
@@ -302,91 +302,91 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	/// and 3.
 	/// </summary>
 	private static ProtoItemCollection ReadProtoItemCollection(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoItemCollection();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoItemCollection();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 156:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoItemCollection)ReadProtoItemCollection(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoItemCollection)ReadProtoItemCollection(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list176 = new List<ProtoItemAmount>();
-				int __fieldNumber177 = reader.FieldNumber;
+				var itemCosts = new List<ProtoItemAmount>();
+				int itemCostsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list176.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber177));
-				__type.itemCosts = __list176.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					itemCosts.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(itemCostsField));
+				result.itemCosts = itemCosts.ToArray();
 				break;
 				case 2:
-				__type.buildingRewardId = reader.ReadString();
+				result.buildingRewardId = reader.ReadString();
 				break;
 				case 3:
-				var __list178 = new List<ProtoItemAmount>();
-				int __fieldNumber179 = reader.FieldNumber;
+				var itemRewards = new List<ProtoItemAmount>();
+				int itemRewardsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list178.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber179));
-				__type.itemRewards = __list178.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					itemRewards.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(itemRewardsField));
+				result.itemRewards = itemRewards.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoVehicle ReadProtoVehicle(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoVehicle();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoVehicle();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 157:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoVehicle)ReadProtoVehicle(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoVehicle)ReadProtoVehicle(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.name = reader.ReadString();
+				result.name = reader.ReadString();
 				break;
 				case 2:
-				__type.prefab = reader.ReadString();
+				result.prefab = reader.ReadString();
 				break;
 				case 3:
-				__type.speed = (float)ReadFloat(reader);
+				result.speed = (float)ReadFloat(reader);
 				break;
 				case 4:
-				__type.acceleration = (float)ReadFloat(reader);
+				result.acceleration = (float)ReadFloat(reader);
 				break;
 				case 5:
-				__type.rotationSpeed = (float)ReadFloat(reader);
+				result.rotationSpeed = (float)ReadFloat(reader);
 				break;
 				case 6:
-				__type.weight = (float)ReadFloat(reader);
+				result.weight = (float)ReadFloat(reader);
 				break;
 				case 7:
-				__type.levelLock = reader.ReadInt32();
+				result.levelLock = reader.ReadInt32();
 				break;
 				case 8:
-				__type.vehicleType = ReadeVehicleType(reader);
+				result.vehicleType = ReadeVehicleType(reader);
 				break;
 				case 9:
-				__type.spawnBuildingID = reader.ReadString();
+				result.spawnBuildingID = reader.ReadString();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
@@ -394,519 +394,519 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	/// preserved and duplicate keys are not merged.
 	/// </summary>
 	private static ProtoVehicleCount ReadProtoVehicleCount(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoVehicleCount();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoVehicleCount();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 158:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoVehicleCount)ReadProtoVehicleCount(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoVehicleCount)ReadProtoVehicleCount(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list182 = new List<KeyValuePair<int, int>>();
-				int __fieldNumber183 = reader.FieldNumber;
+				var roadCountToCarCount = new List<KeyValuePair<int, int>>();
+				int roadCountToCarCountField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
 					// Each pair is its own nested message, so it gets a sub-item bracket like any
 					// other message.
-					__list182.Add((KeyValuePair<int, int>)ReadKeyValuePair_Int32_Int32_(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber183));
-				__type.roadCountToCarCount = __list182.ToArray();
+					roadCountToCarCount.Add((KeyValuePair<int, int>)ReadKeyValuePair_Int32_Int32_(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(roadCountToCarCountField));
+				result.roadCountToCarCount = roadCountToCarCount.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoDefconValues ReadProtoDefconValues(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDefconValues();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDefconValues();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 160:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDefconValues)ReadProtoDefconValues(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDefconValues)ReadProtoDefconValues(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.numPeeps = reader.ReadInt32();
+				result.numPeeps = reader.ReadInt32();
 				break;
 				case 2:
-				__type.numCars = reader.ReadInt32();
+				result.numCars = reader.ReadInt32();
 				break;
 				case 3:
-				__type.numTrees = reader.ReadInt32();
+				result.numTrees = reader.ReadInt32();
 				break;
 				case 4:
-				__type.showVignette = reader.ReadBoolean();
+				result.showVignette = reader.ReadBoolean();
 				break;
 				case 5:
-				__type.showFog = reader.ReadBoolean();
+				result.showFog = reader.ReadBoolean();
 				break;
 				case 6:
-				__type.showClouds = reader.ReadBoolean();
+				result.showClouds = reader.ReadBoolean();
 				break;
 				case 7:
-				__type.showEffects = reader.ReadBoolean();
+				result.showEffects = reader.ReadBoolean();
 				break;
 				case 8:
-				__type.showDOF = reader.ReadBoolean();
+				result.showDOF = reader.ReadBoolean();
 				break;
 				case 9:
-				__type.shaderLOD = reader.ReadInt32();
+				result.shaderLOD = reader.ReadInt32();
 				break;
 				case 10:
-				__type.qualitySetting = reader.ReadInt32();
+				result.qualitySetting = reader.ReadInt32();
 				break;
 				case 11:
-				__type.zoomLimitFactor = (float)ReadFloat(reader);
+				result.zoomLimitFactor = (float)ReadFloat(reader);
 				break;
 				case 12:
-				__type.fovFactor = (float)ReadFloat(reader);
+				result.fovFactor = (float)ReadFloat(reader);
 				break;
 				case 13:
-				__type.cameraRotateLimitFactor = (float)ReadFloat(reader);
+				result.cameraRotateLimitFactor = (float)ReadFloat(reader);
 				break;
 				case 14:
-				__type.meshMergeEnabled = reader.ReadBoolean();
+				result.meshMergeEnabled = reader.ReadBoolean();
 				break;
 				case 15:
-				__type.targetFrameRate = reader.ReadInt32();
+				result.targetFrameRate = reader.ReadInt32();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// targetFrameRate is also read into ProtoDefconValues. The two values are read independently.
 	/// </summary>
 	private static ProtoDefconDevice ReadProtoDefconDevice(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDefconDevice();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDefconDevice();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 161:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDefconDevice)ReadProtoDefconDevice(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDefconDevice)ReadProtoDefconDevice(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.defconLevel = reader.ReadInt32();
+				result.defconLevel = reader.ReadInt32();
 				break;
 				case 2:
-				__type.description = reader.ReadString();
+				result.description = reader.ReadString();
 				break;
 				case 3:
-				__type.targetFrameRate = reader.ReadInt32();
+				result.targetFrameRate = reader.ReadInt32();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoGoal ReadProtoGoal(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoGoal();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoGoal();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 162:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoGoal)ReadProtoGoal(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoGoal)ReadProtoGoal(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.autoStart = reader.ReadBoolean();
+				result.autoStart = reader.ReadBoolean();
 				break;
 				case 2:
-				__type.goalType = ReadGoalType(reader);
+				result.goalType = ReadGoalType(reader);
 				break;
 				case 3:
 				// requirements is a single nested message. A repeated field 3 replaces the earlier
 				// value rather than merging with it.
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type.requirements = (ProtoMultiPreReqInfo)ReadProtoMultiPreReqInfo(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result.requirements = (ProtoMultiPreReqInfo)ReadProtoMultiPreReqInfo(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 4:
-				var __list186 = new List<ProtoItemAmount>();
-				int __fieldNumber187 = reader.FieldNumber;
+				var rewards = new List<ProtoItemAmount>();
+				int rewardsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list186.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber187));
-				__type.rewards = __list186.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					rewards.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(rewardsField));
+				result.rewards = rewards.ToArray();
 				break;
 				case 5:
-				var __list188 = new List<ProtoRewardTable>();
-				int __fieldNumber189 = reader.FieldNumber;
+				var rewardTable = new List<ProtoRewardTable>();
+				int rewardTableField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list188.Add((ProtoRewardTable)ReadProtoRewardTable(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber189));
-				__type.rewardTable = __list188.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					rewardTable.Add((ProtoRewardTable)ReadProtoRewardTable(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(rewardTableField));
+				result.rewardTable = rewardTable.ToArray();
 				break;
 				case 6:
-				var __list190 = new List<ProtoGoalTask>();
-				int __fieldNumber191 = reader.FieldNumber;
+				var tasks = new List<ProtoGoalTask>();
+				int tasksField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list190.Add((ProtoGoalTask)ReadProtoGoalTask(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber191));
-				__type.tasks = __list190.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					tasks.Add((ProtoGoalTask)ReadProtoGoalTask(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(tasksField));
+				result.tasks = tasks.ToArray();
 				break;
 				case 7:
-				__type.peepID = reader.ReadString();
+				result.peepID = reader.ReadString();
 				break;
 				case 8:
-				__type.showFTUEArrows = reader.ReadBoolean();
+				result.showFTUEArrows = reader.ReadBoolean();
 				break;
 				case 9:
-				__type.isDismissable = reader.ReadBoolean();
+				result.isDismissable = reader.ReadBoolean();
 				break;
 				case 10:
-				__type.isChallenge = reader.ReadBoolean();
+				result.isChallenge = reader.ReadBoolean();
 				break;
 				case 11:
-				__type.introPeepID = reader.ReadString();
+				result.introPeepID = reader.ReadString();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoGoalTask ReadProtoGoalTask(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoGoalTask();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoGoalTask();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.taskType = ReadGoalTaskType(reader);
+				result.taskType = ReadGoalTaskType(reader);
 				break;
 				case 2:
-				__type.target = reader.ReadString();
+				result.target = reader.ReadString();
 				break;
 				case 3:
-				__type.targetModifier = reader.ReadString();
+				result.targetModifier = reader.ReadString();
 				break;
 				case 4:
-				__type.count = reader.ReadInt32();
+				result.count = reader.ReadInt32();
 				break;
 				case 5:
 				// countTable entries keep wire order. No sorting by playerLevel happens here.
-				var __list202 = new List<ProtoCountTable>();
-				int __fieldNumber203 = reader.FieldNumber;
+				var countTable = new List<ProtoCountTable>();
+				int countTableField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list202.Add((ProtoCountTable)ReadProtoCountTable(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber203));
-				__type.countTable = __list202.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					countTable.Add((ProtoCountTable)ReadProtoCountTable(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(countTableField));
+				result.countTable = countTable.ToArray();
 				break;
 				case 6:
-				__type.icon = reader.ReadString();
+				result.icon = reader.ReadString();
 				break;
 				case 7:
-				__type.history = reader.ReadBoolean();
+				result.history = reader.ReadBoolean();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// The token is declared inside the repeated-field loop because no other field here needs it.
 	/// </summary>
 	private static ProtoRewardTable ReadProtoRewardTable(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoRewardTable();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		var result = new ProtoRewardTable();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.playerLevel = reader.ReadInt32();
+				result.playerLevel = reader.ReadInt32();
 				break;
 				case 2:
-				var __list204 = new List<ProtoItemAmountCoeff>();
-				int __fieldNumber205 = reader.FieldNumber;
+				var rewards = new List<ProtoItemAmountCoeff>();
+				int rewardsField = reader.FieldNumber;
 				do {
-					global::ProtoBuf.SubItemToken __token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list204.Add((ProtoItemAmountCoeff)ReadProtoItemAmountCoeff(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber205));
-				__type.rewards = __list204.ToArray();
+					global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					rewards.Add((ProtoItemAmountCoeff)ReadProtoItemAmountCoeff(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(rewardsField));
+				result.rewards = rewards.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoItemAmountCoeff ReadProtoItemAmountCoeff(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoItemAmountCoeff();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		var result = new ProtoItemAmountCoeff();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.item = reader.ReadString();
+				result.item = reader.ReadString();
 				break;
 				case 2:
-				__type.amountCoeff = (float)ReadFloat(reader);
+				result.amountCoeff = (float)ReadFloat(reader);
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoCountTable ReadProtoCountTable(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoCountTable();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		var result = new ProtoCountTable();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 1:
-				__type.playerLevel = reader.ReadInt32();
+				result.playerLevel = reader.ReadInt32();
 				break;
 				case 2:
-				__type.minCount = reader.ReadInt32();
+				result.minCount = reader.ReadInt32();
 				break;
 				case 3:
 				// minCount and maxCount are stored as read. No ordering check between them is made
 				// here.
-				__type.maxCount = reader.ReadInt32();
+				result.maxCount = reader.ReadInt32();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// Both cost lists use ProtoItemAmount and are kept apart only by field numbers 1 and 2.
 	/// </summary>
 	private static ProtoFranchiseDef ReadProtoFranchiseDef(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoFranchiseDef();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoFranchiseDef();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 163:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoFranchiseDef)ReadProtoFranchiseDef(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoFranchiseDef)ReadProtoFranchiseDef(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list194 = new List<ProtoItemAmount>();
-				int __fieldNumber195 = reader.FieldNumber;
+				var initialPurchaseCosts = new List<ProtoItemAmount>();
+				int initialPurchaseCostsField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list194.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber195));
-				__type.initialPurchaseCosts = __list194.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					initialPurchaseCosts.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(initialPurchaseCostsField));
+				result.initialPurchaseCosts = initialPurchaseCosts.ToArray();
 				break;
 				case 2:
-				var __list196 = new List<ProtoItemAmount>();
-				int __fieldNumber197 = reader.FieldNumber;
+				var newMemberCostPerLevel = new List<ProtoItemAmount>();
+				int newMemberCostPerLevelField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list196.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber197));
-				__type.newMemberCostPerLevel = __list196.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					newMemberCostPerLevel.Add((ProtoItemAmount)ReadProtoItemAmount(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(newMemberCostPerLevelField));
+				result.newMemberCostPerLevel = newMemberCostPerLevel.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// The strategy and placement styles are stored as raw strings, with no validation here.
 	/// </summary>
 	private static ProtoCitySimulationTest ReadProtoCitySimulationTest(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoCitySimulationTest();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoCitySimulationTest();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 164:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoCitySimulationTest)ReadProtoCitySimulationTest(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoCitySimulationTest)ReadProtoCitySimulationTest(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.numRuns = reader.ReadInt32();
+				result.numRuns = reader.ReadInt32();
 				break;
 				case 2:
-				__type.stopAtLevel = reader.ReadInt32();
+				result.stopAtLevel = reader.ReadInt32();
 				break;
 				case 3:
-				__type.stopAfterDay = reader.ReadInt32();
+				result.stopAfterDay = reader.ReadInt32();
 				break;
 				case 4:
-				__type.sessionTimeMinutes = (float)ReadFloat(reader);
+				result.sessionTimeMinutes = (float)ReadFloat(reader);
 				break;
 				case 5:
-				__type.sessionsPerDay = (float)ReadFloat(reader);
+				result.sessionsPerDay = (float)ReadFloat(reader);
 				break;
 				case 6:
-				__type.curStrategyType = reader.ReadString();
+				result.curStrategyType = reader.ReadString();
 				break;
 				case 7:
-				__type.decoPlacementStyle = reader.ReadString();
+				result.decoPlacementStyle = reader.ReadString();
 				break;
 				case 8:
-				__type.housePlacementStyle = reader.ReadString();
+				result.housePlacementStyle = reader.ReadString();
 				break;
 				case 9:
-				__type.businessPlacementStyle = reader.ReadString();
+				result.businessPlacementStyle = reader.ReadString();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoDropTableModData ReadProtoDropTableModData(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDropTableModData();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDropTableModData();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 165:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDropTableModData)ReadProtoDropTableModData(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDropTableModData)ReadProtoDropTableModData(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				__type.dropItem = reader.ReadString();
+				result.dropItem = reader.ReadString();
 				break;
 				case 2:
 				// rateAdd and rateMult are stored as given. This reader does not combine them.
-				__type.rateAdd = (float)ReadFloat(reader);
+				result.rateAdd = (float)ReadFloat(reader);
 				break;
 				case 3:
-				__type.rateMult = (float)ReadFloat(reader);
+				result.rateMult = (float)ReadFloat(reader);
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	private static ProtoDropTableMod ReadProtoDropTableMod(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoDropTableMod();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoDropTableMod();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 166:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoDropTableMod)ReadProtoDropTableMod(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoDropTableMod)ReadProtoDropTableMod(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 1:
-				var __list198 = new List<ProtoDropTableModData>();
-				int __fieldNumber199 = reader.FieldNumber;
+				var modData = new List<ProtoDropTableModData>();
+				int modDataField = reader.FieldNumber;
 				do {
-					__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-					__list198.Add((ProtoDropTableModData)ReadProtoDropTableModData(reader));
-					global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
-				} while(reader.TryReadFieldHeader(__fieldNumber199));
-				__type.modData = __list198.ToArray();
+					token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+					modData.Add((ProtoDropTableModData)ReadProtoDropTableModData(reader));
+					global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
+				} while(reader.TryReadFieldHeader(modDataField));
+				result.modData = modData.ToArray();
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 	
 	/// <summary>
 	/// No field 1 is read for this type. If present, it is skipped like any unknown field.
 	/// </summary>
 	private static ProtoProductionOrderOption ReadProtoProductionOrderOption(ProtoBuf.ProtoReader reader) {
-		var __type = new ProtoProductionOrderOption();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0) {
-			global::ProtoBuf.SubItemToken __token;
-			switch(num) {
+		var result = new ProtoProductionOrderOption();
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			global::ProtoBuf.SubItemToken token;
+			switch(fieldNumber) {
 				default:
 				reader.SkipField();
 				break;
 				case 167:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type = (ProtoProductionOrderOption)ReadProtoProductionOrderOption(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result = (ProtoProductionOrderOption)ReadProtoProductionOrderOption(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 2:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
 				// investment and unlockPrereq are single nested messages. A repeated occurrence
 				// replaces the earlier value.
-				__type.investment = (ProtoInvestment)ReadProtoInvestment(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				result.investment = (ProtoInvestment)ReadProtoInvestment(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 3:
-				__type.fictionIcon = reader.ReadString();
+				result.fictionIcon = reader.ReadString();
 				break;
 				case 4:
-				__type.fictionName = reader.ReadString();
+				result.fictionName = reader.ReadString();
 				break;
 				case 5:
-				__token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-				__type.unlockPrereq = (ProtoPreReqInfo)ReadProtoPreReqInfo(reader);
-				global::ProtoBuf.ProtoReader.EndSubItem(__token, reader);
+				token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
+				result.unlockPrereq = (ProtoPreReqInfo)ReadProtoPreReqInfo(reader);
+				global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
 				break;
 				case 6:
-				__type.fictionPrefab = reader.ReadString();
+				result.fictionPrefab = reader.ReadString();
 				break;
 				case 7:
-				__type.experimentTimeMultiplier = (float)ReadFloat(reader);
+				result.experimentTimeMultiplier = (float)ReadFloat(reader);
 				break;
 				case 8:
-				__type.experimentGoodsMultiplier = (float)ReadFloat(reader);
+				result.experimentGoodsMultiplier = (float)ReadFloat(reader);
 				break;
 			}
 		}
-		return __type;
+		return result;
 	}
 
 }

@@ -82,10 +82,10 @@ public partial class SVProtoSerializer2
 	{
 		ProtoDatabase result = new ProtoDatabase();
 		result.datas = new Dictionary<string, ProtoData>();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (fieldNumber != 1)
 			{
 				reader.SkipField();
 				continue;
@@ -126,15 +126,15 @@ public partial class SVProtoSerializer2
 	{
 		ProtoData result = new ProtoData();
 		Dictionary<int, Type> subtypes = SubtypesOf(typeof(ProtoData));
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
 			Type subtype;
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				result.id = reader.ReadString();
 			}
-			else if (subtypes.TryGetValue(num, out subtype))
+			else if (subtypes.TryGetValue(fieldNumber, out subtype))
 			{
 				result = (ProtoData)ReadSubItem(reader, r => ReadObject(subtype, r));
 			}
@@ -296,10 +296,10 @@ public partial class SVProtoSerializer2
 	private static ProtoExpression ReadProtoExpression(ProtoReader reader)
 	{
 		ProtoExpression result = new ProtoExpression();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				result.expression = reader.ReadString();
 			}
@@ -314,10 +314,10 @@ public partial class SVProtoSerializer2
 	private static ProtoItemAmount ReadProtoItemAmount(ProtoReader reader)
 	{
 		ProtoItemAmount result = new ProtoItemAmount();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				result.item = reader.ReadString();
@@ -340,10 +340,10 @@ public partial class SVProtoSerializer2
 	{
 		TKey key = default(TKey);
 		TValue value = default(TValue);
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				key = readKey(reader);
@@ -394,10 +394,10 @@ public partial class SVProtoSerializer2
 	private static ProtoInvestment ReadProtoInvestment(ProtoReader reader)
 	{
 		ProtoInvestment result = new ProtoInvestment();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				result.costs = ReadRepeatedProtoItemAmount(reader);
@@ -422,10 +422,10 @@ public partial class SVProtoSerializer2
 	private static ProtoPreReqInfo ReadProtoPreReqInfo(ProtoReader reader)
 	{
 		ProtoPreReqInfo result = new ProtoPreReqInfo();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				result.kind = (PreReqKind)reader.ReadInt32();
@@ -447,10 +447,10 @@ public partial class SVProtoSerializer2
 	private static ProtoMultiPreReqInfo ReadProtoMultiPreReqInfo(ProtoReader reader)
 	{
 		ProtoMultiPreReqInfo result = new ProtoMultiPreReqInfo();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (fieldNumber != 1)
 			{
 				reader.SkipField();
 				continue;
@@ -463,10 +463,10 @@ public partial class SVProtoSerializer2
 	private static ProtoPlusCapPreReq ReadProtoPlusCapPreReq(ProtoReader reader)
 	{
 		ProtoPlusCapPreReq result = new ProtoPlusCapPreReq();
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				result.plusCapAmount = reader.ReadInt32();
@@ -688,16 +688,16 @@ public partial class SVProtoSerializer2
 		object result = Activator.CreateInstance(type);
 		Dictionary<int, ContractMember> members = FlatMembers(type);
 		Dictionary<int, Type> subtypes = SubtypesOf(type);
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
 			Type subtype;
 			ContractMember member;
-			if (subtypes.TryGetValue(num, out subtype))
+			if (subtypes.TryGetValue(fieldNumber, out subtype))
 			{
 				result = ReadSubItem(reader, r => ReadObject(subtype, r));
 			}
-			else if (members.TryGetValue(num, out member))
+			else if (members.TryGetValue(fieldNumber, out member))
 			{
 				member.Set(result, ReadMemberValue(member.type, reader));
 			}
@@ -792,14 +792,14 @@ public partial class SVProtoSerializer2
 		key = DefaultOf(keyType);
 		value = DefaultOf(valueType);
 		SubItemToken token = ProtoReader.StartSubItem(reader);
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				key = ReadValue(keyType, reader);
 			}
-			else if (num == 2)
+			else if (fieldNumber == 2)
 			{
 				value = ReadValue(valueType, reader);
 			}

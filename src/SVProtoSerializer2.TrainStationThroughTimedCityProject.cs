@@ -7,14 +7,14 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoTrainStation ReadProtoTrainStation(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoTrainStation();
-        int num;
+        var result = new ProtoTrainStation();
+        int fieldNumber;
         // ReadFieldHeader returns 0 at the end of the current sub-item or stream, so this loop
         // reads exactly one message body. A scalar field that appears twice is simply assigned
         // again, so the last value wins.
-        while ((num = reader.ReadFieldHeader()) > 0)
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     // Skipping consumes the unknown field's payload according to its wire type.
@@ -31,103 +31,103 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                     // consumed and lifts the limit. Each start needs its matching end, in this
                     // order, or the outer loop resumes at the wrong position.
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested message is read into a fresh object that replaces obj. Values
+                    // The nested message is read into a fresh object that replaces result. Values
                     // read from earlier fields of this message are dropped, and fields that follow
                     // the sub-item are written onto the replacement. A second field 182 replaces
                     // it again.
-                    obj = ReadProtoTrainStation(reader);
+                    result = ReadProtoTrainStation(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.prefab = reader.ReadString();
+                    result.prefab = reader.ReadString();
                     break;
                 case 2:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.investmentData = ReadProtoInvestment(reader);
+                    result.investmentData = ReadProtoInvestment(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 6:
-                    obj.marketCategoryId = reader.ReadString();
+                    result.marketCategoryId = reader.ReadString();
                     break;
                 case 7:
-                    obj.marketPriority = reader.ReadInt32();
+                    result.marketPriority = reader.ReadInt32();
                     break;
                 case 8:
                 {
-                    var list = new System.Collections.Generic.List<ProtoPlusCapPreReq>();
+                    var items = new System.Collections.Generic.List<ProtoPlusCapPreReq>();
                     // The loop has already consumed the first header of the run, so the do-while
                     // reads one element before testing. TryReadFieldHeader only consumes the next
                     // header if it carries this same number, so the list gathers one consecutive
                     // run.
-                    var field = reader.FieldNumber;
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoPlusCapPreReq(reader));
+                        items.Add(ReadProtoPlusCapPreReq(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
+                    } while (reader.TryReadFieldHeader(expectedField));
                     // A present field always yields an array with at least one element. A later,
                     // separate run of field 8 builds a new list and replaces this array instead of
                     // appending to it.
-                    obj.capPreReqs = list.ToArray();
+                    result.capPreReqs = items.ToArray();
                     break;
                 }
                 case 10:
-                    obj.peepSpawnCount = reader.ReadInt32();
+                    result.peepSpawnCount = reader.ReadInt32();
                     break;
                 case 11:
-                    obj.storable = reader.ReadBoolean();
+                    result.storable = reader.ReadBoolean();
                     break;
                 case 12:
                     // ReadFloat is a helper of this class, not a ProtoReader method, and every
                     // float field in these readers goes through it.
-                    obj.marketBuildingIconYOffset = ReadFloat(reader);
+                    result.marketBuildingIconYOffset = ReadFloat(reader);
                     break;
                 case 13:
-                    obj.cardDetailsIcon = reader.ReadString();
+                    result.cardDetailsIcon = reader.ReadString();
                     break;
                 case 14:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         // Each tag is its own length-delimited entry carrying the same field
                         // number, so a run of N tags costs N headers.
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.tags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.tags = items.ToArray();
                     break;
                 }
                 case 15:
-                    obj.helpDialog = reader.ReadString();
+                    result.helpDialog = reader.ReadString();
                     break;
                 case 16:
-                    obj.useBuildingLevelForLocId = reader.ReadBoolean();
+                    result.useBuildingLevelForLocId = reader.ReadBoolean();
                     break;
                 case 21:
                     // Here field 21 is an int32 level, but the gateway reader reads field 21 as a
                     // string. Field numbers only carry meaning within one message type.
-                    obj.level = reader.ReadInt32();
+                    result.level = reader.ReadInt32();
                     break;
                 case 22:
-                    obj.nextLevelId = reader.ReadString();
+                    result.nextLevelId = reader.ReadString();
                     break;
                 case 23:
-                    obj.upgradeSound = reader.ReadString();
+                    result.upgradeSound = reader.ReadString();
                     break;
                 // Field 102 is far above the others. Any number without a case, including those in
                 // between, falls to the default and is skipped.
                 case 102:
-                    obj.maxVisitActions = reader.ReadInt32();
+                    result.maxVisitActions = reader.ReadInt32();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -136,11 +136,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoFranchiseLeague ReadProtoFranchiseLeague(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoFranchiseLeague();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoFranchiseLeague();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -148,28 +148,28 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 183:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // As with the other self-typed fields, the nested league replaces obj, and
+                    // As with the other self-typed fields, the nested league replaces result, and
                     // fields 1 to 4 read before it are lost.
-                    obj = ReadProtoFranchiseLeague(reader);
+                    result = ReadProtoFranchiseLeague(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.icon = reader.ReadString();
+                    result.icon = reader.ReadString();
                     break;
                 case 2:
-                    obj.previousLeagueId = reader.ReadString();
+                    result.previousLeagueId = reader.ReadString();
                     break;
                 case 3:
-                    obj.nextLeagueId = reader.ReadString();
+                    result.nextLeagueId = reader.ReadString();
                     break;
                 case 4:
-                    obj.bonusVisitGoods = reader.ReadInt32();
+                    result.bonusVisitGoods = reader.ReadInt32();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -178,11 +178,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoGateway ReadProtoGateway(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoGateway();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoGateway();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -190,79 +190,79 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 184:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested gateway replaces obj, so only fields that come after this
+                    // The nested gateway replaces result, so only fields that come after this
                     // sub-item survive on the returned object.
-                    obj = ReadProtoGateway(reader);
+                    result = ReadProtoGateway(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.prefab = reader.ReadString();
+                    result.prefab = reader.ReadString();
                     break;
                 case 2:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.investmentData = ReadProtoInvestment(reader);
+                    result.investmentData = ReadProtoInvestment(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 6:
-                    obj.marketCategoryId = reader.ReadString();
+                    result.marketCategoryId = reader.ReadString();
                     break;
                 case 7:
-                    obj.marketPriority = reader.ReadInt32();
+                    result.marketPriority = reader.ReadInt32();
                     break;
                 case 8:
                 {
-                    var list = new System.Collections.Generic.List<ProtoPlusCapPreReq>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoPlusCapPreReq>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoPlusCapPreReq(reader));
+                        items.Add(ReadProtoPlusCapPreReq(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.capPreReqs = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.capPreReqs = items.ToArray();
                     break;
                 }
                 case 10:
-                    obj.peepSpawnCount = reader.ReadInt32();
+                    result.peepSpawnCount = reader.ReadInt32();
                     break;
                 case 11:
-                    obj.storable = reader.ReadBoolean();
+                    result.storable = reader.ReadBoolean();
                     break;
                 case 12:
-                    obj.marketBuildingIconYOffset = ReadFloat(reader);
+                    result.marketBuildingIconYOffset = ReadFloat(reader);
                     break;
                 case 13:
-                    obj.cardDetailsIcon = reader.ReadString();
+                    result.cardDetailsIcon = reader.ReadString();
                     break;
                 case 14:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.tags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.tags = items.ToArray();
                     break;
                 }
                 case 15:
-                    obj.helpDialog = reader.ReadString();
+                    result.helpDialog = reader.ReadString();
                     break;
                 case 16:
-                    obj.useBuildingLevelForLocId = reader.ReadBoolean();
+                    result.useBuildingLevelForLocId = reader.ReadBoolean();
                     break;
                 // A string here, while the train station reader takes field 21 as an int32. A
                 // payload of one type cannot be read with the other's reader.
                 case 21:
-                    obj.aspirationDisplayContainerName = reader.ReadString();
+                    result.aspirationDisplayContainerName = reader.ReadString();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -271,11 +271,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoGuildWeightedTable ReadProtoGuildWeightedTable(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoGuildWeightedTable();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoGuildWeightedTable();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -283,7 +283,7 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 185:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoGuildWeightedTable(reader);
+                    result = ReadProtoGuildWeightedTable(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
@@ -296,7 +296,7 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                     // This assigns a ProtoGuildEventTask to a ProtoGuildWeightedTable variable.
                     // That compiles only because the task type converts to the table type, so
                     // callers may receive a task typed as the table.
-                    obj = ReadProtoGuildEventTask(reader);
+                    result = ReadProtoGuildEventTask(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
@@ -305,20 +305,20 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // The same conversion applies to ProtoGuildEventReward. Whatever was read
                     // before, including weight, is dropped with the old object.
-                    obj = ReadProtoGuildEventReward(reader);
+                    result = ReadProtoGuildEventReward(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
                     // Field 1 is weight in this reader and in both derived readers. A weight
                     // written after a 186 or 188 sub-item lands on the task or reward that
-                    // replaced obj.
-                    obj.weight = reader.ReadInt32();
+                    // replaced result.
+                    result.weight = reader.ReadInt32();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -327,11 +327,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoGuildEventTask ReadProtoGuildEventTask(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoGuildEventTask();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoGuildEventTask();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -339,36 +339,36 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 186:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested task replaces obj, which discards any weight, duration, points or
+                    // The nested task replaces result, which discards any weight, duration, points or
                     // goal task read earlier in this body.
-                    obj = ReadProtoGuildEventTask(reader);
+                    result = ReadProtoGuildEventTask(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.weight = reader.ReadInt32();
+                    result.weight = reader.ReadInt32();
                     break;
                 case 2:
                     // Seconds as an int32. For example, 86400 is one day, and the largest value is
                     // 2,147,483,647.
-                    obj.durationSeconds = reader.ReadInt32();
+                    result.durationSeconds = reader.ReadInt32();
                     break;
                 case 3:
-                    obj.points = reader.ReadInt32();
+                    result.points = reader.ReadInt32();
                     break;
                 case 4:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // A single nested goal task, not a list. A repeated field 4 leaves only the
                     // last one.
-                    obj.goalTask = ReadProtoGoalTask(reader);
+                    result.goalTask = ReadProtoGoalTask(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -376,11 +376,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoGuildEventTier ReadProtoGuildEventTier(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoGuildEventTier();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoGuildEventTier();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -388,28 +388,28 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 187:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoGuildEventTier(reader);
+                    result = ReadProtoGuildEventTier(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
                 {
-                    var list = new System.Collections.Generic.List<int>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<int>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         // Each threshold is a separate varint entry with field number 1, and a
                         // consecutive run keeps its order in rewardThreshold. For example, three
                         // entries 100, 250, 500 give an array of length 3 in that order.
-                        list.Add(reader.ReadInt32());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.rewardThreshold = list.ToArray();
+                        items.Add(reader.ReadInt32());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.rewardThreshold = items.ToArray();
                     break;
                 }
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -417,11 +417,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoGuildEventReward ReadProtoGuildEventReward(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoGuildEventReward();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoGuildEventReward();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -429,25 +429,25 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 188:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoGuildEventReward(reader);
+                    result = ReadProtoGuildEventReward(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.weight = reader.ReadInt32();
+                    result.weight = reader.ReadInt32();
                     break;
                 case 2:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // A single item amount. If field 2 repeats, the last sub-message wins.
-                    obj.itemAmount = ReadProtoItemAmount(reader);
+                    result.itemAmount = ReadProtoItemAmount(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -455,11 +455,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoCityProjectDataTables ReadProtoCityProjectDataTables(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoCityProjectDataTables();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoCityProjectDataTables();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -467,7 +467,7 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 189:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoCityProjectDataTables(reader);
+                    result = ReadProtoCityProjectDataTables(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
@@ -476,21 +476,21 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // Fields 1, 2, 3 and 11 share ReadProtoLevelToValueMapping, and only the field
                     // number decides which table the mapping fills.
-                    obj.inventoryMagnetismTable = ReadProtoLevelToValueMapping(reader);
+                    result.inventoryMagnetismTable = ReadProtoLevelToValueMapping(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 2:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.eventHeartRewardTable = ReadProtoLevelToValueMapping(reader);
+                    result.eventHeartRewardTable = ReadProtoLevelToValueMapping(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 3:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.eventXPRewardTable = ReadProtoLevelToValueMapping(reader);
+                    result.eventXPRewardTable = ReadProtoLevelToValueMapping(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
@@ -498,15 +498,15 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 {
                     // Each key/value pair is its own sub-message framed by a token. The dictionary
                     // fields below are read without a token.
-                    var list = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<float, float>>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<float, float>>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadKeyValuePair_Single_Single_(reader));
+                        items.Add(ReadKeyValuePair_Single_Single_(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.rewardTiltingChart = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.rewardTiltingChart = items.ToArray();
                     break;
                 }
                 case 5:
@@ -514,63 +514,63 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                     // ReadDictionary_ProtoItemTier_Single_ receives the reader positioned at this
                     // field and must consume all of it. Otherwise the loop would read its next
                     // header from inside the entry.
-                    obj.itemTierMultipliersTable = ReadDictionary_ProtoItemTier_Single_(reader);
+                    result.itemTierMultipliersTable = ReadDictionary_ProtoItemTier_Single_(reader);
                     break;
                 case 9:
                     // Fields 5, 9, 10, 13 and 18 all use the same dictionary reader. Each
                     // assignment replaces the whole property with the value that reader returns.
-                    obj.gimmeChanceTable = ReadDictionary_ProtoItemTier_Single_(reader);
+                    result.gimmeChanceTable = ReadDictionary_ProtoItemTier_Single_(reader);
                     break;
                 case 10:
-                    obj.gimmeChanceTableTimed = ReadDictionary_ProtoItemTier_Single_(reader);
+                    result.gimmeChanceTableTimed = ReadDictionary_ProtoItemTier_Single_(reader);
                     break;
                 case 11:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.drainerCoinRewardTable = ReadProtoLevelToValueMapping(reader);
+                    result.drainerCoinRewardTable = ReadProtoLevelToValueMapping(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 12:
                 {
-                    var list = new System.Collections.Generic.List<ProtoCityProjectDataTableRow>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoCityProjectDataTableRow>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoCityProjectDataTableRow(reader));
+                        items.Add(ReadProtoCityProjectDataTableRow(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.dataTableRows = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.dataTableRows = items.ToArray();
                     break;
                 }
                 case 13:
-                    obj.proTiersBaseLoad = ReadDictionary_ProtoItemTier_Single_(reader);
+                    result.proTiersBaseLoad = ReadDictionary_ProtoItemTier_Single_(reader);
                     break;
                 case 14:
                     // Fields 14 to 17 are floats read through ReadFloat, and field 19 is a
                     // boolean. A nonzero varint reads as true.
-                    obj.experimentEventsDifficulty = ReadFloat(reader);
+                    result.experimentEventsDifficulty = ReadFloat(reader);
                     break;
                 case 15:
-                    obj.experimentEventsPushbackFrequency = ReadFloat(reader);
+                    result.experimentEventsPushbackFrequency = ReadFloat(reader);
                     break;
                 case 16:
-                    obj.experimentEventsTimedTime = ReadFloat(reader);
+                    result.experimentEventsTimedTime = ReadFloat(reader);
                     break;
                 case 17:
-                    obj.experimentEventsDaysBetweenNotif = ReadFloat(reader);
+                    result.experimentEventsDaysBetweenNotif = ReadFloat(reader);
                     break;
                 case 18:
-                    obj.proTiersStackModifiers = ReadDictionary_ProtoItemTier_Single_(reader);
+                    result.proTiersStackModifiers = ReadDictionary_ProtoItemTier_Single_(reader);
                     break;
                 case 19:
-                    obj.experimentEventsUseCooldown = reader.ReadBoolean();
+                    result.experimentEventsUseCooldown = reader.ReadBoolean();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -579,11 +579,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoNotif ReadProtoNotif(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoNotif();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoNotif();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -591,32 +591,32 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 190:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoNotif(reader);
+                    result = ReadProtoNotif(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
                     // Only the last consecutive run of field 1 ends up in notifTypes.
-                    obj.notifTypes = list.ToArray();
+                    result.notifTypes = items.ToArray();
                     break;
                 }
                 case 2:
-                    obj.isLocal = reader.ReadBoolean();
+                    result.isLocal = reader.ReadBoolean();
                     break;
                 case 3:
-                    obj.locKey = reader.ReadString();
+                    result.locKey = reader.ReadString();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -625,11 +625,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoLink ReadProtoLink(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoLink();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoLink();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -637,50 +637,50 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 191:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj = ReadProtoLink(reader);
+                    result = ReadProtoLink(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
-                    obj.type = reader.ReadString();
+                    result.type = reader.ReadString();
                     break;
                 case 2:
-                    obj.package = reader.ReadString();
+                    result.package = reader.ReadString();
                     break;
                 case 3:
-                    obj.appUrl = reader.ReadString();
+                    result.appUrl = reader.ReadString();
                     break;
                 case 4:
-                    obj.webUrl = reader.ReadString();
+                    result.webUrl = reader.ReadString();
                     break;
                 case 5:
-                    obj.zrtPackageKey = reader.ReadString();
+                    result.zrtPackageKey = reader.ReadString();
                     break;
                 case 6:
-                    obj.zrtAppUrlKey = reader.ReadString();
+                    result.zrtAppUrlKey = reader.ReadString();
                     break;
                 case 7:
-                    obj.zrtWebUrlKey = reader.ReadString();
+                    result.zrtWebUrlKey = reader.ReadString();
                     break;
                 case 8:
-                    obj.locKey = reader.ReadString();
+                    result.locKey = reader.ReadString();
                     break;
                 case 9:
-                    obj.icon = reader.ReadString();
+                    result.icon = reader.ReadString();
                     break;
                 case 10:
-                    obj.stat = reader.ReadString();
+                    result.stat = reader.ReadString();
                     break;
                 case 11:
-                    obj.iconUrl = reader.ReadString();
+                    result.iconUrl = reader.ReadString();
                     break;
                 case 12:
-                    obj.locKeySubText = reader.ReadString();
+                    result.locKeySubText = reader.ReadString();
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -689,11 +689,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoNormalCityProject ReadProtoNormalCityProject(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoNormalCityProject();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoNormalCityProject();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -701,159 +701,159 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 192:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested normal project replaces obj, and fields read earlier in this body
+                    // The nested normal project replaces result, and fields read earlier in this body
                     // are dropped.
-                    obj = ReadProtoNormalCityProject(reader);
+                    result = ReadProtoNormalCityProject(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 2:
-                    obj.iconName = reader.ReadString();
+                    result.iconName = reader.ReadString();
                     break;
                 case 4:
-                    obj.inProgressPrefab = reader.ReadString();
+                    result.inProgressPrefab = reader.ReadString();
                     break;
                 case 5:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingIds = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingIds = items.ToArray();
                     break;
                 }
                 case 6:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingGroups = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingGroups = items.ToArray();
                     break;
                 }
                 case 7:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
+                    } while (reader.TryReadFieldHeader(expectedField));
                     // Fields 7 and 8 carry the same element type through the same reader. Only the
                     // field number decides whether an item amount counts as a definite or a
                     // variable cost.
-                    obj.projectDefiniteCosts = list.ToArray();
+                    result.projectDefiniteCosts = items.ToArray();
                     break;
                 }
                 case 8:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.projectVariableCosts = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.projectVariableCosts = items.ToArray();
                     break;
                 }
                 case 9:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.rewardItems = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.rewardItems = items.ToArray();
                     break;
                 }
                 case 10:
                     // Seconds as an int32. For example, 3600 is one hour.
-                    obj.timeInSeconds = reader.ReadInt32();
+                    result.timeInSeconds = reader.ReadInt32();
                     break;
                 case 11:
-                    obj.numberOfStreetTilesNeeded = reader.ReadInt32();
+                    result.numberOfStreetTilesNeeded = reader.ReadInt32();
                     break;
                 case 12:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // One expression sub-message, not a list. A repeated field 12 keeps only the
                     // last expression.
-                    obj.unlockPreReqs = ReadProtoExpression(reader);
+                    result.unlockPreReqs = ReadProtoExpression(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 13:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.exclusiveTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.exclusiveTags = items.ToArray();
                     break;
                 }
                 case 14:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.cooldownTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.cooldownTags = items.ToArray();
                     break;
                 }
                 case 15:
                     // Also in seconds, stored separately from timeInSeconds.
-                    obj.cooldownTimeSeconds = reader.ReadInt32();
+                    result.cooldownTimeSeconds = reader.ReadInt32();
                     break;
                 case 16:
-                    obj.pickStyle = reader.ReadString();
+                    result.pickStyle = reader.ReadString();
                     break;
                 case 17:
                 {
-                    var list = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
                         // Each setpiece animation is framed by its own token inside the run.
-                        list.Add(ReadProtoSetpieceAnimation(reader));
+                        items.Add(ReadProtoSetpieceAnimation(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.setpieceAnimations = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.setpieceAnimations = items.ToArray();
                     break;
                 }
                 case 18:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingTags = items.ToArray();
                     break;
                 }
                 case 19:
                     // Read without opening a sub-item, as a single value through this class's
                     // helper.
-                    obj.category = ReadCityProjectCategory(reader);
+                    result.category = ReadCityProjectCategory(reader);
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -861,11 +861,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoPushbackCityProject ReadProtoPushbackCityProject(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoPushbackCityProject();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoPushbackCityProject();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -873,154 +873,154 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 193:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested pushback project replaces obj, including any pushbackType read
+                    // The nested pushback project replaces result, including any pushbackType read
                     // before it.
-                    obj = ReadProtoPushbackCityProject(reader);
+                    result = ReadProtoPushbackCityProject(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 1:
                     // Field 1 exists only in this reader; the normal and timed readers skip it.
                     // Like category, it is read without a sub-item.
-                    obj.pushbackType = ReadPushbackType(reader);
+                    result.pushbackType = ReadPushbackType(reader);
                     break;
                 case 2:
-                    obj.iconName = reader.ReadString();
+                    result.iconName = reader.ReadString();
                     break;
                 case 4:
-                    obj.inProgressPrefab = reader.ReadString();
+                    result.inProgressPrefab = reader.ReadString();
                     break;
                 case 5:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingIds = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingIds = items.ToArray();
                     break;
                 }
                 case 6:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingGroups = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingGroups = items.ToArray();
                     break;
                 }
                 case 7:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.projectDefiniteCosts = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.projectDefiniteCosts = items.ToArray();
                     break;
                 }
                 case 8:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.projectVariableCosts = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.projectVariableCosts = items.ToArray();
                     break;
                 }
                 case 9:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.rewardItems = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.rewardItems = items.ToArray();
                     break;
                 }
                 case 10:
-                    obj.timeInSeconds = reader.ReadInt32();
+                    result.timeInSeconds = reader.ReadInt32();
                     break;
                 case 11:
-                    obj.numberOfStreetTilesNeeded = reader.ReadInt32();
+                    result.numberOfStreetTilesNeeded = reader.ReadInt32();
                     break;
                 case 12:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.unlockPreReqs = ReadProtoExpression(reader);
+                    result.unlockPreReqs = ReadProtoExpression(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 13:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.exclusiveTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.exclusiveTags = items.ToArray();
                     break;
                 }
                 case 14:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.cooldownTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.cooldownTags = items.ToArray();
                     break;
                 }
                 case 15:
-                    obj.cooldownTimeSeconds = reader.ReadInt32();
+                    result.cooldownTimeSeconds = reader.ReadInt32();
                     break;
                 case 16:
-                    obj.pickStyle = reader.ReadString();
+                    result.pickStyle = reader.ReadString();
                     break;
                 case 17:
                 {
-                    var list = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoSetpieceAnimation(reader));
+                        items.Add(ReadProtoSetpieceAnimation(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.setpieceAnimations = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.setpieceAnimations = items.ToArray();
                     break;
                 }
                 case 18:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingTags = items.ToArray();
                     break;
                 }
                 case 19:
-                    obj.category = ReadCityProjectCategory(reader);
+                    result.category = ReadCityProjectCategory(reader);
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 
     /// <summary>
@@ -1028,11 +1028,11 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static ProtoTimedCityProject ReadProtoTimedCityProject(ProtoBuf.ProtoReader reader)
     {
-        var obj = new ProtoTimedCityProject();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        var result = new ProtoTimedCityProject();
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 default:
                     reader.SkipField();
@@ -1040,150 +1040,150 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel
                 case 194:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    // The nested timed project replaces obj, and fields read earlier in this body
+                    // The nested timed project replaces result, and fields read earlier in this body
                     // are dropped.
-                    obj = ReadProtoTimedCityProject(reader);
+                    result = ReadProtoTimedCityProject(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 2:
-                    obj.iconName = reader.ReadString();
+                    result.iconName = reader.ReadString();
                     break;
                 case 4:
-                    obj.inProgressPrefab = reader.ReadString();
+                    result.inProgressPrefab = reader.ReadString();
                     break;
                 case 5:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingIds = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingIds = items.ToArray();
                     break;
                 }
                 case 6:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingGroups = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingGroups = items.ToArray();
                     break;
                 }
                 case 7:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.projectDefiniteCosts = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.projectDefiniteCosts = items.ToArray();
                     break;
                 }
                 case 8:
                 {
-                    var list = new System.Collections.Generic.List<ProtoItemAmount>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoItemAmount>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoItemAmount(reader));
+                        items.Add(ReadProtoItemAmount(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.projectVariableCosts = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.projectVariableCosts = items.ToArray();
                     break;
                 }
                 case 9:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.rewardItems = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.rewardItems = items.ToArray();
                     break;
                 }
                 case 10:
                     // Seconds as an int32, read the same way as in the normal and pushback
                     // readers.
-                    obj.timeInSeconds = reader.ReadInt32();
+                    result.timeInSeconds = reader.ReadInt32();
                     break;
                 case 11:
-                    obj.numberOfStreetTilesNeeded = reader.ReadInt32();
+                    result.numberOfStreetTilesNeeded = reader.ReadInt32();
                     break;
                 case 12:
                 {
                     var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    obj.unlockPreReqs = ReadProtoExpression(reader);
+                    result.unlockPreReqs = ReadProtoExpression(reader);
                     ProtoBuf.ProtoReader.EndSubItem(token, reader);
                     break;
                 }
                 case 13:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.exclusiveTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.exclusiveTags = items.ToArray();
                     break;
                 }
                 case 14:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.cooldownTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.cooldownTags = items.ToArray();
                     break;
                 }
                 case 15:
-                    obj.cooldownTimeSeconds = reader.ReadInt32();
+                    result.cooldownTimeSeconds = reader.ReadInt32();
                     break;
                 case 16:
-                    obj.pickStyle = reader.ReadString();
+                    result.pickStyle = reader.ReadString();
                     break;
                 case 17:
                 {
-                    var list = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<ProtoSetpieceAnimation>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
                         var token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        list.Add(ReadProtoSetpieceAnimation(reader));
+                        items.Add(ReadProtoSetpieceAnimation(reader));
                         ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.setpieceAnimations = list.ToArray();
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.setpieceAnimations = items.ToArray();
                     break;
                 }
                 case 18:
                 {
-                    var list = new System.Collections.Generic.List<string>();
-                    var field = reader.FieldNumber;
+                    var items = new System.Collections.Generic.List<string>();
+                    var expectedField = reader.FieldNumber;
                     do
                     {
-                        list.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field));
-                    obj.targetBuildingTags = list.ToArray();
+                        items.Add(reader.ReadString());
+                    } while (reader.TryReadFieldHeader(expectedField));
+                    result.targetBuildingTags = items.ToArray();
                     break;
                 }
                 case 19:
-                    obj.category = ReadCityProjectCategory(reader);
+                    result.category = ReadCityProjectCategory(reader);
                     break;
             }
         }
 
-        return obj;
+        return result;
     }
 }
