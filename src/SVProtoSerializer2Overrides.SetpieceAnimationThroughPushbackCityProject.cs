@@ -16,18 +16,18 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoSetpieceAnimation pd, string field)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 2:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// This indexes an existing element only. An index at or past the element count throws;
 			// it does not append.
-			return pd.peepAnimations[num].GetValue(newField);
+			return pd.peepAnimations[index].GetValue(newField);
 		case 3:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.propAnimations[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.propAnimations[index].GetValue(newField);
 		case 4:
 			// vehicleAnimation is a single nested record, so no index segment is consumed before
 			// the rest of the path is passed on.
@@ -52,8 +52,8 @@ public static partial class SVProtoSerializer2Overrides
 		case 13:
 			return pd.vfxPrefabName;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.peepSeqAnimations[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.peepSeqAnimations[index].GetValue(newField);
 		default:
 			return null;
 		}
@@ -66,8 +66,8 @@ public static partial class SVProtoSerializer2Overrides
 	/// </summary>
 	public static void OverrideValue(this ProtoSetpiecePeepAnimation pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -125,8 +125,8 @@ public static partial class SVProtoSerializer2Overrides
 	/// </summary>
 	public static object GetValue(this ProtoSetpiecePeepAnimation pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -164,8 +164,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoSetpiecePeepSeqAnimation pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -178,20 +178,20 @@ public static partial class SVProtoSerializer2Overrides
 		{
 			// A repeated field consumes one more segment as the element index. That element is
 			// replaced in place, and the collection never grows.
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.peepAnimationMappingNames[num] = Convert.ToString(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.peepAnimationMappingNames[index] = Convert.ToString(val);
 			break;
 		}
 		case 4:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.peepAnimationDurations[num] = Convert.ToSingle(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.peepAnimationDurations[index] = Convert.ToSingle(val);
 			break;
 		}
 		case 5:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.peepSpawnLocatorNames[num] = Convert.ToString(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.peepSpawnLocatorNames[index] = Convert.ToString(val);
 			break;
 		}
 		case 7:
@@ -220,8 +220,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoSetpiecePeepSeqAnimation pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -230,18 +230,18 @@ public static partial class SVProtoSerializer2Overrides
 			return pd.peepPrefabName;
 		case 3:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.peepAnimationMappingNames[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.peepAnimationMappingNames[index];
 		}
 		case 4:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.peepAnimationDurations[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.peepAnimationDurations[index];
 		}
 		case 5:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.peepSpawnLocatorNames[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.peepSpawnLocatorNames[index];
 		}
 		case 7:
 			return pd.fadesIn;
@@ -264,8 +264,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoSetpiecePropAnimation pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -288,8 +288,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoSetpiecePropAnimation pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -309,8 +309,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoSetpieceVehicleAnimation pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -327,8 +327,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoSetpieceVehicleAnimation pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -344,22 +344,22 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoLevelToValueMapping pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// Convert.ToInt32 rounds halves to the even number: 2.5 gives 2 and 3.5 gives 4. The
 			// string "7" parses, but the string "2.5" throws FormatException.
-			pd.levelCutoffs[num] = Convert.ToInt32(val);
+			pd.levelCutoffs[index] = Convert.ToInt32(val);
 			break;
 		}
 		case 2:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.values[num] = Convert.ToSingle(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.values[index] = Convert.ToSingle(val);
 			break;
 		}
 		}
@@ -367,19 +367,19 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoLevelToValueMapping pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.levelCutoffs[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.levelCutoffs[index];
 		}
 		case 2:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.values[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.values[index];
 		}
 		default:
 			return null;
@@ -393,9 +393,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static void OverrideValue(this ProtoTrainStation pd, string field, object val)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			pd.prefab = Convert.ToString(val);
@@ -412,10 +412,10 @@ public static partial class SVProtoSerializer2Overrides
 			pd.marketPriority = Convert.ToInt32(val);
 			break;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// Two segments follow the field number here: the element index, then the path inside
 			// that prerequisite.
-			pd.capPreReqs[num].OverrideValue(newField, val);
+			pd.capPreReqs[index].OverrideValue(newField, val);
 			break;
 		case 10:
 			pd.peepSpawnCount = Convert.ToInt32(val);
@@ -430,10 +430,10 @@ public static partial class SVProtoSerializer2Overrides
 			pd.cardDetailsIcon = Convert.ToString(val);
 			break;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// Only the tag at that index is replaced. Other tags and the tag count stay as they
 			// were.
-			pd.tags[num] = Convert.ToString(val);
+			pd.tags[index] = Convert.ToString(val);
 			break;
 		case 15:
 			pd.helpDialog = Convert.ToString(val);
@@ -459,9 +459,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoTrainStation pd, string field)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			return pd.prefab;
@@ -472,8 +472,8 @@ public static partial class SVProtoSerializer2Overrides
 		case 7:
 			return pd.marketPriority;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.capPreReqs[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.capPreReqs[index].GetValue(newField);
 		case 10:
 			return pd.peepSpawnCount;
 		case 11:
@@ -483,8 +483,8 @@ public static partial class SVProtoSerializer2Overrides
 		case 13:
 			return pd.cardDetailsIcon;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.tags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.tags[index];
 		case 15:
 			return pd.helpDialog;
 		case 16:
@@ -504,8 +504,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoFranchiseLeague pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -525,8 +525,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoFranchiseLeague pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -545,9 +545,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static void OverrideValue(this ProtoGateway pd, string field, object val)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			pd.prefab = Convert.ToString(val);
@@ -562,8 +562,8 @@ public static partial class SVProtoSerializer2Overrides
 			pd.marketPriority = Convert.ToInt32(val);
 			break;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.capPreReqs[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.capPreReqs[index].OverrideValue(newField, val);
 			break;
 		case 10:
 			pd.peepSpawnCount = Convert.ToInt32(val);
@@ -578,8 +578,8 @@ public static partial class SVProtoSerializer2Overrides
 			pd.cardDetailsIcon = Convert.ToString(val);
 			break;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.tags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.tags[index] = Convert.ToString(val);
 			break;
 		case 15:
 			pd.helpDialog = Convert.ToString(val);
@@ -598,9 +598,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoGateway pd, string field)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			return pd.prefab;
@@ -611,8 +611,8 @@ public static partial class SVProtoSerializer2Overrides
 		case 7:
 			return pd.marketPriority;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.capPreReqs[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.capPreReqs[index].GetValue(newField);
 		case 10:
 			return pd.peepSpawnCount;
 		case 11:
@@ -622,8 +622,8 @@ public static partial class SVProtoSerializer2Overrides
 		case 13:
 			return pd.cardDetailsIcon;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.tags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.tags[index];
 		case 15:
 			return pd.helpDialog;
 		case 16:
@@ -637,26 +637,26 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoGuildWeightedTable pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
-		int num = fieldNumber;
-		switch (num)
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index = fieldNumber;
+		switch (index)
 		{
 		// The cast binds the call to the ProtoGuildEventTask overload; without it, the call would
 		// resolve back to this method. If pd is not a task at runtime, the cast throws
 		// InvalidCastException.
 		case 186:
-			((ProtoGuildEventTask)pd).OverrideValue(text, val);
+			((ProtoGuildEventTask)pd).OverrideValue(newField, val);
 			return;
 		// 187 is consumed and nothing is read or written.
 		case 187:
 			return;
 		case 188:
-			((ProtoGuildEventReward)pd).OverrideValue(text, val);
+			((ProtoGuildEventReward)pd).OverrideValue(newField, val);
 			return;
 		// Every number other than 186 to 188 lands here, and only 1, the weight, is handled.
 		default:
-			switch (num)
+			switch (index)
 			{
 			case 1:
 				pd.weight = Convert.ToInt32(val);
@@ -669,22 +669,22 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoGuildWeightedTable pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
-		int num = fieldNumber;
-		switch (num)
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index = fieldNumber;
+		switch (index)
 		{
 		case 186:
-			return ((ProtoGuildEventTask)pd).GetValue(text);
+			return ((ProtoGuildEventTask)pd).GetValue(newField);
 		// 187 reads as null, the same as an unknown number.
 		case 187:
 			return null;
 		case 188:
 			// Same rule as the task branch: the cast picks the reward overload and throws if pd is
 			// not a reward.
-			return ((ProtoGuildEventReward)pd).GetValue(text);
+			return ((ProtoGuildEventReward)pd).GetValue(newField);
 		default:
-			switch (num)
+			switch (index)
 			{
 			case 1:
 				return pd.weight;
@@ -696,8 +696,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoGuildEventTask pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -712,15 +712,15 @@ public static partial class SVProtoSerializer2Overrides
 		case 4:
 			// goalTask is a single nested record, so the rest of the path goes straight to it with
 			// no index.
-			pd.goalTask.OverrideValue(text, val);
+			pd.goalTask.OverrideValue(newField, val);
 			break;
 		}
 	}
 
 	public static object GetValue(this ProtoGuildEventTask pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -730,7 +730,7 @@ public static partial class SVProtoSerializer2Overrides
 		case 3:
 			return pd.points;
 		case 4:
-			return pd.goalTask.GetValue(text);
+			return pd.goalTask.GetValue(newField);
 		default:
 			return null;
 		}
@@ -741,52 +741,52 @@ public static partial class SVProtoSerializer2Overrides
 	/// </summary>
 	public static void OverrideValue(this ProtoGuildEventTier pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		if (fieldNumber == 1)
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.rewardThreshold[num] = Convert.ToInt32(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.rewardThreshold[index] = Convert.ToInt32(val);
 		}
 	}
 
 	public static object GetValue(this ProtoGuildEventTier pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		if (fieldNumber == 1)
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.rewardThreshold[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.rewardThreshold[index];
 		}
 		return null;
 	}
 
 	public static void OverrideValue(this ProtoGuildEventReward pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 			pd.weight = Convert.ToInt32(val);
 			break;
 		case 2:
-			pd.itemAmount.OverrideValue(text, val);
+			pd.itemAmount.OverrideValue(newField, val);
 			break;
 		}
 	}
 
 	public static object GetValue(this ProtoGuildEventReward pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 			return pd.weight;
 		case 2:
-			return pd.itemAmount.GetValue(text);
+			return pd.itemAmount.GetValue(newField);
 		default:
 			return null;
 		}
@@ -795,9 +795,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static void OverrideValue(this ProtoCityProjectDataTables pd, string field, object val)
 	{
 		string newField;
-		int fieldNumber5 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber5)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			pd.inventoryMagnetismTable.OverrideValue(newField, val);
@@ -809,7 +809,7 @@ public static partial class SVProtoSerializer2Overrides
 			pd.eventXPRewardTable.OverrideValue(newField, val);
 			break;
 		case 4:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// KeyValuePair is immutable, so the whole entry is rebuilt with the untouched half
 			// copied back. A remaining path of exactly "0" replaces the key. Any other remainder,
 			// including an empty one, replaces the value. For an entry (10, 0.5) and val 20: "0"
@@ -818,19 +818,19 @@ public static partial class SVProtoSerializer2Overrides
 			{
 				// The old pair is read before the new one is written, so the half not being
 				// changed keeps its value.
-				pd.rewardTiltingChart[num] = new KeyValuePair<float, float>(Convert.ToSingle(val), pd.rewardTiltingChart[num].Value);
+				pd.rewardTiltingChart[index] = new KeyValuePair<float, float>(Convert.ToSingle(val), pd.rewardTiltingChart[index].Value);
 			}
 			else
 			{
-				pd.rewardTiltingChart[num] = new KeyValuePair<float, float>(pd.rewardTiltingChart[num].Key, Convert.ToSingle(val));
+				pd.rewardTiltingChart[index] = new KeyValuePair<float, float>(pd.rewardTiltingChart[index].Key, Convert.ToSingle(val));
 			}
 			break;
 		case 11:
 			pd.drainerCoinRewardTable.OverrideValue(newField, val);
 			break;
 		case 12:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.dataTableRows[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.dataTableRows[index].OverrideValue(newField, val);
 			break;
 		case 14:
 			pd.experimentEventsDifficulty = Convert.ToSingle(val);
@@ -853,9 +853,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoCityProjectDataTables pd, string field)
 	{
 		string newField;
-		int fieldNumber5 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber5)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			return pd.inventoryMagnetismTable.GetValue(newField);
@@ -864,18 +864,18 @@ public static partial class SVProtoSerializer2Overrides
 		case 3:
 			return pd.eventXPRewardTable.GetValue(newField);
 		case 4:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// Same rule as the setter: "0" reads the key and anything else reads the value.
 			if (newField == "0")
 			{
-				return pd.rewardTiltingChart[num].Key;
+				return pd.rewardTiltingChart[index].Key;
 			}
-			return pd.rewardTiltingChart[num].Value;
+			return pd.rewardTiltingChart[index].Value;
 		case 11:
 			return pd.drainerCoinRewardTable.GetValue(newField);
 		case 12:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.dataTableRows[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.dataTableRows[index].GetValue(newField);
 		case 14:
 			return pd.experimentEventsDifficulty;
 		case 15:
@@ -893,14 +893,14 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static void OverrideValue(this ProtoNotif pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			pd.notifTypes[num] = Convert.ToString(val);
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.notifTypes[index] = Convert.ToString(val);
 			break;
 		}
 		case 2:
@@ -914,14 +914,14 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoNotif pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
 		{
-			int num = SVProtoSerializer2Overrides.SplitField(text, out text);
-			return pd.notifTypes[num];
+			int index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.notifTypes[index];
 		}
 		case 2:
 			return pd.isLocal;
@@ -938,8 +938,8 @@ public static partial class SVProtoSerializer2Overrides
 	/// </summary>
 	public static void OverrideValue(this ProtoLink pd, string field, object val)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -983,8 +983,8 @@ public static partial class SVProtoSerializer2Overrides
 
 	public static object GetValue(this ProtoLink pd, string field)
 	{
-		string text;
-		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out text);
+		string newField;
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
 		switch (fieldNumber)
 		{
 		case 1:
@@ -1023,9 +1023,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static void OverrideValue(this ProtoNormalCityProject pd, string field, object val)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 2:
 			pd.iconName = Convert.ToString(val);
@@ -1034,26 +1034,26 @@ public static partial class SVProtoSerializer2Overrides
 			pd.inProgressPrefab = Convert.ToString(val);
 			break;
 		case 5:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingIds[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingIds[index] = Convert.ToString(val);
 			break;
 		case 6:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingGroups[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingGroups[index] = Convert.ToString(val);
 			break;
 		case 7:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// The cost element at the index gets the rest of the path. The field inside the cost
 			// is chosen by that record's own numbering.
-			pd.projectDefiniteCosts[num].OverrideValue(newField, val);
+			pd.projectDefiniteCosts[index].OverrideValue(newField, val);
 			break;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.projectVariableCosts[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.projectVariableCosts[index].OverrideValue(newField, val);
 			break;
 		case 9:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.rewardItems[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.rewardItems[index] = Convert.ToString(val);
 			break;
 		case 10:
 			pd.timeInSeconds = Convert.ToInt32(val);
@@ -1067,12 +1067,12 @@ public static partial class SVProtoSerializer2Overrides
 			pd.unlockPreReqs.OverrideValue(newField, val);
 			break;
 		case 13:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.exclusiveTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.exclusiveTags[index] = Convert.ToString(val);
 			break;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.cooldownTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.cooldownTags[index] = Convert.ToString(val);
 			break;
 		case 15:
 			pd.cooldownTimeSeconds = Convert.ToInt32(val);
@@ -1081,14 +1081,14 @@ public static partial class SVProtoSerializer2Overrides
 			pd.pickStyle = Convert.ToString(val);
 			break;
 		case 17:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
 			// This goes down through the element's setpiece-animation setter. The path needs an
 			// index here, plus further indexes wherever that record holds lists.
-			pd.setpieceAnimations[num].OverrideValue(newField, val);
+			pd.setpieceAnimations[index].OverrideValue(newField, val);
 			break;
 		case 18:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingTags[index] = Convert.ToString(val);
 			break;
 		case 19:
 			// Same unboxing rule as peepTarget: val must already be a CityProjectCategory or its
@@ -1101,29 +1101,29 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoNormalCityProject pd, string field)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 2:
 			return pd.iconName;
 		case 4:
 			return pd.inProgressPrefab;
 		case 5:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingIds[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingIds[index];
 		case 6:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingGroups[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingGroups[index];
 		case 7:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.projectDefiniteCosts[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.projectDefiniteCosts[index].GetValue(newField);
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.projectVariableCosts[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.projectVariableCosts[index].GetValue(newField);
 		case 9:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.rewardItems[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.rewardItems[index];
 		case 10:
 			return pd.timeInSeconds;
 		case 11:
@@ -1131,21 +1131,21 @@ public static partial class SVProtoSerializer2Overrides
 		case 12:
 			return pd.unlockPreReqs.GetValue(newField);
 		case 13:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.exclusiveTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.exclusiveTags[index];
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.cooldownTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.cooldownTags[index];
 		case 15:
 			return pd.cooldownTimeSeconds;
 		case 16:
 			return pd.pickStyle;
 		case 17:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.setpieceAnimations[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.setpieceAnimations[index].GetValue(newField);
 		case 18:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingTags[index];
 		case 19:
 			return pd.category;
 		default:
@@ -1156,9 +1156,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static void OverrideValue(this ProtoPushbackCityProject pd, string field, object val)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			// val must be a boxed PushbackType or its underlying integer type. A Convert-style
@@ -1172,24 +1172,24 @@ public static partial class SVProtoSerializer2Overrides
 			pd.inProgressPrefab = Convert.ToString(val);
 			break;
 		case 5:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingIds[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingIds[index] = Convert.ToString(val);
 			break;
 		case 6:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingGroups[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingGroups[index] = Convert.ToString(val);
 			break;
 		case 7:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.projectDefiniteCosts[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.projectDefiniteCosts[index].OverrideValue(newField, val);
 			break;
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.projectVariableCosts[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.projectVariableCosts[index].OverrideValue(newField, val);
 			break;
 		case 9:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.rewardItems[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.rewardItems[index] = Convert.ToString(val);
 			break;
 		case 10:
 			pd.timeInSeconds = Convert.ToInt32(val);
@@ -1201,12 +1201,12 @@ public static partial class SVProtoSerializer2Overrides
 			pd.unlockPreReqs.OverrideValue(newField, val);
 			break;
 		case 13:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.exclusiveTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.exclusiveTags[index] = Convert.ToString(val);
 			break;
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.cooldownTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.cooldownTags[index] = Convert.ToString(val);
 			break;
 		case 15:
 			pd.cooldownTimeSeconds = Convert.ToInt32(val);
@@ -1215,12 +1215,12 @@ public static partial class SVProtoSerializer2Overrides
 			pd.pickStyle = Convert.ToString(val);
 			break;
 		case 17:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.setpieceAnimations[num].OverrideValue(newField, val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.setpieceAnimations[index].OverrideValue(newField, val);
 			break;
 		case 18:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			pd.targetBuildingTags[num] = Convert.ToString(val);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			pd.targetBuildingTags[index] = Convert.ToString(val);
 			break;
 		case 19:
 			pd.category = (CityProjectCategory)val;
@@ -1235,9 +1235,9 @@ public static partial class SVProtoSerializer2Overrides
 	public static object GetValue(this ProtoPushbackCityProject pd, string field)
 	{
 		string newField;
-		int fieldNumber4 = SVProtoSerializer2Overrides.SplitField(field, out newField);
-		int num;
-		switch (fieldNumber4)
+		int fieldNumber = SVProtoSerializer2Overrides.SplitField(field, out newField);
+		int index;
+		switch (fieldNumber)
 		{
 		case 1:
 			return pd.pushbackType;
@@ -1246,20 +1246,20 @@ public static partial class SVProtoSerializer2Overrides
 		case 4:
 			return pd.inProgressPrefab;
 		case 5:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingIds[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingIds[index];
 		case 6:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingGroups[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingGroups[index];
 		case 7:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.projectDefiniteCosts[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.projectDefiniteCosts[index].GetValue(newField);
 		case 8:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.projectVariableCosts[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.projectVariableCosts[index].GetValue(newField);
 		case 9:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.rewardItems[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.rewardItems[index];
 		case 10:
 			return pd.timeInSeconds;
 		case 11:
@@ -1267,21 +1267,21 @@ public static partial class SVProtoSerializer2Overrides
 		case 12:
 			return pd.unlockPreReqs.GetValue(newField);
 		case 13:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.exclusiveTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.exclusiveTags[index];
 		case 14:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.cooldownTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.cooldownTags[index];
 		case 15:
 			return pd.cooldownTimeSeconds;
 		case 16:
 			return pd.pickStyle;
 		case 17:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.setpieceAnimations[num].GetValue(newField);
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.setpieceAnimations[index].GetValue(newField);
 		case 18:
-			num = SVProtoSerializer2Overrides.SplitField(newField, out newField);
-			return pd.targetBuildingTags[num];
+			index = SVProtoSerializer2Overrides.SplitField(newField, out newField);
+			return pd.targetBuildingTags[index];
 		case 19:
 			return pd.category;
 		default:
