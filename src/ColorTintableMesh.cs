@@ -74,10 +74,10 @@ public class ColorTintableMesh : MonoBehaviour
 			}
 			else
 			{
-				MeshFilter component = GetComponent<MeshFilter>();
+				MeshFilter meshFilter = GetComponent<MeshFilter>();
 				// The MeshFilter path always edits sharedMesh, so every object using that mesh
 				// changes colour too.
-				_mesh = component.sharedMesh;
+				_mesh = meshFilter.sharedMesh;
 			}
 		}
 		return _mesh;
@@ -117,13 +117,13 @@ public class ColorTintableMesh : MonoBehaviour
 			{
 				// Zone i takes palette entry i. A palette shorter than the zone list throws only
 				// when a zone past its end has vertices.
-				Color32 val = newPalette[i];
-				int num = zoneVertIndices[j];
+				Color32 zoneColor = newPalette[i];
+				int vertexIndex = zoneVertIndices[j];
 				// Indices outside the mesh are skipped, so cached zones built from a larger mesh
 				// don't throw.
-				if (num >= 0 && num < colors.Length)
+				if (vertexIndex >= 0 && vertexIndex < colors.Length)
 				{
-					colors[num] = val;
+					colors[vertexIndex] = zoneColor;
 				}
 			}
 		}
@@ -204,34 +204,34 @@ public class ColorTintableMesh : MonoBehaviour
 
 	private void DebugPrintVertexColors(MeshFilter meshFilter)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int redCount = 0;
+		int greenCount = 0;
+		int blueCount = 0;
 		Mesh sharedMesh = meshFilter.sharedMesh;
 		Color32[] colors32 = sharedMesh.colors32;
 		for (int i = 0; i < colors32.Length; i++)
 		{
 			if (colors32[i].r == byte.MaxValue && colors32[i].g == 0 && colors32[i].b == 0)
 			{
-				num++;
+				redCount++;
 			}
 			else if (colors32[i].r == 0 && colors32[i].g == byte.MaxValue && colors32[i].b == 0)
 			{
-				num2++;
+				greenCount++;
 			}
 			else if (colors32[i].r == 0 && colors32[i].g == 0 && colors32[i].b == byte.MaxValue)
 			{
-				num3++;
+				blueCount++;
 			}
 		}
-		UnityEngine.Debug.LogError("Finished search --- Red verts: " + num + "    Green verts: " + num2 + "    Blue verts: " + num3);
+		UnityEngine.Debug.LogError("Finished search --- Red verts: " + redCount + "    Green verts: " + greenCount + "    Blue verts: " + blueCount);
 	}
 
 	private void DebugPrintVertexColors(List<MeshFilter> meshFilters)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int redCount = 0;
+		int greenCount = 0;
+		int blueCount = 0;
 		foreach (MeshFilter meshFilter in meshFilters)
 		{
 			Mesh sharedMesh = meshFilter.sharedMesh;
@@ -240,18 +240,18 @@ public class ColorTintableMesh : MonoBehaviour
 			{
 				if (colors32[i].r == byte.MaxValue && colors32[i].g == 0 && colors32[i].b == 0)
 				{
-					num++;
+					redCount++;
 				}
 				else if (colors32[i].r == 0 && colors32[i].g == byte.MaxValue && colors32[i].b == 0)
 				{
-					num2++;
+					greenCount++;
 				}
 				else if (colors32[i].r == 0 && colors32[i].g == 0 && colors32[i].b == byte.MaxValue)
 				{
-					num3++;
+					blueCount++;
 				}
 			}
 		}
-		UnityEngine.Debug.LogError("Finished search --- Red verts: " + num + "    Green verts: " + num2 + "    Blue verts: " + num3);
+		UnityEngine.Debug.LogError("Finished search --- Red verts: " + redCount + "    Green verts: " + greenCount + "    Blue verts: " + blueCount);
 	}
 }

@@ -88,39 +88,39 @@ public static class FranchiseHelper
 	/// </summary>
 	public static List<string> GetAllEntityIdsSortedByNotFranchised()
 	{
-		SODictionary<ProtoBusiness> sODictionaryByType = SVProtoDatabase.GetSODictionaryByType<ProtoBusiness>(true);
+		SODictionary<ProtoBusiness> businesses = SVProtoDatabase.GetSODictionaryByType<ProtoBusiness>(true);
 		// The set removes entities returned for more than one proto id.
-		HashSet<GameObject> hashSet = new HashSet<GameObject>();
-		foreach (string key in sODictionaryByType.Keys)
+		HashSet<GameObject> entities = new HashSet<GameObject>();
+		foreach (string key in businesses.Keys)
 		{
-			hashSet.UnionWith(SVEntitiesManager.GetWorldEntitiesByProtoId(key));
+			entities.UnionWith(SVEntitiesManager.GetWorldEntitiesByProtoId(key));
 		}
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
-		foreach (GameObject item in hashSet)
+		List<string> notFranchised = new List<string>();
+		List<string> franchised = new List<string>();
+		foreach (GameObject entity in entities)
 		{
-			FranchiseMember component = item.GetComponent<FranchiseMember>();
-			if (component == null || FranchiseDataManager.Instance.FranchiseMembers.Contains(component))
+			FranchiseMember franchiseMember = entity.GetComponent<FranchiseMember>();
+			if (franchiseMember == null || FranchiseDataManager.Instance.FranchiseMembers.Contains(franchiseMember))
 			{
 				continue;
 			}
-			string entityIdByEntity = SVEntitiesManager.Instance.GetEntityIdByEntity(item);
-			ConstructableBuilding component2 = item.GetComponent<ConstructableBuilding>();
-			if (component2 == null || component2.Active)
+			string entityIdByEntity = SVEntitiesManager.Instance.GetEntityIdByEntity(entity);
+			ConstructableBuilding constructableBuilding = entity.GetComponent<ConstructableBuilding>();
+			if (constructableBuilding == null || constructableBuilding.Active)
 			{
 				continue;
 			}
 			if (FranchiseDataManager.Instance.GetPlayerFranchiseByEntityId(entityIdByEntity) == null)
 			{
-				list.Add(entityIdByEntity);
+				notFranchised.Add(entityIdByEntity);
 			}
 			else
 			{
-				list2.Add(entityIdByEntity);
+				franchised.Add(entityIdByEntity);
 			}
 		}
-		list.AddRange(list2);
-		return list;
+		notFranchised.AddRange(franchised);
+		return notFranchised;
 	}
 
 	/// <summary>
@@ -138,9 +138,9 @@ public static class FranchiseHelper
 	/// </summary>
 	public static List<string> GetProtoIdsValidToAcceptFranchise()
 	{
-		SODictionary<ProtoBusiness> sODictionaryByType = SVProtoDatabase.GetSODictionaryByType<ProtoBusiness>(true);
+		SODictionary<ProtoBusiness> businesses = SVProtoDatabase.GetSODictionaryByType<ProtoBusiness>(true);
 		List<string> list = new List<string>();
-		IEnumerator<KeyValuePair<string, object>> enumerator = sODictionaryByType.GetEnumerator();
+		IEnumerator<KeyValuePair<string, object>> enumerator = businesses.GetEnumerator();
 		try
 		{
 			while (enumerator.MoveNext())
@@ -209,19 +209,19 @@ public static class FranchiseHelper
 
 	public static ProtoItemAmount[] GetPurchaseCostForFranchise(string protoId)
 	{
-		ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(protoId);
-		if (dataByTypeAndId == null)
+		ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(protoId);
+		if (business == null)
 		{
 			UnityEngine.Debug.LogError("Couldn't buy franchise for proto id " + protoId + " because no ProtoBusiness data could be found with that id!");
 			return null;
 		}
-		ProtoFranchiseDef dataByTypeAndId2 = SVProtoDatabase.GetDataByTypeAndId<ProtoFranchiseDef>(dataByTypeAndId.franchiseDefId);
-		if (dataByTypeAndId2 == null)
+		ProtoFranchiseDef franchiseDef = SVProtoDatabase.GetDataByTypeAndId<ProtoFranchiseDef>(business.franchiseDefId);
+		if (franchiseDef == null)
 		{
-			UnityEngine.Debug.LogError("Couldn't buy franchise for proto id " + protoId + " because no ProtoFranchiseDef data could be found with the franchise def id " + dataByTypeAndId.franchiseDefId + " !");
+			UnityEngine.Debug.LogError("Couldn't buy franchise for proto id " + protoId + " because no ProtoFranchiseDef data could be found with the franchise def id " + business.franchiseDefId + " !");
 			return null;
 		}
-		return dataByTypeAndId2.initialPurchaseCosts;
+		return franchiseDef.initialPurchaseCosts;
 	}
 
 	/// <summary>
@@ -309,23 +309,23 @@ public static class FranchiseHelper
 		{
 			return -1;
 		}
-		ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
-		if (dataByTypeAndId == null)
+		ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
+		if (business == null)
 		{
 			return -1;
 		}
-		ProtoFranchiseDef dataByTypeAndId2 = SVProtoDatabase.GetDataByTypeAndId<ProtoFranchiseDef>(dataByTypeAndId.franchiseDefId);
-		if (dataByTypeAndId2 == null)
+		ProtoFranchiseDef franchiseDef = SVProtoDatabase.GetDataByTypeAndId<ProtoFranchiseDef>(business.franchiseDefId);
+		if (franchiseDef == null)
 		{
-			return dataByTypeAndId.investmentData.costs.GetItemCount(InventoryHelper.COINS_ITEM_NAME);
+			return business.investmentData.costs.GetItemCount(InventoryHelper.COINS_ITEM_NAME);
 		}
 		// A memberAdjust at or above the member count is ignored and the full count is used, so it
 		// never reaches zero this way.
-		int num = (franchise.Members.Count > memberAdjust) ? (franchise.Members.Count - memberAdjust) : franchise.Members.Count;
-		int itemCount = dataByTypeAndId2.initialPurchaseCosts.GetItemCount("Hearts");
-		int num2 = dataByTypeAndId2.newMemberCostPerLevel.GetItemCount("Hearts") * num;
+		int memberCount = (franchise.Members.Count > memberAdjust) ? (franchise.Members.Count - memberAdjust) : franchise.Members.Count;
+		int initialHearts = franchiseDef.initialPurchaseCosts.GetItemCount("Hearts");
+		int membersHearts = franchiseDef.newMemberCostPerLevel.GetItemCount("Hearts") * memberCount;
 		// The cast truncates toward zero.
-		return (int)(GetCoinCostPerMemberMultiplier() * (float)(itemCount + num2));
+		return (int)(GetCoinCostPerMemberMultiplier() * (float)(initialHearts + membersHearts));
 	}
 
 	public static void PurchaseMember(string franchiseID, OORSuccessHandler purchaseCallback, OORCancelHandler resetCallback, OORCancelHandler cancelCallback)
@@ -333,8 +333,8 @@ public static class FranchiseHelper
 		FranchiseDataModel franchise = null;
 		if (FranchiseDataManager.Instance.TryGetFranchiseById(franchiseID, out franchise))
 		{
-			ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
-			if (dataByTypeAndId != null)
+			ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
+			if (business != null)
 			{
 				// The price uses the member count before the new slot is created.
 				int nextMemberCostForFranchise = GetNextMemberCostForFranchise(franchiseID);
@@ -480,8 +480,8 @@ public static class FranchiseHelper
 					{
 						string owner = model.Members[i].Owner;
 						ProtoItemAmount franchiseCoinsReward = GetFranchiseCoinsReward(franchiseID, owner);
-						bool flag = FranchiseDataManager.Instance.FundFranchiseMember(franchiseID, owner, SVTime.CurrentTime, franchiseCoinsReward);
-						if (flag)
+						bool funded = FranchiseDataManager.Instance.FundFranchiseMember(franchiseID, owner, SVTime.CurrentTime, franchiseCoinsReward);
+						if (funded)
 						{
 							ProtoItemAmount[] franchiseFundRewards = GetFranchiseFundRewards(franchiseID, owner);
 							if (franchiseFundRewards != null)
@@ -545,10 +545,10 @@ public static class FranchiseHelper
 			}
 			return;
 		}
-		int num = InventoryHelper.AmountOfItemCanAdd(franchiseCoinsReward);
-		if (num > 0)
+		int amountAdded = InventoryHelper.AmountOfItemCanAdd(franchiseCoinsReward);
+		if (amountAdded > 0)
 		{
-			ProtoItemAmount protoItemAmount = new ProtoItemAmount(franchiseCoinsReward.item, num);
+			ProtoItemAmount protoItemAmount = new ProtoItemAmount(franchiseCoinsReward.item, amountAdded);
 			if (dooberViewportPosition.HasValue)
 			{
 				SVDooberPath dooberPath = new SVDooberPath(DooberPathType.VIEWPORT_TO_HUD, dooberViewportPosition.Value);
@@ -560,18 +560,18 @@ public static class FranchiseHelper
 			}
 			FranchiseDataModel model = null;
 			FranchiseDataManager.Instance.TryGetFranchiseById(franchiseId, out model);
-			FranchiseStats.RaiseCollectFromMember(model, pid, num);
+			FranchiseStats.RaiseCollectFromMember(model, pid, amountAdded);
 		}
 		// Only the amount actually added counts toward earnings.
-		AddEarnings(franchiseId, num);
+		AddEarnings(franchiseId, amountAdded);
 		// On a partial add the rest stays pending on the member. When nothing could be added, the
 		// member record is left as it was and only the failure message is shown.
-		if (franchiseCoinsReward.amount != num)
+		if (franchiseCoinsReward.amount != amountAdded)
 		{
 			InventoryHelper.ShowHarvestFailMessage(franchiseCoinsReward.item);
-			if (num > 0)
+			if (amountAdded > 0)
 			{
-				ProtoItemAmount remainingReward = new ProtoItemAmount(franchiseCoinsReward.item, franchiseCoinsReward.amount - num);
+				ProtoItemAmount remainingReward = new ProtoItemAmount(franchiseCoinsReward.item, franchiseCoinsReward.amount - amountAdded);
 				FranchiseDataManager.Instance.CollectFranchiseMember(franchiseId, pid, remainingReward);
 			}
 		}
@@ -595,18 +595,18 @@ public static class FranchiseHelper
 			FranchiseMemberDataModel franchiseMemberDataModel = model.Members[i];
 			if (franchiseMemberDataModel.RemainingReward != null)
 			{
-				int num = InventoryHelper.AmountOfItemCanAdd(franchiseMemberDataModel.RemainingReward);
-				protoItemAmount.amount += num;
-				AddEarnings(franchiseId, num);
+				int amountAdded = InventoryHelper.AmountOfItemCanAdd(franchiseMemberDataModel.RemainingReward);
+				protoItemAmount.amount += amountAdded;
+				AddEarnings(franchiseId, amountAdded);
 				// A member whose reward fits is cleared and the loop continues. The first one that
 				// only partly fits keeps the rest pending and ends the loop, so later members stay
 				// untouched.
-				if (num == franchiseMemberDataModel.RemainingReward.amount)
+				if (amountAdded == franchiseMemberDataModel.RemainingReward.amount)
 				{
 					FranchiseDataManager.Instance.CollectFranchiseMember(franchiseId, franchiseMemberDataModel.Owner);
 					continue;
 				}
-				ProtoItemAmount remainingReward = new ProtoItemAmount(franchiseMemberDataModel.RemainingReward.item, franchiseMemberDataModel.RemainingReward.amount - num);
+				ProtoItemAmount remainingReward = new ProtoItemAmount(franchiseMemberDataModel.RemainingReward.item, franchiseMemberDataModel.RemainingReward.amount - amountAdded);
 				FranchiseDataManager.Instance.CollectFranchiseMember(franchiseId, franchiseMemberDataModel.Owner, remainingReward);
 				InventoryHelper.ShowHarvestFailMessage(franchiseMemberDataModel.RemainingReward.item);
 				break;
@@ -701,18 +701,18 @@ public static class FranchiseHelper
 	/// </summary>
 	public static ProtoItemAmount[] GetCostToFund(string franchiseID)
 	{
-		ProtoItemAmount[] array = null;
+		ProtoItemAmount[] cost = null;
 		FranchiseDataModel franchise = null;
 		if (FranchiseDataManager.Instance.TryGetFranchiseById(franchiseID, out franchise))
 		{
-			ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
-			ProtoItemAmount item = new ProtoItemAmount(dataByTypeAndId.fundingItemName, dataByTypeAndId.fundingItemAmount);
-			array = new ProtoItemAmount[1]
+			ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(franchise.ProtoId);
+			ProtoItemAmount item = new ProtoItemAmount(business.fundingItemName, business.fundingItemAmount);
+			cost = new ProtoItemAmount[1]
 			{
 				item
 			};
 		}
-		return array;
+		return cost;
 	}
 
 	/// <summary>
@@ -728,25 +728,25 @@ public static class FranchiseHelper
 		{
 			return null;
 		}
-		ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
-		if (dataByTypeAndId == null)
+		ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
+		if (business == null)
 		{
 			return null;
 		}
-		ProtoItemAmount[] array = new ProtoItemAmount[1]
+		ProtoItemAmount[] cost = new ProtoItemAmount[1]
 		{
-			new ProtoItemAmount(dataByTypeAndId.fundingItemName, 0)
+			new ProtoItemAmount(business.fundingItemName, 0)
 		};
-		int fundingItemAmount = dataByTypeAndId.fundingItemAmount;
+		int fundingItemAmount = business.fundingItemAmount;
 		foreach (FranchiseMemberDataModel member in model.Members)
 		{
 			if (member.State == FranchiseMemberState.Accepted && member.RemainingReward == null)
 			{
-				array[0].amount += fundingItemAmount;
+				cost[0].amount += fundingItemAmount;
 				fundableMembers++;
 			}
 		}
-		return array;
+		return cost;
 	}
 
 	/// <summary>
@@ -780,33 +780,33 @@ public static class FranchiseHelper
 	/// </summary>
 	public static ProtoItemAmount[] GetFranchiseFundRewards(string franchiseId, string pid)
 	{
-		ProtoItemAmount[] array = null;
+		ProtoItemAmount[] rewards = null;
 		FranchiseDataModel model = null;
 		if (FranchiseDataManager.Instance.TryGetFranchiseById(franchiseId, out model))
 		{
-			ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
-			array = dataByTypeAndId.harvestLoot;
-			if (array.ContainsItem(InventoryHelper.COINS_ITEM_NAME))
+			ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
+			rewards = business.harvestLoot;
+			if (rewards.ContainsItem(InventoryHelper.COINS_ITEM_NAME))
 			{
-				if (array.Length == 1)
+				if (rewards.Length == 1)
 				{
-					array = null;
+					rewards = null;
 				}
 				else
 				{
-					List<ProtoItemAmount> list = new List<ProtoItemAmount>(array);
-					for (int num = list.Count - 1; num >= 0; num--)
+					List<ProtoItemAmount> rewardList = new List<ProtoItemAmount>(rewards);
+					for (int i = rewardList.Count - 1; i >= 0; i--)
 					{
-						if (list[num].item == InventoryHelper.COINS_ITEM_NAME)
+						if (rewardList[i].item == InventoryHelper.COINS_ITEM_NAME)
 						{
-							list.RemoveAt(num);
+							rewardList.RemoveAt(i);
 						}
 					}
-					array = list.ToArray();
+					rewards = rewardList.ToArray();
 				}
 			}
 		}
-		return array;
+		return rewards;
 	}
 
 	private static ProtoItemAmount GetFranchiseCoinsReward(string franchiseId, string pid)
@@ -838,10 +838,10 @@ public static class FranchiseHelper
 				}
 				else
 				{
-					ProtoBusiness dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
-					protoItemAmount = new ProtoItemAmount(dataByTypeAndId.harvestLoot.FindItemAmount(InventoryHelper.COINS_ITEM_NAME));
-					float num = 1f + 0.01f * AreaOfEffectManager.GetTotalGlobalBonus(AreaOfEffectType.FRANCHISE_COINS);
-					protoItemAmount.amount = Mathf.RoundToInt(protoItemAmount.amount * num);
+					ProtoBusiness business = SVProtoDatabase.GetDataByTypeAndId<ProtoBusiness>(model.ProtoId);
+					protoItemAmount = new ProtoItemAmount(business.harvestLoot.FindItemAmount(InventoryHelper.COINS_ITEM_NAME));
+					float bonusMultiplier = 1f + 0.01f * AreaOfEffectManager.GetTotalGlobalBonus(AreaOfEffectType.FRANCHISE_COINS);
+					protoItemAmount.amount = Mathf.RoundToInt(protoItemAmount.amount * bonusMultiplier);
 				}
 			}
 		}
@@ -864,15 +864,15 @@ public static class FranchiseHelper
 	public static int GetMasteryRating(string franchiseID)
 	{
 		FranchiseDataModel franchise = null;
-		int num = 0;
+		int rating = 0;
 		if (FranchiseDataManager.Instance.TryGetFranchiseById(franchiseID, out franchise))
 		{
 			foreach (FranchiseMemberDataModel member in franchise.Members)
 			{
-				num += GetMasteryRating(franchiseID, member);
+				rating += GetMasteryRating(franchiseID, member);
 			}
 		}
-		return num;
+		return rating;
 	}
 
 	public static int GetMasteryRating(string franchiseID, FranchiseMemberDataModel memberModel)

@@ -53,9 +53,9 @@ public class ProtoInvestment
 
         public override string ToString()
         {
-            int num = (this.costs == null) ? 0 : this.costs.Length;
-            int num2 = (this.rewards == null) ? 0 : this.rewards.Length;
-            return string.Format("ProtoInvestment : {0} costs, {1} rewards, {2} sec", num, num2, this.timeInSeconds);
+            int costCount = (this.costs == null) ? 0 : this.costs.Length;
+            int rewardCount = (this.rewards == null) ? 0 : this.rewards.Length;
+            return string.Format("ProtoInvestment : {0} costs, {1} rewards, {2} sec", costCount, rewardCount, this.timeInSeconds);
         }
 
 	public bool IsUnlocked()

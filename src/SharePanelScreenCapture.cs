@@ -111,39 +111,39 @@ public class SharePanelScreenCapture : MonoBehaviour
 	/// </summary>
 	private void WriteLogoOnTopOfTexture(Texture2D texture)
 	{
-		Texture2D texture2D = SVAssetManager.Load<Texture2D>("Textures/screenshotLogo");
-		if (texture2D == null)
+		Texture2D logo = SVAssetManager.Load<Texture2D>("Textures/screenshotLogo");
+		if (logo == null)
 		{
 			Debug.LogError("Could not load Textures/screenshotLogo");
 		}
-		else if (texture.width < texture2D.width || texture.height < texture2D.height)
+		else if (texture.width < logo.width || texture.height < logo.height)
 		{
 			Debug.LogError("Logo is smaller than the source texture. Cannot write it on top of the source texture.");
 		}
 		else
 		{
-			float num = (float)texture.height / 768f;
-			num = Mathf.Max(num, 1f);
-			int width = texture2D.width;
-			int height = texture2D.height;
-			int num2 = (int)((float)texture.width / 2f - (float)width / 2f);
-			int num3 = texture.height - height;
-			Color[] logoBlock = texture2D.GetPixels();
-			Color[] array = texture.GetPixels(num2, num3, width, height);
-			int num4 = width * height;
-			for (int i = 0; i < num4; i++)
+			float scale = (float)texture.height / 768f;
+			scale = Mathf.Max(scale, 1f);
+			int width = logo.width;
+			int height = logo.height;
+			int logoX = (int)((float)texture.width / 2f - (float)width / 2f);
+			int logoY = texture.height - height;
+			Color[] logoBlock = logo.GetPixels();
+			Color[] background = texture.GetPixels(logoX, logoY, width, height);
+			int pixelCount = width * height;
+			for (int i = 0; i < pixelCount; i++)
 			{
-				Color color = array[i];
-				Color color2 = logoBlock[i];
-				float a = color2.a;
+				Color backgroundColor = background[i];
+				Color logoColor = logoBlock[i];
+				float alpha = logoColor.a;
 				// Example: logo alpha 0.25, red 0 over background red 1 gives 0.75.
-				float num5 = 1f - a;
-				float num6 = color.r * num5 + color2.r * a;
-				float num7 = color.g * num5 + color2.g * a;
-				float num8 = color.b * num5 + color2.b * a;
-				logoBlock[i] = new Color(num6, num7, num8, 1f);
+				float backgroundWeight = 1f - alpha;
+				float red = backgroundColor.r * backgroundWeight + logoColor.r * alpha;
+				float green = backgroundColor.g * backgroundWeight + logoColor.g * alpha;
+				float blue = backgroundColor.b * backgroundWeight + logoColor.b * alpha;
+				logoBlock[i] = new Color(red, green, blue, 1f);
 			}
-			texture.SetPixels(num2, num3, width, height, logoBlock);
+			texture.SetPixels(logoX, logoY, width, height, logoBlock);
 			texture.Apply();
 		}
 	}

@@ -99,9 +99,9 @@ public class VisitPlayerInfo : MonoBehaviour
 			child.parent = null;
 			NGUITools.Destroy(child.gameObject);
 		}
-		GameObject gameObject = NGUITools.AddChild(_miniProfileAnchor, _miniProfilePrefab);
-		MiniProfile component = gameObject.GetComponent<MiniProfile>();
-		component.SetupWithPlayer(VisitState.Instance.TargetFriend.PlayerID, false, true, true, true, null, null, null, null);
+		GameObject miniProfileObject = NGUITools.AddChild(_miniProfileAnchor, _miniProfilePrefab);
+		MiniProfile miniProfile = miniProfileObject.GetComponent<MiniProfile>();
+		miniProfile.SetupWithPlayer(VisitState.Instance.TargetFriend.PlayerID, false, true, true, true, null, null, null, null);
 		_cityLabel.text = VisitState.Instance.TargetFriend.CityName;
 		_nameLabel.text = VisitState.Instance.TargetFriend.AnonymousName;
 		_mottoLabel.text = VisitState.Instance.TargetFriend.cityQuote;
@@ -112,11 +112,11 @@ public class VisitPlayerInfo : MonoBehaviour
 
 	public void UpdateFollow()
 	{
-		bool flag = NeighborVisitManager.Instance.IsFollowing(VisitState.Instance.TargetPlayerID);
+		bool isFollowing = NeighborVisitManager.Instance.IsFollowing(VisitState.Instance.TargetPlayerID);
 		int friendNumFollowers = NeighborVisitManager.Instance.GetFriendNumFollowers(VisitState.Instance.TargetFriend);
 		NumFollowersLabel.text = WellezoConvert.ToStringInvariant(friendNumFollowers);
-		FollowButton.gameObject.SetActive(!flag);
-		UnfollowButton.gameObject.SetActive(flag);
+		FollowButton.gameObject.SetActive(!isFollowing);
+		UnfollowButton.gameObject.SetActive(isFollowing);
 	}
 
 	private void UpdateActions()
@@ -147,28 +147,28 @@ public class VisitPlayerInfo : MonoBehaviour
 				key = "VisitHUD-NoTours";
 			}
 			// Seconds until the visit action time. This is negative once that time has passed.
-			long num = NeighborVisitManager.Instance.GetVisitActionTime() - SVTime.CurrentUnix();
-			string text = SVTime.SecondsAsFormattedString((int)num, 2);
+			long secondsToActionTime = NeighborVisitManager.Instance.GetVisitActionTime() - SVTime.CurrentUnix();
+			string timeText = SVTime.SecondsAsFormattedString((int)secondsToActionTime, 2);
 			_noActionsLabel.gameObject.SetActive(true);
-			_noActionsLabel.text = ZLoc.T2("Dialogs", key, "time", text);
+			_noActionsLabel.text = ZLoc.T2("Dialogs", key, "time", timeText);
 		}
 		// Number of taps already used. For example, 3 checks with 1 tap remaining shows the first
 		// 2. If more taps remain than there are checks, the value is negative and no checks show.
-		int num2 = _actionChecks.Length - NeighborVisitManager.Instance.GetNumVisitTapsRemaining(VisitState.Instance.TargetPlayerID);
+		int usedTaps = _actionChecks.Length - NeighborVisitManager.Instance.GetNumVisitTapsRemaining(VisitState.Instance.TargetPlayerID);
 		for (int i = 0; i < _actionChecks.Length; i++)
 		{
-			GameObject gameObject = _actionChecks[i];
-			if (gameObject != null)
+			GameObject actionCheck = _actionChecks[i];
+			if (actionCheck != null)
 			{
-				gameObject.SetActive(i < num2);
+				actionCheck.SetActive(i < usedTaps);
 			}
 		}
-		UIGrid componentInChildren = _actionGroup.GetComponentInChildren<UIGrid>();
-		if (componentInChildren != null)
+		UIGrid grid = _actionGroup.GetComponentInChildren<UIGrid>();
+		if (grid != null)
 		{
 			// Re-enabled on every pass so the grid can lay out the checks whose visibility just
 			// changed.
-			componentInChildren.enabled = true;
+			grid.enabled = true;
 		}
 	}
 
