@@ -85,24 +85,24 @@ public class CityLoginState : InvestExpressAuthState
         WellezoUsersession localSession = DapiClientV2.Singleton.CurrentSessionObject;
         ShowSelectSessionDialog(delegate(BlobChoice choice)
         {
-            string obj;
+            string playerId;
             switch (choice)
             {
             case BlobChoice.Local:
-                obj = localSession.PlayerId;
+                playerId = localSession.PlayerId;
                 break;
 
             case BlobChoice.Remote:
-                obj = session.PlayerId;
+                playerId = session.PlayerId;
                 break;
 
             default:
-                obj = null;
+                playerId = null;
                 break;
             }
             if (onSelected != null)
             {
-                onSelected(obj);
+                onSelected(playerId);
             }
         });
     }

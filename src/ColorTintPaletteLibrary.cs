@@ -88,7 +88,7 @@ public class ColorTintPaletteLibrary : ScriptableObject
 	{
 		// With int arguments the upper bound is exclusive, so every name can be picked. An empty
 		// array makes index 0 throw.
-		int num = UnityEngine.Random.Range(0, _peepPaletteNames.Length);
-		return GetPaletteByName(_peepPaletteNames[num]);
+		int index = UnityEngine.Random.Range(0, _peepPaletteNames.Length);
+		return GetPaletteByName(_peepPaletteNames[index]);
 	}
 }

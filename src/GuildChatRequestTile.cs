@@ -431,29 +431,29 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return false;
 		}
-		long num = SVTime.CurrentUnix();
-		bool flag = request.playerId == SVGameManager.PlayerIDString;
+		long now = SVTime.CurrentUnix();
+		bool isOwnRequest = request.playerId == SVGameManager.PlayerIDString;
 		if (request.Payload.Amount <= 0)
 		{
 			return false;
 		}
-		if (!flag && num >= request.GetNextRequestTimestamp())
+		if (!isOwnRequest && now >= request.GetNextRequestTimestamp())
 		{
 			return false;
 		}
-		if (!flag && num < request.Payload.Timestamp)
+		if (!isOwnRequest && now < request.Payload.Timestamp)
 		{
 			return false;
 		}
-		if (flag && num >= request.GetNextRequestTimestamp() && request.GetCollectibleAmount() <= 0)
+		if (isOwnRequest && now >= request.GetNextRequestTimestamp() && request.GetCollectibleAmount() <= 0)
 		{
 			return false;
 		}
-		if (flag && IsSatisfied(request.Payload) && request.GetCollectibleAmount() <= 0)
+		if (isOwnRequest && IsSatisfied(request.Payload) && request.GetCollectibleAmount() <= 0)
 		{
 			return false;
 		}
-		if (!flag && request.Payload.SubRequests.Count > 0 && IsSatisfied(request.Payload))
+		if (!isOwnRequest && request.Payload.SubRequests.Count > 0 && IsSatisfied(request.Payload))
 		{
 			return false;
 		}
@@ -475,10 +475,10 @@ public class GuildChatRequestTile : GuildChatTile
 	{
 		// Placeholder name until the friend data arrives; the item name falls back to "??" when
 		// the item is not in the proto database.
-		string text = ZLoc.T("Dialogs", "UnknownPlayer");
+		string playerName = ZLoc.T("Dialogs", "UnknownPlayer");
 		if (friend != null)
 		{
-			text = friend.AnonymousOrCityName;
+			playerName = friend.AnonymousOrCityName;
 		}
 		ProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoItem>(Payload.ResourceId);
 		if (NameLabels == null)
@@ -492,7 +492,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				if (!(sVLocLabel == null))
 				{
-					sVLocLabel.LocalizeWithReplacements("playerName", text, "itemName", dataByTypeAndId.GetItemNameToken(Payload.Amount, string.Empty));
+					sVLocLabel.LocalizeWithReplacements("playerName", playerName, "itemName", dataByTypeAndId.GetItemNameToken(Payload.Amount, string.Empty));
 				}
 			}
 			return;
@@ -502,7 +502,7 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			if (!(sVLocLabel2 == null))
 			{
-				sVLocLabel2.LocalizeWithReplacements("playerName", text, "itemName", "??");
+				sVLocLabel2.LocalizeWithReplacements("playerName", playerName, "itemName", "??");
 			}
 		}
 	}
@@ -563,8 +563,8 @@ public class GuildChatRequestTile : GuildChatTile
 		UpdateResourceStates();
 		// Donating is enabled only when the player holds a full click's worth. The basic or extra
 		// groups are chosen by the item's donation points.
-		bool flag = DonateAmount > 0 && InventoryHelper.CheckItem(Payload.ResourceId, DonateAmount);
-		bool flag2 = isBasic();
+		bool canDonate = DonateAmount > 0 && InventoryHelper.CheckItem(Payload.ResourceId, DonateAmount);
+		bool isBasicItem = isBasic();
 		if (DonateGroupBasic != null)
 		{
 			GameObject[] donateGroupBasic = DonateGroupBasic;
@@ -572,7 +572,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				if (!(gameObject == null))
 				{
-					gameObject.SetActive(flag2 && flag);
+					gameObject.SetActive(isBasicItem && canDonate);
 				}
 			}
 		}
@@ -583,7 +583,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				if (!(gameObject2 == null))
 				{
-					gameObject2.SetActive(flag2 && !flag);
+					gameObject2.SetActive(isBasicItem && !canDonate);
 				}
 			}
 		}
@@ -594,7 +594,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				if (!(gameObject3 == null))
 				{
-					gameObject3.SetActive(!flag2 && flag);
+					gameObject3.SetActive(!isBasicItem && canDonate);
 				}
 			}
 		}
@@ -605,7 +605,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				if (!(gameObject4 == null))
 				{
-					gameObject4.SetActive(!flag2 && !flag);
+					gameObject4.SetActive(!isBasicItem && !canDonate);
 				}
 			}
 		}
@@ -628,28 +628,28 @@ public class GuildChatRequestTile : GuildChatTile
 	private void UpdateDonors()
 	{
 		// Donors are the payload's player ids plus anyone who claimed a sub-request.
-		List<string> list = new List<string>(Payload.PlayerIds);
+		List<string> donorIds = new List<string>(Payload.PlayerIds);
 		foreach (Dictionary<string, object> subRequest in Payload.SubRequests)
 		{
 			GuildRequestsManager.SubPayload subPayload = new GuildRequestsManager.SubPayload(subRequest);
 			if (!string.IsNullOrEmpty(subPayload.PlayerId))
 			{
-				list.Add(subPayload.PlayerId);
+				donorIds.Add(subPayload.PlayerId);
 			}
 		}
-		HashSet<string> hashSet = new HashSet<string>(list);
-		if (hashSet.SetEquals(lastSet))
+		HashSet<string> donorSet = new HashSet<string>(donorIds);
+		if (donorSet.SetEquals(lastSet))
 		{
 			return;
 		}
-		HashSet<string> hashSet2 = new HashSet<string>();
-		Dictionary<string, GameObject> dictionary = new Dictionary<string, GameObject>();
+		HashSet<string> shownDonors = new HashSet<string>();
+		Dictionary<string, GameObject> keptCells = new Dictionary<string, GameObject>();
 		// Walks newest first and stops after 5 distinct players. A repeated player keeps only the
 		// cell from its latest position.
-		for (int num = list.Count - 1; num >= 0; num--)
+		for (int index = donorIds.Count - 1; index >= 0; index--)
 		{
-			string text = list[num];
-			hashSet2.Add(text);
+			string donorId = donorIds[index];
+			shownDonors.Add(donorId);
 			UIGrid[] donorGrids = DonorGrids;
 			foreach (UIGrid uIGrid in donorGrids)
 			{
@@ -657,26 +657,26 @@ public class GuildChatRequestTile : GuildChatTile
 				{
 					continue;
 				}
-				string text2 = text + "_" + uIGrid.gameObject.name;
-				if (dictionary.ContainsKey(text2))
+				string cellKey = donorId + "_" + uIGrid.gameObject.name;
+				if (keptCells.ContainsKey(cellKey))
 				{
 					continue;
 				}
 				GameObject value;
 				// Existing cells are reused; new ones are created only if the prefab is assigned.
-				if (!DonorCells.TryGetValue(text2, out value) && !(miniProfilePrefab == null))
+				if (!DonorCells.TryGetValue(cellKey, out value) && !(miniProfilePrefab == null))
 				{
 					MiniProfile component = NGUITools.AddChild(uIGrid.gameObject, miniProfilePrefab).GetComponent<MiniProfile>();
 					value = component.gameObject;
-					component.SetupWithPlayer(text, false, false, false, true);
+					component.SetupWithPlayer(donorId, false, false, false, true);
 				}
 				if (!(value == null))
 				{
-					value.name = "a" + num;
-					dictionary[text2] = value;
+					value.name = "a" + index;
+					keptCells[cellKey] = value;
 				}
 			}
-			if (hashSet2.Count >= 5)
+			if (shownDonors.Count >= 5)
 			{
 				break;
 			}
@@ -692,13 +692,13 @@ public class GuildChatRequestTile : GuildChatTile
 		// Cells not kept for the new set are destroyed.
 		foreach (KeyValuePair<string, GameObject> donorCell in DonorCells)
 		{
-			if (!dictionary.ContainsKey(donorCell.Key))
+			if (!keptCells.ContainsKey(donorCell.Key))
 			{
 				UnityEngine.Object.Destroy(donorCell.Value);
 			}
 		}
-		DonorCells = dictionary;
-		lastSet = hashSet;
+		DonorCells = keptCells;
+		lastSet = donorSet;
 	}
 
 	private void UpdateResourceStates()
@@ -720,7 +720,7 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		Dictionary<string, GuildChatRequestCell> dictionary = new Dictionary<string, GuildChatRequestCell>();
+		Dictionary<string, GuildChatRequestCell> keptCells = new Dictionary<string, GuildChatRequestCell>();
 		// At most 4 sub-requests are shown per grid.
 		for (int i = 0; i < 4 && i < Payload.SubRequests.Count; i++)
 		{
@@ -731,11 +731,11 @@ public class GuildChatRequestTile : GuildChatTile
 				{
 					continue;
 				}
-				string text = i + "_" + uIGrid.gameObject.name;
-				if (!dictionary.ContainsKey(text))
+				string cellKey = i + "_" + uIGrid.gameObject.name;
+				if (!keptCells.ContainsKey(cellKey))
 				{
 					GuildChatRequestCell value;
-					if (!ResourceCells.TryGetValue(text, out value) && !(ResourcePrefab == null))
+					if (!ResourceCells.TryGetValue(cellKey, out value) && !(ResourcePrefab == null))
 					{
 						value = NGUITools.AddChild(uIGrid.gameObject, ResourcePrefab).GetComponent<GuildChatRequestCell>();
 						value.Init(i, Payload);
@@ -743,7 +743,7 @@ public class GuildChatRequestTile : GuildChatTile
 					if (!(value == null))
 					{
 						value.gameObject.name = "a" + i;
-						dictionary[text] = value;
+						keptCells[cellKey] = value;
 					}
 				}
 			}
@@ -758,12 +758,12 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		foreach (KeyValuePair<string, GuildChatRequestCell> resourceCell in ResourceCells)
 		{
-			if (!dictionary.ContainsKey(resourceCell.Key))
+			if (!keptCells.ContainsKey(resourceCell.Key))
 			{
 				UnityEngine.Object.Destroy(resourceCell.Value.gameObject);
 			}
 		}
-		ResourceCells = dictionary;
+		ResourceCells = keptCells;
 		lastResourceCount = Payload.SubRequests.Count;
 	}
 
@@ -798,8 +798,8 @@ public class GuildChatRequestTile : GuildChatTile
 		// Units per click are 1 / donationPoints, rounded half to even, with a minimum of 1, then
 		// capped by what is still donatable. For example, 0.25 gives 4, 0.4 gives 2, and 2 gives
 		// 1.
-		int num = Mathf.Max(1, Convert.ToInt32(1f / dataByTypeAndId.donationPoints));
-		return Mathf.Min(num, request.Payload.GetDonatableAmount());
+		int unitsPerClick = Mathf.Max(1, Convert.ToInt32(1f / dataByTypeAndId.donationPoints));
+		return Mathf.Min(unitsPerClick, request.Payload.GetDonatableAmount());
 	}
 
 	public void OnDonateClicked(Transform t)
@@ -813,35 +813,35 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		int num = AmountToDonate();
-		if (num <= 0)
+		int amount = AmountToDonate();
+		if (amount <= 0)
 		{
 			return;
 		}
 		ProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoItem>(Payload.ResourceId);
-		if (dataByTypeAndId != null && InventoryHelper.CheckItem(Payload.ResourceId, num))
+		if (dataByTypeAndId != null && InventoryHelper.CheckItem(Payload.ResourceId, amount))
 		{
-			string text = null;
+			string guildId = null;
 			if (GuildManager.CurrentGuild != null)
 			{
-				text = GuildManager.CurrentGuild.Id;
+				guildId = GuildManager.CurrentGuild.Id;
 			}
 			IInventory inventoryForItem = InventoryHelper.GetInventoryForItem(Payload.ResourceId);
-			GuildBuildingComponent.LogStat("send_resources", text, (inventoryForItem != null) ? inventoryForItem.GetName() : null, Payload.ResourceId, 0);
+			GuildBuildingComponent.LogStat("send_resources", guildId, (inventoryForItem != null) ? inventoryForItem.GetName() : null, Payload.ResourceId, 0);
 			// Items are removed before the server replies and returned if the response fails.
-			InventoryHelper.RemoveItem(Payload.ResourceId, num, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
+			InventoryHelper.RemoveItem(Payload.ResourceId, amount, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
 			if (t != null)
 			{
-				string text2 = ZLoc.T2("Dialogs", "minusItemAmount", "amount", num, "itemName", dataByTypeAndId.GetItemNameToken(num, string.Empty));
-				SVFlyOffTextManager.Instance.SpawnText(text2, t.position, 1f, Color.white, 2f, true, true, false, 0.1f);
+				string flyOffText = ZLoc.T2("Dialogs", "minusItemAmount", "amount", amount, "itemName", dataByTypeAndId.GetItemNameToken(amount, string.Empty));
+				SVFlyOffTextManager.Instance.SpawnText(flyOffText, t.position, 1f, Color.white, 2f, true, true, false, 0.1f);
 			}
 			donating = true;
-			request.IssueResponse(num, delegate(bool success)
+			request.IssueResponse(amount, delegate(bool success)
 			{
 				donating = false;
 				if (!success)
 				{
-					InventoryHelper.AddItem(Payload.ResourceId, num, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
+					InventoryHelper.AddItem(Payload.ResourceId, amount, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
 				}
 			});
 		}
@@ -854,29 +854,29 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		int num = request.GetCollectibleAmount();
-		if (num > 0)
+		int amount = request.GetCollectibleAmount();
+		if (amount > 0)
 		{
 			int itemCap = InventoryHelper.GetItemCap(Payload.ResourceId);
 			// At the cap, only a message is shown, using the item-specific text when that key
 			// exists.
 			if (itemCap != int.MaxValue && itemCap <= InventoryHelper.GetItemCount(Payload.ResourceId))
 			{
-				string text = ZLoc.T2("Dialogs", "InventoryFullGeneric");
+				string message = ZLoc.T2("Dialogs", "InventoryFullGeneric");
 				if (ZLoc.Exists("Dialogs", "InventoryFull_" + Payload.ResourceId))
 				{
-					text = ZLoc.T2("Dialogs", "InventoryFull_" + Payload.ResourceId);
+					message = ZLoc.T2("Dialogs", "InventoryFull_" + Payload.ResourceId);
 				}
-				SVFlyOffTextManager.Instance.SpawnTextScreenCenter(text, 3.5f, Color.white);
+				SVFlyOffTextManager.Instance.SpawnTextScreenCenter(message, 3.5f, Color.white);
 			}
 			else
 			{
 				if (itemCap != int.MaxValue)
 				{
 					// Clamped to free space, e.g. cap 100, held 90, collectible 25 gives 10.
-					num = Mathf.Min(num, itemCap - InventoryHelper.GetItemCount(Payload.ResourceId));
+					amount = Mathf.Min(amount, itemCap - InventoryHelper.GetItemCount(Payload.ResourceId));
 				}
-				request.IssueCollect(num, delegate(int collectedAmount)
+				request.IssueCollect(amount, delegate(int collectedAmount)
 				{
 					// Only the amount the server reports as collected is added.
 					if (collectedAmount > 0)

@@ -140,12 +140,12 @@ public class ProfileStats : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobCall
 			MostFranchisesFunded = CurrentFranchisesFunded;
 			SVGameManager.RequestSaveUserBlob();
 		}
-		long num = SVTime.DayStartSeconds();
-		if (num > LastPlayTime)
+		long dayStart = SVTime.DayStartSeconds();
+		if (dayStart > LastPlayTime)
 		{
 			_currentCoinsProducedInADay = 0;
 			_currentFranchisesFunded = 0;
-			LastPlayTime = num;
+			LastPlayTime = dayStart;
 			SVGameManager.RequestSaveUserBlob();
 		}
 	}

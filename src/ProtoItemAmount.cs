@@ -51,30 +51,30 @@ public class ProtoItemAmount : IEquatable<ProtoItemAmount>, IEquatable<KeyValueP
 
     public override string ToString()
     {
-        string text = this.amount.ToString();
-        string text2 = (!string.IsNullOrEmpty(this.item)) ? this.item : "unknown";
+        string amountText = this.amount.ToString();
+        string itemName = (!string.IsNullOrEmpty(this.item)) ? this.item : "unknown";
         // Only the label is pluralised. Amount 3 of item X prints "ProtoItemAmount : 3 Xs", while
         // amount 1 prints "1 X". A null or empty item prints as "unknown".
-        string text3 = (this.amount == 1) ? string.Empty : "s";
-        return string.Format("ProtoItemAmount : {0} {1}{2}", text, text2, text3);
+        string pluralSuffix = (this.amount == 1) ? string.Empty : "s";
+        return string.Format("ProtoItemAmount : {0} {1}{2}", amountText, itemName, pluralSuffix);
     }
 
     public static string ListToString(List<ProtoItemAmount> amounts)
     {
         StringBuilder stringBuilder = new StringBuilder();
-        bool flag = true;
+        bool isFirst = true;
         foreach (ProtoItemAmount current in amounts)
         {
-            if (!flag)
+            if (!isFirst)
             {
                 // The separator goes before every entry except the first, giving "2 A ,5 B". A
                 // null list throws in the foreach.
                 stringBuilder.Append(" ,");
             }
-            string text = current.amount.ToString();
-            string text2 = (!string.IsNullOrEmpty(current.item)) ? current.item : "unknown";
-            stringBuilder.AppendFormat("{0} {1}", text, text2);
-            flag = false;
+            string amountText = current.amount.ToString();
+            string itemName = (!string.IsNullOrEmpty(current.item)) ? current.item : "unknown";
+            stringBuilder.AppendFormat("{0} {1}", amountText, itemName);
+            isFirst = false;
         }
         return stringBuilder.ToString();
     }
@@ -161,14 +161,14 @@ public class ProtoItemAmount : IEquatable<ProtoItemAmount>, IEquatable<KeyValueP
         }
         else
         {
-            string[] array = source.Split(new string[]
+            string[] parts = source.Split(new string[]
             {
                 "__"
             }, StringSplitOptions.None);
-            if (array.Length == 2)
+            if (parts.Length == 2)
             {
-                string itemName = array[0];
-                int itemAmount = int.Parse(array[1]);
+                string itemName = parts[0];
+                int itemAmount = int.Parse(parts[1]);
                 result = new ProtoItemAmount(itemName, itemAmount);
             }
             else

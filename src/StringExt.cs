@@ -5,11 +5,11 @@ public static class StringExt
 	public static int GetContentHashCode(this string s)
 	{
 		// Sums the character codes, so "ab" gives 97 + 98 = 195.
-		int num = 0;
+		int hash = 0;
 		for (int i = s.Length - 1; i >= 0; i--)
 		{
-			num += (int)s[i];
+			hash += (int)s[i];
 		}
-		return num;
+		return hash;
 	}
 }

@@ -242,10 +242,10 @@ public class VisitorTrainStation : SVTouchBehavior, IComponentInterface, ISimula
 		// Alert count is the larger of NumVisits and the recent visitor count, clamped to 3..100.
 		// For example, 0 visits gives "Visitors1".."Visitors3", and 250 gives 100 alerts. Old
 		// alerts are removed first so a smaller count leaves none behind.
-		int num = Mathf.Max(FriendAppendBlobManager.Instance.NumVisits, visitors.Count);
-		num = Mathf.Clamp(num, 3, 100);
+		int alertCount = Mathf.Max(FriendAppendBlobManager.Instance.NumVisits, visitors.Count);
+		alertCount = Mathf.Clamp(alertCount, 3, 100);
 		SVAlertManager.RemoveAlertByCategory("Visitors");
-		for (int i = 1; i <= num; i++)
+		for (int i = 1; i <= alertCount; i++)
 		{
 			SVAlertManager.AddAlert("Visitors" + WellezoConvert.ToStringInvariant(i), "Visitors");
 		}
@@ -267,14 +267,14 @@ public class VisitorTrainStation : SVTouchBehavior, IComponentInterface, ISimula
 		friendPick.SetupNpc("temp_goals_NPC_Sam");
 		if (visitors != null && visitors.Count > 0)
 		{
-			string text = FindFacePick(visitors, pictureRequired: true);
-			if (text == null)
+			string visitorId = FindFacePick(visitors, pictureRequired: true);
+			if (visitorId == null)
 			{
-				text = FindFacePick(visitors, pictureRequired: false);
+				visitorId = FindFacePick(visitors, pictureRequired: false);
 			}
-			if (text != null)
+			if (visitorId != null)
 			{
-				friendPick.Setup(text);
+				friendPick.Setup(visitorId);
 				return;
 			}
 			// The callback can arrive after this object or the pick is destroyed, hence the Unity
@@ -283,14 +283,14 @@ public class VisitorTrainStation : SVTouchBehavior, IComponentInterface, ISimula
 			{
 				if (this != null && friendPick != null)
 				{
-					string text2 = FindFacePick(visitors, pictureRequired: true);
-					if (text2 == null)
+					string fetchedVisitorId = FindFacePick(visitors, pictureRequired: true);
+					if (fetchedVisitorId == null)
 					{
-						text2 = FindFacePick(visitors, pictureRequired: false);
+						fetchedVisitorId = FindFacePick(visitors, pictureRequired: false);
 					}
-					if (text2 != null)
+					if (fetchedVisitorId != null)
 					{
-						friendPick.Setup(text2);
+						friendPick.Setup(fetchedVisitorId);
 					}
 				}
 			});
@@ -486,10 +486,10 @@ public class VisitorTrainStation : SVTouchBehavior, IComponentInterface, ISimula
 		if (_trainIn)
 		{
 			List<ProtoItemAmount> hostRewards = NeighborVisitManager.Instance.GetHostRewards(1);
-			int num = Random.Range(0, hostRewards.Count - 1);
+			int startIndex = Random.Range(0, hostRewards.Count - 1);
 			for (int i = 0; i < hostRewards.Count; i++)
 			{
-				ProtoItemAmount item = hostRewards[(i + num) % hostRewards.Count];
+				ProtoItemAmount item = hostRewards[(i + startIndex) % hostRewards.Count];
 				if (InventoryHelper.CanAddItem(item, false))
 				{
 					InventoryHelper.AddItem(item, "Train Collect", HudResourceUpdateActionType.Doober, string.Empty, base.gameObject);

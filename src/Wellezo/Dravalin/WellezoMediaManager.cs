@@ -49,14 +49,14 @@ namespace Wellezo.Dravalin
                                                          // This explicit cast throws if a successful response
                                                          // carries non-null Data that is not a string-keyed
                                                          // dictionary.
-                                                         var array =
+                                                         var data =
                                                              (Dictionary<String,
                                                                          object>
                                                               )response.Data;
 
                                                          if (callback != null)
                                                          {
-                                                             callback(array,
+                                                             callback(data,
                                                                       null);
                                                          }
                                                      }
