@@ -68,8 +68,7 @@ public class ColorTintableMesh : MonoBehaviour
 				}
 				else
 				{
-					Mesh sharedMesh2 = (GetComponent<Renderer>() as SkinnedMeshRenderer).sharedMesh;
-					_mesh = sharedMesh2;
+					_mesh = (GetComponent<Renderer>() as SkinnedMeshRenderer).sharedMesh;
 				}
 			}
 			else

@@ -121,8 +121,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] resourceAmounts = ResourceAmounts;
-			foreach (SVLocLabel sVLocLabel in resourceAmounts)
+			foreach (SVLocLabel sVLocLabel in ResourceAmounts)
 			{
 				if (!(sVLocLabel == null))
 				{
@@ -148,8 +147,7 @@ public class GuildChatRequestTile : GuildChatTile
 			int amount = Payload.Amount;
 			if (DonatedInfoLabel != null)
 			{
-				SVLocLabel[] donatedInfoLabel = DonatedInfoLabel;
-				foreach (SVLocLabel sVLocLabel in donatedInfoLabel)
+				foreach (SVLocLabel sVLocLabel in DonatedInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -159,8 +157,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (DonatedSlider != null)
 			{
-				UISlider[] donatedSlider = DonatedSlider;
-				foreach (UISlider uISlider in donatedSlider)
+				foreach (UISlider uISlider in DonatedSlider)
 				{
 					if (!(uISlider == null))
 					{
@@ -173,8 +170,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			GameObject[] donatedThumbs = DonatedThumbs;
-			foreach (GameObject gameObject in donatedThumbs)
+			foreach (GameObject gameObject in DonatedThumbs)
 			{
 				if (!(gameObject == null))
 				{
@@ -206,8 +202,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] resourceToDonateAmounts = ResourceToDonateAmounts;
-			foreach (SVLocLabel sVLocLabel in resourceToDonateAmounts)
+			foreach (SVLocLabel sVLocLabel in ResourceToDonateAmounts)
 			{
 				if (!(sVLocLabel == null))
 				{
@@ -233,8 +228,7 @@ public class GuildChatRequestTile : GuildChatTile
 			int amount = Payload.Amount;
 			if (CollectedInfoLabel != null)
 			{
-				SVLocLabel[] collectedInfoLabel = CollectedInfoLabel;
-				foreach (SVLocLabel sVLocLabel in collectedInfoLabel)
+				foreach (SVLocLabel sVLocLabel in CollectedInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -244,8 +238,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (CollectedSlider != null)
 			{
-				UISlider[] collectedSlider = CollectedSlider;
-				foreach (UISlider uISlider in collectedSlider)
+				foreach (UISlider uISlider in CollectedSlider)
 				{
 					if (!(uISlider == null))
 					{
@@ -257,8 +250,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			GameObject[] collectedThumbs = CollectedThumbs;
-			foreach (GameObject gameObject in collectedThumbs)
+			foreach (GameObject gameObject in CollectedThumbs)
 			{
 				if (!(gameObject == null))
 				{
@@ -288,8 +280,7 @@ public class GuildChatRequestTile : GuildChatTile
 			_collectAmount = value;
 			if (CollectButtons != null)
 			{
-				GameObject[] collectButtons = CollectButtons;
-				foreach (GameObject gameObject in collectButtons)
+				foreach (GameObject gameObject in CollectButtons)
 				{
 					if (!(gameObject == null))
 					{
@@ -301,8 +292,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (CanCollectInfoLabel != null)
 			{
-				SVLocLabel[] canCollectInfoLabel = CanCollectInfoLabel;
-				foreach (SVLocLabel sVLocLabel in canCollectInfoLabel)
+				foreach (SVLocLabel sVLocLabel in CanCollectInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -317,8 +307,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] canCollectInfoLabelOne = CanCollectInfoLabelOne;
-			foreach (SVLocLabel sVLocLabel2 in canCollectInfoLabelOne)
+			foreach (SVLocLabel sVLocLabel2 in CanCollectInfoLabelOne)
 			{
 				if (!(sVLocLabel2 == null))
 				{
@@ -487,8 +476,7 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		if (dataByTypeAndId != null)
 		{
-			SVLocLabel[] nameLabels = NameLabels;
-			foreach (SVLocLabel sVLocLabel in nameLabels)
+			foreach (SVLocLabel sVLocLabel in NameLabels)
 			{
 				if (!(sVLocLabel == null))
 				{
@@ -497,8 +485,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			return;
 		}
-		SVLocLabel[] nameLabels2 = NameLabels;
-		foreach (SVLocLabel sVLocLabel2 in nameLabels2)
+		foreach (SVLocLabel sVLocLabel2 in NameLabels)
 		{
 			if (!(sVLocLabel2 == null))
 			{
@@ -527,8 +514,7 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		UISprite[] resourceIcons = ResourceIcons;
-		foreach (UISprite sprite in resourceIcons)
+		foreach (UISprite sprite in ResourceIcons)
 		{
 			if (!(sprite == null))
 			{
@@ -567,8 +553,7 @@ public class GuildChatRequestTile : GuildChatTile
 		bool isBasicItem = isBasic();
 		if (DonateGroupBasic != null)
 		{
-			GameObject[] donateGroupBasic = DonateGroupBasic;
-			foreach (GameObject gameObject in donateGroupBasic)
+			foreach (GameObject gameObject in DonateGroupBasic)
 			{
 				if (!(gameObject == null))
 				{
@@ -578,8 +563,7 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		if (DonateGroupBasicDisabled != null)
 		{
-			GameObject[] donateGroupBasicDisabled = DonateGroupBasicDisabled;
-			foreach (GameObject gameObject2 in donateGroupBasicDisabled)
+			foreach (GameObject gameObject2 in DonateGroupBasicDisabled)
 			{
 				if (!(gameObject2 == null))
 				{
@@ -589,8 +573,7 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		if (DonateGroupExtra != null)
 		{
-			GameObject[] donateGroupExtra = DonateGroupExtra;
-			foreach (GameObject gameObject3 in donateGroupExtra)
+			foreach (GameObject gameObject3 in DonateGroupExtra)
 			{
 				if (!(gameObject3 == null))
 				{
@@ -600,8 +583,7 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		if (DonateGroupExtraDisabled != null)
 		{
-			GameObject[] donateGroupExtraDisabled = DonateGroupExtraDisabled;
-			foreach (GameObject gameObject4 in donateGroupExtraDisabled)
+			foreach (GameObject gameObject4 in DonateGroupExtraDisabled)
 			{
 				if (!(gameObject4 == null))
 				{
@@ -612,8 +594,7 @@ public class GuildChatRequestTile : GuildChatTile
 		// Only non-basic items get an item tooltip.
 		if (ToolTipSpawners != null && !InventoryHelper.IsBasicItem(Payload.ResourceId))
 		{
-			SimpleTextTooltipSpawner[] toolTipSpawners = ToolTipSpawners;
-			foreach (SimpleTextTooltipSpawner simpleTextTooltipSpawner in toolTipSpawners)
+			foreach (SimpleTextTooltipSpawner simpleTextTooltipSpawner in ToolTipSpawners)
 			{
 				if (!(simpleTextTooltipSpawner == null))
 				{
@@ -650,8 +631,7 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			string donorId = donorIds[index];
 			shownDonors.Add(donorId);
-			UIGrid[] donorGrids = DonorGrids;
-			foreach (UIGrid uIGrid in donorGrids)
+			foreach (UIGrid uIGrid in DonorGrids)
 			{
 				if (uIGrid == null)
 				{
@@ -681,8 +661,7 @@ public class GuildChatRequestTile : GuildChatTile
 				break;
 			}
 		}
-		UIGrid[] donorGrids2 = DonorGrids;
-		foreach (UIGrid uIGrid2 in donorGrids2)
+		foreach (UIGrid uIGrid2 in DonorGrids)
 		{
 			if (!(uIGrid2 == null))
 			{
@@ -724,8 +703,7 @@ public class GuildChatRequestTile : GuildChatTile
 		// At most 4 sub-requests are shown per grid.
 		for (int i = 0; i < 4 && i < Payload.SubRequests.Count; i++)
 		{
-			UIGrid[] resourceGrids = ResourceGrids;
-			foreach (UIGrid uIGrid in resourceGrids)
+			foreach (UIGrid uIGrid in ResourceGrids)
 			{
 				if (uIGrid == null)
 				{
@@ -748,8 +726,7 @@ public class GuildChatRequestTile : GuildChatTile
 				}
 			}
 		}
-		UIGrid[] resourceGrids2 = ResourceGrids;
-		foreach (UIGrid uIGrid2 in resourceGrids2)
+		foreach (UIGrid uIGrid2 in ResourceGrids)
 		{
 			if (!(uIGrid2 == null))
 			{

@@ -85,8 +85,7 @@ public class GuildChatTile : MonoBehaviour
 		_playerId = playerId;
 		if (miniProfileContainers != null)
 		{
-			GameObject[] array = miniProfileContainers;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject gameObject in miniProfileContainers)
 			{
 				// Every call adds new mini profiles to each container and to miniProfileUIs.
 				if (!(miniProfilePrefab == null) && !(gameObject == null))

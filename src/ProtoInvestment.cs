@@ -72,10 +72,9 @@ public class ProtoInvestment
 	public bool ContainsItemCost(string itemName)
 	{
 		// This requires costs to be non-null. Unlike ToString, there is no null guard here.
-		ProtoItemAmount[] array = this.costs;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.costs.Length; i++)
 		{
-			ProtoItemAmount protoItemAmount = array[i];
+			ProtoItemAmount protoItemAmount = this.costs[i];
 			if (protoItemAmount.item == itemName)
 			{
 				return true;
@@ -87,10 +86,9 @@ public class ProtoInvestment
 	public ProtoItemAmount GetItemReward(string itemName)
 	{
 		// Returns the first matching reward or null, and requires rewards to be non-null.
-		ProtoItemAmount[] array = this.rewards;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.rewards.Length; i++)
 		{
-			ProtoItemAmount protoItemAmount = array[i];
+			ProtoItemAmount protoItemAmount = this.rewards[i];
 			if (protoItemAmount.item == itemName)
 			{
 				return protoItemAmount;
