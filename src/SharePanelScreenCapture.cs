@@ -50,8 +50,8 @@ public class SharePanelScreenCapture : MonoBehaviour
 		// Fixed framing for the shot; focus and position are restored once the pixels are read.
 		_mainCamera.focus = new Vector3(26f, 130f, 556f);
 		_mainCamera.transform.localPosition = new Vector3(0f, 0f, -1000f);
-		float xf = (float)Screen.width;
-		float yf = (float)Screen.height;
+		float xf = Screen.width;
+		float yf = Screen.height;
 		// 1920x1080 gives 1.875 and a 1024x576 texture; screens of 1024 or less keep their size
 		// because the multiplier is at least 1.
 		float multiplier = Mathf.Max(1024f, Mathf.Max(xf, yf)) / 1024f;
@@ -86,7 +86,7 @@ public class SharePanelScreenCapture : MonoBehaviour
 		}
 		RenderTexture.active = rt;
 		// ReadPixels copies from RenderTexture.active, which must be the capture target here.
-		tex.ReadPixels(new Rect(0f, 0f, (float)x, (float)y), 0, 0);
+		tex.ReadPixels(new Rect(0f, 0f, x, y), 0, 0);
 		tex.Apply();
 		RenderTexture.active = null;
 		UnityEngine.Object.Destroy(rt);

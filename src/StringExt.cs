@@ -8,7 +8,7 @@ public static class StringExt
 		int hash = 0;
 		for (int i = s.Length - 1; i >= 0; i--)
 		{
-			hash += (int)s[i];
+			hash += s[i];
 		}
 		return hash;
 	}
