@@ -337,8 +337,8 @@ public class SetpieceAnimation
 			{
 				WorldCell value = worldCell.Value;
 				// Explicit cells in VehicleAnimParams win. Otherwise the start cell is searched at
-				// distance 5, the same value as VEHICLE_TRAVEL_DISTANCE.
-				WorldCell worldCell2 = ((VehicleAnimParams != null) ? VehicleAnimParams.startCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value, false, 5);
+				// distance VEHICLE_TRAVEL_DISTANCE.
+				WorldCell worldCell2 = ((VehicleAnimParams != null) ? VehicleAnimParams.startCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value, false, VEHICLE_TRAVEL_DISTANCE);
 				WorldCell worldCell3 = ((VehicleAnimParams != null) ? VehicleAnimParams.endCell : null) ?? InteractionHelpers.FindTravelCellFromCell(value, true);
 				ProtoVehicle dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoVehicle>(vehicleAnimation.vehicleId);
 				if (dataByTypeAndId == null)
@@ -476,7 +476,7 @@ public class SetpieceAnimation
 			}, true);
 			if (data.fadesIn)
 			{
-				peepInteractionController.EnqueueInteraction(new PIFadeIn(0.25f, true));
+				peepInteractionController.EnqueueInteraction(new PIFadeIn(PEEP_FADE_IN_TIME, true));
 			}
 		}
 		else
@@ -484,7 +484,7 @@ public class SetpieceAnimation
 			PositionPeep(peepStartLocator, peepGameObject, isWandering);
 			if (data.fadesIn)
 			{
-				peepInteractionController.EnqueueInteraction(new PIFadeIn(0.25f, true));
+				peepInteractionController.EnqueueInteraction(new PIFadeIn(PEEP_FADE_IN_TIME, true));
 			}
 		}
 		// This no-op is queued after the walk and fade-in. It moves the peep from the intro stage
@@ -515,7 +515,7 @@ public class SetpieceAnimation
 					Vector3 startPosition = NavigationPath.GetStartPosition(_actor);
 					peepGameObject.transform.position = startPosition;
 				});
-				pic.EnqueueInteraction(new PIFadeIn(0.25f, true));
+				pic.EnqueueInteraction(new PIFadeIn(PEEP_FADE_IN_TIME, true));
 				pic.EnqueueInteraction(new PIWalkTo(_actor, null, null, true), delegate
 				{
 					peep.Available = true;

@@ -49,12 +49,12 @@ public class SharePanelScreenCapture : MonoBehaviour
 		Vector3 originalFocusPos = _mainCamera.focus;
 		// Fixed framing for the shot; focus and position are restored once the pixels are read.
 		_mainCamera.focus = new Vector3(26f, 130f, 556f);
-		_mainCamera.transform.localPosition = new Vector3(0f, 0f, -1000f);
+		_mainCamera.transform.localPosition = new Vector3(0f, 0f, -kMoveZ);
 		float xf = Screen.width;
 		float yf = Screen.height;
 		// 1920x1080 gives 1.875 and a 1024x576 texture; screens of 1024 or less keep their size
 		// because the multiplier is at least 1.
-		float multiplier = Mathf.Max(1024f, Mathf.Max(xf, yf)) / 1024f;
+		float multiplier = Mathf.Max(_maxResolution, Mathf.Max(xf, yf)) / _maxResolution;
 		int x = (int)(xf / multiplier);
 		int y = (int)(yf / multiplier);
 		RenderTexture rt = new RenderTexture(x, y, 16);
