@@ -85,7 +85,7 @@ public static class AreaOfEffectView
 		// Looks like the main point of this function is to not send signals to AreaOfEffectManager
 		// about obstructions that are newly added to the world during load, because these will 
 		// get recalculated later and will cause a GUI refresh, which will attempt to destroy and
-		// recreate new HUD items. This causes it to crash. Such as bug #482568.
+		// recreate new HUD items. This causes it to crash.
 		SVEntityChunkManager.LoadAddedEntitiesComplete -= HandleLoadAddedEntitiesComplete;
 		SVObstruction.OnSVObstructionAdded -= HandleOnSVObstructionAdded;
 	}
@@ -300,7 +300,7 @@ public static class AreaOfEffectView
 
 	static void ShowAreaOfEffectBonusIndicatorAtObstruction(SVObstruction obstruction, bool isFunding)
 	{
-		// don't show ui element when loading a building. PCMOBILE-7819
+		// don't show ui element when loading a building.
 		if (AreaOfEffectManager.Instance.loadingBuildings) return;
 
 		SVDataScript dataScript = obstruction.GetComponent<SVDataScript>();

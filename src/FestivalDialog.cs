@@ -173,7 +173,7 @@ public class FestivalDialog : CityUIDialog
 			{
 				permitReward.Init(reward);
 				
-				//FD-6266 we need to take a snapshot of the position of the reward for use later
+				//we need to take a snapshot of the position of the reward for use later
 				if(UICamera.mainCamera != null)
 				{
 					// Positions are captured right after the cell is created; if no UI camera
@@ -187,7 +187,7 @@ public class FestivalDialog : CityUIDialog
 				festivalRewardGrid.AddChild(rewardObject.transform);
 				FestivalRewardCell cell = rewardObject.GetComponent<FestivalRewardCell>();
 				cell.Init(reward);
-				//FD-6266 we need to take a snapshot of the position of the reward for use later
+				//we need to take a snapshot of the position of the reward for use later
 				if(UICamera.mainCamera != null)
 				{
 					festivalRewardLocations[reward.item] = UICamera.mainCamera.WorldToViewportPoint(rewardObject.transform.position);

@@ -1290,7 +1290,7 @@ public class ProductionBuildingDialog : CityUIDialog
         private void OnUpgradeStatusChanged(bool preReqMet)
         {
             // if the dialog is removed between initialization and full load the OnUpgradeStatusChanged will be fired
-            // but the dialog will be null - GH #8227
+            // but the dialog will be null
             if (this == null)
             {
                 return;

@@ -130,7 +130,7 @@ public class TriggerManager : MonoBehaviour
                 // (if the actual state is wrong, i.e. a social tower check state result of false)
                 ProcessEventStateDelegate( _pendingEventStateReadyListeners[index] );
 
-                // This callback may have added it to the regular event state delegates list  (DEV-13560), if the CheckEventStateReadyDelegate condition has since been met.
+                // This callback may have added it to the regular event state delegates list, if the CheckEventStateReadyDelegate condition has since been met.
                 // So only remove it, if it's still in this pending event state ready list
                 if( _pendingEventStateReadyListeners.Contains(currentListener))
                 {
