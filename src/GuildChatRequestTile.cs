@@ -121,8 +121,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] resourceAmounts = ResourceAmounts;
-			foreach (SVLocLabel sVLocLabel in resourceAmounts)
+			foreach (SVLocLabel sVLocLabel in ResourceAmounts)
 			{
 				if (!(sVLocLabel == null))
 				{
@@ -148,8 +147,7 @@ public class GuildChatRequestTile : GuildChatTile
 			int amount = Payload.Amount;
 			if (DonatedInfoLabel != null)
 			{
-				SVLocLabel[] donatedInfoLabel = DonatedInfoLabel;
-				foreach (SVLocLabel sVLocLabel in donatedInfoLabel)
+				foreach (SVLocLabel sVLocLabel in DonatedInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -159,8 +157,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (DonatedSlider != null)
 			{
-				UISlider[] donatedSlider = DonatedSlider;
-				foreach (UISlider uISlider in donatedSlider)
+				foreach (UISlider uISlider in DonatedSlider)
 				{
 					if (!(uISlider == null))
 					{
@@ -173,8 +170,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			GameObject[] donatedThumbs = DonatedThumbs;
-			foreach (GameObject gameObject in donatedThumbs)
+			foreach (GameObject gameObject in DonatedThumbs)
 			{
 				if (!(gameObject == null))
 				{
@@ -206,8 +202,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] resourceToDonateAmounts = ResourceToDonateAmounts;
-			foreach (SVLocLabel sVLocLabel in resourceToDonateAmounts)
+			foreach (SVLocLabel sVLocLabel in ResourceToDonateAmounts)
 			{
 				if (!(sVLocLabel == null))
 				{
@@ -233,8 +228,7 @@ public class GuildChatRequestTile : GuildChatTile
 			int amount = Payload.Amount;
 			if (CollectedInfoLabel != null)
 			{
-				SVLocLabel[] collectedInfoLabel = CollectedInfoLabel;
-				foreach (SVLocLabel sVLocLabel in collectedInfoLabel)
+				foreach (SVLocLabel sVLocLabel in CollectedInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -244,8 +238,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (CollectedSlider != null)
 			{
-				UISlider[] collectedSlider = CollectedSlider;
-				foreach (UISlider uISlider in collectedSlider)
+				foreach (UISlider uISlider in CollectedSlider)
 				{
 					if (!(uISlider == null))
 					{
@@ -257,8 +250,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			GameObject[] collectedThumbs = CollectedThumbs;
-			foreach (GameObject gameObject in collectedThumbs)
+			foreach (GameObject gameObject in CollectedThumbs)
 			{
 				if (!(gameObject == null))
 				{
@@ -288,8 +280,7 @@ public class GuildChatRequestTile : GuildChatTile
 			_collectAmount = value;
 			if (CollectButtons != null)
 			{
-				GameObject[] collectButtons = CollectButtons;
-				foreach (GameObject gameObject in collectButtons)
+				foreach (GameObject gameObject in CollectButtons)
 				{
 					if (!(gameObject == null))
 					{
@@ -301,8 +292,7 @@ public class GuildChatRequestTile : GuildChatTile
 			}
 			if (CanCollectInfoLabel != null)
 			{
-				SVLocLabel[] canCollectInfoLabel = CanCollectInfoLabel;
-				foreach (SVLocLabel sVLocLabel in canCollectInfoLabel)
+				foreach (SVLocLabel sVLocLabel in CanCollectInfoLabel)
 				{
 					if (!(sVLocLabel == null))
 					{
@@ -317,8 +307,7 @@ public class GuildChatRequestTile : GuildChatTile
 			{
 				return;
 			}
-			SVLocLabel[] canCollectInfoLabelOne = CanCollectInfoLabelOne;
-			foreach (SVLocLabel sVLocLabel2 in canCollectInfoLabelOne)
+			foreach (SVLocLabel sVLocLabel2 in CanCollectInfoLabelOne)
 			{
 				if (!(sVLocLabel2 == null))
 				{
@@ -431,29 +420,29 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return false;
 		}
-		long num = SVTime.CurrentUnix();
-		bool flag = request.playerId == SVGameManager.PlayerIDString;
+		long now = SVTime.CurrentUnix();
+		bool isOwnRequest = request.playerId == SVGameManager.PlayerIDString;
 		if (request.Payload.Amount <= 0)
 		{
 			return false;
 		}
-		if (!flag && num >= request.GetNextRequestTimestamp())
+		if (!isOwnRequest && now >= request.GetNextRequestTimestamp())
 		{
 			return false;
 		}
-		if (!flag && num < request.Payload.Timestamp)
+		if (!isOwnRequest && now < request.Payload.Timestamp)
 		{
 			return false;
 		}
-		if (flag && num >= request.GetNextRequestTimestamp() && request.GetCollectibleAmount() <= 0)
+		if (isOwnRequest && now >= request.GetNextRequestTimestamp() && request.GetCollectibleAmount() <= 0)
 		{
 			return false;
 		}
-		if (flag && IsSatisfied(request.Payload) && request.GetCollectibleAmount() <= 0)
+		if (isOwnRequest && IsSatisfied(request.Payload) && request.GetCollectibleAmount() <= 0)
 		{
 			return false;
 		}
-		if (!flag && request.Payload.SubRequests.Count > 0 && IsSatisfied(request.Payload))
+		if (!isOwnRequest && request.Payload.SubRequests.Count > 0 && IsSatisfied(request.Payload))
 		{
 			return false;
 		}
@@ -475,10 +464,10 @@ public class GuildChatRequestTile : GuildChatTile
 	{
 		// Placeholder name until the friend data arrives; the item name falls back to "??" when
 		// the item is not in the proto database.
-		string text = ZLoc.T("Dialogs", "UnknownPlayer");
+		string playerName = ZLoc.T("Dialogs", "UnknownPlayer");
 		if (friend != null)
 		{
-			text = friend.AnonymousOrCityName;
+			playerName = friend.AnonymousOrCityName;
 		}
 		ProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoItem>(Payload.ResourceId);
 		if (NameLabels == null)
@@ -487,22 +476,20 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		if (dataByTypeAndId != null)
 		{
-			SVLocLabel[] nameLabels = NameLabels;
-			foreach (SVLocLabel sVLocLabel in nameLabels)
+			foreach (SVLocLabel sVLocLabel in NameLabels)
 			{
 				if (!(sVLocLabel == null))
 				{
-					sVLocLabel.LocalizeWithReplacements("playerName", text, "itemName", dataByTypeAndId.GetItemNameToken(Payload.Amount, string.Empty));
+					sVLocLabel.LocalizeWithReplacements("playerName", playerName, "itemName", dataByTypeAndId.GetItemNameToken(Payload.Amount, string.Empty));
 				}
 			}
 			return;
 		}
-		SVLocLabel[] nameLabels2 = NameLabels;
-		foreach (SVLocLabel sVLocLabel2 in nameLabels2)
+		foreach (SVLocLabel sVLocLabel2 in NameLabels)
 		{
 			if (!(sVLocLabel2 == null))
 			{
-				sVLocLabel2.LocalizeWithReplacements("playerName", text, "itemName", "??");
+				sVLocLabel2.LocalizeWithReplacements("playerName", playerName, "itemName", "??");
 			}
 		}
 	}
@@ -527,8 +514,7 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		UISprite[] resourceIcons = ResourceIcons;
-		foreach (UISprite sprite in resourceIcons)
+		foreach (UISprite sprite in ResourceIcons)
 		{
 			if (!(sprite == null))
 			{
@@ -563,57 +549,52 @@ public class GuildChatRequestTile : GuildChatTile
 		UpdateResourceStates();
 		// Donating is enabled only when the player holds a full click's worth. The basic or extra
 		// groups are chosen by the item's donation points.
-		bool flag = DonateAmount > 0 && InventoryHelper.CheckItem(Payload.ResourceId, DonateAmount);
-		bool flag2 = isBasic();
+		bool canDonate = DonateAmount > 0 && InventoryHelper.CheckItem(Payload.ResourceId, DonateAmount);
+		bool isBasicItem = isBasic();
 		if (DonateGroupBasic != null)
 		{
-			GameObject[] donateGroupBasic = DonateGroupBasic;
-			foreach (GameObject gameObject in donateGroupBasic)
+			foreach (GameObject gameObject in DonateGroupBasic)
 			{
 				if (!(gameObject == null))
 				{
-					gameObject.SetActive(flag2 && flag);
+					gameObject.SetActive(isBasicItem && canDonate);
 				}
 			}
 		}
 		if (DonateGroupBasicDisabled != null)
 		{
-			GameObject[] donateGroupBasicDisabled = DonateGroupBasicDisabled;
-			foreach (GameObject gameObject2 in donateGroupBasicDisabled)
+			foreach (GameObject gameObject2 in DonateGroupBasicDisabled)
 			{
 				if (!(gameObject2 == null))
 				{
-					gameObject2.SetActive(flag2 && !flag);
+					gameObject2.SetActive(isBasicItem && !canDonate);
 				}
 			}
 		}
 		if (DonateGroupExtra != null)
 		{
-			GameObject[] donateGroupExtra = DonateGroupExtra;
-			foreach (GameObject gameObject3 in donateGroupExtra)
+			foreach (GameObject gameObject3 in DonateGroupExtra)
 			{
 				if (!(gameObject3 == null))
 				{
-					gameObject3.SetActive(!flag2 && flag);
+					gameObject3.SetActive(!isBasicItem && canDonate);
 				}
 			}
 		}
 		if (DonateGroupExtraDisabled != null)
 		{
-			GameObject[] donateGroupExtraDisabled = DonateGroupExtraDisabled;
-			foreach (GameObject gameObject4 in donateGroupExtraDisabled)
+			foreach (GameObject gameObject4 in DonateGroupExtraDisabled)
 			{
 				if (!(gameObject4 == null))
 				{
-					gameObject4.SetActive(!flag2 && !flag);
+					gameObject4.SetActive(!isBasicItem && !canDonate);
 				}
 			}
 		}
 		// Only non-basic items get an item tooltip.
 		if (ToolTipSpawners != null && !InventoryHelper.IsBasicItem(Payload.ResourceId))
 		{
-			SimpleTextTooltipSpawner[] toolTipSpawners = ToolTipSpawners;
-			foreach (SimpleTextTooltipSpawner simpleTextTooltipSpawner in toolTipSpawners)
+			foreach (SimpleTextTooltipSpawner simpleTextTooltipSpawner in ToolTipSpawners)
 			{
 				if (!(simpleTextTooltipSpawner == null))
 				{
@@ -628,61 +609,59 @@ public class GuildChatRequestTile : GuildChatTile
 	private void UpdateDonors()
 	{
 		// Donors are the payload's player ids plus anyone who claimed a sub-request.
-		List<string> list = new List<string>(Payload.PlayerIds);
+		List<string> donorIds = new List<string>(Payload.PlayerIds);
 		foreach (Dictionary<string, object> subRequest in Payload.SubRequests)
 		{
 			GuildRequestsManager.SubPayload subPayload = new GuildRequestsManager.SubPayload(subRequest);
 			if (!string.IsNullOrEmpty(subPayload.PlayerId))
 			{
-				list.Add(subPayload.PlayerId);
+				donorIds.Add(subPayload.PlayerId);
 			}
 		}
-		HashSet<string> hashSet = new HashSet<string>(list);
-		if (hashSet.SetEquals(lastSet))
+		HashSet<string> donorSet = new HashSet<string>(donorIds);
+		if (donorSet.SetEquals(lastSet))
 		{
 			return;
 		}
-		HashSet<string> hashSet2 = new HashSet<string>();
-		Dictionary<string, GameObject> dictionary = new Dictionary<string, GameObject>();
+		HashSet<string> shownDonors = new HashSet<string>();
+		Dictionary<string, GameObject> keptCells = new Dictionary<string, GameObject>();
 		// Walks newest first and stops after 5 distinct players. A repeated player keeps only the
 		// cell from its latest position.
-		for (int num = list.Count - 1; num >= 0; num--)
+		for (int index = donorIds.Count - 1; index >= 0; index--)
 		{
-			string text = list[num];
-			hashSet2.Add(text);
-			UIGrid[] donorGrids = DonorGrids;
-			foreach (UIGrid uIGrid in donorGrids)
+			string donorId = donorIds[index];
+			shownDonors.Add(donorId);
+			foreach (UIGrid uIGrid in DonorGrids)
 			{
 				if (uIGrid == null)
 				{
 					continue;
 				}
-				string text2 = text + "_" + uIGrid.gameObject.name;
-				if (dictionary.ContainsKey(text2))
+				string cellKey = donorId + "_" + uIGrid.gameObject.name;
+				if (keptCells.ContainsKey(cellKey))
 				{
 					continue;
 				}
 				GameObject value;
 				// Existing cells are reused; new ones are created only if the prefab is assigned.
-				if (!DonorCells.TryGetValue(text2, out value) && !(miniProfilePrefab == null))
+				if (!DonorCells.TryGetValue(cellKey, out value) && !(miniProfilePrefab == null))
 				{
 					MiniProfile component = NGUITools.AddChild(uIGrid.gameObject, miniProfilePrefab).GetComponent<MiniProfile>();
 					value = component.gameObject;
-					component.SetupWithPlayer(text, false, false, false, true);
+					component.SetupWithPlayer(donorId, false, false, false, true);
 				}
 				if (!(value == null))
 				{
-					value.name = "a" + num;
-					dictionary[text2] = value;
+					value.name = "a" + index;
+					keptCells[cellKey] = value;
 				}
 			}
-			if (hashSet2.Count >= 5)
+			if (shownDonors.Count >= 5)
 			{
 				break;
 			}
 		}
-		UIGrid[] donorGrids2 = DonorGrids;
-		foreach (UIGrid uIGrid2 in donorGrids2)
+		foreach (UIGrid uIGrid2 in DonorGrids)
 		{
 			if (!(uIGrid2 == null))
 			{
@@ -692,13 +671,13 @@ public class GuildChatRequestTile : GuildChatTile
 		// Cells not kept for the new set are destroyed.
 		foreach (KeyValuePair<string, GameObject> donorCell in DonorCells)
 		{
-			if (!dictionary.ContainsKey(donorCell.Key))
+			if (!keptCells.ContainsKey(donorCell.Key))
 			{
 				UnityEngine.Object.Destroy(donorCell.Value);
 			}
 		}
-		DonorCells = dictionary;
-		lastSet = hashSet;
+		DonorCells = keptCells;
+		lastSet = donorSet;
 	}
 
 	private void UpdateResourceStates()
@@ -720,22 +699,21 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		Dictionary<string, GuildChatRequestCell> dictionary = new Dictionary<string, GuildChatRequestCell>();
+		Dictionary<string, GuildChatRequestCell> keptCells = new Dictionary<string, GuildChatRequestCell>();
 		// At most 4 sub-requests are shown per grid.
 		for (int i = 0; i < 4 && i < Payload.SubRequests.Count; i++)
 		{
-			UIGrid[] resourceGrids = ResourceGrids;
-			foreach (UIGrid uIGrid in resourceGrids)
+			foreach (UIGrid uIGrid in ResourceGrids)
 			{
 				if (uIGrid == null)
 				{
 					continue;
 				}
-				string text = i + "_" + uIGrid.gameObject.name;
-				if (!dictionary.ContainsKey(text))
+				string cellKey = i + "_" + uIGrid.gameObject.name;
+				if (!keptCells.ContainsKey(cellKey))
 				{
 					GuildChatRequestCell value;
-					if (!ResourceCells.TryGetValue(text, out value) && !(ResourcePrefab == null))
+					if (!ResourceCells.TryGetValue(cellKey, out value) && !(ResourcePrefab == null))
 					{
 						value = NGUITools.AddChild(uIGrid.gameObject, ResourcePrefab).GetComponent<GuildChatRequestCell>();
 						value.Init(i, Payload);
@@ -743,13 +721,12 @@ public class GuildChatRequestTile : GuildChatTile
 					if (!(value == null))
 					{
 						value.gameObject.name = "a" + i;
-						dictionary[text] = value;
+						keptCells[cellKey] = value;
 					}
 				}
 			}
 		}
-		UIGrid[] resourceGrids2 = ResourceGrids;
-		foreach (UIGrid uIGrid2 in resourceGrids2)
+		foreach (UIGrid uIGrid2 in ResourceGrids)
 		{
 			if (!(uIGrid2 == null))
 			{
@@ -758,12 +735,12 @@ public class GuildChatRequestTile : GuildChatTile
 		}
 		foreach (KeyValuePair<string, GuildChatRequestCell> resourceCell in ResourceCells)
 		{
-			if (!dictionary.ContainsKey(resourceCell.Key))
+			if (!keptCells.ContainsKey(resourceCell.Key))
 			{
 				UnityEngine.Object.Destroy(resourceCell.Value.gameObject);
 			}
 		}
-		ResourceCells = dictionary;
+		ResourceCells = keptCells;
 		lastResourceCount = Payload.SubRequests.Count;
 	}
 
@@ -798,8 +775,8 @@ public class GuildChatRequestTile : GuildChatTile
 		// Units per click are 1 / donationPoints, rounded half to even, with a minimum of 1, then
 		// capped by what is still donatable. For example, 0.25 gives 4, 0.4 gives 2, and 2 gives
 		// 1.
-		int num = Mathf.Max(1, Convert.ToInt32(1f / dataByTypeAndId.donationPoints));
-		return Mathf.Min(num, request.Payload.GetDonatableAmount());
+		int unitsPerClick = Mathf.Max(1, Convert.ToInt32(1f / dataByTypeAndId.donationPoints));
+		return Mathf.Min(unitsPerClick, request.Payload.GetDonatableAmount());
 	}
 
 	public void OnDonateClicked(Transform t)
@@ -813,35 +790,35 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		int num = AmountToDonate();
-		if (num <= 0)
+		int amount = AmountToDonate();
+		if (amount <= 0)
 		{
 			return;
 		}
 		ProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoItem>(Payload.ResourceId);
-		if (dataByTypeAndId != null && InventoryHelper.CheckItem(Payload.ResourceId, num))
+		if (dataByTypeAndId != null && InventoryHelper.CheckItem(Payload.ResourceId, amount))
 		{
-			string text = null;
+			string guildId = null;
 			if (GuildManager.CurrentGuild != null)
 			{
-				text = GuildManager.CurrentGuild.Id;
+				guildId = GuildManager.CurrentGuild.Id;
 			}
 			IInventory inventoryForItem = InventoryHelper.GetInventoryForItem(Payload.ResourceId);
-			GuildBuildingComponent.LogStat("send_resources", text, (inventoryForItem != null) ? inventoryForItem.GetName() : null, Payload.ResourceId, 0);
+			GuildBuildingComponent.LogStat("send_resources", guildId, (inventoryForItem != null) ? inventoryForItem.GetName() : null, Payload.ResourceId, 0);
 			// Items are removed before the server replies and returned if the response fails.
-			InventoryHelper.RemoveItem(Payload.ResourceId, num, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
+			InventoryHelper.RemoveItem(Payload.ResourceId, amount, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
 			if (t != null)
 			{
-				string text2 = ZLoc.T2("Dialogs", "minusItemAmount", "amount", num, "itemName", dataByTypeAndId.GetItemNameToken(num, string.Empty));
-				SVFlyOffTextManager.Instance.SpawnText(text2, t.position, 1f, Color.white, 2f, true, true, false, 0.1f);
+				string flyOffText = ZLoc.T2("Dialogs", "minusItemAmount", "amount", amount, "itemName", dataByTypeAndId.GetItemNameToken(amount, string.Empty));
+				SVFlyOffTextManager.Instance.SpawnText(flyOffText, t.position, 1f, Color.white, 2f, true, true, false, 0.1f);
 			}
 			donating = true;
-			request.IssueResponse(num, delegate(bool success)
+			request.IssueResponse(amount, delegate(bool success)
 			{
 				donating = false;
 				if (!success)
 				{
-					InventoryHelper.AddItem(Payload.ResourceId, num, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
+					InventoryHelper.AddItem(Payload.ResourceId, amount, "guild donation", HudResourceUpdateActionType.Instant, string.Empty);
 				}
 			});
 		}
@@ -854,29 +831,29 @@ public class GuildChatRequestTile : GuildChatTile
 		{
 			return;
 		}
-		int num = request.GetCollectibleAmount();
-		if (num > 0)
+		int amount = request.GetCollectibleAmount();
+		if (amount > 0)
 		{
 			int itemCap = InventoryHelper.GetItemCap(Payload.ResourceId);
 			// At the cap, only a message is shown, using the item-specific text when that key
 			// exists.
 			if (itemCap != int.MaxValue && itemCap <= InventoryHelper.GetItemCount(Payload.ResourceId))
 			{
-				string text = ZLoc.T2("Dialogs", "InventoryFullGeneric");
+				string message = ZLoc.T2("Dialogs", "InventoryFullGeneric");
 				if (ZLoc.Exists("Dialogs", "InventoryFull_" + Payload.ResourceId))
 				{
-					text = ZLoc.T2("Dialogs", "InventoryFull_" + Payload.ResourceId);
+					message = ZLoc.T2("Dialogs", "InventoryFull_" + Payload.ResourceId);
 				}
-				SVFlyOffTextManager.Instance.SpawnTextScreenCenter(text, 3.5f, Color.white);
+				SVFlyOffTextManager.Instance.SpawnTextScreenCenter(message, 3.5f, Color.white);
 			}
 			else
 			{
 				if (itemCap != int.MaxValue)
 				{
 					// Clamped to free space, e.g. cap 100, held 90, collectible 25 gives 10.
-					num = Mathf.Min(num, itemCap - InventoryHelper.GetItemCount(Payload.ResourceId));
+					amount = Mathf.Min(amount, itemCap - InventoryHelper.GetItemCount(Payload.ResourceId));
 				}
-				request.IssueCollect(num, delegate(int collectedAmount)
+				request.IssueCollect(amount, delegate(int collectedAmount)
 				{
 					// Only the amount the server reports as collected is added.
 					if (collectedAmount > 0)

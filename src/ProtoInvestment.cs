@@ -53,9 +53,9 @@ public class ProtoInvestment
 
         public override string ToString()
         {
-            int num = (this.costs == null) ? 0 : this.costs.Length;
-            int num2 = (this.rewards == null) ? 0 : this.rewards.Length;
-            return string.Format("ProtoInvestment : {0} costs, {1} rewards, {2} sec", num, num2, this.timeInSeconds);
+            int costCount = (this.costs == null) ? 0 : this.costs.Length;
+            int rewardCount = (this.rewards == null) ? 0 : this.rewards.Length;
+            return string.Format("ProtoInvestment : {0} costs, {1} rewards, {2} sec", costCount, rewardCount, this.timeInSeconds);
         }
 
 	public bool IsUnlocked()
@@ -72,10 +72,9 @@ public class ProtoInvestment
 	public bool ContainsItemCost(string itemName)
 	{
 		// This requires costs to be non-null. Unlike ToString, there is no null guard here.
-		ProtoItemAmount[] array = this.costs;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.costs.Length; i++)
 		{
-			ProtoItemAmount protoItemAmount = array[i];
+			ProtoItemAmount protoItemAmount = this.costs[i];
 			if (protoItemAmount.item == itemName)
 			{
 				return true;
@@ -87,10 +86,9 @@ public class ProtoInvestment
 	public ProtoItemAmount GetItemReward(string itemName)
 	{
 		// Returns the first matching reward or null, and requires rewards to be non-null.
-		ProtoItemAmount[] array = this.rewards;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.rewards.Length; i++)
 		{
-			ProtoItemAmount protoItemAmount = array[i];
+			ProtoItemAmount protoItemAmount = this.rewards[i];
 			if (protoItemAmount.item == itemName)
 			{
 				return protoItemAmount;

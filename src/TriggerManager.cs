@@ -130,7 +130,7 @@ public class TriggerManager : MonoBehaviour
                 // (if the actual state is wrong, i.e. a social tower check state result of false)
                 ProcessEventStateDelegate( _pendingEventStateReadyListeners[index] );
 
-                // This callback may have added it to the regular event state delegates list  (DEV-13560), if the CheckEventStateReadyDelegate condition has since been met.
+                // This callback may have added it to the regular event state delegates list, if the CheckEventStateReadyDelegate condition has since been met.
                 // So only remove it, if it's still in this pending event state ready list
                 if( _pendingEventStateReadyListeners.Contains(currentListener))
                 {
@@ -266,12 +266,13 @@ public class TriggerManager : MonoBehaviour
         {
             // Listeners stay registered after firing, so they run again on each matching event
             // until StopListening.
-            for (int i = listeners.Count - 1; i >= 0; --i)
+            TriggerListener[] snapshot = listeners.ToArray();
+            for (int i = snapshot.Length - 1; i >= 0; --i)
             {
-                TriggerListener listener = listeners[i];
-                if (listener.listenerObject == triggerGameObject)
+                TriggerListener listener = snapshot[i];
+                if (listener.listenerObject == triggerGameObject && listeners.Contains(listener))
                 {
-                    listeners[i].callback();
+                    listener.callback();
                 }
             }
         }
