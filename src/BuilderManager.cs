@@ -74,19 +74,23 @@ public class BuilderManager : MonoBehaviour
 	{
 		get
 		{
-			BuilderConsumerBuilding result = null;
-			// Non-null only when no builder is free. Assumes at least one active consumer then,
-			// since index 0 is read unconditionally.
-			if (BuildersAvailable == 0)
+			// Non-null only when no builder is free. Assumes at least one active consumer then.
+			return BuildersAvailable == 0 ? EarliestFinishingBuilderConsumer : null;
+		}
+	}
+
+	private BuilderConsumerBuilding EarliestFinishingBuilderConsumer
+	{
+		get
+		{
+			// Index 0 is read unconditionally, so there must be at least one active consumer.
+			BuilderConsumerBuilding result = _activeBuilderConsumers[0];
+			// Picks the earliest FinishTime. On a tie the earlier-listed consumer wins.
+			for (int i = 1; i < _activeBuilderConsumers.Count; i++)
 			{
-				result = _activeBuilderConsumers[0];
-				// Picks the earliest FinishTime. On a tie the earlier-listed consumer wins.
-				for (int i = 1; i < _activeBuilderConsumers.Count; i++)
+				if (_activeBuilderConsumers[i].FinishTime < result.FinishTime)
 				{
-					if (_activeBuilderConsumers[i].FinishTime < result.FinishTime)
-					{
-						result = _activeBuilderConsumers[i];
-					}
+					result = _activeBuilderConsumers[i];
 				}
 			}
 			return result;
@@ -176,16 +180,8 @@ public class BuilderManager : MonoBehaviour
 	{
 		if (_activeBuilderConsumers.Count > 0)
 		{
-			// Rushes the active consumer with the earliest FinishTime, whether or not a builder is
-			// free. On a tie the earlier-listed consumer wins.
-			BuilderConsumerBuilding nextBuilderConsumerAvailable = _activeBuilderConsumers[0];
-			for (int i = 1; i < _activeBuilderConsumers.Count; i++)
-			{
-				if (_activeBuilderConsumers[i].FinishTime < nextBuilderConsumerAvailable.FinishTime)
-				{
-					nextBuilderConsumerAvailable = _activeBuilderConsumers[i];
-				}
-			}
+			// Rushes the active consumer that finishes first, whether or not a builder is free.
+			BuilderConsumerBuilding nextBuilderConsumerAvailable = EarliestFinishingBuilderConsumer;
 			nextBuilderConsumerAvailable.builderConsumer.Rush();
 			// The builder is returned before the consumer is marked finishing, because
 			// FinishedUsingBuilder clears that mark. The consumer's own later finish event then
