@@ -55,6 +55,7 @@ public class AmbientAnimationSpawner : MonoBehaviour
     void OnDestroy()
     {
         SVEntityChunkManager.LoadAddedEntitiesComplete -= OnLoadComplete;
+        PeepTouchListener.OnTapPeep -= HandleOnTapPeep;
     }
 
     IEnumerator CheckAndSpawn()
@@ -164,6 +165,7 @@ public class AmbientAnimationSpawner : MonoBehaviour
     {
         yield return new WaitForSeconds(Duration);
         _isPlaying = false;
+        PeepTouchListener.OnTapPeep -= HandleOnTapPeep;
         _controller.RunInteraction(new PIFadeOut(0.25f, false), OnFadeDone, true);
     }
 

@@ -1217,8 +1217,6 @@ public class CityProjectsManager : MonoBehaviour, IUserBlobCallbacksBase, IUserB
 	private bool _searchingForPushback;
 	private IEnumerator FindPushbackCityProjects(FoundQualifiedCityProjectCallback findCompleteCallback, bool bypassUnlockRequirements)
 	{
-		// While set, this stops BusinessWasFunded from queueing another pushback search.
-		_searchingForPushback = true;
 		List<ProtoCityProject> qualifiedPushbackProjects = new List<ProtoCityProject>();
 		int numAllowedPushbackEvents = _currentCityProjectDataTableRow.allowedPushbackEvents;
 
@@ -1226,6 +1224,8 @@ public class CityProjectsManager : MonoBehaviour, IUserBlobCallbacksBase, IUserB
 		{
 			yield break;
 		}
+		// While set, this stops BusinessWasFunded from queueing another pushback search.
+		_searchingForPushback = true;
 
 		int numProjectsCheckedCounter = 0;
 

@@ -297,8 +297,8 @@ public class FranchiseBlobLoadingManager : MonoBehaviour
 				}
 			}
 
-			// Stored before the fetch happens. Later non-forced checks compare against these
-			// values even if that fetch fails.
+			// Stored before the fetch happens. A failed fetch sets the player back to NEEDS_LOAD, so
+			// later checks fetch again though these values match.
 			loadTable[playerId].CAS = remoteCAS;
 			loadTable[playerId].AppendCAS = remoteAppendCAS;
 		}
@@ -417,10 +417,11 @@ public class FranchiseBlobLoadingManager : MonoBehaviour
 			yield return null;
 		}
 
-		// These players stay LOADING, which SyncBlobsForPlayerIds skips. Only a CAS change or a
-		// forced load resets them.
+		// These players go back to NEEDS_LOAD, so the next load fetches them again even though their
+		// CAS values are already stored.
 		if (zids == null || response == null) {
 			foreach (string playerId in playerIdsToLoad) {
+				loadTable[playerId].State = LoadingState.NEEDS_LOAD;
 				Raise(BlobLoadedHandler, false, playerId, null, ERROR_TIMEOUT);
 			}
 			yield break;

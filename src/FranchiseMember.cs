@@ -33,6 +33,7 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 	private string _entityId;
 	private ActionBarRemindButton _remindButton;
 	private bool _franchiseDataFailedToLoad = false;
+	private bool _upgradeQueued = false;
 
     public void Awake()
     {
@@ -593,11 +594,12 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 	/// <summary>
 	/// Upgrades when the franchise proto differs from this building's. It upgrades right away if
 	/// the building is fundable and not under construction. Otherwise it waits for BecameFundable
-	/// or ConstructionFinished, and each handler removes itself after one call.
+	/// or ConstructionFinished, and each handler removes itself after one call. Only one such
+	/// handler is added, however often the franchise updates meanwhile.
 	/// </summary>
 	private void CheckForAndStartUpgrade()
 	{
-		if (FranchiseData.ProtoId != _upgradeableBuilding.BuildingData.id)
+		if (FranchiseData.ProtoId != _upgradeableBuilding.BuildingData.id && !_upgradeQueued)
 		{
 			ConstructableBuilding constructableBuilding = gameObject.GetComponent<ConstructableBuilding>();
 			
@@ -618,6 +620,7 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 						ForceUpgrade();
 					};
 					_harvestableBuilding.BecameFundable += fundableHandler;
+					_upgradeQueued = true;
 				}
 			}
 			// building is under construction, wait for it to finish before upgrading
@@ -630,6 +633,7 @@ public class FranchiseMember : MonoBehaviour, IUserBlobCallbacksBase, IUserBlobC
 					ForceUpgrade();
 				};
 				constructableBuilding.ConstructionFinished += constructionHandler;
+				_upgradeQueued = true;
 			}
 		}
 	}

@@ -36,11 +36,6 @@ public class PIAnimate : PeepInteraction
 			yield break;
 		}
 		
-		if (_duration > 0 && pic.PeepAnimationController.CurrentAnimationClip != null)
-		{
-				pic.PeepAnimationController.CurrentAnimationClip.wrapMode = WrapMode.Loop;
-		}
-		
 		float duration;
 		if (_animName != null)
 		{
@@ -49,6 +44,11 @@ public class PIAnimate : PeepInteraction
 		else
 		{
 			duration = pic.PeepAnimationController.PlayAnimationClip(_animClip);
+		}
+		
+		if (_duration > 0 && pic.PeepAnimationController.CurrentAnimationClip != null)
+		{
+				pic.PeepAnimationController.CurrentAnimationClip.wrapMode = WrapMode.Loop;
 		}
 
 		if (_facePosition.HasValue)

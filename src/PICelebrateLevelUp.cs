@@ -16,12 +16,12 @@ public class PICelebrateLevelUp : PeepInteraction
 		string celebrateAnimMapping = "dance";
 		if (pic.PeepAnimationController.ContainsMapping(celebrateAnimMapping))
 		{
+			pic.PeepAnimationController.PlayAnimation(celebrateAnimMapping);
+
 			if (pic.PeepAnimationController.CurrentAnimationClip != null)
 			{
 				pic.PeepAnimationController.CurrentAnimationClip.wrapMode = WrapMode.Loop;
 			}
-
-			pic.PeepAnimationController.PlayAnimation(celebrateAnimMapping);
 
 			// Captured once, so a camera moving during the celebration is not followed.
 			Vector3 cameraPosition = Camera.main.transform.position;

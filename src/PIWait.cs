@@ -18,10 +18,10 @@ public class PIWait : PeepInteraction
 	{
 		PeepInteractionController pic = controller as PeepInteractionController;
 
+		pic.PeepAnimationController.PlayAnimation(_waitAnimName);
 		if (pic.PeepAnimationController.CurrentAnimationClip != null) {
 			pic.PeepAnimationController.CurrentAnimationClip.wrapMode = WrapMode.Loop;
 		}
-		pic.PeepAnimationController.PlayAnimation(_waitAnimName);
 
 		// Polled once per frame. The wait ends only when the delegate returns true, so a condition
 		// that never holds keeps the peep here.

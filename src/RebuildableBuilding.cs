@@ -200,7 +200,7 @@ public class RebuildableBuilding : MonoBehaviour, IComponentInterface, IBuilderC
 			//We already used a pick to build the building, set the 'construction-complete' pick
 			PickData constructionData = PickDisplayManager.Instance.GetPickDataByName(CONSTRUCTION_PICK_NAME_TAP);
 			
-			// The tap pick is spawned as a custom pick and written back into the shared PickData
+			// The tap pick is spawned as a custom pick and written back into this copy of the PickData
 			// before it is registered.
 			SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnCustomPick(_pickDisplay.gameObject.transform, 10f, string.Empty, constructionData.pick.gameObject, true);
 			constructionData.pick = pick;

@@ -205,12 +205,11 @@ public class SpecialistProductionHelper : MonoBehaviour {
 	/// only use an item as an input once an earlier stage has given it a rate.
 	/// </summary>
 	void GenerateSpecialistsDroppedFromBuildings(Dictionary<string, ProtoBuilding> ownedBuildings, Dictionary<string, int> buildingCounts, ref Dictionary<string, float> specialistsDroppedPerSecond, float chargeProducedPerSecond){
-		// Counts distinct house entries, not built copies, so charge is split evenly across house
-		// types.
+		// Counts built copies, so charge is split evenly across every house built.
 		float houseCount = 0;
 		foreach(string key in ownedBuildings.Keys){
 			if(ownedBuildings[key] is ProtoHouse){
-				houseCount++;
+				houseCount += buildingCounts[key];
 			}
 		}
 
@@ -218,7 +217,7 @@ public class SpecialistProductionHelper : MonoBehaviour {
 			ProtoHouse protoHouse = ownedBuildings [key] as ProtoHouse;
 			if(protoHouse != null){
 				// The fraction of one full charge a house of this type receives each second.
-				// Example: 12 charge/s, capacity 60, 2 house types gives 0.1.
+				// Example: 12 charge/s, capacity 60, 2 houses gives 0.1.
 				float percentCharged = (chargeProducedPerSecond / protoHouse.chargeCapacity / houseCount);
 				float totalChance = protoHouse.harvestDropTable.GetTotalDropRate();
 				foreach(ProtoDropItem item in protoHouse.harvestDropTable.dropItems) {

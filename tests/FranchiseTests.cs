@@ -4,6 +4,7 @@
 // joins, which builds a cafe of the franchise there, supplies it with the franchise's funding and reminds the owner;
 // the owner's next session takes in those requests (appended to the owner's franchise blob), supplies the member and
 // collects from it.
+using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -77,5 +78,43 @@ public class FranchiseTests
 		Assert.Contains(@"label CollectAmountLabel ""40""", screens[1]);
 		Assert.Equal(HostRun.Hud(screens[1], "Coins") + 40, HostRun.Hud(screens[2], "Coins"));
 		Assert.DoesNotContain("CollectButton", screens[2]);
+	}
+
+	[Fact]
+	public void AnOwnersBlobWhoseFetchFailedOnTheNetworkIsFetchedAgainWhenTheEmptyLotLooksForFranchises()
+	{
+		string store = HostRun.NewPlayerFolder();
+		string ownerData = SavedCity.FromTestBlob("FranchiseCity.txt", store);
+		string memberData = SavedCity.FromTestBlob("FranchiseCity.txt", store);
+		HostRun.StartWithStore(ownerData, store,
+			"wait 3", "tap FranchiseHQ", "wait 1", "tap NewFranchiseIcon", "wait 1", "tap SelectButton", "wait 1",
+			"type NameInput Sunny Cafes", "tap ConfirmButton", "wait 1", "tap CloseButton", "wait 1", "tap CloseButton", "wait 1",
+			"tap FranchiseHQ", "wait 1", "tap TabName", "wait 1", "tap FreeAdButton", "wait 2", "quit");
+
+		ServiceHost.StoreRoot = store;
+		try
+		{
+			using (InProcessGame member = new InProcessGame(memberData))
+			{
+				// The owner's blob is looked up (its CAS arrives), then the network drops before the blob itself does.
+				List<bool> loaded = new List<bool>();
+				EventHandler<FranchiseBlobEventArgs> onLoaded = (sender, e) => loaded.Add(e.Success);
+				FranchiseBlobLoadingManager.BlobLoaded += onLoaded;
+				FranchiseBlobLoadingManager.Instance.LoadBlobs(new List<string> { DataFolder.GetPref(ownerData, "SVGameManager.PlayerId") }, false);
+				ServiceHost.Online = false;
+				member.Run("wait 0.5");
+				ServiceHost.Online = true;
+				FranchiseBlobLoadingManager.BlobLoaded -= onLoaded;
+				Assert.Equal(new List<bool> { false }, loaded);
+
+				member.Run("tap FranchiseEmptyLot", "wait 3");
+				Assert.Contains(@"label Name ""Sunny Cafes""", member.Screen());
+			}
+		}
+		finally
+		{
+			ServiceHost.Online = true;
+			ServiceHost.StoreRoot = null;
+		}
 	}
 }
